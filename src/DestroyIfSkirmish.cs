@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class DestroyIfSkirmish : MonoBehaviour {
+
+    void Start () {
+    }
+	
+	void Update () {
+	
+	}
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class DismemberedBloodEffects : MonoBehaviour {
+    public enum DismemberableType {
+        Forearm,
+        Knee,
+        Head
+    }
+
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}

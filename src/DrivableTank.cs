@@ -1,0 +1,437 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityStandardAssets.CrossPlatformInput;
+
+public class DrivableTank : MonoBehaviour
+{
+    public LayerMask groundMask;
+    public Transform cameraTarget;
+    public bool isPlayerUsing;
+    public Transform muzzlePoint;
+    public bool onlyInSkirmish;
+
+    private CharacterController mController;
+    private Rigidbody mRigidbody;
+    private bool mMobile;
+    private Transform mTurretTransform;
+    private Transform mTransform;
+    private Vector3 desiredTurretEulerAngles;
+    private Vector2 mMouseDelta = Vector2.zero;
+    private float mRPM = 40f;
+    private AudioSource mAudioSource;
+    private ParticleSystem mShootParticleSystem;
+    private float mTimeShotLastBullet;
+    private Transform mMuzzleEffects;
+    private Light mMuzzleFlashLight;
+    private Transform mMuzzleFlash;
+    private float mTimeSinceEnteredVehicle;
+    private AudioSource mTurretAudioSource;
+    private ParticleSystem mDamageSmoke;
+    private float mHealth;
+
+    private int aimingFingerID = -1;
+
+    private void Awake()
+    {
+        if (PlayerPrefs.GetInt("multiplayer") == 1)
+        {
+            Destroy(this.gameObject);
+            return;
+        }
+        mHealth = 100f;
+        mRigidbody = GetComponent<Rigidbody>();
+        mAudioSource = GetComponent<AudioSource>();
+        mShootParticleSystem = muzzlePoint.GetComponent<ParticleSystem>();
+        mMuzzleEffects = muzzlePoint.GetChild(0);
+        mMuzzleFlashLight = mMuzzleEffects.GetChild(0).GetComponent<Light>();
+        mMuzzleFlash = mMuzzleEffects.GetChild(1);
+        mMuzzleFlashLight.intensity = 0f;
+        mMuzzleFlash.gameObject.SetActive(false);
+        mTransform = transform;
+        mTurretTransform = transform.GetChild(0);
+        mTurretAudioSource = mTurretTransform.GetComponent<AudioSource>();
+        mDamageSmoke = mTransform.GetChild(2).GetComponent<ParticleSystem>();
+        mMuzzleFlashLight.enabled = false;
+        mMobile = true;
+        isPlayerUsing = false;
+        desiredTurretEulerAngles = mTurretTransform.localEulerAngles;
+        if (onlyInSkirmish && !GameManager.isSkirmish)
+        {
+            Destroy(this.gameObject);
+            return;
+        }
+    }
+
+    private void Start()
+    {
+        GameManager.vehicles.Add(this.gameObject);
+    }
+
+    public float health
+    {
+        set
+        {
+            if (value < mHealth)
+            {
+                GlobalVehicleCamera.Instance.shake((mHealth - value) * 0.01f);
+            }
+            if (value <= 0 && mHealth > 0)
+            {
+                GameManager.vehicles.Remove(this.gameObject);
+                mAudioSource.Stop();
+                this.gameObject.tag = "DestroyedTank";
+                mTurretTransform.gameObject.AddComponent<MeshCollider>().convex = true;
+                mTurretTransform.gameObject.AddComponent<Rigidbody>().mass = 5000f;
+                GameManager.Instance.playExplosionAtPoint(mTransform.position + new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f), Random.Range(-1f, 1f)));
+                GameManager.Instance.playExplosionAtPoint(mTransform.position + new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f), Random.Range(-1f, 1f)));
+                if (isPlayerUsing)
+                {
+                    Invoke("killPlayer", 0.1f);
+                }
+            }
+            mHealth = value;
+            if (mHealth < 65f)
+            {
+                if (!mDamageSmoke.isPlaying)
+                    mDamageSmoke.Play();
+                if (mHealth < 0)
+                    mHealth = 0f;
+                float c = (mHealth * 0.7f / 100f);
+                mDamageSmoke.startColor = new Color(c, c, c);
+                mDamageSmoke.emissionRate = 10-(mHealth*0.1f);
+                mDamageSmoke.startSize = 6-(mHealth*0.06f);
+            }
+        }
+
+        get
+        {
+            return mHealth;
+        }
+    }
+
+    private void killPlayer()
+    {
+        if (isPlayerUsing)
+        {
+            isPlayerUsing = false;
+            GlobalVehicleCamera.Instance.disableCam();
+            GameManager.playerScript.health = 0;
+        }
+    }
+
+    private void FixedUpdate()
+    {
+        if (!isPlayerUsing)
+            return;
+        RaycastHit hit;
+        bool hasOnGround = false;
+
+        if (Physics.Raycast(mTransform.position, Vector3.down, out hit, 15f, groundMask))
+        {
+            if (hit.collider.gameObject.layer == LayerMask.NameToLayer("Default") || hit.collider.gameObject.layer == LayerMask.NameToLayer("Terrain"))
+            {
+                hasOnGround = true;
+            }
+        }
+
+        if (hasOnGround && mTimeSinceEnteredVehicle > 0.25f)
+        {
+            Vector3 velocity = Vector3.zero;
+
+            bool sound_on = false;
+
+            if (Input.GetKey("w") || (mMobile && CrossPlatformInputManager.GetAxis("Vertical") > 0.1f))
+            {
+                float Ry = 0.017453292f * mTransform.eulerAngles.y;
+                float mul = 1;
+                if (mMobile)
+                {
+                    mul = Mathf.Abs(CrossPlatformInputManager.GetAxis("Vertical"));
+                }
+                velocity += new Vector3(Mathf.Sin(Ry) * 6f * mul, 0, Mathf.Cos(Ry) * 6f * mul);
+            }
+            else if (Input.GetKey("s") || (mMobile && CrossPlatformInputManager.GetAxis("Vertical") < -0.1f))
+            {
+                float Ry = 0.017453292f * (mTransform.eulerAngles.y + 180f);
+                float mul = 1;
+                if (mMobile)
+                {
+                    mul = Mathf.Abs(CrossPlatformInputManager.GetAxis("Vertical"));
+                }
+                velocity += new Vector3(Mathf.Sin(Ry) * 4.5f * mul, 0, Mathf.Cos(Ry) * 4.5f * mul);
+            }
+
+            if (Input.GetKey("a") || (mMobile && CrossPlatformInputManager.GetAxis("Horizontal") < -0.1f))
+            {
+                sound_on = true;
+                mRigidbody.MoveRotation(Quaternion.Euler(mTransform.eulerAngles + new Vector3(0, -40f * Time.deltaTime, 0f)));
+            }
+            else if (Input.GetKey("d") || (mMobile && CrossPlatformInputManager.GetAxis("Horizontal") > 0.1f))
+            {
+                sound_on = true;
+                mRigidbody.MoveRotation(Quaternion.Euler(mTransform.eulerAngles + new Vector3(0, 40f * Time.deltaTime, 0f)));
+            }
+
+
+            if ((velocity.sqrMagnitude > 0) || sound_on)
+            {
+                if (!mAudioSource.isPlaying)
+                {
+                    mAudioSource.Play();
+                }
+            }
+            else
+            {
+                if (mAudioSource.isPlaying)
+                {
+                    mAudioSource.Stop();
+                }
+            }
+
+            Vector3 rotation = mRigidbody.rotation.eulerAngles;
+            mRigidbody.rotation = Quaternion.Lerp(mRigidbody.rotation, Quaternion.Euler(
+                        Mathf.Clamp(normalizeAngle(rotation.x), -50, 50),
+                        mRigidbody.rotation.eulerAngles.y,
+                        Mathf.Clamp(normalizeAngle(rotation.z), -20, 20)), Time.deltaTime * 5);
+
+            mRigidbody.MovePosition(mRigidbody.position + (velocity * Time.deltaTime));
+        }
+    }
+
+    private float normalizeAngle(float angle)
+    {
+        angle %= 360;
+        angle = (angle + 360) % 360;
+        if (angle > 180)
+            angle -= 360;
+        return angle;
+    }
+
+    private void toggleUse()
+    {
+        if (!GameManager.playerLiving || mHealth <= 0)
+            return;
+        if (!isPlayerUsing)
+        {
+            if (Vector3.Distance(GameManager.playerColliderGlobal.transform.position, mTransform.position) < 8f)
+            {
+                Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Tank"), LayerMask.NameToLayer("Player"), true);
+                isPlayerUsing = true;
+                GlobalVehicleCamera.Instance.enableCam();
+                GameManager.playerScript.getInsideVehicle();
+                mTimeSinceEnteredVehicle = 0;
+                GlobalVehicleCamera.Instance.setTarget(mTurretTransform, 1023f, 303f, 200f, 1f);
+            }
+        }
+        else
+        {
+            Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Tank"), LayerMask.NameToLayer("Player"), false);
+            isPlayerUsing = false;
+            GlobalVehicleCamera.Instance.disableCam();
+            GameManager.playerColliderGlobal.transform.position = mTransform.position + new Vector3(0, 4, 0);
+            Invoke("playerGetOutOfVehicle", 0.1f);
+            mAudioSource.Stop();
+        }
+    }
+
+    private void playerGetOutOfVehicle()
+    {
+        if (!isPlayerUsing)
+        {
+            GameManager.playerScript.getOutOfVehicle();
+        }
+    }
+
+    private void handleTurretMovement()
+    {
+        mMouseDelta = Vector2.zero;
+        if (mMobile)
+        {
+            if (GameManager.isShooting)
+            {
+                FireBullet(GameManager.Instance.GetAvailableBullet());
+            }
+            bool reset = true;
+            foreach (var touch in Input.touches)
+            {
+                if (touch.fingerId == aimingFingerID)
+                {
+                    reset = false;
+                }
+            }
+            if (reset)
+            {
+                aimingFingerID = -1;
+            }
+            if(Input.touchCount > 0)
+            {
+                if (aimingFingerID == -1)
+                {
+                    foreach (Touch touch in Input.touches)
+                    {
+                        if (touch.phase == TouchPhase.Began)
+                        {
+                            if (touch.position.x > Screen.width/2f)
+                            {
+                                aimingFingerID = touch.fingerId;
+                            }
+                        }
+                    }
+                }
+                else
+                {
+                    Touch touch = Input.GetTouch(0);
+                    bool found = false;
+                    foreach (Touch touchLoop in Input.touches)
+                    {
+                        if (touchLoop.fingerId == aimingFingerID)
+                        {
+                            touch = touchLoop;
+                            found = true;
+                        }
+                    }
+                    if (found)
+                    {
+                        if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
+                        {
+                            aimingFingerID = -1;
+                        }
+                        else
+                        {
+                            mMouseDelta = new Vector2(touch.deltaPosition.x / Screen.width * 60 * 5, touch.deltaPosition.y / Screen.height * 60 * 3);
+                        }
+                    }
+                    else
+                    {
+                        aimingFingerID = -1;
+                    }
+                }
+            }
+        }
+        else
+        {
+            mMouseDelta = new Vector2(Input.GetAxis("Mouse X") * 3, Input.GetAxis("Mouse Y") * 3);
+            if (Input.GetMouseButton(0))
+            {
+                Cursor.visible = false;
+                Cursor.lockState = CursorLockMode.Locked;
+                FireBullet(GameManager.Instance.GetAvailableBullet());
+            }
+        }
+
+
+        desiredTurretEulerAngles = new Vector3(
+                Mathf.Clamp(desiredTurretEulerAngles.x + mMouseDelta.y, -10, 10),
+                desiredTurretEulerAngles.y + mMouseDelta.x,
+                desiredTurretEulerAngles.z);
+        mTurretTransform.localRotation = Quaternion.Lerp(mTurretTransform.localRotation,
+            Quaternion.Euler(desiredTurretEulerAngles), Time.deltaTime * 6);
+
+    }
+
+    public void FireBullet(int bulletIndex)
+    {
+        if (bulletIndex == -1 || Time.time - mTimeShotLastBullet < (60f / mRPM))
+            return;
+
+        var first = true;
+
+        int originalBulletIndex = bulletIndex;
+
+        for (int k = 0; k < 1; k++)
+        {
+            if (first)
+            {
+                first = false;
+                if (bulletIndex == -1)
+                {
+                    return;
+                }
+            }
+            else
+            {
+                bulletIndex = GameManager.Instance.GetAvailableBullet();
+            }
+
+
+            int b = bulletIndex;
+
+            if (bulletIndex != -1 && !GameManager.bullets[b].inUse)
+            {
+                GameManager.bulletObject bullet = GameManager.bullets[b];
+                GameManager.bullets[b].inUse = true;
+                bullet.bulletScript.owner = gameObject;
+
+                bullet.gObject.transform.localScale = Vector3.one;
+
+                bullet.gObject.SetActive(true);
+                GameManager.bullets[b].lifetime = 0;
+                bullet.trail.enabled = true;
+                bullet.trail.Clear();
+
+                float variance = 1f;
+                float val = (variance * Mathf.PI / 180);
+
+                Vector3 randomLocal = new Vector3(Random.Range(-Mathf.Sin(val), Mathf.Sin(val)), Random.Range(-Mathf.Sin(val), Mathf.Sin(val)), 1);
+
+                if (bullet.trail.time < 0)
+                {
+                    bullet.trail.time *= -1;
+                }
+
+                bullet.bulletScript.Fire(muzzlePoint.position + (mTurretTransform.rotation * Vector3.forward) * 0.3f, mTurretTransform.rotation * randomLocal * -1, 1, 2, false);
+            }
+        }
+
+        mTimeShotLastBullet = Time.time;
+
+        bool useParticle = true;
+        if (useParticle)
+        {
+            mShootParticleSystem.Stop();
+            mShootParticleSystem.Clear();
+            mShootParticleSystem.Play();
+        }
+        mMuzzleFlashLight.enabled = true;
+        mMuzzleFlashLight.intensity = 8f;
+        mMuzzleFlash.gameObject.SetActive(true);
+        Invoke("disableMuzzleFlash", 0.07f);
+        mTurretAudioSource.Play();
+        GlobalVehicleCamera.Instance.shake(0.1f);
+    }
+
+    void disableMuzzleFlash()
+    {
+        mMuzzleFlash.gameObject.SetActive(false);
+    }
+
+    void Update()
+    {
+        if (Input.GetKeyDown("e") || GameManager.pressingGetIntoVehicleButton)
+        {
+            toggleUse();
+        }
+        if (isPlayerUsing && mHealth > 0)
+        {
+            mTimeSinceEnteredVehicle += Time.deltaTime;
+
+            handleTurretMovement();
+
+            if (mTimeSinceEnteredVehicle > 0.25f)
+            {
+                GameManager.playerColliderGlobal.transform.position = mTransform.position;
+                GameManager.playerScript.mCamera.transform.eulerAngles = mTurretTransform.eulerAngles + new Vector3(0, 180, 0);
+            }
+            else
+            {
+                mRigidbody.velocity = Vector3.zero;
+                mRigidbody.angularVelocity = Vector3.zero;
+            }
+            mMuzzleFlashLight.intensity += (-mMuzzleFlashLight.intensity * 5 * Time.deltaTime);
+            if (mMuzzleFlashLight.intensity <= 0.1f && mMuzzleFlashLight.enabled)
+            {
+                mMuzzleFlashLight.enabled = false;
+            }
+        }
+    }
+}

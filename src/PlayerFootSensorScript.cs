@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class PlayerFootSensorScript : MonoBehaviour {
+
+
+    void onTriggerEnter(Collider col)
+    {
+        GameManager.isPlayerTouchingGround = true;
+
+        if(col.gameObject.tag == "Grass")
+        {
+            GameManager.isPlayerTouchingGround = true;
+        }
+    }
+
+
+}
