@@ -39,7 +39,7 @@ public class CamoButton : MonoBehaviour
     {
         // Set default camo button color if needed
 
-        if(camoType == CamoManager.CamoType.Default)
+        if(camoType == CamoManager.CamoType.None)
         {
             mText.color = Color.white;
         }
@@ -77,7 +77,7 @@ public class CamoButton : MonoBehaviour
 
     public void RefreshButton (string gunName)
     {
-        if (camoType == CamoManager.CamoType.Default)
+        if (camoType == CamoManager.CamoType.None)
             return;
 
         // The key is built from the gun name and camo index; for example "AK12" with camo 3 gives

@@ -182,7 +182,7 @@ public class EnemyRagdollScript : MonoBehaviour {
 			// near the ground.
 			if (Physics.Raycast(colliders[Random.Range(0, colliders.Length)].transform.position, Vector3.down, out hit, 1.0f, bloodSplatterRaycastMask.value)) {
 				numBloodSpills++;
-				ParticleSystem blood = GameManager.Instance.createSplatter(hit.point, hit.normal, true);
+				Renderer blood = GameManager.Instance.createSplatter(hit.point, hit.normal, true);
 				blood.material = PrefabManager.Instance.bloodSplatterMaterials[Random.Range(0, PrefabManager.Instance.bloodSplatterMaterials.Length)];
 			}
 		}

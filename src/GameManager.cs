@@ -1398,9 +1398,9 @@ public class GameManager : MonoBehaviour {
 				int xp = 12+8;
 				if(isSkirmish){
 					xp = 0;
-					PopupMenuScript.Instance.showPopup("ENEMY KILLED", string.Empty, 0, PlayerScript.WeaponType.M4A1);
+					PopupMenuScript.Instance.showPopup("ENEMY KILLED", string.Empty, 0, PlayerScript.WeaponType.M4A1, 1.0f);
 				} else {
-					PopupMenuScript.Instance.showPopup("ENEMY KILLED", string.Empty, xp, PlayerScript.WeaponType.M4A1);
+					PopupMenuScript.Instance.showPopup("ENEMY KILLED", string.Empty, xp, PlayerScript.WeaponType.M4A1, 1.0f);
 				}
 
 

@@ -3,7 +3,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using System;
-using PlayerScript;
+using static PlayerScript;
 
 /// <summary>
 /// Drives the loadout screen. It keeps the player's choices per loadout in PlayerPrefs under keys

@@ -125,7 +125,7 @@ public class PickUpWeapon : MonoBehaviour, IPointerUpHandler
                 timeSinceLastWeaponPickUp = 0f;
                 // A gun with no camo leaves the player's current camo as it is. Accessory, barrel
                 // and sight are always copied over.
-                if(closestGunScript.camo != GunScript.Camo.None)
+                if(closestGunScript.camo != CamoManager.CamoType.None)
                 {
                     GameManager.playerScript.SetGunCamo(currentWeaponType, closestGunScript.camo);
                 }

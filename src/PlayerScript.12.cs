@@ -572,13 +572,7 @@ public partial class PlayerScript : Photon.MonoBehaviour
     // Stored after all movement so next frame's velocity uses this frame's final position.
     this.lastPosition = this._transform.position;
   }
-  public enum RotationAxes : int
-  {
-    MouseXAndY = 0,
-    MouseX = 1,
-    MouseY = 2,
-  }
-  IEnumerator kickIVAN(string username)
+  IEnumerator BanPlayer(string username)
   {
     string url = AS_Credentials.phpScriptsLocation + "/banplayer.php?";
     // A random query value is added to each request.

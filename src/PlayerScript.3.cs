@@ -706,7 +706,7 @@ public partial class PlayerScript : Photon.MonoBehaviour
     [PunRPC]
     void SetRank(byte r)
     {
-        mpRank = (int)r;
+        mpRank = r;
         if (tabItem)
         {
             tabItem.UpdateRank(r);

@@ -697,7 +697,7 @@ public partial class PlayerScript : Photon.MonoBehaviour {
 
 	public void localSwitchGun(WeaponType type, CamoManager.CamoType camoType,
 		WeaponType oldGun = WeaponType.AK12, bool instant = false) {
-		if (isMine || !MULTIPLAYER || type == WeaponType.NONE || !humanMeshAnimator) {
+		if (isMine || !MULTIPLAYER || type == WeaponType.None || !humanMeshAnimator) {
 			return;
 		}
 

@@ -502,7 +502,7 @@ public partial class PlayerScript : Photon.MonoBehaviour
 			Vector3 toDamager = this.lastDamagerPosition - this.cameraTransform.position;
 			float yawRadians = 0.0174532924f * this.desiredCameraRotation.y;
 			Vector2 facing = new Vector2(Mathf.Cos(yawRadians), Mathf.Sin(yawRadians));
-			float markerAngle = -this.GetAngle(facing, new Vector2(toDamager.z, toDamager.x).normalized);
+			float markerAngle = -GetAngle(facing, new Vector2(toDamager.z, toDamager.x).normalized);
 			GameManager.Instance.hurtMarker.rectTransform.localRotation = Quaternion.Euler(0f, 0f, markerAngle);
 		}
 		if (GameManager.Instance.hurtMarker.color.a == 0f && GameManager.Instance.hurtMarker.enabled)

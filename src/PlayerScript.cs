@@ -699,57 +699,6 @@ public partial class PlayerScript : Photon.MonoBehaviour
     
 	private float currentAvgPing;
     
-	public enum gunStats
-	{
-		close,
-		medium,
-		far,
-		optimalRange,
-		bulletVelocity,
-		clipSize,
-		bulletDamage,
-		sprinting,
-		totalAmmo,
-		reloadTime,
-		slot,
-		fireRate
-	}
-
-	public enum SkinType
-	{
-		normal,
-		camo,
-		goldCamo
-	}
-    
-	/// <summary>
-	/// The numeric values are fixed explicitly, not by declaration order (ChainGun is 13 though
-	/// listed first). They may be used as indices or sent over the network, so existing numbers
-	/// should not be changed.
-	/// </summary>
-	public enum WeaponType
-	{
-		ChainGun = 13,
-		G36C = 0,
-		AK12 = 1,
-		Vector = 2,
-		MP412 = 3,
-		MP5 = 4,
-		FAL = 5,
-		USAS = 6,
-		Mossberg = 7,
-		Model870 = 8,
-		M9 = 9,
-		USP = 10,
-		M249 = 11,
-		MG42 = 12,
-		SVD = 14,
-		Barrett = 15,
-		Knife = 16,
-		RGO = 17,
-		ScavengerThrow = 18
-	}
-    
     private void Awake()
     {
         restartingLevel = false;
