@@ -1,0 +1,32 @@
+// Stand-in for UnityEngine.EventSystems (engine stand-in, headless): the event system's settings, pointer event data and the handler interfaces; no input is routed.
+namespace UnityEngine.EventSystems
+{
+	public abstract class UIBehaviour : MonoBehaviour
+	{
+		protected UIBehaviour() { }
+	}
+
+	public class EventSystem : UIBehaviour
+	{
+		public int pixelDragThreshold { get; set; } = 10;
+	}
+
+	public class BaseEventData
+	{
+		readonly EventSystem eventSystem;
+
+		public BaseEventData(EventSystem eventSystem) { this.eventSystem = eventSystem; }
+	}
+
+	public class PointerEventData : BaseEventData
+	{
+		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+
+		public bool dragging { get; set; }
+	}
+
+	public interface IEventSystemHandler { }
+	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
+	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
+	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
+}
