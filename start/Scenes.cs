@@ -1,0 +1,163 @@
+// The scene and prefab tables: what the engine would load from the built scenes. Each builder makes only the objects
+// and links that its scene's jobs need; the engine gives every other serialized field a blank placeholder.
+using System;
+using System.Collections.Generic;
+using Headless;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static class Scenes
+{
+	/// <summary>The campaign levels from build index 7 on (their names are also the skirmish maps).</summary>
+	public static readonly string[] campaignLevels = { "Urban", "Prison" };
+
+	public static void Register()
+	{
+		Engine.RegisterScene(0, "Intro", Intro);
+		Engine.RegisterScene(1, "MainMenu", MainMenu);
+		Engine.RegisterScene(2, "LevelComplete", Plain);
+		Engine.RegisterScene(3, "Skirmish", Plain);
+		Engine.RegisterScene(4, "MultiplayerScene", Plain);
+		Engine.RegisterScene(5, "Login", Plain);
+		Engine.RegisterScene(6, "Loadout", Plain);
+		for (int i = 0; i < campaignLevels.Length; i++) Engine.RegisterScene(7 + i, campaignLevels[i], Plain);
+	}
+
+	// ---- building blocks ----
+
+	public static GameObject Obj(string name, Transform parent = null, bool active = true)
+	{
+		var go = new GameObject(name);
+		if (parent != null) go.transform.SetParent(parent, false);
+		go.SetActive(active);
+		return go;
+	}
+
+	public static T Add<T>(string name, Transform parent = null, bool active = true) where T : Component
+	{
+		return Obj(name, parent, active).AddComponent<T>();
+	}
+
+	public static Text Label(string name, Transform parent, string text)
+	{
+		Text label = Add<Text>(name, parent);
+		label.text = text;
+		return label;
+	}
+
+	static T Toggle<T>(string name, Transform parent, out GameObject on, out GameObject off) where T : Component
+	{
+		GameObject go = Obj(name, parent);
+		go.AddComponent<Toggle>();
+		on = Obj("On", go.transform);
+		off = Obj("Off", go.transform);
+		return go.AddComponent<T>();
+	}
+
+	static Dropdown Options(GameObject go, params string[] options)
+	{
+		Dropdown dropdown = go.AddComponent<Dropdown>();
+		foreach (string option in options) dropdown.options.Add(new Dropdown.OptionData(option));
+		return dropdown;
+	}
+
+	/// <summary>What every scene has: the UpdateFast loop, the menu sounds, and a canvas.</summary>
+	public static Transform Common()
+	{
+		Add<MethodManager>("MethodManager");
+		Add<UIAudioManager>("UIAudioManager");
+		Add<EventSystemFix>("EventSystem").gameObject.AddComponent<EventSystem>();
+		GameObject canvas = Obj("Canvas");
+		canvas.AddComponent<Canvas>();
+		canvas.AddComponent<CanvasScript>();
+		return canvas.transform;
+	}
+
+	// ---- scenes ----
+
+	static void Intro()
+	{
+		GameObject intro = Obj("Intro");
+		intro.AddComponent<GunStats>();
+		intro.AddComponent<Intro>();
+	}
+
+	static void MainMenu()
+	{
+		Transform canvas = Common();
+		Add<XPManager>("XPManager");
+		Add<Image>("Background", canvas).gameObject.AddComponent<ImageFillScreen>();
+		ChangeTextForLanguage title = Label("Title", canvas, "SINGLEPLAYER").gameObject.AddComponent<ChangeTextForLanguage>();
+		title.chinese = "单人游戏";
+		title.russian = "ОДИНОЧНАЯ ИГРА";
+		title.japanese = "シングルプレイ";
+		title.spanish = "UN JUGADOR";
+		title.hindi = "एकल खिलाड़ी";
+
+		Image loadingImage = Add<Image>("Loading", canvas);
+		Text loadingText = Label("LoadingText", canvas, "LOADING...");
+
+		IntroScript menu = Add<IntroScript>("Menu", canvas);
+		var buttons = new List<GameObject>();
+		foreach (var (name, mode, skirmish) in new[] {
+			("Easy", GoToSingleplayer.ModeType.Easy, false), ("Normal", GoToSingleplayer.ModeType.Normal, false),
+			("Hard", GoToSingleplayer.ModeType.Hard, false), ("Skirmish", GoToSingleplayer.ModeType.Easy, true) })
+		{
+			GameObject button = Obj(name, menu.transform);
+			Label("Label", button.transform, name.ToUpperInvariant()).fontSize = 20;
+			GoToSingleplayer go = button.AddComponent<GoToSingleplayer>();
+			go.mode = mode;
+			go.isSkirmish = skirmish;
+			go.loadingImage = loadingImage;
+			go.loadingText = loadingText;
+			buttons.Add(button);
+		}
+		foreach (GameObject button in buttons) button.GetComponent<GoToSingleplayer>().singleplayerButtons = buttons.ToArray();
+
+		Label("CreditsText", menu.transform, "CREDITS").gameObject.SetActive(false);
+		SingleplayerMenu info = Add<SingleplayerMenu>("SingleplayerInfo", menu.transform);
+		info.rankText = Label("Rank", info.transform, "");
+		info.moneyText = Label("Money", info.transform, "");
+		info.nextMapText = Label("NextMap", info.transform, "");
+		info.scenesInOrder = new List<string> { "Intro", "MainMenu", "LevelComplete", "Skirmish", "MultiplayerScene", "Login", "Loadout" };
+		info.scenesInOrder.AddRange(campaignLevels);
+		Add<PlayFullVersion>("PlayFullVersion", menu.transform).gameObject.AddComponent<Image>();
+
+		menu.graphicsSettingsButton = Add<Image>("GraphicsSettingsButton", menu.transform).gameObject;
+		Transform settings = Obj("GraphicsSettings", menu.transform, false).transform;
+		menu.graphicsSettings = settings.gameObject;
+
+		Options(Obj("Graphics", settings), "Very Low", "Low", "Medium", "High", "Ultra").gameObject.AddComponent<GraphicsOptions>();
+		Options(Obj("Language", settings), "English", "中文", "Español", "Русский", "हिन्दी", "日本語").gameObject.AddComponent<LanguageOptions>();
+
+		ThirtyFPSMode fps = Toggle<ThirtyFPSMode>("30FPS", settings, out GameObject fpsOn, out GameObject fpsOff);
+		fps.enabledGO = fpsOn;
+		fps.disabledGO = fpsOff;
+
+		GameObject sensitivityObject = Obj("Sensitivity", settings);
+		Slider sensitivity = sensitivityObject.AddComponent<Slider>();
+		Slider aiming = Add<Slider>("AimingSensitivity", settings);
+		sensitivity.minValue = aiming.minValue = 0.1f;
+		sensitivity.maxValue = aiming.maxValue = 3f;
+		SensitivityScript sensitivityScript = sensitivityObject.AddComponent<SensitivityScript>();
+		sensitivityScript.aimingSensitivitySlider = aiming;
+		sensitivityScript.sensitivityPercentText = Label("SensitivityPercent", settings, "100%");
+		sensitivityScript.aimingSensitivityPercentText = Label("AimingSensitivityPercent", settings, "100%");
+
+		Obj("AimAssist", settings).AddComponent<Toggle>().gameObject.AddComponent<AimAssistButton>();
+		SprintButtonToggle sprint = Toggle<SprintButtonToggle>("SprintButton", settings, out GameObject sprintOn, out GameObject sprintOff);
+		sprint.enabledGO = sprintOn;
+		sprint.disabledGO = sprintOff;
+		JoystickToggle joystick = Toggle<JoystickToggle>("Joystick", settings, out GameObject joystickOn, out GameObject joystickOff);
+		joystick.enabledGO = joystickOn;
+		joystick.disabledGO = joystickOff;
+	}
+
+	/// <summary>A scene whose own jobs come with later issues: the common objects and a button back to the menu.</summary>
+	static void Plain()
+	{
+		Transform canvas = Common();
+		Add<mainMenuButton>("MainMenuButton", canvas).gameObject.AddComponent<Image>();
+	}
+}
