@@ -1,0 +1,57 @@
+// Stand-in for UnityEngine.Rigidbody (engine stand-in, headless): integrates gravity and velocity each fixed step; no collision response.
+namespace UnityEngine
+{
+	public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
+
+	public class Rigidbody : Component
+	{
+		static Rigidbody() { Headless.Engine.FixedStep += Simulate; }
+
+		public Vector3 velocity { get; set; }
+		public Vector3 angularVelocity { get; set; }
+		public bool isKinematic { get; set; }
+		public bool useGravity { get; set; } = true;
+		public float mass { get; set; } = 1f;
+		public RigidbodyInterpolation interpolation { get; set; }
+		public bool detectCollisions { get; set; } = true;
+		public int solverIterationCount { get; set; } = 6;
+
+		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
+		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
+
+		/// <summary>A force over one fixed step (ForceMode.Force).</summary>
+		public void AddForce(Vector3 force)
+		{
+			if (!isKinematic) velocity += force / Mathf.Max(mass, 1e-7f) * Time.fixedDeltaTime;
+		}
+
+		/// <summary>A force away from explosionPosition, falling off linearly to nothing at explosionRadius (0: no fall-off).</summary>
+		public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius)
+		{
+			Vector3 away = position - explosionPosition;
+			float distance = away.magnitude;
+			if (explosionRadius > 0f && distance > explosionRadius) return;
+			float falloff = explosionRadius > 0f ? 1f - distance / explosionRadius : 1f;
+			AddForce(away.normalized * explosionForce * falloff);
+		}
+
+		public void MovePosition(Vector3 position) { transform.position = position; }
+		public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
+
+		void Integrate(float dt)
+		{
+			if (useGravity) velocity += Physics.gravity * dt;
+			transform.position += velocity * dt;
+			float speed = angularVelocity.magnitude;
+			if (speed > 0f) transform.rotation = Quaternion.AngleAxis(speed * dt * Mathf.Rad2Deg, angularVelocity) * transform.rotation;
+		}
+
+		static void Simulate()
+		{
+			foreach (GameObject go in Headless.Engine.LiveObjects())
+				if (go.owner == null && go.activeInHierarchy)
+					foreach (Component c in go.components.ToArray())
+						if (c is Rigidbody rb && !rb.destroyed && !rb.isKinematic) rb.Integrate(Time.fixedDeltaTime);
+		}
+	}
+}
