@@ -301,6 +301,7 @@ namespace Headless
 			Time.timeScale = 1f;
 			Input.ResetAll();
 			Physics.ResetState();
+			PluginStandIns.ResetAll();
 		}
 
 		// ---- scenes and prefabs ----
