@@ -302,6 +302,7 @@ namespace Headless
 			Input.ResetAll();
 			Physics.ResetState();
 			PluginStandIns.ResetAll();
+			KeptSettings.Reset();
 		}
 
 		// ---- scenes and prefabs ----
