@@ -300,6 +300,7 @@ namespace Headless
 			Time.frameCount = 0;
 			Time.timeScale = 1f;
 			Input.ResetAll();
+			PhotonNetwork.ResetServer();
 		}
 
 		// ---- scenes and prefabs ----
