@@ -303,6 +303,7 @@ namespace Headless
 			Physics.ResetState();
 			PluginStandIns.ResetAll();
 			KeptSettings.Reset();
+			PhotonNetwork.ResetServer();
 		}
 
 		// ---- scenes and prefabs ----
