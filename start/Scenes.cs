@@ -12,6 +12,9 @@ public static class Scenes
 	/// <summary>The campaign levels from build index 7 on (their names are also the skirmish maps).</summary>
 	public static readonly string[] campaignLevels = { "Urban", "Prison" };
 
+	/// <summary>Builds the demo edition of the main menu (its IntroScript.isDemo), whose gating the game enforces.</summary>
+	public static bool demoBuild;
+
 	public static void Register()
 	{
 		Engine.RegisterScene(0, "Intro", Intro);
@@ -99,6 +102,7 @@ public static class Scenes
 		Text loadingText = Label("LoadingText", canvas, "LOADING...");
 
 		IntroScript menu = Add<IntroScript>("Menu", canvas);
+		menu.isDemo = demoBuild;
 		var buttons = new List<GameObject>();
 		foreach (var (name, mode, skirmish) in new[] {
 			("Easy", GoToSingleplayer.ModeType.Easy, false), ("Normal", GoToSingleplayer.ModeType.Normal, false),

@@ -21,6 +21,13 @@ namespace UnityEngine
 		/// <summary>The address OpenURL was last given (the engine stand-in's record of it).</summary>
 		public static string lastOpenedURL { get; internal set; }
 		public static void ExternalEval(string script) { Console.WriteLine("ExternalEval: " + script); }
+
+		internal static void ResetState()
+		{
+			platform = RuntimePlatform.Android;
+			targetFrameRate = -1;
+			lastOpenedURL = null;
+		}
 	}
 
 	public static class Debug

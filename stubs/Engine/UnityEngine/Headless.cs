@@ -300,6 +300,7 @@ namespace Headless
 			Time.frameCount = 0;
 			Time.timeScale = 1f;
 			Input.ResetAll();
+			Application.ResetState();
 			Physics.ResetState();
 			PluginStandIns.ResetAll();
 			KeptSettings.Reset();

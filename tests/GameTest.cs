@@ -1,0 +1,55 @@
+using System;
+using System.Linq;
+using Headless;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Each test starts from a cleared engine (an Android device), empty prefs and the start's scene table.</summary>
+public abstract class GameTest : IDisposable
+{
+	protected GameTest()
+	{
+		Engine.Reset();
+		PlayerPrefs.FilePath = null;
+		PlayerPrefs.DeleteAll();
+		Scenes.demoBuild = false;
+		Scenes.Register();
+	}
+
+	public virtual void Dispose()
+	{
+		Assert.Empty(Engine.exceptions);
+	}
+
+	/// <summary>Loads a scene as the engine does at a frame's end, then runs the first frame (Start).</summary>
+	protected static void Load(string scene)
+	{
+		Engine.LoadScene(scene);
+		Engine.Step();
+	}
+
+	protected static void Load(int buildIndex)
+	{
+		Engine.LoadScene(buildIndex);
+		Engine.Step();
+	}
+
+	protected static void Frames(int count)
+	{
+		for (int i = 0; i < count; i++) Engine.Step();
+	}
+
+	protected static string Scene { get { return Engine.activeScene.name; } }
+
+	/// <summary>The scene object of that name under an active root, active or not.</summary>
+	protected static GameObject Named(string name)
+	{
+		return Object.FindObjectsOfType<Transform>().Where(t => t.parent == null)
+			.SelectMany(t => t.GetComponentsInChildren<Transform>(true)).Select(t => t.gameObject).First(g => g.name == name);
+	}
+
+	protected static T Get<T>(string name) where T : Component { return Named(name).GetComponent<T>(); }
+}
