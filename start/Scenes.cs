@@ -24,7 +24,8 @@ public static class Scenes
 		Engine.RegisterScene(4, "MultiplayerScene", Plain);
 		Engine.RegisterScene(5, "Login", Plain);
 		Engine.RegisterScene(6, "Loadout", Plain);
-		for (int i = 0; i < campaignLevels.Length; i++) Engine.RegisterScene(7 + i, campaignLevels[i], Plain);
+		for (int i = 0; i < campaignLevels.Length; i++) Engine.RegisterScene(7 + i, campaignLevels[i], Level);
+		Engine.RegisterPrefab("ShadowLight", () => Add<Light>("ShadowLight").gameObject);
 	}
 
 	// ---- building blocks ----
@@ -156,6 +157,17 @@ public static class Scenes
 		JoystickToggle joystick = Toggle<JoystickToggle>("Joystick", settings, out GameObject joystickOn, out GameObject joystickOff);
 		joystick.enabledGO = joystickOn;
 		joystick.disabledGO = joystickOff;
+	}
+
+	/// <summary>A campaign level: its graphics settings and sun so far; its other jobs come with later issues.</summary>
+	static void Level()
+	{
+		Plain();
+		Light sun = Add<Light>("Sun");
+		sun.type = LightType.Directional;
+		sun.shadows = LightShadows.Soft;
+		sun.transform.rotation = Quaternion.Euler(50f, -30f, 0f);
+		Add<ApplyGraphicsOptions>("GraphicsOptions").shadowLightPrefab = Engine.Prefab("ShadowLight");
 	}
 
 	/// <summary>A scene whose own jobs come with later issues: the common objects and a button back to the menu.</summary>

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Headless;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -44,11 +45,26 @@ public abstract class GameTest : IDisposable
 
 	protected static string Scene { get { return Engine.activeScene.name; } }
 
-	/// <summary>The scene object of that name under an active root, active or not.</summary>
+	/// <summary>The scene object of that name, active or not.</summary>
 	protected static GameObject Named(string name)
 	{
-		return Object.FindObjectsOfType<Transform>().Where(t => t.parent == null)
-			.SelectMany(t => t.GetComponentsInChildren<Transform>(true)).Select(t => t.gameObject).First(g => g.name == name);
+		return SceneManager.GetActiveScene().GetRootGameObjects()
+			.SelectMany(g => g.GetComponentsInChildren<Transform>(true)).Select(t => t.gameObject).First(g => g.name == name);
+	}
+
+	/// <summary>Loads a scene of the test's own: the common objects and what build makes.</summary>
+	protected static void Bench(Action build)
+	{
+		Engine.RegisterScene(99, "Bench", () => { Scenes.Common(); build(); });
+		Load("Bench");
+	}
+
+	/// <summary>A player that is there but not yet spawned: what the scripts that wait for one look for.</summary>
+	protected static PlayerScript IdlePlayer()
+	{
+		var go = new GameObject("Player");
+		go.SetActive(false);
+		return GameManager.playerScript = go.AddComponent<PlayerScript>();
 	}
 
 	protected static T Get<T>(string name) where T : Component { return Named(name).GetComponent<T>(); }

@@ -42,6 +42,10 @@ namespace UnityEngine.SceneManagement
 	{
 		public string name { get; internal set; }
 		public int buildIndex { get; internal set; }
+		public GameObject[] GetRootGameObjects()
+		{
+			return Headless.Engine.LiveObjects().Where(g => g.transform.parent == null && g.owner == null).ToArray();
+		}
 	}
 
 	public static class SceneManager
