@@ -52,6 +52,14 @@ public abstract class GameTest : IDisposable
 			.SelectMany(g => g.GetComponentsInChildren<Transform>(true)).Select(t => t.gameObject).First(g => g.name == name);
 	}
 
+	/// <summary>The main menu with its settings panel open.</summary>
+	protected static void OpenSettings()
+	{
+		Load("MainMenu");
+		IntroScript.Instance.ShowGraphicsSettings();
+		Frames(1);
+	}
+
 	/// <summary>Loads a scene of the test's own: the common objects and what build makes.</summary>
 	protected static void Bench(Action build)
 	{

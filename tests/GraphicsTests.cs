@@ -4,13 +4,6 @@ using Xunit;
 
 public class GraphicsTests : GameTest
 {
-	static void OpenSettings()
-	{
-		Load("MainMenu");
-		IntroScript.Instance.ShowGraphicsSettings();
-		Frames(1);
-	}
-
 	[Fact]
 	public void TheGraphicsDropdownShowsAndSavesTheLevel()
 	{

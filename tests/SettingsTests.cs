@@ -6,13 +6,6 @@ using Xunit;
 
 public class SettingsTests : GameTest
 {
-	static void OpenSettings()
-	{
-		Load("MainMenu");
-		IntroScript.Instance.ShowGraphicsSettings();
-		Frames(1);
-	}
-
 	[Fact]
 	public void TheChosenLanguageIsSavedAndLabelsTakeItWhenTheMenuLoads()
 	{
