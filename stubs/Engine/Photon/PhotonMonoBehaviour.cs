@@ -8,15 +8,7 @@ namespace Photon
 		/// <summary>The PhotonView on this object, or else on the nearest parent that has one.</summary>
 		public PhotonView photonView
 		{
-			get
-			{
-				for (Transform t = transform; t != null; t = t.parent)
-				{
-					PhotonView view = t.GetComponent<PhotonView>();
-					if (view != null) return view;
-				}
-				return null;
-			}
+			get { return InSelfOrParents<PhotonView>(); }
 		}
 	}
 }

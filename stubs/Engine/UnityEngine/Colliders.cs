@@ -11,15 +11,7 @@ namespace UnityEngine
 		/// <summary>The Rigidbody on this object or the nearest parent that has one.</summary>
 		public Rigidbody attachedRigidbody
 		{
-			get
-			{
-				for (Transform t = transform; t != null; t = t.parent)
-				{
-					Rigidbody rb = t.GetComponent<Rigidbody>();
-					if (rb != null) return rb;
-				}
-				return null;
-			}
+			get { return InSelfOrParents<Rigidbody>(); }
 		}
 
 		// Where a unit-direction ray from o first enters the shape (none when it starts inside), and the distance from p to the shape.

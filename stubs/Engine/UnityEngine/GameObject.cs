@@ -129,6 +129,17 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>(bool includeInactive) { return gameObjectValue.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>() { return gameObjectValue.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return gameObjectValue.GetComponentsInChildren<T>(includeInactive); }
+
+		/// <summary>The T on this object, or else on the nearest parent that has one (stand-ins' lookups, as Unity's own do).</summary>
+		internal T InSelfOrParents<T>() where T : Component
+		{
+			for (Transform t = transform; t != null; t = t.parent)
+			{
+				T found = t.GetComponent<T>();
+				if (found != null) return found;
+			}
+			return null;
+		}
 	}
 
 	public class Behaviour : Component
