@@ -1,22 +1,143 @@
-// The start: does the engine's part for a headless run. Registers the scenes and prefabs, loads scene 0 and runs
-// the player loop for the seconds given on the command line (10 by default), printing what the game logs.
+// The start: does the engine's part for a headless run. Registers the scenes and prefabs, loads scene 0 and runs the
+// steps given on the command line (10 seconds by default), printing what the game logs:
+//   a number     runs the player loop that many seconds of game time
+//   tap:NAME     taps the active object of that name (pointer down, up and click; a Button's onClick, a Toggle's flip)
+//   set:NAME=V   gives the Slider, Dropdown or InputField of that name a value as a player would
+//                (a tap or a value is handed to the game in a frame of its own)
+//   key:NAME     holds a key or mouse button ("e", "space", "mouse 0") through the next run of seconds
+//   axis:NAME=V  holds a virtual axis ("Horizontal", "Vertical", "Mouse X") through the next run of seconds
+//   screen       prints the scene's name and the text of each active Text by its object's name
 using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using Headless;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using UnityStandardAssets.CrossPlatformInput;
+using Object = UnityEngine.Object;
 
 public static class Program
 {
+	static readonly List<string> heldKeys = new List<string>();
+	static readonly Dictionary<string, float> heldAxes = new Dictionary<string, float>();
+
 	public static int Main(string[] args)
 	{
-		float seconds = args.Length > 0 ? float.Parse(args[0], CultureInfo.InvariantCulture) : 10f;
 		PlayerPrefs.FilePath = Environment.GetEnvironmentVariable("GAME_PLAYERPREFS") ?? "game.playerprefs";
+		Scenes.demoBuild = Environment.GetEnvironmentVariable("GAME_DEMO") == "1";
 		Scenes.Register();
+		heldKeys.Clear();
+		heldAxes.Clear();
 		Engine.LoadScene(0);
-		Engine.Run(seconds);
+		float seconds = 0f;
+		foreach (string step in args.Length > 0 ? args : new[] { "10" }) seconds += Run(step);
 		Engine.SendToAll("OnApplicationQuit");
 		PlayerPrefs.Save();
 		Console.WriteLine("Ran " + seconds + " s; scene now: " + Engine.activeScene.name);
 		return 0;
+	}
+
+	/// <summary>Runs one step; returns the seconds of game time it ran.</summary>
+	public static float Run(string step)
+	{
+		int colon = step.IndexOf(':');
+		string verb = colon < 0 ? step : step.Substring(0, colon), what = colon < 0 ? "" : step.Substring(colon + 1);
+		int eq = what.IndexOf('=');
+		string name = eq < 0 ? what : what.Substring(0, eq), value = eq < 0 ? null : what.Substring(eq + 1);
+		switch (verb)
+		{
+			case "tap": return Frame(() => Tap(name));
+			case "set": return Frame(() => Set(name, value));
+			case "key": heldKeys.Add(name); return 0f;
+			case "axis":
+				if (float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out float axis)) heldAxes[name] = axis;
+				else Console.WriteLine("axis: '" + value + "' is not a number");
+				return 0f;
+			case "screen": Screen(); return 0f;
+		}
+		if (!float.TryParse(step, NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds))
+		{
+			Console.WriteLine("unknown step '" + step + "'");
+			return 0f;
+		}
+		foreach (string key in heldKeys) Input.SetKey(key, true);
+		foreach (var held in heldAxes) SetAxis(held.Key, held.Value);
+		Engine.Run(seconds);
+		foreach (string key in heldKeys) Input.SetKey(key, false);
+		foreach (string axisName in heldAxes.Keys) SetAxis(axisName, 0f);
+		heldKeys.Clear();
+		heldAxes.Clear();
+		return seconds;
+	}
+
+	// The event system hands a touch to the game within a frame: the event, then the rest of that frame.
+	static float Frame(Action deliver)
+	{
+		try { deliver(); }
+		catch (Exception e) { Engine.LogException(e); }
+		Engine.Step();
+		return Time.step;
+	}
+
+	static void SetAxis(string name, float value)
+	{
+		if (CrossPlatformInputManager.AxisExists(name)) CrossPlatformInputManager.SetAxis(name, value);
+		else Input.SetAxis(name, value);
+	}
+
+	static GameObject Active(string name)
+	{
+		GameObject found = Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
+			.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+		if (found == null) Console.WriteLine("no active object named '" + name + "'");
+		return found;
+	}
+
+	// As the event system does: each event goes to the handlers of the nearest object, from the tapped one up, that has one.
+	static void Send<T>(GameObject go, Action<T> handle) where T : class, IEventSystemHandler
+	{
+		for (Transform t = go.transform; t != null; t = t.parent)
+		{
+			var handlers = t.GetComponents<Component>().OfType<T>().Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToArray();
+			if (handlers.Length == 0) continue;
+			foreach (T handler in handlers) handle(handler);
+			return;
+		}
+	}
+
+	public static void Tap(string name)
+	{
+		GameObject go = Active(name);
+		if (go == null) return;
+		var data = new PointerEventData(Object.FindObjectOfType<EventSystem>());
+		Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
+		Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
+		Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));
+	}
+
+	static void Set(string name, string value)
+	{
+		GameObject go = Active(name);
+		if (go == null) return;
+		Slider slider = go.GetComponent<Slider>();
+		Dropdown dropdown = go.GetComponent<Dropdown>();
+		InputField field = go.GetComponent<InputField>();
+		if (slider != null && float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out float f)) slider.value = f;
+		else if (dropdown != null && int.TryParse(value, out int i)) dropdown.value = i;
+		else if (field != null)
+		{
+			field.text = value ?? "";
+			field.onEndEdit.Invoke(field.text);
+		}
+		else Console.WriteLine("set: '" + name + "' takes no value '" + value + "'");
+	}
+
+	static void Screen()
+	{
+		Console.WriteLine("[" + Engine.activeScene.name + "]");
+		foreach (Text text in Object.FindObjectsOfType<Text>())
+			if (text.isActiveAndEnabled && text.text != "") Console.WriteLine("  " + text.gameObject.name + ": " + text.text.Replace("\n", " / "));
 	}
 }

@@ -50,13 +50,25 @@ public static class Scenes
 		return label;
 	}
 
-	static T Toggle<T>(string name, Transform parent, out GameObject on, out GameObject off) where T : Component
+	/// <summary>A button whose onClick calls the handler, as the built scene wires it.</summary>
+	public static Button Button(string name, Transform parent, UnityEngine.Events.UnityAction onClick, bool active = true)
+	{
+		Button button = Add<Button>(name, parent, active);
+		button.gameObject.AddComponent<Image>();
+		button.onClick.AddListener(onClick);
+		return button;
+	}
+
+	static T Toggle<T>(string name, Transform parent, Func<T, UnityEngine.Events.UnityAction<bool>> onValueChanged,
+		out GameObject on, out GameObject off) where T : Component
 	{
 		GameObject go = Obj(name, parent);
-		go.AddComponent<Toggle>();
+		Toggle toggle = go.AddComponent<Toggle>();
 		on = Obj("On", go.transform);
 		off = Obj("Off", go.transform);
-		return go.AddComponent<T>();
+		T script = go.AddComponent<T>();
+		toggle.onValueChanged.AddListener(onValueChanged(script));
+		return script;
 	}
 
 	static Dropdown Options(GameObject go, params string[] options)
@@ -129,14 +141,21 @@ public static class Scenes
 		info.scenesInOrder.AddRange(campaignLevels);
 		Add<PlayFullVersion>("PlayFullVersion", menu.transform).gameObject.AddComponent<Image>();
 
-		menu.graphicsSettingsButton = Add<Image>("GraphicsSettingsButton", menu.transform).gameObject;
+		Button("CampaignButton", menu.transform, menu.LoadCampaign);
+		Button("SkirmishButton", menu.transform, menu.LoadSkirmish);
+		Button("LoadoutButton", menu.transform, menu.LoadLoadout);
+		Button("MultiplayerButton", menu.transform, menu.LoadMultiplayer);
+		menu.graphicsSettingsButton = Button("GraphicsSettingsButton", menu.transform, menu.ToggleGraphicsSettings).gameObject;
 		Transform settings = Obj("GraphicsSettings", menu.transform, false).transform;
 		menu.graphicsSettings = settings.gameObject;
 
-		Options(Obj("Graphics", settings), "Very Low", "Low", "Medium", "High", "Ultra").gameObject.AddComponent<GraphicsOptions>();
-		Options(Obj("Language", settings), "English", "中文", "Español", "Русский", "हिन्दी", "日本語").gameObject.AddComponent<LanguageOptions>();
+		Dropdown graphics = Options(Obj("Graphics", settings), "Very Low", "Low", "Medium", "High", "Ultra");
+		graphics.value = 2; // the scene shows Medium, the game's default, until GraphicsOptions reads the saved level
+		graphics.onValueChanged.AddListener(graphics.gameObject.AddComponent<GraphicsOptions>().SetValue);
+		Dropdown language = Options(Obj("Language", settings), "English", "中文", "Español", "Русский", "हिन्दी", "日本語");
+		language.onValueChanged.AddListener(language.gameObject.AddComponent<LanguageOptions>().SetValue);
 
-		ThirtyFPSMode fps = Toggle<ThirtyFPSMode>("30FPS", settings, out GameObject fpsOn, out GameObject fpsOff);
+		ThirtyFPSMode fps = Toggle<ThirtyFPSMode>("30FPS", settings, s => s.SetEnabled, out GameObject fpsOn, out GameObject fpsOff);
 		fps.enabledGO = fpsOn;
 		fps.disabledGO = fpsOff;
 
@@ -149,12 +168,14 @@ public static class Scenes
 		sensitivityScript.aimingSensitivitySlider = aiming;
 		sensitivityScript.sensitivityPercentText = Label("SensitivityPercent", settings, "100%");
 		sensitivityScript.aimingSensitivityPercentText = Label("AimingSensitivityPercent", settings, "100%");
+		sensitivity.onValueChanged.AddListener(sensitivityScript.setSensitivity);
+		aiming.onValueChanged.AddListener(sensitivityScript.setAimingSensitivity);
 
-		Obj("AimAssist", settings).AddComponent<Toggle>().gameObject.AddComponent<AimAssistButton>();
-		SprintButtonToggle sprint = Toggle<SprintButtonToggle>("SprintButton", settings, out GameObject sprintOn, out GameObject sprintOff);
+		Toggle<AimAssistButton>("AimAssist", settings, s => s.ToggleChanged, out _, out _);
+		SprintButtonToggle sprint = Toggle<SprintButtonToggle>("SprintButton", settings, s => s.ToggleChanged, out GameObject sprintOn, out GameObject sprintOff);
 		sprint.enabledGO = sprintOn;
 		sprint.disabledGO = sprintOff;
-		JoystickToggle joystick = Toggle<JoystickToggle>("Joystick", settings, out GameObject joystickOn, out GameObject joystickOff);
+		JoystickToggle joystick = Toggle<JoystickToggle>("Joystick", settings, s => s.ToggleChanged, out GameObject joystickOn, out GameObject joystickOff);
 		joystick.enabledGO = joystickOn;
 		joystick.disabledGO = joystickOff;
 	}

@@ -28,7 +28,8 @@ public class SettingsTests : GameTest
 		PlayerPrefs.SetString("language", "klingon");
 		OpenSettings();
 		Assert.Equal("SINGLEPLAYER", Get<Text>("Title").text);
-		Assert.Equal("klingon", PlayerPrefs.GetString("language"));
+		Assert.Equal(2, Get<Dropdown>("Language").value);
+		Assert.Equal("spanish", PlayerPrefs.GetString("language"));
 	}
 
 	[Fact]

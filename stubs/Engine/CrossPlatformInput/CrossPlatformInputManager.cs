@@ -21,6 +21,11 @@ namespace UnityStandardAssets.CrossPlatformInput
 			else axes.Add(axis.name, axis);
 		}
 
+		public static bool AxisExists(string name) { return axes.ContainsKey(name); }
+
+		/// <summary>Sets a registered virtual axis, as a joystick does (the start holds the player's axes this way).</summary>
+		public static void SetAxis(string name, float value) { axes[name].Update(value); }
+
 		internal static void ResetAll() { axes.Clear(); }
 
 		public class VirtualAxis

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.EventSystems (engine stand-in, headless): the event system's settings, pointer event data and the handler interfaces; no input is routed.
+// Stand-in for UnityEngine.EventSystems (engine stand-in, headless): the event system's settings, pointer event data and the handler interfaces; the start routes its taps to them.
 namespace UnityEngine.EventSystems
 {
 	public abstract class UIBehaviour : MonoBehaviour
@@ -28,5 +28,6 @@ namespace UnityEngine.EventSystems
 	public interface IEventSystemHandler { }
 	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
 	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
+	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
 	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
 }

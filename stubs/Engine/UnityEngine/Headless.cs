@@ -515,6 +515,7 @@ namespace Headless
 		{
 			if (value == null) return null;
 			if (value is Object o) return map.TryGetValue(o, out object mapped) ? mapped : o;
+			if (value is UnityEngine.Events.UnityEventBase e) return e.Clone(target => Remap(target, map));
 			Type type = value.GetType();
 			if (value is Array array)
 			{
