@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-public static class Scenes
+public static partial class Scenes
 {
 	/// <summary>The campaign levels from build index 7 on (their names are also the skirmish maps).</summary>
 	public static readonly string[] campaignLevels = { "Urban", "Prison" };
@@ -26,7 +26,17 @@ public static class Scenes
 		Engine.RegisterScene(6, "Loadout", Plain);
 		for (int i = 0; i < campaignLevels.Length; i++) Engine.RegisterScene(7 + i, campaignLevels[i], Level);
 		Engine.RegisterPrefab("ShadowLight", () => Add<Light>("ShadowLight").gameObject);
+		RegisterLobby();
+		RegisterLoadout();
+		RegisterSingleplayer();
+		RegisterMatch();
 	}
+
+	// Each part of the game registers its scenes and prefabs in a file of its own (a later registration replaces one above).
+	static partial void RegisterLobby();
+	static partial void RegisterLoadout();
+	static partial void RegisterSingleplayer();
+	static partial void RegisterMatch();
 
 	// ---- building blocks ----
 
