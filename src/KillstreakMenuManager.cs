@@ -119,10 +119,11 @@ public class KillstreakMenuManager : MonoBehaviour {
   }
     
   public void SetInSlot(int slotNumber) {
-    // A killstreak is never placed twice. slotNumber overwrites an existing entry, so it must be
-    // below currentKillstreaks.Count.
+    // A killstreak is never placed twice. slotNumber overwrites an existing entry; past the last
+    // entry (after a StopUsingKillstreak) it fills the next free slot.
     if (!currentKillstreaks.Contains(activeKillstreak)) {
-      currentKillstreaks[slotNumber] = activeKillstreak;
+      if (slotNumber < currentKillstreaks.Count) currentKillstreaks[slotNumber] = activeKillstreak;
+      else currentKillstreaks.Add(activeKillstreak);
       SaveAllKillstreaks();
     }
     RefreshkillsUsed();
@@ -143,9 +144,8 @@ public class KillstreakMenuManager : MonoBehaviour {
 
   void RefreshkillsUsed() {
     for (int x = 0; x < 3; ++x) {
-      // Reads currentKillstreaks[0..2], so the list needs three entries, one sprite per slot
-      // image.
-      killstreaks[x].sprite = KillstreakManager.singleton.killstreakSpritesDictionary[currentKillstreaks[x]];
+      // One sprite per slot image; a slot left empty by StopUsingKillstreak shows none.
+      killstreaks[x].sprite = x < currentKillstreaks.Count ? KillstreakManager.singleton.killstreakSpritesDictionary[currentKillstreaks[x]] : null;
     }
   }
 

@@ -946,7 +946,7 @@ public class LoadoutManager : MonoBehaviour
 	int GetCostOfGun (string n) {
 		WeaponType weaponType = GunStats.singleton.WeaponNameToWeaponType (n);
 
-		if (weaponType == WeaponType.None) {
+		if (weaponType == WeaponType.None || !GunStats.singleton.stats.ContainsKey ((byte)weaponType)) {
 			switch (n) {
 
 			case "M67 FRAG":
@@ -1384,13 +1384,13 @@ public class LoadoutManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Expects exactly three sprites from KillstreakManager and at least three images.
+	/// Takes up to three sprites from KillstreakManager; an image without one is cleared. Needs at least three images.
 	/// </summary>
 	public void RefreshKillstreaks () {
 		Sprite[] killstreakSprites = KillstreakManager.singleton.GetKillstreakSpritesFromLoadout (activeLoadout);
 
 		for (int i = 0; i < 3; i++) {
-			killstreakImages [i].sprite = killstreakSprites [i];
+			killstreakImages [i].sprite = i < killstreakSprites.Length ? killstreakSprites [i] : null;
 		}
 	}
 
