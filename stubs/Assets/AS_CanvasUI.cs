@@ -16,5 +16,42 @@ public class AS_CanvasUI : MonoBehaviour
 	public void OnSuccessfulLogin(int id, bool firstLogin)
 	{
 		loginID = id;
+		StartCoroutine(SyncGoldAndCases(id));
+	}
+
+	// Sends the pending gold and case changes ("goldtoadd", "casestoadd") to the account server, which makes both or
+	// neither; clears them once it answers, and hands the account's gold and cases to what waits for them. A request that
+	// fails keeps them pending for the next login sync.
+	System.Collections.IEnumerator SyncGoldAndCases(int id)
+	{
+		int goldToAdd = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt("goldtoadd");
+		int casesToAdd = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt("casestoadd");
+		WWWForm form = new WWWForm();
+		form.AddField("id", id.ToString());
+		form.AddField("username", CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetString("username"));
+		form.AddField("password", AS_Methods.Hash(CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetString("password")));
+		form.AddField("goldtoadd", goldToAdd.ToString());
+		form.AddField("casestoadd", casesToAdd.ToString());
+		WWW www = new WWW(AS_Credentials.phpScriptsLocation + "/updategoldandcases.php", form);
+		yield return www;
+
+		string[] answer = www.error == null ? www.text.Split(' ') : new string[0];
+		int gold = 0, cases = 0;
+		if (answer.Length != 3 || (answer[0] != "ok" && answer[0] != "notenough") || !int.TryParse(answer[1], out gold) || !int.TryParse(answer[2], out cases))
+		{
+			Debug.Log("Gold and cases not synced: " + (www.error ?? www.text));
+			yield break;
+		}
+		// A change queued while this one was on its way stays pending.
+		if (CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt("goldtoadd") == goldToAdd) CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetInt("goldtoadd", 0);
+		if (CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt("casestoadd") == casesToAdd) CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetInt("casestoadd", 0);
+		bool taken = answer[0] == "ok";
+		if (!taken) Debug.Log("Not enough gold or cases: the change was refused");
+
+		if (GoldManager.singleton) GoldManager.singleton.SetGold(gold);
+		if (LoadoutManager.Instance) LoadoutManager.Instance.SetGold(gold);
+		// Credits bought with gold are granted only once the gold is taken; a case whose opening was refused stays shut.
+		if (taken && CreditsManager.singleton) CreditsManager.singleton.FinishedBuyingCredits();
+		if ((taken || casesToAdd >= 0) && CamoCaseManager.singleton) CamoCaseManager.singleton.SetCases(cases);
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Purchasing.Security (billing library, headless): no key is made here, so no receipt can be proven and Validate always throws.
+// Stand-in for UnityEngine.Purchasing.Security (billing library, headless): no key is made here; Validate accepts only the receipt the stand-in store issued for a purchase a test approved, and throws for any other.
 using System;
 
 namespace UnityEngine.Purchasing.Security
@@ -28,11 +28,17 @@ namespace UnityEngine.Purchasing.Security
 			this.appBundleId = appBundleId;
 		}
 
-		/// <summary>Always throws IAPSecurityException: there is no store key to check a receipt against.</summary>
+		/// <summary>
+		/// There is no store key to check a signature against: a receipt is good only when the stand-in store issued it
+		/// for an approved purchase; any other receipt throws IAPSecurityException.
+		/// </summary>
 		public IPurchaseReceipt[] Validate(string receipt)
 		{
-			throw new IAPSecurityException("Receipt for " + appBundleId + " cannot be validated: the stand-in holds no store keys ("
-				+ (googlePublicKey?.Length ?? 0) + " and " + (appleRootCert?.Length ?? 0) + " key bytes given).");
+			IPurchaseReceipt issued = Headless.StoreStandIn.Issued(receipt);
+			if (issued == null)
+				throw new IAPSecurityException("Receipt for " + appBundleId + " is not one the store issued (the stand-in holds no store keys: "
+					+ (googlePublicKey?.Length ?? 0) + " and " + (appleRootCert?.Length ?? 0) + " key bytes given).");
+			return new[] { issued };
 		}
 	}
 }

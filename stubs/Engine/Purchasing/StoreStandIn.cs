@@ -1,5 +1,8 @@
 // The billing stand-in's own controls (no Unity counterpart): a test approves a purchase before the game asks for it; everything else is declined.
+// The store keeps the receipts it issued for approved purchases: those, and only those, pass CrossPlatformValidator.
+using System;
 using System.Collections.Generic;
+using UnityEngine.Purchasing.Security;
 
 namespace Headless
 {
@@ -7,10 +10,11 @@ namespace Headless
 	{
 		static readonly Dictionary<string, int> approvals = new Dictionary<string, int>();
 		static readonly List<string> requests = new List<string>();
+		static readonly Dictionary<string, IssuedReceipt> issued = new Dictionary<string, IssuedReceipt>();
 		static int transactions;
 
 		/// <summary>Lets the next purchase of that product go through (one purchase per call); the store then hands the
-		/// game an unsigned receipt, which CrossPlatformValidator still refuses.</summary>
+		/// game a receipt that CrossPlatformValidator accepts.</summary>
 		public static void ApprovePurchase(string productId)
 		{
 			approvals.TryGetValue(productId, out int count);
@@ -32,9 +36,31 @@ namespace Headless
 		internal static string NewReceipt(string productId)
 		{
 			transactions++;
-			return "{\"Store\":\"StandIn\",\"TransactionID\":\"standin-" + transactions + "\",\"ProductID\":\"" + productId + "\",\"Payload\":\"\"}";
+			var receipt = new IssuedReceipt(productId, "standin-" + transactions);
+			string text = "{\"Store\":\"StandIn\",\"TransactionID\":\"" + receipt.transactionID + "\",\"ProductID\":\"" + productId + "\",\"Payload\":\"\"}";
+			issued[text] = receipt;
+			return text;
 		}
 
-		internal static void ResetAll() { approvals.Clear(); requests.Clear(); transactions = 0; }
+		/// <summary>The purchase behind a receipt this store issued, or null for any other text.</summary>
+		internal static IPurchaseReceipt Issued(string receipt)
+		{
+			return receipt != null && issued.TryGetValue(receipt, out IssuedReceipt found) ? found : null;
+		}
+
+		sealed class IssuedReceipt : IPurchaseReceipt
+		{
+			internal IssuedReceipt(string productID, string transactionID)
+			{
+				this.productID = productID;
+				this.transactionID = transactionID;
+				purchaseDate = DateTime.UtcNow;
+			}
+			public string productID { get; private set; }
+			public DateTime purchaseDate { get; private set; }
+			public string transactionID { get; private set; }
+		}
+
+		internal static void ResetAll() { approvals.Clear(); requests.Clear(); issued.Clear(); transactions = 0; }
 	}
 }
