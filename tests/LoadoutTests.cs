@@ -4,8 +4,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The Loadout scene reached logged out, from the intro and the main menu's loadout button.</summary>
-public class LoadoutTests : GameTest
+/// <summary>What the Loadout tests share: the player's taps, and what they read from the scene.</summary>
+public abstract class LoadoutTest : GameTest
 {
 	protected static void OpenLoadout()
 	{
@@ -20,6 +20,11 @@ public class LoadoutTests : GameTest
 	protected static string Text(string name) { return Get<Text>(name).text; }
 	protected static int Credits { get { return ObscuredPrefs.GetInt(CreditsManager.creditsPrefsKey); } }
 	protected static GunCustomizeScript Preview { get { return Named("GunRotationPoint").GetComponentInChildren<GunCustomizeScript>(); } }
+}
+
+/// <summary>The Loadout scene reached logged out, from the intro and the main menu's loadout button.</summary>
+public class LoadoutTests : LoadoutTest
+{
 
 	[Fact]
 	public void SlotsArrowsAndLoadoutsSaveOnlyOwnedWeapons()
