@@ -117,7 +117,7 @@ public class Chatbox : MonoBehaviour {
         float diff = height - chatboxBackground.rectTransform.position.y;
         // Converts the screen-pixel gap to canvas units. For example, Screen.height 1080 with
         // reference height 720 gives a factor of 1.5, so a 150 px gap becomes 100.
-        float sizeDif = diff / (Screen.height / GameManager.Instance.overheadCanvas.GetComponent<CanvasScaler>().referenceResolution.y);
+        float sizeDif = diff / (Screen.height / transform.root.GetComponent<CanvasScaler>().referenceResolution.y);
 
         chatboxBackground.rectTransform.sizeDelta = new Vector2(chatboxBackground.rectTransform.sizeDelta.x, sizeDif);
     }

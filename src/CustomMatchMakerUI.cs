@@ -193,6 +193,7 @@ public class CustomMatchMakerUI : Photon.MonoBehaviour
     void OnJoinedRoom()
     {
         Debug.Log("Room joined! room name: " + PhotonNetwork.room.name);
+        joinedCallbackCalled = true;
 
         if (PhotonNetwork.room.name == "mplobby")
         {
@@ -673,6 +674,7 @@ public class CustomMatchMakerUI : Photon.MonoBehaviour
 
         PlayerPrefs.SetString("MultiplayerMode", roomMode);
         PNetworkManager.singleton.JoinRoom(_matchNetworkID, roomMap);
+        Invoke("CancelTrying", 10.0f);
         disableMatchMakerButtons();
     }
 

@@ -111,6 +111,7 @@ public class MainMenuTests : GameTest
 		Frames(1);
 		Assert.Equal("MainMenu", Scene);
 
+		ObscuredPrefs.SetString("username", "Erin"); // a player in a match has a name, or the lobby sends them to Login
 		Load("Loadout");
 		PhotonNetwork.ConnectUsingSettings("1.0");
 		Frames(2);
@@ -120,7 +121,8 @@ public class MainMenuTests : GameTest
 		Get<mainMenuButton>("MainMenuButton").OnPointerUp(tap);
 		Frames(2);
 		Assert.Equal("MultiplayerScene", Scene);
-		Assert.False(PhotonNetwork.connected);
+		Assert.False(PhotonNetwork.inRoom); // disconnected from the match; the lobby connects again
+		Assert.True(PhotonNetwork.insideLobby);
 		Assert.Equal(1, PlayerPrefs.GetInt("InGameMenu"));
 	}
 

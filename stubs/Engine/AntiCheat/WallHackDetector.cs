@@ -15,6 +15,12 @@ namespace CodeStage.AntiCheat.Detectors
 			isRunning = true;
 		}
 
+		/// <summary>A wall hack seen: the running detection's callback is called, as the toolkit does (a test raises it).</summary>
+		public static void RaiseDetection()
+		{
+			if (isRunning && detectionCallback != null) detectionCallback();
+		}
+
 		internal static void ResetAll() { detectionCallback = null; isRunning = false; }
 	}
 }

@@ -655,6 +655,12 @@ public static class PhotonNetwork
 		return r;
 	}
 
+	/// <summary>The other players in a room of the server (one that AddRoom put there, say), to play them.</summary>
+	public static PhotonPlayer[] RemotePlayers(Room r)
+	{
+		return r.players.Where(p => !p.isLocal).ToArray();
+	}
+
 	/// <summary>Another player joins the local client's room (OnPhotonPlayerConnected).</summary>
 	public static PhotonPlayer JoinRemotePlayer(string name)
 	{

@@ -19,6 +19,7 @@ namespace UnityEngine
 		static readonly HttpClient client = new HttpClient();
 		volatile bool done;
 		string body = "", failure;
+		Task task;
 
 		public WWW(string url) { Send(() => client.GetAsync(url)); }
 		public WWW(string url, WWWForm form)
@@ -29,7 +30,7 @@ namespace UnityEngine
 
 		void Send(Func<Task<HttpResponseMessage>> request)
 		{
-			Task.Run(async () =>
+			task = Task.Run(async () =>
 			{
 				try
 				{
@@ -49,6 +50,8 @@ namespace UnityEngine
 		public string text { get { return done ? body : ""; } }
 		/// <summary>null on success; "404 Not Found" for an HTTP error status, or why the request could not be made.</summary>
 		public string error { get { return done ? failure : null; } }
-		public override bool keepWaiting { get { return !done; } }
+		// The game's frames run faster than real time here: a coroutine waiting on the request lets it finish (up to 10 s of
+		// real time) before its next frame, so that a run repeats exactly.
+		public override bool keepWaiting { get { if (!done) task.Wait(TimeSpan.FromSeconds(10)); return !done; } }
 	}
 }
