@@ -19,12 +19,11 @@ static class AccountServer
 	{
 		string folder = Directory.CreateTempSubdirectory("accounts-").FullName;
 		AccountsFile = Path.Combine(folder, "accounts.txt");
-		// A moderator, an overpowered player, a banned one and one unbanned since.
+		// A moderator, an overpowered player and a banned one.
 		File.WriteAllLines(AccountsFile, new[] {
 			"Moddy\t" + AS_Methods.Hash("modpass") + "\t1\t0\t0\t0\t1\t0",
 			"Oppy\t" + AS_Methods.Hash("oppass") + "\t2\t0\t0\t0\t0\t1",
-			"Banny\t" + AS_Methods.Hash("banpass") + "\t3\t0\t0\t1\t0\t0",
-			"Forgiven\t-\t4\t0\t0\t2\t0\t0" });
+			"Banny\t" + AS_Methods.Hash("banpass") + "\t3\t0\t0\t1\t0\t0" });
 		var probe = new TcpListener(IPAddress.Loopback, 0);
 		probe.Start();
 		int port = ((IPEndPoint)probe.LocalEndpoint).Port;

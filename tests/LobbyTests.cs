@@ -32,6 +32,20 @@ public class LobbyTests : GameTest
 		else CustomMatchMakerUI.Instance.JoinMatch();
 	}
 
+	/// <summary>The chat box's line that many lines back from the newest.</summary>
+	static string Chatline(int back)
+	{
+		ChatboxItem[] lines = Named("Chat").GetComponentsInChildren<ChatboxItem>();
+		return lines[lines.Length - 1 - back].getTextString();
+	}
+
+	/// <summary>The same account server from another device: a fresh engine and Photon client, the device's saved ban.</summary>
+	static void AnotherDevice(int banned)
+	{
+		Headless.Engine.Reset();
+		ObscuredPrefs.SetInt("banned", banned);
+	}
+
 	/// <summary>A moderator's chat command, as PlayerScript posts it to the account server.</summary>
 	static void ChatCommand(string command, string username)
 	{
@@ -183,5 +197,160 @@ public class LobbyTests : GameTest
 		Program.Run("0.6");
 		Assert.True(lobby == null);
 		Assert.True(Shown("MenuMain"));
+	}
+
+	[Fact]
+	public void TheLobbyKeepsTheAccountsFlagsAndWithoutTheServerGoesBackToTheMenu()
+	{
+		EnterLobby("Moddy", "modpass");
+		Assert.True(ObscuredPrefs.GetBool("moderator"));
+		Assert.False(ObscuredPrefs.GetBool("overpowered"));
+		EnterLobby("Oppy", "oppass");
+		Assert.False(ObscuredPrefs.GetBool("moderator"));
+		Assert.True(ObscuredPrefs.GetBool("overpowered"));
+
+		Environment.SetEnvironmentVariable("AS_PHP_SCRIPTS_LOCATION", "http://127.0.0.1:9");
+		try
+		{
+			Load("MultiplayerScene");
+			Frames(2);
+		}
+		finally { Environment.SetEnvironmentVariable("AS_PHP_SCRIPTS_LOCATION", AccountServer.Url); }
+		Assert.True(Shown("NoInternet"));
+		Assert.False(Shown("MenuMain"));
+		CustomMatchMakerUI.Instance.CreateMatch();
+		Frames(2);
+		Assert.False(PhotonNetwork.inRoom);
+		Program.Run("5");
+		Assert.Equal("MainMenu", Scene);
+	}
+
+	[Fact]
+	public void ABannedAccountCannotPlayUntilAModeratorUnbansIt()
+	{
+		EnterLobby("Banny", "banpass");
+		Assert.Equal("YOU ARE BANNED", Get<Text>("NoInternet").text);
+		Assert.False(Shown("MenuMain"));
+		Assert.Equal(1, ObscuredPrefs.GetInt("banned"));
+		CustomMatchMakerUI.Instance.CreateMatch();
+		Frames(2);
+		Assert.False(PhotonNetwork.inRoom);
+		Program.Run("5");
+		Assert.Equal("MainMenu", Scene);
+
+		EnterLobby("Hal");
+		Assert.False(Shown("NoInternet"));
+		Program.Run("2.5");
+		Assert.Equal("YOU ARE BANNED", Get<Text>("NoInternet").text);
+
+		AnotherDevice(banned: 0); // the moderator's
+		EnterLobby("Moddy", "modpass");
+		Program.Run("tap:LobbyChatButton");
+		ChatCommand("BanPlayer", "nobody");
+		Assert.Equal("Player not found.", Chatline(0));
+		ChatCommand("UnbanPlayer", "banny");
+		Assert.Equal("Successfully unbanned player banny", Chatline(0));
+
+		AnotherDevice(banned: 1); // back to the banned player's
+		EnterLobby("Banny", "banpass");
+		Frames(2);
+		Assert.Equal(0, ObscuredPrefs.GetInt("banned"));
+		Program.Run("3");
+		Assert.True(Shown("MenuMain"));
+		Program.Run("tap:LobbyChatButton");
+		ChatCommand("BanPlayer", "moddy");
+		Assert.Equal("You do not have permission.", Chatline(0));
+	}
+
+	[Fact]
+	public void LobbyChatReachesEveryPlayersChatBoxByRPC()
+	{
+		EnterLobby("Hank");
+		Program.Run("tap:LobbyChatButton");
+		Assert.True(Shown("Chat"));
+		PhotonPlayer ivy = PhotonNetwork.JoinRemotePlayer("Ivy");
+		LobbyPlayer ivys = PhotonNetwork.RemoteInstantiate(ivy, "LobbyPlayer", Vector3.zero, Quaternion.identity).GetComponent<LobbyPlayer>();
+		Assert.NotSame(ivys, LobbyPlayer.singleton);
+		Program.Run("0.5");
+		Assert.Equal("1 OTHER PLAYERS IN THE CHAT", Get<Text>("PlayersInLobby").text);
+
+		Program.Run("tap:TypeMessageButton");
+		Assert.True(Get<InputField>("ChatField").isFocused);
+		Program.Run("set:ChatField=hello all");
+		Assert.Equal("Hank: hello all", Chatline(0));
+		Assert.Equal("", Get<InputField>("ChatField").text);
+		PhotonNetwork.SentRPC sent = PhotonNetwork.SentRPCs.Last();
+		Assert.Equal(("RpcSendChatMessage", PhotonTargets.All, LobbyPlayer.singleton.photonView.viewID), (sent.method, sent.target.Value, sent.viewID));
+		Assert.Equal(new object[] { "Hank", "hello all", (short)255, (short)255, (short)255 }, sent.args);
+
+		PhotonNetwork.RemoteRPC(ivy, ivys.photonView.viewID, "RpcSendChatMessage", "Ivy", "hi Hank", (short)255, (short)0, (short)0);
+		Assert.Equal(("Ivy: hi Hank", "Hank: hello all"), (Chatline(0), Chatline(1)));
+		Assert.Equal(Color.red, Named("Chat").GetComponentsInChildren<ChatboxItem>().Last().GetTextColor());
+
+		int count = PhotonNetwork.SentRPCs.Count;
+		Program.Run("set:ChatField=");
+		Assert.Equal(count, PhotonNetwork.SentRPCs.Count);
+		Program.Run("60");
+		Assert.Equal("Ivy: hi Hank", Chatline(0));
+	}
+
+	[Fact]
+	public void TheLobbyShowsAKickAndLeadsToTheLoadoutTheLeaderboardsAndTheMenu()
+	{
+		PlayerPrefs.SetInt("kicked", 1);
+		PlayerPrefs.SetString("kickReason", "Your ping was over the limit.\nPing: 420 Max ping: 300");
+		PlayerPrefs.SetInt("adShowing", 1);
+		ObscuredPrefs.SetInt("TotalKills", 31);
+		EnterLobby("Jill");
+		Assert.True(Shown("KickedForReason"));
+		Assert.Equal("Your ping was over the limit.\nPing: 420 Max ping: 300", Get<Text>("KickReason").text);
+		Assert.Equal(0, PlayerPrefs.GetInt("kicked"));
+		Program.Run("tap:CloseKickedButton");
+		Assert.False(Shown("KickedForReason"));
+
+		AudioSource music = Named("AudioManager").GetComponent<AudioSource>();
+		Assert.Equal(0f, music.volume);
+		Program.Run("tap:ResumeMusicButton");
+		Assert.Equal(1f, music.volume);
+
+		Program.Run("tap:LeaderboardsButton");
+		KTGameCenter center = KTGameCenter.SharedCenter();
+		Assert.Equal((1, null), (center.leaderboardsShown, center.lastLeaderboardId));
+		Assert.Equal((31, "grp.topkills"), (center.scores.Last().score, center.scores.Last().leaderboardId));
+
+		int id = ObscuredPrefs.GetInt("loginID");
+		Program.Run("tap:LoadoutButton");
+		Assert.Equal("Loadout", Scene);
+		Assert.True(id > 0);
+		Assert.Equal(id, ObscuredPrefs.GetInt("loginID"));
+
+		Load("MultiplayerScene");
+		Assert.False(Shown("KickedForReason"));
+		Program.Run("tap:MainMenuButton");
+		Assert.Equal("MainMenu", Scene);
+	}
+
+	[Fact]
+	public void TheDetectorsStartOnceAndAWallHackLeavesTheRoom()
+	{
+		Load(0);
+		Frames(2);
+		Assert.Equal("MainMenu", Scene);
+		Assert.True(WallHackDetector.isRunning);
+		Program.Run("tap:MultiplayerButton");
+		TypeAndLogIn("Kim", "pass");
+		Frames(2);
+		Load("MultiplayerScene");
+		Assert.Single(UnityEngine.Object.FindObjectsOfType<Detectors>());
+
+		WallHackDetector.RaiseDetection();
+		Frames(2);
+		Assert.True(PhotonNetwork.insideLobby);
+		Program.Run("tap:LobbyChatButton");
+		Assert.True(PhotonNetwork.inRoom);
+		WallHackDetector.RaiseDetection();
+		Assert.False(PhotonNetwork.inRoom);
+		Frames(2);
+		Assert.True(PhotonNetwork.insideLobby);
 	}
 }

@@ -299,6 +299,7 @@ namespace Headless
 			Time.time = Time.unscaledTime = fixedTime = 0f;
 			Time.frameCount = 0;
 			Time.timeScale = 1f;
+			UnityEngine.Random.InitState(12345);
 			Input.ResetAll();
 			Application.ResetState();
 			Physics.ResetState();
