@@ -11,53 +11,53 @@ using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 public static partial class Scenes
 {
-	/// <summary>The multiplayer maps and modes, in the create-match dropdowns' order.</summary>
-	public static readonly string[] multiplayerMaps = { "Urban", "Prison", "Office", "Ruins", "Park", "Woods" };
-	public static readonly string[] multiplayerModes = { "Conquest", "Team Deathmatch", "Free For All", "Elimination", "Gun Game" };
+	// The multiplayer maps and modes, in the create-match dropdowns' order.
+	static readonly string[] lobbyMaps = { "Urban", "Prison", "Office", "Ruins", "Park", "Woods" };
+	static readonly string[] lobbyModes = { "Conquest", "Team Deathmatch", "Free For All", "Elimination", "Gun Game" };
 
 	static partial void RegisterLobby()
 	{
 		Engine.SceneEntry intro = Engine.Scenes.First(s => s.buildIndex == 0);
 		Action buildIntro = intro.build;
 		Engine.RegisterScene(0, intro.name, () => { buildIntro(); Add<Detectors>("Detectors"); });
-		Engine.RegisterScene(5, "Login", Login);
-		Engine.RegisterScene(4, "MultiplayerScene", Lobby);
+		Engine.RegisterScene(5, "Login", LoginScene);
+		Engine.RegisterScene(4, "MultiplayerScene", LobbyScene);
 		Engine.RegisterPrefab("LobbyPlayer", () => Add<PhotonView>("LobbyPlayer").gameObject.AddComponent<LobbyPlayer>().gameObject);
-		Engine.RegisterPrefab("MatchButton", MatchButton);
-		OtherPlayersRooms(Environment.GetEnvironmentVariable("GAME_PHOTON_ROOMS"));
+		Engine.RegisterPrefab("MatchButton", LobbyMatchButton);
+		LobbyRooms(Environment.GetEnvironmentVariable("GAME_PHOTON_ROOMS"));
 	}
 
 	/// <summary>Sets a private serialized field, as the scene file does.</summary>
-	static void Field(object target, string name, object value)
+	static void LobbyField(object target, string name, object value)
 	{
 		target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 	}
 
-	static Text Caption(GameObject button, string text)
+	static Text LobbyCaption(GameObject button, string text)
 	{
 		return Label("Label", button.transform, text);
 	}
 
-	static void Login()
+	static void LoginScene()
 	{
 		Transform canvas = Common();
 		AS_CanvasUI login = Add<AS_CanvasUI>("LoginCanvas", canvas);
 		login.usernameField = Add<InputField>("Username", login.transform);
 		login.passwordField = Add<InputField>("Password", login.transform);
 		login.messageText = Label("LoginMessage", login.transform, "");
-		Caption(Button("LoginButton", login.transform, login.Login).gameObject, "LOGIN");
+		LobbyCaption(Button("LoginButton", login.transform, login.Login).gameObject, "LOGIN");
 
 		GameObject guestButton = Obj("GuestButton", canvas);
 		GuestLogin guest = guestButton.AddComponent<GuestLogin>();
 		guestButton.AddComponent<Image>();
 		guestButton.AddComponent<Button>().onClick.AddListener(guest.LoginAsGuest);
-		Caption(guestButton, "PLAY AS GUEST");
+		LobbyCaption(guestButton, "PLAY AS GUEST");
 		guest.expiredGuestPopup = Obj("GuestExpired", canvas, false);
 		Label("GuestExpiredText", guest.expiredGuestPopup.transform, "GUEST PLAY HAS ENDED: LOG IN TO KEEP PLAYING");
 		Add<mainMenuButton>("MainMenuButton", canvas).gameObject.AddComponent<Image>();
 	}
 
-	static void Lobby()
+	static void LobbyScene()
 	{
 		Transform canvas = Common();
 		canvas.gameObject.AddComponent<CanvasScaler>().referenceResolution = new Vector2(1280f, 720f);
@@ -75,16 +75,16 @@ public static partial class Scenes
 		ui.kickedForReason = Obj("KickedForReason", canvas, false);
 		Label("KickedTitle", ui.kickedForReason.transform, "YOU WERE KICKED");
 		ui.kickedReason = Label("KickReason", ui.kickedForReason.transform, "");
-		Caption(Button("CloseKickedButton", ui.kickedForReason.transform, () => ui.kickedForReason.SetActive(false)).gameObject, "OK");
+		LobbyCaption(Button("CloseKickedButton", ui.kickedForReason.transform, () => ui.kickedForReason.SetActive(false)).gameObject, "OK");
 
 		Transform menu = (ui.menuMain = Obj("MenuMain", canvas)).transform;
 		ui.usernameText = Label("Welcome", menu, "");
 		ui.currentRegionText = Label("Region", menu, "US");
 		foreach (string region in new[] { "America", "Europe", "Asia", "Japan", "Australia" })
-			Caption(Button(region, menu, () => ui.SelectRegion(region)).gameObject, region.ToUpperInvariant());
-		Caption(Button("LoadoutButton", menu, ui.LoadLoadout).gameObject, "LOADOUT");
-		Caption(Button("LeaderboardsButton", menu, ui.ShowLeaderboards).gameObject, "LEADERBOARDS");
-		Caption(Button("ResumeMusicButton", menu, ui.ResumeMusic).gameObject, "MUSIC");
+			LobbyCaption(Button(region, menu, () => ui.SelectRegion(region)).gameObject, region.ToUpperInvariant());
+		LobbyCaption(Button("LoadoutButton", menu, ui.LoadLoadout).gameObject, "LOADOUT");
+		LobbyCaption(Button("LeaderboardsButton", menu, ui.ShowLeaderboards).gameObject, "LEADERBOARDS");
+		LobbyCaption(Button("ResumeMusicButton", menu, ui.ResumeMusic).gameObject, "MUSIC");
 		mainMenuButton back = Add<mainMenuButton>("MainMenuButton", menu);
 		back.gameObject.AddComponent<Image>();
 		back.doBoth = true;
@@ -94,17 +94,17 @@ public static partial class Scenes
 		ui.playersOnlineText = Label("PlayersOnline", matches.transform, "");
 		GameObject scrollView = Obj("ScrollView", matches.transform);
 		Transform content = Obj("Content", Obj("Viewport", scrollView.transform).transform).transform;
-		Field(ui, "content", content);
-		Field(ui, "matchButton", Engine.Prefab("MatchButton"));
+		LobbyField(ui, "content", content);
+		LobbyField(ui, "matchButton", Engine.Prefab("MatchButton"));
 		ui.noMatches = Label("NoMatches", matches.transform, "NO MATCHES FOUND").gameObject;
 		ui.matchesLoadingIcon = Add<Image>("MatchesLoading", matches.transform, false).gameObject;
-		Caption(Button("FindMatchButton", matches.transform, ui.FindMatch).gameObject, "REFRESH");
-		Caption(Button("JoinButton", matches.transform, ui.JoinMatch).gameObject, "JOIN");
+		LobbyCaption(Button("FindMatchButton", matches.transform, ui.FindMatch).gameObject, "REFRESH");
+		LobbyCaption(Button("JoinButton", matches.transform, ui.JoinMatch).gameObject, "JOIN");
 
 		ui.passwordPrompt = Obj("PasswordPrompt", matches.transform, false);
 		InputField typed = Add<InputField>("TypedPassword", ui.passwordPrompt.transform);
 		typed.onEndEdit.AddListener(ui.SetTypedPassword);
-		Caption(Button("TryPasswordButton", ui.passwordPrompt.transform, ui.TryPassword).gameObject, "ENTER");
+		LobbyCaption(Button("TryPasswordButton", ui.passwordPrompt.transform, ui.TryPassword).gameObject, "ENTER");
 		ui.incorrectPassword = Label("IncorrectPassword", ui.passwordPrompt.transform, "INCORRECT PASSWORD").gameObject;
 		ui.incorrectPassword.SetActive(false);
 		Button cancel = Button("CancelPasswordButton", ui.passwordPrompt.transform, () => ui.passwordPrompt.SetActive(false));
@@ -113,16 +113,16 @@ public static partial class Scenes
 		// The lobby chat: joining the lobby room ("mplobby") takes the place of the match list.
 		Button chatTab = Button("LobbyChatButton", menu, () => matches.SetActive(false));
 		chatTab.onClick.AddListener(network.JoinLobbyRoom);
-		Caption(chatTab.gameObject, "CHAT");
-		Caption(Button("MatchListButton", menu, () => matches.SetActive(true)).gameObject, "MATCHES");
-		ui.chatBox = ChatBox(menu);
+		LobbyCaption(chatTab.gameObject, "CHAT");
+		LobbyCaption(Button("MatchListButton", menu, () => matches.SetActive(true)).gameObject, "MATCHES");
+		ui.chatBox = LobbyChatBox(menu);
 		ui.playersInLobby = Label("PlayersInLobby", ui.chatBox.transform, "");
 
-		CreateMatchMenu(ui, menu);
+		LobbyCreateMenu(ui, menu);
 		GameObject createTab = Obj("CreateMatchButton", menu);
 		createTab.AddComponent<Image>();
 		createTab.AddComponent<ToggleActivity>().gObject = ui.menuCreateMatch;
-		Caption(createTab, "CREATE MATCH");
+		LobbyCaption(createTab, "CREATE MATCH");
 
 		Transform loadingCanvas = Obj("LoadingCanvas").transform;
 		loadingCanvas.gameObject.AddComponent<Canvas>();
@@ -132,7 +132,7 @@ public static partial class Scenes
 		loading.mapImage = Add<Image>("MapImage", screen.transform);
 	}
 
-	static GameObject ChatBox(Transform parent)
+	static GameObject LobbyChatBox(Transform parent)
 	{
 		GameObject chat = Obj("Chat", parent, false);
 		Chatbox box = chat.AddComponent<Chatbox>();
@@ -153,36 +153,36 @@ public static partial class Scenes
 		}
 		box.field = Add<InputField>("ChatField", chat.transform);
 		box.field.onEndEdit.AddListener(box.SelfSubmitMessage);
-		Caption(Button("TypeMessageButton", chat.transform, box.activateInput).gameObject, "SAY");
+		LobbyCaption(Button("TypeMessageButton", chat.transform, box.activateInput).gameObject, "SAY");
 		return chat;
 	}
 
-	static void CreateMatchMenu(CustomMatchMakerUI ui, Transform parent)
+	static void LobbyCreateMenu(CustomMatchMakerUI ui, Transform parent)
 	{
 		Transform create = (ui.menuCreateMatch = Obj("MenuCreateMatch", parent, false)).transform;
 		Add<InputField>("MatchName", create).onEndEdit.AddListener(ui.setMatchName);
 		Add<InputField>("MatchPassword", create).onEndEdit.AddListener(ui.SetMatchPassword);
 		Add<InputField>("Username", create).onEndEdit.AddListener(ui.SetUsername);
-		ui.mapDropdown = Options(Obj("Map", create), multiplayerMaps);
+		ui.mapDropdown = Options(Obj("Map", create), lobbyMaps);
 		ui.mapDropdown.onValueChanged.AddListener(ui.setMap);
-		ui.modeDropdown = Options(Obj("Mode", create), multiplayerModes);
+		ui.modeDropdown = Options(Obj("Mode", create), lobbyModes);
 		ui.modeDropdown.onValueChanged.AddListener(ui.setMode);
 		ui.timeLimitText = Label("TimeLimitText", create, "10 MIN");
-		Slider(create, "TimeLimit", 5f, 30f, 10f).onValueChanged.AddListener(ui.SetTimeLimit);
+		LobbySlider(create, "TimeLimit", 5f, 30f, 10f).onValueChanged.AddListener(ui.SetTimeLimit);
 		ui.maxPingText = Label("MaxPingText", create, "300 MS");
-		(ui.maxPingSlider = Slider(create, "MaxPing", 100f, 1000f, 300f)).onValueChanged.AddListener(ui.SetMaxPing);
+		(ui.maxPingSlider = LobbySlider(create, "MaxPing", 100f, 1000f, 300f)).onValueChanged.AddListener(ui.SetMaxPing);
 		ui.maxPlayersText = Label("MaxPlayersText", create, "8");
-		Slider(create, "MaxPlayers", 2f, 16f, 8f).onValueChanged.AddListener(ui.SetMaxPlayers);
+		LobbySlider(create, "MaxPlayers", 2f, 16f, 8f).onValueChanged.AddListener(ui.SetMaxPlayers);
 		ui.noXPEarned = Label("NoXPEarned", create, "NO XP IS EARNED IN PRIVATE MATCHES OR MATCHES UNDER 6 PLAYERS").gameObject;
 		ui.noXPEarned.SetActive(false);
 		Add<Toggle>("Hardcore", create).onValueChanged.AddListener(ui.SetHardcore);
-		Caption(Button("CreateButton", create, ui.CreateMatch).gameObject, "CREATE");
+		LobbyCaption(Button("CreateButton", create, ui.CreateMatch).gameObject, "CREATE");
 		GameObject close = Obj("CloseCreateMatch", create);
 		close.AddComponent<Image>();
 		close.AddComponent<ToggleActivity>().gObject = ui.menuCreateMatch;
 	}
 
-	static Slider Slider(Transform parent, string name, float min, float max, float value)
+	static Slider LobbySlider(Transform parent, string name, float min, float max, float value)
 	{
 		Slider slider = Add<Slider>(name, parent);
 		slider.maxValue = max;
@@ -192,7 +192,7 @@ public static partial class Scenes
 	}
 
 	// One entry of the lobby's match list.
-	static GameObject MatchButton()
+	static GameObject LobbyMatchButton()
 	{
 		GameObject button = Obj("MatchButton");
 		button.AddComponent<Image>();
@@ -208,7 +208,7 @@ public static partial class Scenes
 
 	/// <summary>Other players' matches on the Photon server, as GAME_PHOTON_ROOMS gives them:
 	/// NAME:MAP:MODE:PLAYERS/MAX[:PASSWORD], separated by ';'.</summary>
-	static void OtherPlayersRooms(string setting)
+	static void LobbyRooms(string setting)
 	{
 		if (string.IsNullOrEmpty(setting)) return;
 		foreach (string entry in setting.Split(';', StringSplitOptions.RemoveEmptyEntries))

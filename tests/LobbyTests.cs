@@ -122,6 +122,7 @@ public class LobbyTests : GameTest
 		Assert.Equal(20, PlayerPrefs.GetInt("timelimit"));
 		Assert.Equal("Team Deathmatch", PlayerPrefs.GetString("MultiplayerMode"));
 		Assert.Equal("Prison", Get<Text>("MapName").text);
+		Assert.Same(Get<LoadingMap>("LoadingMap").prison, Get<Image>("MapImage").sprite);
 		Assert.True(Shown("LoadingScreen"));
 		Frames(13);
 		Assert.Equal("Prison", Scene);
