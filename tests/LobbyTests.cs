@@ -23,7 +23,7 @@ public class LobbyTests : GameTest
 			{ "hardcore", hardcore }, { "roundStarted", false }, { "dedicated", false }, { "host", "Player1" } }, max, players);
 	}
 
-	/// <summary>Taps the listed match of that name (its JoinMatchButton), then the join button.</summary>
+	/// <summary>Taps the listed match of that name (its JoinMatchButton), then the join button (or calls its handler at once).</summary>
 	static void Join(string match, bool tap = true)
 	{
 		Named("Content").GetComponentsInChildren<JoinMatchButton>().First(b => b.GetComponent<JoinMatchReferences>().matchNameText.text.StartsWith(match + " "))
