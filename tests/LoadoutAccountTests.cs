@@ -1,93 +1,44 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Headless;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-/// <summary>The account server stand-in on 127.0.0.1, with an accounts file of the test's own.</summary>
-public sealed class LoadoutServer : IDisposable
+/// <summary>The Loadout scene logged in: the cases, the credits and the gold, kept by the account server.</summary>
+public class LoadoutAccountTests : LoadoutTest
 {
-	public readonly string accounts = Path.Combine(Path.GetTempPath(), "loadout-accounts-" + Guid.NewGuid() + ".txt");
-	Process server;
-
-	/// <summary>(Re)starts the server on an accounts file holding one account, "ana" (password "pw"), with this gold and cases.</summary>
-	public void Start(int gold, int cases)
+	/// <summary>From the intro: the main menu's multiplayer button, a login (a new account, "pw"), the lobby's loadout button.</summary>
+	static void OpenLoggedIn(string account)
 	{
-		Stop();
-		File.WriteAllText(accounts, "ana\t" + AS_Methods.Hash("pw") + "\t1\t" + gold + "\t" + cases + "\t0\t0\t0\n");
-		var listener = new TcpListener(IPAddress.Loopback, 0);
-		listener.Start();
-		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-		listener.Stop();
-		string root = AppContext.BaseDirectory;
-		while (!Directory.Exists(Path.Combine(root, "stubs"))) root = Path.GetDirectoryName(root.TrimEnd('/'));
-		server = Process.Start(new ProcessStartInfo("dotnet", new[] { Path.Combine(root, "stubs/AccountServer/bin/Debug/net10.0/AccountServer.dll"),
-			port.ToString(), "--accounts", accounts }) { RedirectStandardOutput = true });
-		server.StandardOutput.ReadLine();
-		Environment.SetEnvironmentVariable("AS_PHP_SCRIPTS_LOCATION", "http://127.0.0.1:" + port);
+		Load(0);
+		Frames(1);
+		Tap("MultiplayerButton");
+		LoginTests.TypeAndLogIn(account, "pw");
+		Frames(3);
+		Tap("LoadoutButton");
+		Frames(2);
+		Assert.Equal("Loadout", Scene);
+		Assert.Equal("0\nGOLD", Text("GoldText"));
 	}
 
 	/// <summary>The account's gold and cases as the server keeps them in its file.</summary>
-	public (int gold, int cases) Saved
+	static (int gold, int cases) Saved(string account)
 	{
-		get
-		{
-			string[] c = File.ReadAllLines(accounts).First(l => l.StartsWith("ana")).Split('\t');
-			return (int.Parse(c[3]), int.Parse(c[4]));
-		}
+		string[] c = File.ReadAllLines(AccountServer.AccountsFile).First(l => l.StartsWith(account + "\t")).Split('\t');
+		return (int.Parse(c[3]), int.Parse(c[4]));
 	}
 
-	void Stop()
+	/// <summary>Buys gold in the gold shop through a purchase the store approves.</summary>
+	static void BuyGold(int amount)
 	{
-		if (server == null) return;
-		server.Kill();
-		server.WaitForExit();
-		server = null;
-	}
-
-	public void Dispose()
-	{
-		Stop();
-		Environment.SetEnvironmentVariable("AS_PHP_SCRIPTS_LOCATION", null);
-		File.Delete(accounts);
-	}
-}
-
-/// <summary>The Loadout scene logged in: the cases, the credits and the gold, kept by the account server.</summary>
-public class LoadoutAccountTests : LoadoutTest, IClassFixture<LoadoutServer>
-{
-	readonly LoadoutServer server;
-
-	public LoadoutAccountTests(LoadoutServer server) { this.server = server; }
-
-	void OpenLoggedIn(int gold, int cases)
-	{
-		server.Start(gold, cases);
-		Load(0);
+		Tap("GoldTab");
 		Frames(1);
-		ObscuredPrefs.SetInt("loginID", 1);
-		ObscuredPrefs.SetString("username", "ana");
-		ObscuredPrefs.SetString("password", "pw");
-		Load("Loadout");
-		Until(() => Text("GoldText") != "");
-	}
-
-	// The account server answers in real time: frames go on until it has.
-	static void Until(Func<bool> done)
-	{
-		for (int i = 0; i < 2000 && !done(); i++)
-		{
-			Frames(1);
-			Thread.Sleep(2);
-		}
-		Assert.True(done());
+		StoreStandIn.ApprovePurchase(GoldManager.GetProductIDFromAmount(amount));
+		Tap("Buy" + amount + "Gold");
+		Frames(1);
 	}
 
 	static bool CaseGunShown { get { return UnityEngine.Object.FindObjectsOfType<BouncingTurningScript>().Any(b => b.name == "CaseTurningObject(Clone)"); } }
@@ -95,19 +46,18 @@ public class LoadoutAccountTests : LoadoutTest, IClassFixture<LoadoutServer>
 	[Fact]
 	public void CasesAreBoughtWithGoldAndOpenedIntoCamosNotYetOwned()
 	{
-		OpenLoggedIn(700, 0);
-		Assert.Equal("700\nGOLD", Text("GoldText"));
+		OpenLoggedIn("CaseBuyer");
+		BuyGold(1200);
 		Tap("CasesTab");
-		Until(() => Named("BuyCase").activeInHierarchy);
+		Frames(1);
 		Assert.False(Named("OpenCase").activeSelf);
-		Tap("BuyCase");
-		Until(() => Named("OpenCase").activeInHierarchy);
-		Tap("BuyCase");
-		Until(() => Text("OpenCaseLabel") == "OPEN CASE (2 AVAILABLE)");
-		Assert.Equal("100\nGOLD", Text("GoldText"));
+		for (int i = 0; i < 4; i++) Tap("BuyCase");
+		Frames(1);
+		Assert.Equal("OPEN CASE (4 AVAILABLE)", Text("OpenCaseLabel"));
+		Assert.Equal("0\nGOLD", Text("GoldText"));
 		Tap("BuyCase"); // 300 gold a case
 		Assert.True(Named("GetMoreGold").activeSelf);
-		Assert.Equal((100, 2), server.Saved);
+		Assert.Equal((0, 4), Saved("CaseBuyer"));
 		Assert.Equal(0, ObscuredPrefs.GetInt("goldtoadd"));
 
 		// Every gun owns every camo but the SCAR-H's Ghost: the first pick is that one, the second finds none left.
@@ -117,9 +67,10 @@ public class LoadoutAccountTests : LoadoutTest, IClassFixture<LoadoutServer>
 				ObscuredPrefs.SetInt(gun + "_HASCAMO_" + (int)t, gun == "SCAR-H" && t == CamoManager.CamoType.Ghost ? 0 : 1);
 		Tap("CloseGetMoreGold");
 		Tap("OpenCase");
-		Until(() => Named("CaseOpening").activeSelf);
+		Frames(1);
+		Assert.True(Named("CaseOpening").activeSelf);
 		Assert.False(Named("Sidebar").activeSelf);
-		Assert.Equal((100, 1), server.Saved);
+		Assert.Equal((0, 3), Saved("CaseBuyer"));
 		Tap("Case2");
 		Assert.Equal("Ghost\nSCAR-H", Text("CaseCamo2"));
 		Assert.Equal(1, ObscuredPrefs.GetInt("SCAR-H_HASCAMO_" + (int)CamoManager.CamoType.Ghost));
@@ -137,20 +88,16 @@ public class LoadoutAccountTests : LoadoutTest, IClassFixture<LoadoutServer>
 	[Fact]
 	public void CreditsAreBoughtWithGoldOnceTheAccountHasTakenIt()
 	{
-		ObscuredPrefs.SetInt("goldtoadd", -1000); // left pending by an earlier run: more than the account has, so refused
-		OpenLoggedIn(500, 0);
-		Assert.Equal("500\nGOLD", Text("GoldText"));
-		Assert.Equal(0, ObscuredPrefs.GetInt("goldtoadd"));
+		OpenLoggedIn("CreditBuyer");
+		BuyGold(500);
 		Tap("CreditsTab");
 		Assert.Equal("Loadout", Scene);
-		Tap("Buy5000Credits");
-		Assert.True(Named("CreditsLoading").activeSelf);
-		Assert.False(Named("Sidebar").activeSelf);
-		Until(() => Credits == 7000);
+		Tap("Buy5000Credits"); // 120 gold
+		Assert.Equal(7000, Credits);
 		Assert.Equal("7,000 \nCREDITS", Text("CreditsText"));
 		Assert.Equal("380\nGOLD", Text("GoldText"));
 		Assert.True(Named("CreditsMain").activeSelf);
-		Assert.Equal((380, 0), server.Saved);
+		Assert.Equal((380, 0), Saved("CreditBuyer"));
 		Tap("Buy50000Credits"); // 1,000 gold
 		Assert.True(Named("GetMoreGold").activeSelf);
 		Assert.Equal(7000, Credits);
@@ -159,9 +106,11 @@ public class LoadoutAccountTests : LoadoutTest, IClassFixture<LoadoutServer>
 	[Fact]
 	public void GoldIsBoughtOnlyThroughAnApprovedPurchaseWithAValidReceipt()
 	{
-		OpenLoggedIn(0, 0);
-		Tap("GoldTab");
-		Until(() => Named("GoldMain").activeSelf);
+		OpenLoggedIn("GoldBuyer");
+		ObscuredPrefs.SetInt("goldtoadd", -500); // left pending by an earlier visit: more than the account has, so refused
+		Tap("GoldTab"); // the shop asks the account for its balance
+		Assert.Equal(0, ObscuredPrefs.GetInt("goldtoadd"));
+		Assert.True(Named("GoldMain").activeSelf);
 		Assert.Equal("0\nGOLD", Text("GoldAmount"));
 		Assert.Equal("BUY 1200 GOLD\n($1.99)", Text("Buy1200GoldLabel"));
 
@@ -173,15 +122,16 @@ public class LoadoutAccountTests : LoadoutTest, IClassFixture<LoadoutServer>
 
 		StoreStandIn.ApprovePurchase(GoldManager.GetProductIDFromAmount(1200));
 		Tap("Buy1200Gold");
-		Until(() => Text("GoldAmount") == "1,200\nGOLD");
+		Frames(1);
+		Assert.Equal("1,200\nGOLD", Text("GoldAmount"));
 		Assert.Equal("1,200\nGOLD", Text("GoldText"));
-		Assert.Equal((1200, 0), server.Saved);
+		Assert.Equal((1200, 0), Saved("GoldBuyer"));
 
 		// A receipt the store never issued does not pass the check.
 		var product = new Product(new ProductDefinition(GoldManager.GetProductIDFromAmount(2500), ProductType.Consumable), new ProductMetadata("$2.99"), true);
 		Assert.Equal(PurchaseProcessingResult.Complete, IAP.singleton.ProcessPurchase(new PurchaseEventArgs(product)));
 		Frames(2);
 		Assert.Equal(0, ObscuredPrefs.GetInt("goldtoadd"));
-		Assert.Equal((1200, 0), server.Saved);
+		Assert.Equal((1200, 0), Saved("GoldBuyer"));
 	}
 }
