@@ -85,14 +85,14 @@ public class Intro : MonoBehaviour
 				secondaryGun = "MP412 REX";
 			}
 
-			// While the rifle is locked, sight 2 is marked as owned and selected in each slot.
+			// While the rifle is locked, sight 2 is marked as owned (ownership keys have no loadout prefix) and selected in each slot.
 			if (PlayerPrefs.GetInt ("UNLOCKED_M40A5") == 0) {
-				PlayerPrefs.SetInt (i + "M40A5_SIGHT_" + 2, 1);
+				PlayerPrefs.SetInt ("M40A5_SIGHT_" + 2, 1);
 				PlayerPrefs.SetInt (i + "M40A5_SIGHT", 2);
 			}
 
 			if (PlayerPrefs.GetInt ("UNLOCKED_SRR-61") == 0) {
-				PlayerPrefs.SetInt (i + "SRR-61_SIGHT_" + 2, 1);
+				PlayerPrefs.SetInt ("SRR-61_SIGHT_" + 2, 1);
 				PlayerPrefs.SetInt (i + "SRR-61_SIGHT", 2);
 			}
 

@@ -20,6 +20,9 @@ public class LaunchTests : GameTest
 			Assert.Equal("M67 FRAG", PlayerPrefs.GetString(slot + "Throwable"));
 			Assert.Equal(2, PlayerPrefs.GetInt(slot + "M40A5_SIGHT"));
 		}
+		// The sniper's selected sight is owned where the loadout's ownership check reads it.
+		Assert.Equal(1, PlayerPrefs.GetInt("M40A5_SIGHT_2"));
+		Assert.Equal(1, PlayerPrefs.GetInt("SRR-61_SIGHT_2"));
 		Assert.Equal(2000, ObscuredPrefs.GetInt(CreditsManager.creditsPrefsKey));
 		Assert.True(ObscuredPrefs.GetBool("existingUser"));
 		Frames(1);
