@@ -13,6 +13,11 @@ public class TopCamera : MonoBehaviour
 	public ConquestButton teamOneButton;
 	public Dictionary<int, ConquestButton> flagButtons = new Dictionary<int, ConquestButton>();
 
+	void Awake()
+	{
+		singleton = this;
+	}
+
 	public void Show(bool show)
 	{
 	}

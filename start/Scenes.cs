@@ -190,17 +190,6 @@ public static partial class Scenes
 		joystick.disabledGO = joystickOff;
 	}
 
-	/// <summary>A campaign level: its graphics settings and sun so far; its other jobs come with later issues.</summary>
-	static void Level()
-	{
-		Plain();
-		Light sun = Add<Light>("Sun");
-		sun.type = LightType.Directional;
-		sun.shadows = LightShadows.Soft;
-		sun.transform.rotation = Quaternion.Euler(50f, -30f, 0f);
-		Add<ApplyGraphicsOptions>("GraphicsOptions").shadowLightPrefab = Engine.Prefab("ShadowLight");
-	}
-
 	/// <summary>A scene whose own jobs come with later issues: the common objects and a button back to the menu.</summary>
 	static void Plain()
 	{

@@ -27,13 +27,13 @@ public class GraphicsTests : GameTest
 	[Fact]
 	public void ALevelAppliesTheSavedGraphicsOnceThePlayerIsThere()
 	{
+		Load(0); // the intro fills the loadout the level's player reads
 		PlayerPrefs.SetString("graphics", "High");
 		float unset = QualitySettings.shadowDistance;
 		Load("Urban");
-		Frames(90);
+		Frames(50);
 		Assert.Equal(unset, QualitySettings.shadowDistance);
-		IdlePlayer();
-		Frames(70);
+		Frames(20);
 		Assert.Equal(50f, QualitySettings.shadowDistance);
 		Assert.Equal(2, QualitySettings.pixelLightCount);
 		GameObject shadowLight = Named("ShadowLight(Clone)");
@@ -42,7 +42,6 @@ public class GraphicsTests : GameTest
 
 		PlayerPrefs.SetString("graphics", "Very Low");
 		Load("Urban");
-		IdlePlayer();
 		Frames(70);
 		Assert.Equal(1, QualitySettings.masterTextureLimit);
 		Assert.Equal(0f, QualitySettings.shadowDistance);
@@ -50,7 +49,6 @@ public class GraphicsTests : GameTest
 
 		PlayerPrefs.SetString("graphics", "Extreme");
 		Load("Urban");
-		IdlePlayer();
 		Frames(70);
 		Assert.Equal(1, QualitySettings.masterTextureLimit);
 	}
