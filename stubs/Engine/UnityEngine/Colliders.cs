@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Collider, Box/Sphere/Capsule/MeshCollider and CharacterController (engine stand-in, headless): world-space shapes for the ray tests; Move moves and collides.
+// Stand-in for UnityEngine's Collider, Box/Sphere/Capsule/MeshCollider and CharacterController (engine stand-in, headless): world-space shapes for the ray tests; Move moves, collides and enters triggers.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -207,7 +207,31 @@ namespace UnityEngine
 			velocity = Time.deltaTime > 0f ? (pos - start) / Time.deltaTime : Vector3.zero;
 			isGrounded = (flags & CollisionFlags.Below) != 0;
 			foreach (ControllerColliderHit hit in hits) Headless.Engine.SendMessage(gameObject, "OnControllerColliderHit", new object[] { hit });
+			Triggers(pos + offset, half, r);
 			return flags;
+		}
+
+		// The triggers the capsule is in: entering one sends OnTriggerEnter to both objects, leaving it OnTriggerExit.
+		readonly HashSet<Collider> inside = new HashSet<Collider>();
+		void Triggers(Vector3 centre, float half, float r)
+		{
+			Vector3 cap = Vector3.up * (half - r);
+			var now = new HashSet<Collider>();
+			foreach (Collider c in Physics.Colliders())
+				if (c.isTrigger && !c.transform.IsChildOf(transform) && Mathf.Min(c.Distance(centre), c.Distance(centre + cap), c.Distance(centre - cap)) <= r)
+					now.Add(c);
+			foreach (Collider c in now)
+				if (inside.Add(c))
+				{
+					Headless.Engine.SendMessage(c.gameObject, "OnTriggerEnter", new object[] { this });
+					Headless.Engine.SendMessage(gameObject, "OnTriggerEnter", new object[] { c });
+				}
+			foreach (Collider c in new List<Collider>(inside))
+				if (!now.Contains(c))
+				{
+					inside.Remove(c);
+					if (!c.destroyed) Headless.Engine.SendMessage(c.gameObject, "OnTriggerExit", new object[] { this });
+				}
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Rigidbody (engine stand-in, headless): integrates gravity and velocity each fixed step; no collision response.
+// Stand-in for UnityEngine.Rigidbody (engine stand-in, headless): integrates gravity and velocity each fixed step; lands on the headless ground, no other collision response.
 namespace UnityEngine
 {
 	public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
@@ -38,10 +38,21 @@ namespace UnityEngine
 		public void MovePosition(Vector3 position) { transform.position = position; }
 		public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
 
+		bool landed;
+
 		void Integrate(float dt)
 		{
 			if (useGravity) velocity += Physics.gravity * dt;
 			transform.position += velocity * dt;
+			// A falling body lands on the headless ground: it stops going down and is told of the collision once.
+			if (transform.position.y < Headless.Ground.level && velocity.y < 0f)
+			{
+				transform.position = new Vector3(transform.position.x, Headless.Ground.level, transform.position.z);
+				velocity = new Vector3(velocity.x, 0f, velocity.z);
+				if (!landed) Headless.Engine.SendMessage(gameObject, "OnCollisionEnter", new object[] { new Collision() });
+				landed = true;
+			}
+			else if (transform.position.y > Headless.Ground.level) landed = false;
 			float speed = angularVelocity.magnitude;
 			if (speed > 0f) transform.rotation = Quaternion.AngleAxis(speed * dt * Mathf.Rad2Deg, angularVelocity) * transform.rotation;
 		}
