@@ -5,6 +5,7 @@
 //   set:NAME=V   gives the Slider, Dropdown or InputField of that name a value as a player would
 //                (a tap or a value is handed to the game in a frame of its own)
 //   key:NAME     holds a key or mouse button ("e", "space", "mouse 0") through the next run of seconds
+//   hold:NAME    holds a finger on the active object of that name through the next run of seconds (the fire button)
 //   axis:NAME=V  holds a virtual axis ("Horizontal", "Vertical", "Mouse X") through the next run of seconds
 //   screen       prints the scene's name and the text of each active Text by its object's name
 using System;
@@ -22,6 +23,7 @@ public static class Program
 {
 	static readonly List<string> heldKeys = new List<string>();
 	static readonly Dictionary<string, float> heldAxes = new Dictionary<string, float>();
+	static readonly List<GameObject> heldPointers = new List<GameObject>();
 
 	public static int Main(string[] args)
 	{
@@ -30,6 +32,7 @@ public static class Program
 		Scenes.Register();
 		heldKeys.Clear();
 		heldAxes.Clear();
+		heldPointers.Clear();
 		Engine.LoadScene(0);
 		float seconds = 0f;
 		foreach (string step in args.Length > 0 ? args : new[] { "10" }) seconds += Run(step);
@@ -51,6 +54,7 @@ public static class Program
 			case "tap": return Frame(() => Tap(name));
 			case "set": return Frame(() => Set(name, value));
 			case "key": heldKeys.Add(name); return 0f;
+			case "hold": Hold(name); return 0f;
 			case "axis":
 				if (float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out float axis)) heldAxes[name] = axis;
 				else Console.WriteLine("axis: '" + value + "' is not a number");
@@ -63,12 +67,18 @@ public static class Program
 			return 0f;
 		}
 		foreach (string key in heldKeys) Input.SetKey(key, true);
-		foreach (var held in heldAxes) SetAxis(held.Key, held.Value);
-		Engine.Run(seconds);
+		// The thumb stays on the joystick: a held axis is given again each frame (the joystick recentres without a touch).
+		for (int frames = Mathf.RoundToInt(seconds / Time.step); frames > 0; frames--)
+		{
+			foreach (var held in heldAxes) SetAxis(held.Key, held.Value);
+			Engine.Step();
+		}
 		foreach (string key in heldKeys) Input.SetKey(key, false);
 		foreach (string axisName in heldAxes.Keys) SetAxis(axisName, 0f);
 		heldKeys.Clear();
 		heldAxes.Clear();
+		foreach (GameObject held in heldPointers) Release(held);
+		heldPointers.Clear();
 		return seconds;
 	}
 
@@ -113,6 +123,23 @@ public static class Program
 		if (go == null) return;
 		var data = new PointerEventData(Object.FindObjectOfType<EventSystem>());
 		Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
+		Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
+		Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));
+	}
+
+	// A finger put down on the object, lifted after the next run of seconds.
+	static void Hold(string name)
+	{
+		GameObject go = Active(name);
+		if (go == null) return;
+		Send<IPointerDownHandler>(go, h => h.OnPointerDown(new PointerEventData(Object.FindObjectOfType<EventSystem>())));
+		heldPointers.Add(go);
+	}
+
+	static void Release(GameObject go)
+	{
+		if (go == null) return;
+		var data = new PointerEventData(Object.FindObjectOfType<EventSystem>());
 		Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
 		Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));
 	}
