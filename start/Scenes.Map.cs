@@ -114,12 +114,13 @@ public static partial class Scenes
 		h.tLeftArm = Bone("LeftArm", h.tMiddleSpine, new Vector3(-0.28f, 0.15f, 0f), new Vector3(0.1f, 0.3f, 0.1f));
 		h.tLeftForeArm = Bone("LeftForeArm", h.tLeftArm, new Vector3(0f, -0.3f, 0f), new Vector3(0.08f, 0.3f, 0.08f), true);
 		h.tRightArm = Bone("RightArm", h.tMiddleSpine, new Vector3(0.28f, 0.15f, 0f), new Vector3(0.1f, 0.3f, 0.1f));
-		h.tRightForeArm = Bone("RightForeArm", h.tRightArm, new Vector3(0f, -0.3f, 0f), new Vector3(0.08f, 0.3f, 0.08f), true);
+		// The right arm holds the gun forward at chest height.
+		h.tRightForeArm = Bone("RightForeArm", h.tRightArm, new Vector3(0f, -0.1f, 0.25f), new Vector3(0.08f, 0.08f, 0.3f), true);
 		h.tHead = Bone("Head", h.tMiddleSpine, new Vector3(0f, 0.42f, 0f), Vector3.one, true);
 		h.head = h.tHead;
 		h.headCam = Obj("HeadCam", h.tHead).transform;
 		h.rightHand = Obj("RightHand", h.tRightForeArm).transform;
-		h.rightHand.localPosition = new Vector3(0f, -0.2f, 0.1f);
+		h.rightHand.localPosition = new Vector3(0f, 0f, 0.2f);
 		h.headCollider = h.tHead.GetComponent<Collider>();
 		h.mainCollider = h.tMiddleSpine.GetComponent<Collider>();
 		return h;
@@ -356,14 +357,15 @@ public static partial class Scenes
 		Engine.RegisterPrefab("BloodSplatter", () => Decay("BloodSplatter"));
 		Engine.RegisterPrefab("Shell", () => Decay("Shell", true));
 		Engine.RegisterPrefab("Magazine", () => Decay("Magazine"));
-		Engine.RegisterPrefab("BloodEffect", () =>
-		{
-			GameObject go = Prefab("BloodEffect", typeof(ParticleSystem), typeof(AudioSource));
-			ParticleSystemDecayScript decay = go.AddComponent<ParticleSystemDecayScript>();
-			decay.particleSystems = new[] { go.GetComponent<ParticleSystem>() };
-			decay.lifetime = 2f;
-			return go;
-		});
+		foreach (string effect in new[] { "BloodEffect", "MuzzleFlashParticles", "SmokeShootParticles" })
+			Engine.RegisterPrefab(effect, () =>
+			{
+				GameObject go = Prefab(effect, typeof(ParticleSystem), typeof(AudioSource));
+				ParticleSystemDecayScript decay = go.AddComponent<ParticleSystemDecayScript>();
+				decay.particleSystems = new[] { go.GetComponent<ParticleSystem>() };
+				decay.lifetime = 2f;
+				return go;
+			});
 		Engine.RegisterPrefab("Gibs", () =>
 		{
 			GameObject go = Prefab("Gibs");
@@ -376,7 +378,12 @@ public static partial class Scenes
 		Engine.RegisterPrefab("AllyRagdoll", () => Ragdoll("AllyRagdoll"));
 		Engine.RegisterPrefab("ThirdPersonWeapon", ThirdPersonWeapon);
 		Engine.RegisterPrefab("Enemy", () => Soldier("Enemy", false, 100f));
-		Engine.RegisterPrefab("HeavyEnemy", () => Soldier("HeavyEnemy", false, 200f));
+		Engine.RegisterPrefab("HeavyEnemy", () =>
+		{
+			GameObject heavy = Soldier("HeavyEnemy", false, 200f);
+			heavy.GetComponent<EnemyScript>().ragdollType = GameObjectPoolManager.PoolObjectType.HeavyEnemyRagdoll;
+			return heavy;
+		});
 		Engine.RegisterPrefab("Ally", () => Soldier("Ally", true, 100f));
 		Engine.RegisterPrefab("PopupMenuItem", () =>
 		{
@@ -451,13 +458,17 @@ public static partial class Scenes
 		Transform world = Obj("World").transform;
 		Box("Ground", world, new Vector3(0f, -0.5f, 0f), new Vector3(200f, 1f, 200f), "Terrain");
 		Transform cover = Obj("CoverPoints", world).transform;
+		// A long street from the spawn (at the origin, looking up the street along +z): cover behind low walls either side
+		// of a lane down the middle.
 		Vector3[] points = {
-			new Vector3(-12f, 0f, 20f), new Vector3(12f, 0f, 20f), new Vector3(-20f, 0f, 40f), new Vector3(20f, 0f, 40f),
-			new Vector3(0f, 0f, 55f), new Vector3(-30f, 0f, 0f), new Vector3(30f, 0f, 0f), new Vector3(0f, 0f, -30f) };
+			new Vector3(-1.5f, 0f, 18f), new Vector3(1.5f, 0f, 24f), new Vector3(-1.5f, 0f, 32f), new Vector3(1.5f, 0f, 45f),
+			new Vector3(0f, 0f, 55f), new Vector3(-2f, 0f, -15f), new Vector3(2f, 0f, -22f), new Vector3(0f, 0f, -30f) };
 		for (int i = 0; i < points.Length; i++)
 		{
 			Obj("CoverPoint" + i, cover).transform.position = points[i];
-			Box("Wall" + i, world, points[i] + new Vector3(0f, 0.6f, -1.2f), new Vector3(3f, 1.2f, 0.4f));
+			// Facing the spawn for the points up the street, away from it for those behind.
+			float side = points[i].z > 0f ? -1.2f : 1.2f;
+			Box("Wall" + i, world, points[i] + new Vector3(0f, 0.4f, side), new Vector3(1.6f, 0.8f, 0.4f));
 		}
 		GameObject corners = Obj("MinimapCorners", world);
 		corners.tag = "MinimapCorners";
@@ -477,7 +488,7 @@ public static partial class Scenes
 		perks.inLoadoutMenu = false;
 		perks.perkSpritesInOrder = Sprites(Enum.GetValues(typeof(PerkManager.Perk)).Length - 1);
 		GameObject audio = Obj("AudioManager");
-		for (int i = 0; i < 4; i++) audio.AddComponent<AudioSource>();
+		for (int i = 0; i < 6; i++) audio.AddComponent<AudioSource>();
 		Sounds(audio.AddComponent<AudioManager>());
 		Add<GameObjectPoolManager>("ObjectPool");
 
@@ -490,6 +501,8 @@ public static partial class Scenes
 		prefabs.allyRagdoll = Engine.Prefab("AllyRagdoll");
 		prefabs.gibs = Engine.Prefab("Gibs");
 		prefabs.bloodEffect = prefabs.bigBloodEffect = Engine.Prefab("BloodEffect");
+		prefabs.muzzleFlashParticles = Engine.Prefab("MuzzleFlashParticles");
+		prefabs.smokeShootParticles = Engine.Prefab("SmokeShootParticles");
 		prefabs.shell = Engine.Prefab("Shell");
 		prefabs.magazine = Engine.Prefab("Magazine");
 		prefabs.thirdPersonWeapon = Engine.Prefab("ThirdPersonWeapon");
