@@ -134,12 +134,13 @@ public class XPManager : MonoBehaviour {
 			int newRank = GetRank(shownMovingXP);
 			if (newRank != lastRank) {
 				rankText.text = "RANK " + GetRank(shownMovingXP);
+				ShowMoneyAdd(newRank);
 				
 				if (perkUnlocksPerRank.ContainsValue(newRank)) {
 					
 					foreach (KeyValuePair<PerkManager.Perk, int> entry in perkUnlocksPerRank) {
 						if (entry.Value == newRank) {
-							ShowPerkUnlocked(entry.Key);												
+							queuedUnlockedPerkToShow = entry.Key;												
 						}
 					}
 				
