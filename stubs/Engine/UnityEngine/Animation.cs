@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Animator, AnimatorStateInfo and Animation (engine stand-in, headless): keep parameters, layer weights and the state last played; animate nothing.
+// Stand-in for UnityEngine.Animator, AnimatorStateInfo and Animation (engine stand-in, headless): keep parameters, layer weights and the state last played; animate nothing, but a clip's events fire.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -23,7 +23,21 @@ namespace UnityEngine
 		public Vector3 velocity { get { return Vector3.zero; } }
 		public Vector3 rootPosition { get { return transform.position; } }
 
-		public void SetTrigger(string name) { parameters[name] = true; }
+		public void SetTrigger(string name)
+		{
+			parameters[name] = true;
+			foreach (var clipEvent in clipEvents)
+				if (clipEvent.trigger == name)
+					Headless.Engine.Schedule(clipEvent.time / Mathf.Max(speed, 1e-3f), () =>
+					{
+						if (!destroyed && gameObject.activeInHierarchy) Headless.Engine.SendMessage(gameObject, clipEvent.method, null);
+					});
+		}
+
+		// The animation events of the clips the trigger plays (the controller is not written): at its time into the clip,
+		// each calls its method on the animator's object, as Unity's animation events do. A scene's builder adds them.
+		List<(string trigger, float time, string method)> clipEvents = new List<(string, float, string)>();
+		public void AddClipEvent(string trigger, float time, string method) { clipEvents.Add((trigger, time, method)); }
 		public void SetBool(string name, bool value) { parameters[name] = value; }
 		public void SetFloat(string name, float value) { parameters[name] = value; }
 
