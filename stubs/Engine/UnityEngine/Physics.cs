@@ -35,10 +35,15 @@ namespace UnityEngine
 		// The enabled colliders of active scene objects (a loader's blank placeholder is not scene content).
 		internal static IEnumerable<Collider> Colliders()
 		{
+			var found = new List<Collider>();
 			foreach (GameObject go in Headless.Engine.LiveObjects())
-				if (go.owner == null && go.activeInHierarchy)
-					foreach (Component c in go.components.ToArray())
-						if (c is Collider col && col.enabled && !col.destroyed) yield return col;
+			{
+				if (go.owner != null) continue;
+				// The components are looked at before the (dearer) active state: most objects have no collider.
+				for (int i = 0; i < go.components.Count; i++)
+					if (go.components[i] is Collider col && col.enabled && !col.destroyed && go.activeInHierarchy) found.Add(col);
+			}
+			return found;
 		}
 
 		internal static bool Cast(Vector3 origin, Vector3 direction, float maxDistance, Func<Collider, bool> accept, out RaycastHit hitInfo)

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Rigidbody (engine stand-in, headless): integrates gravity and velocity each fixed step; lands on the headless ground, no other collision response.
+// Stand-in for UnityEngine.Rigidbody (engine stand-in, headless): integrates gravity and velocity each fixed step; lands and slides to a stop on the headless ground, no other collision response.
 namespace UnityEngine
 {
 	public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
@@ -51,6 +51,8 @@ namespace UnityEngine
 				velocity = new Vector3(velocity.x, 0f, velocity.z);
 				if (!landed) Headless.Engine.SendMessage(gameObject, "OnCollisionEnter", new object[] { new Collision() });
 				landed = true;
+				// and slides to a stop.
+				velocity = new Vector3(velocity.x, 0f, velocity.z) * Mathf.Max(0f, 1f - 10f * dt);
 			}
 			else if (transform.position.y > Headless.Ground.level) landed = false;
 			float speed = angularVelocity.magnitude;
