@@ -31,14 +31,12 @@ public class EnemyToBeSpawned : MonoBehaviour {
 	// Use this for initialization
 	void  Start (){
 
-		// Registered before the mode check; OnDestroy removes it again if the object is destroyed
-		// below.
-		MethodManager.singleton.AddMethod(UpdateFast);
-	
 		if (GameManager.isSkirmish || PhotonNetwork.inRoom) {
 			Destroy(gameObject);
 			return;
 		}
+
+		MethodManager.singleton.AddMethod(UpdateFast);
 
 		playerTransform = GameManager.playerColliderGlobal.transform;
 
