@@ -306,7 +306,7 @@ public class AllyScript : MonoBehaviour
 		Vector3 aim = (target.transform.position + new Vector3(0f, 1.2f, 0f) - muzzle.position).normalized;
 		for (int i = 0; i < Mathf.Max(1, gun.projectilesPerShot); i++)
 		{
-			Vector3 direction = Quaternion.Euler(Random.Range(-2.5f, 2.5f), Random.Range(-2.5f, 2.5f), 0f) * aim;
+			Vector3 direction = Quaternion.Euler(Random.Range(-1.5f, 1.5f), Random.Range(-1.5f, 1.5f), 0f) * aim;
 			int index = GameManager.Instance.GetAvailableBullet();
 			if (index == -1)
 			{

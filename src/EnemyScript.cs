@@ -262,6 +262,14 @@ public class EnemyScript : MonoBehaviour
 			AudioManager.Instance.PlayHeadshotSound();
 		}
 
+		// Its gun falls from its hand, for the player to take or to take the rounds from.
+		GameObject droppedGun = GameObjectPoolManager.current.CreateLimitedObject(GameObjectPoolManager.PoolObjectType.ThirdPersonWeapon, PrefabManager.Instance.thirdPersonWeapon, muzzle.position, transform.rotation);
+		droppedGun.GetComponent<BoxCollider>().enabled = true;
+		GunScript gunScript = droppedGun.GetComponent<GunScript>();
+		gunScript.SetType(bulletType);
+		gunScript.dead = true;
+		gunScript.EnablePhysics();
+
 		bool killedByPlayer = damager && GameManager.playerScript && damager == GameManager.playerScript.gameObject;
 		GameManager.Instance.enemyDeath(true, killedByPlayer, headshotted, knifed);
 		Destroy(gameObject);
@@ -483,7 +491,7 @@ public class EnemyScript : MonoBehaviour
 		for (int i = 0; i < Mathf.Max(1, gun.projectilesPerShot); i++)
 		{
 			// A few degrees of inaccuracy on each bullet.
-			Vector3 direction = Quaternion.Euler(Random.Range(-2.5f, 2.5f), Random.Range(-2.5f, 2.5f), 0f) * aim;
+			Vector3 direction = Quaternion.Euler(Random.Range(-1.5f, 1.5f), Random.Range(-1.5f, 1.5f), 0f) * aim;
 			FireBullet(muzzle.position, direction);
 		}
 		GameManager.Instance.addSound(transform.position, 1f, gameObject);

@@ -110,7 +110,7 @@ public static partial class Scenes
 		h.tLeftKnee = Bone("LeftKnee", h.tLeftThigh, new Vector3(0f, -0.45f, 0f), new Vector3(0.12f, 0.45f, 0.12f), true);
 		h.tRightThigh = Bone("RightThigh", h.tHips, new Vector3(0.1f, -0.25f, 0f), new Vector3(0.15f, 0.4f, 0.15f));
 		h.tRightKnee = Bone("RightKnee", h.tRightThigh, new Vector3(0f, -0.45f, 0f), new Vector3(0.12f, 0.45f, 0.12f), true);
-		h.tMiddleSpine = Bone("Spine", h.tHips, new Vector3(0f, 0.35f, 0f), new Vector3(0.4f, 0.5f, 0.25f));
+		h.tMiddleSpine = Bone("Spine", h.tHips, new Vector3(0f, 0.35f, 0f), new Vector3(0.4f, 0.6f, 0.25f));
 		h.tLeftArm = Bone("LeftArm", h.tMiddleSpine, new Vector3(-0.28f, 0.15f, 0f), new Vector3(0.1f, 0.3f, 0.1f));
 		h.tLeftForeArm = Bone("LeftForeArm", h.tLeftArm, new Vector3(0f, -0.3f, 0f), new Vector3(0.08f, 0.3f, 0.08f), true);
 		h.tRightArm = Bone("RightArm", h.tMiddleSpine, new Vector3(0.28f, 0.15f, 0f), new Vector3(0.1f, 0.3f, 0.1f));
@@ -165,6 +165,7 @@ public static partial class Scenes
 		// 0: the camera rig
 		GameObject rig = Obj("CameraRig", body.transform);
 		rig.AddComponent<AudioSource>();
+		rig.AddComponent<ShakeCamera>();
 		GameObject gunSounds = Obj("GunSounds", rig.transform);
 		gunSounds.AddComponent<AudioSource>();
 		gunSounds.AddComponent<AudioSource>();
@@ -235,9 +236,12 @@ public static partial class Scenes
 		grenadeArms.AddComponent<GunCustomizeScript>();
 		player.grenadeThrowModel = grenadeArms;
 		GameObject knifeArms = Obj("KnifeArms", arms);
-		Add<Animator>("Knife", knifeArms.transform);
-		Add<Animator>("Animator", knifeArms.transform);
+		Animator knife = Add<Animator>("Knife", knifeArms.transform);
+		Animator knifeAnimator = Add<Animator>("Animator", knifeArms.transform);
 		knifeArms.AddComponent<GunCustomizeScript>();
+		// The throw clip lets the knife go partway through.
+		knifeAnimator.gameObject.AddComponent<KnifeArms>().knifeAnimationTransform = knife.transform;
+		knifeAnimator.AddClipEvent("Throw", 0.35f, "SpawnKnife");
 		player.knifeArmsModel = knifeArms;
 		player.muzzlePoint = guns[0].transform.GetChild(2);
 		return body;
@@ -274,11 +278,20 @@ public static partial class Scenes
 	static GameObject ThirdPersonWeapon()
 	{
 		GameObject go = Prefab("ThirdPersonWeapon", typeof(Rigidbody), typeof(AudioSource), typeof(AudioSource));
+		// The collider it lies on the ground with (off while held).
+		BoxCollider box = go.AddComponent<BoxCollider>();
+		box.size = new Vector3(0.1f, 0.2f, 0.8f);
+		box.enabled = false;
+		go.layer = LayerMask.NameToLayer("Ignore Raycast");
 		GunScript gun = go.AddComponent<GunScript>();
+		gun.canPickUp = true;
 		gun.muzzleFlashParent = Obj("MuzzleFlashParent", go.transform).transform;
 		for (int i = 0; i < 3; i++) Add<ParticleSystem>("Flash" + i, gun.muzzleFlashParent);
 		gun.muzzleFlashParticleSystems = gun.muzzleFlashParent.GetComponentsInChildren<ParticleSystem>();
-		gun.smokeShootParticles = new[] { Add<ParticleSystem>("Smoke0", go.transform), Add<ParticleSystem>("Smoke1", go.transform) };
+		Transform smoke = Obj("Smoke", go.transform).transform;
+		gun.smokeShootParticles = new[] { Add<ParticleSystem>("Smoke0", smoke), Add<ParticleSystem>("Smoke1", smoke) };
+		// The holding hand, hidden once the gun is dropped.
+		Obj("Hand", go.transform);
 		foreach (FieldInfo f in typeof(GunScript).GetFields())
 			if (f.FieldType == typeof(GunCustomizeScript))
 			{
@@ -428,7 +441,7 @@ public static partial class Scenes
 			GameObject knife = Obj("ThrownKnife", go.transform);
 			knife.AddComponent<Rigidbody>();
 			knife.AddComponent<TrailRenderer>();
-			knife.AddComponent<ThrownKnife>();
+			knife.AddComponent<ThrownKnife>().raycastMask = PlayerShotMask;
 			return go;
 		});
 		foreach (string gun in new[] { "AK47", "M16", "SPAS12", "M40A5", "UMP45", "RPG7", "FAMAS", "MP412REX", "SCARH", "MPX" })

@@ -33,12 +33,12 @@ public static partial class Scenes
 	{
 		if (Engine.activeScene.name == "Prison")
 		{
+			// A guard with his back to the cell door, and the cell block's guards up the corridor.
+			EnemyToBeSpawned guard = Spawner("Guard", new Vector3(0f, 0f, 1.2f), EnemyScript.WeaponType.AK47, 50f);
+			guard.transform.rotation = Quaternion.identity;
+			guard.followPlayer = false;
 			Spawner("Spawner1", new Vector3(0f, 0f, 18f), EnemyScript.WeaponType.MP412REX, 50f);
 			Spawner("Spawner2", new Vector3(-2f, 0f, 30f), EnemyScript.WeaponType.SPAS12, 50f, true);
-			// A guard posted in the cell block beside a friendly soldier.
-			GameObject guard = UnityEngine.Object.Instantiate(Engine.Prefab("Ally"));
-			guard.transform.position = new Vector3(2f, 0f, -3f);
-			guard.GetComponent<AllyScript>().weaponEquipped = EnemyScript.WeaponType.M16;
 		}
 		else
 		{
@@ -51,6 +51,14 @@ public static partial class Scenes
 			checkpoint.AddComponent<EnemySpawnTrigger>().enemiesToBeSpawned = new[] { ambush };
 		}
 		Map();
+		if (Engine.activeScene.name == "Prison")
+		{
+			// A box of rounds up the corridor.
+			AmmoPickup ammo = Add<AmmoPickup>("AmmoBox");
+			ammo.transform.position = new Vector3(0f, 1f, 6f);
+			ammo.ammoType = PlayerScript.WeaponType.M4A1;
+			ammo.ammo = 60;
+		}
 	}
 
 	// ---- the Skirmish menu ----
@@ -72,7 +80,7 @@ public static partial class Scenes
 		menu.killsText = Label("KillsText", menu.transform, "");
 		menu.enemiesText = Label("EnemiesText", menu.transform, "");
 		menu.alliesText = Label("AlliesText", menu.transform, "");
-		Slider kills = SkirmishSlider("KillsToWin", menu.transform, 5f, 100f, menu.SetKillsToWin);
+		Slider kills = SkirmishSlider("KillsToWin", menu.transform, 1f, 100f, menu.SetKillsToWin);
 		kills.onValueChanged.AddListener(kills.gameObject.AddComponent<KillsToWin>().SetValue);
 		menu.enemySlider = SkirmishSlider("Enemies", menu.transform, 1f, 12f, menu.SetEnemies);
 		SkirmishSlider("Allies", menu.transform, 0f, 5f, menu.SetAllies);
