@@ -302,6 +302,7 @@ namespace Headless
 			Input.ResetAll();
 			Application.ResetState();
 			Physics.ResetState();
+			UnityEngine.Random.ResetState();
 			PluginStandIns.ResetAll();
 			KeptSettings.Reset();
 			PhotonNetwork.ResetServer();

@@ -9,6 +9,9 @@ namespace UnityEngine
 
         public static void InitState(int seed) => s_Rng = new System.Random(seed);
 
+        // A cleared engine draws the same numbers as a fresh run.
+        internal static void ResetState() => s_Rng = new System.Random(12345);
+
         // Inclusive 0..1 (Next() yields 0..int.MaxValue-1).
         public static float value => (float)(s_Rng.Next() / (double)(int.MaxValue - 1));
 
