@@ -471,17 +471,13 @@ public static partial class Scenes
 		Transform world = Obj("World").transform;
 		Box("Ground", world, new Vector3(0f, -0.5f, 0f), new Vector3(200f, 1f, 200f), "Terrain");
 		Transform cover = Obj("CoverPoints", world).transform;
-		// A long street from the spawn (at the origin, looking up the street along +z): cover behind low walls either side
-		// of a lane down the middle.
-		Vector3[] points = {
-			new Vector3(-1.5f, 0f, 18f), new Vector3(1.5f, 0f, 24f), new Vector3(-1.5f, 0f, 32f), new Vector3(1.5f, 0f, 45f),
-			new Vector3(0f, 0f, 55f), new Vector3(-2f, 0f, -15f), new Vector3(2f, 0f, -22f), new Vector3(0f, 0f, -30f) };
-		for (int i = 0; i < points.Length; i++)
+		// A street up from the spawn (at the origin, looking up it along +z): cover behind low walls either side of a lane
+		// down the middle, each wall on the spawn's side of its point.
+		for (int i = 0; i < 8; i++)
 		{
-			Obj("CoverPoint" + i, cover).transform.position = points[i];
-			// Facing the spawn for the points up the street, away from it for those behind.
-			float side = points[i].z > 0f ? -1.2f : 1.2f;
-			Box("Wall" + i, world, points[i] + new Vector3(0f, 0.4f, side), new Vector3(1.6f, 0.8f, 0.4f));
+			Vector3 point = new Vector3(i % 2 == 0 ? -1.5f : 1.5f, 0f, 10f + 5f * i);
+			Obj("CoverPoint" + i, cover).transform.position = point;
+			Box("Wall" + i, world, point + new Vector3(0f, 0.4f, -1.2f), new Vector3(1.6f, 0.8f, 0.4f));
 		}
 		GameObject corners = Obj("MinimapCorners", world);
 		corners.tag = "MinimapCorners";

@@ -45,7 +45,7 @@ public static partial class Scenes
 			Spawner("Spawner1", new Vector3(0f, 0f, 15f), EnemyScript.WeaponType.AK47, 50f);
 			Spawner("Spawner2", new Vector3(3f, 0f, 26f), EnemyScript.WeaponType.FAMAS, 50f);
 			// Crossing the checkpoint up the street brings out one more.
-			EnemyToBeSpawned ambush = Spawner("Spawner3", new Vector3(0f, 0f, 40f), EnemyScript.WeaponType.SCARH, 0f);
+			EnemyToBeSpawned ambush = Spawner("Spawner3", new Vector3(0f, 0f, 28f), EnemyScript.WeaponType.SCARH, 0f);
 			GameObject checkpoint = Box("Checkpoint", null, new Vector3(0f, 1f, 8f), new Vector3(40f, 2f, 2f));
 			checkpoint.GetComponent<BoxCollider>().isTrigger = true;
 			checkpoint.AddComponent<EnemySpawnTrigger>().enemiesToBeSpawned = new[] { ambush };
@@ -53,21 +53,23 @@ public static partial class Scenes
 		Map();
 		if (Engine.activeScene.name == "Prison")
 		{
-			// A box of rounds up the corridor.
+			// A box of the guards' rifle rounds up the corridor.
 			AmmoPickup ammo = Add<AmmoPickup>("AmmoBox");
 			ammo.transform.position = new Vector3(0f, 1f, 6f);
-			ammo.ammoType = PlayerScript.WeaponType.M4A1;
+			ammo.ammoType = PlayerScript.WeaponType.AK12;
 			ammo.ammo = 60;
 		}
 	}
 
 	// ---- the Skirmish menu ----
 
-	static Slider SkirmishSlider(string name, Transform parent, float min, float max, UnityAction<float> onValueChanged)
+	// A slider showing the menu's default at first.
+	static Slider SkirmishSlider(string name, Transform parent, float min, float max, float value, UnityAction<float> onValueChanged)
 	{
 		Slider slider = Add<Slider>(name, parent);
 		slider.minValue = min;
 		slider.maxValue = max;
+		slider.value = value;
 		slider.onValueChanged.AddListener(onValueChanged);
 		return slider;
 	}
@@ -80,11 +82,12 @@ public static partial class Scenes
 		menu.killsText = Label("KillsText", menu.transform, "");
 		menu.enemiesText = Label("EnemiesText", menu.transform, "");
 		menu.alliesText = Label("AlliesText", menu.transform, "");
-		Slider kills = SkirmishSlider("KillsToWin", menu.transform, 1f, 100f, menu.SetKillsToWin);
+		Slider kills = SkirmishSlider("KillsToWin", menu.transform, 1f, 100f, 50f, menu.SetKillsToWin);
 		kills.onValueChanged.AddListener(kills.gameObject.AddComponent<KillsToWin>().SetValue);
-		menu.enemySlider = SkirmishSlider("Enemies", menu.transform, 1f, 12f, menu.SetEnemies);
-		SkirmishSlider("Allies", menu.transform, 0f, 5f, menu.SetAllies);
-		menu.mapList = Options(Obj("Map", menu.transform), campaignLevels);
+		menu.enemySlider = SkirmishSlider("Enemies", menu.transform, 1f, 12f, 6f, menu.SetEnemies);
+		SkirmishSlider("Allies", menu.transform, 0f, 5f, 3f, menu.SetAllies);
+		// The first entry is the map the menu loads until another is picked.
+		menu.mapList = Options(Obj("Map", menu.transform), "Woods", "Urban", "Prison", "Office", "Ruins", "Park");
 		menu.mapList.onValueChanged.AddListener(menu.SetMapToLoadWithIndex);
 		Button("PlayButton", menu.transform, menu.LoadMap);
 	}
