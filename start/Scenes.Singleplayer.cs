@@ -33,10 +33,13 @@ public static partial class Scenes
 	{
 		if (Engine.activeScene.name == "Prison")
 		{
-			// A guard with his back to the cell door, and the cell block's guards up the corridor.
-			EnemyToBeSpawned guard = Spawner("Guard", new Vector3(0f, 0f, 1.2f), EnemyScript.WeaponType.AK47, 50f);
-			guard.transform.rotation = Quaternion.identity;
-			guard.followPlayer = false;
+			// Two guards dozing with their backs to the cell door, and the cell block's guards up the corridor.
+			foreach (var (name, at, weapon) in new[] { ("Guard", 1.2f, EnemyScript.WeaponType.MP412REX), ("Warden", 2.6f, EnemyScript.WeaponType.AK47) })
+			{
+				EnemyToBeSpawned dozing = Spawner(name, new Vector3(0f, 0f, at), weapon, 50f);
+				dozing.transform.rotation = Quaternion.identity;
+				dozing.useAI = false;
+			}
 			Spawner("Spawner1", new Vector3(0f, 0f, 18f), EnemyScript.WeaponType.MP412REX, 50f);
 			Spawner("Spawner2", new Vector3(-2f, 0f, 30f), EnemyScript.WeaponType.SPAS12, 50f, true);
 		}
