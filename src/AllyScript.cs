@@ -20,9 +20,9 @@ public class AllyScript : MonoBehaviour
 	public bool useAI = true;
 	public EnemyScript.WeaponType weaponEquipped;
 
-	public float sightRange = 60f;
-	public float hearingRange = 40f;
-	public float fightingDistance = 15f;
+	const float sightRange = 60f;
+	const float hearingRange = 40f;
+	const float fightingDistance = 15f;
 
 	NavMeshAgent agent;
 	HumanReferences body;

@@ -28,9 +28,9 @@ public class EnemyScript : MonoBehaviour
 	public WeaponType weaponEquipped;
 	public GameObjectPoolManager.PoolObjectType ragdollType = GameObjectPoolManager.PoolObjectType.RussianInfantryRagdoll;
 
-	public float sightRange = 60f;
-	public float hearingRange = 40f;
-	public float fightingDistance = 15f;
+	const float sightRange = 60f;
+	const float hearingRange = 40f;
+	const float fightingDistance = 15f;
 
 	NavMeshAgent agent;
 	HumanReferences body;
@@ -54,7 +54,6 @@ public class EnemyScript : MonoBehaviour
 	int coverIndex = -1;
 	int waypointIndex;
 	bool dead;
-	GameObject lastDamager;
 
 	/// <summary>The gun whose stats an enemy weapon shoots with (its bullets come from GameManager's pool).</summary>
 	public static PlayerScript.WeaponType BulletType(WeaponType type)
@@ -160,7 +159,6 @@ public class EnemyScript : MonoBehaviour
 			return false;
 		}
 		health -= damage;
-		lastDamager = damager;
 		GameManager.Instance.spawnBloodEffect(hitPoint);
 		if (playAudio)
 		{
