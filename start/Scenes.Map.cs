@@ -569,6 +569,7 @@ public static partial class Scenes
 		game.overheadCanvas = Add<Canvas>("OverheadCanvas");
 		game.overheadCanvas.gameObject.AddComponent<CanvasScaler>();
 
+		canvas.gameObject.AddComponent<CanvasScaler>(); // the chat box sizes itself by its canvas's scaler
 		Transform hud = Obj("HUD", canvas).transform;
 		Hud(hud, game);
 		MatchObjects(hud);
