@@ -21,7 +21,7 @@ public static partial class Scenes
 		return mask;
 	}
 
-	public static int GeometryMask { get { return Mask("Default", "Terrain", "Destructible", "EnvironmentLightup"); } }
+	public static int GeometryMask { get { return Mask("Default", "Terrain", "Destructible", "EnvironmentLightup") | PropsMask; } }
 
 	/// <summary>What the player's bullets and aim rays stop at: geometry, enemies and other players' bodies.</summary>
 	public static int PlayerShotMask { get { return GeometryMask | Mask("Enemy", "EnemyPlayer"); } }
@@ -550,6 +550,7 @@ public static partial class Scenes
 		Transform hud = Obj("HUD", canvas).transform;
 		Hud(hud, game);
 		MatchObjects(hud);
+		MapProps(hud, game);
 	}
 
 	/// <summary>The multiplayer-only objects of a map (Scenes.Match.cs).</summary>
