@@ -40,12 +40,12 @@ public static partial class Scenes
 		// The yard: a crate, a barrel, a corridor lamp and a desk lamp at eye height, each in a lane of its own, a wall behind.
 		Transform yard = Obj("Yard").transform;
 		yard.gameObject.AddComponent<qb_ObjectContainer>();
-		Box("YardWall", yard, new Vector3(-7f, 1.5f, 12f), new Vector3(8f, 3f, 0.5f));
+		Box("YardWall", yard, new Vector3(-8f, 1.5f, 12f), new Vector3(10f, 3f, 0.5f));
 		Crate("Crate", yard, new Vector3(-4f, 1.5f, 8f));
-		Barrel("Barrel", yard, new Vector3(-6f, 1.5f, 8f));
-		CorridorLamp("CorridorLamp", yard, new Vector3(-8f, 1.6f, 8f));
-		DeskLamp("DeskLamp", yard, new Vector3(-10f, 1.5f, 8f));
-		foreach (float x in new[] { -4f, -6f, -10f }) Box("Stand", yard, new Vector3(x, 0.5f, 8f), new Vector3(1f, 1f, 1f));
+		Barrel("Barrel", yard, new Vector3(-6.5f, 1.5f, 8f));
+		CorridorLamp("CorridorLamp", yard, new Vector3(-9f, 1.6f, 8f));
+		DeskLamp("DeskLamp", yard, new Vector3(-11.5f, 1.5f, 8f));
+		foreach (float x in new[] { -4f, -6.5f, -11.5f }) Box("Stand", yard, new Vector3(x, 0.5f, 8f), new Vector3(1f, 1f, 1f));
 
 		// The street's ambient objects: the flyby, static colliders, details that drop out with distance.
 		VehicleFlyby flyby = Add<VehicleFlyby>("Flyby");
@@ -152,7 +152,9 @@ public static partial class Scenes
 		mrap.onlyInSkirmish = true;
 
 		GameObject helicopter = Box("Helicopter", null, new Vector3(9f, 2f, 36f), new Vector3(3f, 2.5f, 8f), "Default", "EnemyHelicopter");
-		helicopter.AddComponent<Rigidbody>().isKinematic = true;
+		Rigidbody airframe = helicopter.AddComponent<Rigidbody>();
+		airframe.isKinematic = true;
+		airframe.mass = 4000f;
 		EnemyVehicle enemy = helicopter.AddComponent<EnemyVehicle>();
 		enemy.damageSmoke = Add<ParticleSystem>("Smoke", helicopter.transform);
 		Crate("SquareCrate", null, new Vector3(7f, 0.5f, 31f));

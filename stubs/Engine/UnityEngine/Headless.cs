@@ -172,6 +172,13 @@ namespace Headless
 			if (!toDestroy.Contains(obj)) toDestroy.Add(obj);
 		}
 
+		// A behaviour destroyed before its first frame (in its Awake) never starts, as in Unity.
+		static bool PendingDestroy(MonoBehaviour mb)
+		{
+			for (Transform t = mb.transform; t != null; t = t.parent) if (toDestroy.Contains(t.gameObject)) return true;
+			return toDestroy.Contains(mb);
+		}
+
 		internal static void DestroyNow(Object obj)
 		{
 			if (obj.destroyed) return;
@@ -255,7 +262,7 @@ namespace Headless
 			}
 
 			foreach (MonoBehaviour mb in Behaviours(objects))
-				if (!mb.started && !mb.destroyed && mb.enabled && mb.gameObject.activeInHierarchy)
+				if (!mb.started && !mb.destroyed && mb.enabled && mb.gameObject.activeInHierarchy && !PendingDestroy(mb))
 				{
 					mb.started = true;
 					Call(mb, "Start");
