@@ -29,6 +29,7 @@ public static class Program
 	{
 		PlayerPrefs.FilePath = Environment.GetEnvironmentVariable("GAME_PLAYERPREFS") ?? "game.playerprefs";
 		Scenes.demoBuild = Environment.GetEnvironmentVariable("GAME_DEMO") == "1";
+		if (Enum.TryParse(Environment.GetEnvironmentVariable("GAME_PLATFORM"), out RuntimePlatform platform)) Application.platform = platform;
 		Scenes.Register();
 		heldKeys.Clear();
 		heldAxes.Clear();

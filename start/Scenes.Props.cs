@@ -98,13 +98,13 @@ public static partial class Scenes
 
 	static CorridorLamp CorridorLamp(string name, Transform parent, Vector3 position)
 	{
-		GameObject lamp = Prop(name, parent, position, new Vector3(0.4f, 0.4f, 1.2f), "Lamp");
+		GameObject lamp = Prop(name, parent, position, new Vector3(1.2f, 0.4f, 0.4f), "Lamp");
 		lamp.AddComponent<Rigidbody>().isKinematic = true;
 		CorridorLamp script = lamp.AddComponent<CorridorLamp>();
 		script.bulb = Add<MeshRenderer>("Bulb", lamp.transform);
 		script.bulb.sharedMaterial = new Material(Shader.Find("Lamp")) { name = "BulbLit" };
 		script.brokenBulbMaterial = new Material(Shader.Find("Lamp")) { name = "BulbBroken" };
-		for (int i = 0; i < 2; i++) Add<Light>("Light" + i, lamp.transform).transform.localPosition = new Vector3(0f, -0.3f, i - 0.5f);
+		for (int i = 0; i < 2; i++) Add<Light>("Light" + i, lamp.transform).transform.localPosition = new Vector3(i - 0.5f, -0.3f, 0f);
 		return script;
 	}
 

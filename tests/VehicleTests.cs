@@ -10,14 +10,16 @@ public class VehicleTests : GameTest
 {
 	static PlayerScript Player { get { return GameManager.playerScript; } }
 
-	/// <summary>Holds the joystick to one side until the player has walked past x (a tenth of a second at a time).</summary>
-	protected static void WalkTo(float x)
+	/// <summary>Walks sideways with the joystick, in ever shorter pushes, until the player stands within 0.2 m of x.</summary>
+	internal static void WalkTo(float x)
 	{
-		float side = Mathf.Sign(x - Player.transform.position.x);
-		for (int i = 0; i < 100 && (x - Player.transform.position.x) * side > 0f; i++)
+		for (int i = 0; i < 100; i++)
 		{
-			Program.Run("axis:Horizontal=" + side);
-			Program.Run("0.1");
+			float away = x - Player.transform.position.x;
+			if (Mathf.Abs(away) < 0.2f) return;
+			Program.Run("axis:Horizontal=" + Mathf.Sign(away));
+			Program.Run(Mathf.Abs(away) > 1.5f ? "0.2" : "0.02");
+			Program.Run("0.2");
 		}
 	}
 
