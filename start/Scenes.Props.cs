@@ -42,19 +42,12 @@ public static partial class Scenes
 		yard.gameObject.AddComponent<qb_ObjectContainer>();
 		Box("YardWall", yard, new Vector3(-8f, 1.5f, 12f), new Vector3(10f, 3f, 0.5f));
 		Crate("Crate", yard, new Vector3(-4f, 1.5f, 8f));
-		Barrel("Barrel", yard, new Vector3(-6.5f, 1.5f, 8f));
+		Barrel("Barrel", yard, new Vector3(-6.5f, 1.6f, 8f));
 		CorridorLamp("CorridorLamp", yard, new Vector3(-9f, 1.6f, 8f));
 		DeskLamp("DeskLamp", yard, new Vector3(-11.5f, 1.5f, 8f));
 		foreach (float x in new[] { -4f, -6.5f, -11.5f }) Box("Stand", yard, new Vector3(x, 0.5f, 8f), new Vector3(1f, 1f, 1f));
 
-		// The street's ambient objects: the flyby, static colliders, details that drop out with distance.
-		VehicleFlyby flyby = Add<VehicleFlyby>("Flyby");
-		flyby.gameObject.AddComponent<AudioSource>();
-		flyby.gameObject.AddComponent<Rigidbody>().isKinematic = true;
-		Add<MeshRenderer>("Fuselage", flyby.transform).enabled = false;
-		flyby.blade = Add<MeshRenderer>("Blade", flyby.transform).transform;
-		flyby.blade.GetComponent<MeshRenderer>().enabled = false;
-		flyby.timeBetweenFlybys = 30f;
+		// The street's static colliders and details that drop out with distance.
 		Box("Fence", null, new Vector3(-14f, 1f, 0f), new Vector3(0.2f, 2f, 30f)).AddComponent<FixStaticCollider>().enableCollisions = true;
 		Box("Hedge", null, new Vector3(14f, 0.5f, -10f), new Vector3(1f, 1f, 10f)).AddComponent<FixStaticCollider>();
 		foreach (var (name, z) in new[] { ("Litter", 10f), ("DistantLitter", 60f) })
@@ -89,7 +82,7 @@ public static partial class Scenes
 
 	static MetalBarrel Barrel(string name, Transform parent, Vector3 position)
 	{
-		GameObject barrel = Prop(name, parent, position, new Vector3(0.8f, 1f, 0.8f), "Pickup");
+		GameObject barrel = Prop(name, parent, position, new Vector3(0.8f, 1.2f, 0.8f), "Pickup");
 		MetalBarrel script = barrel.AddComponent<MetalBarrel>();
 		script.wholeModel = Add<MeshRenderer>("Whole", barrel.transform).gameObject;
 		script.crushedModel = Add<MeshRenderer>("Crushed", barrel.transform, false).gameObject;
@@ -167,6 +160,15 @@ public static partial class Scenes
 
 	static void PrisonExtras(PlayerScript player, Transform play)
 	{
+		// A plane over the prison every half minute.
+		VehicleFlyby flyby = Add<VehicleFlyby>("Flyby");
+		flyby.gameObject.AddComponent<AudioSource>();
+		flyby.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+		Add<MeshRenderer>("Fuselage", flyby.transform).enabled = false;
+		flyby.blade = Add<MeshRenderer>("Blade", flyby.transform).transform;
+		flyby.blade.GetComponent<MeshRenderer>().enabled = false;
+		flyby.timeBetweenFlybys = 30f;
+
 		Camera cutscene = Add<Camera>("CutsceneCamera");
 		cutscene.transform.position = new Vector3(0f, 6f, -8f);
 		cutscene.transform.rotation = Quaternion.Euler(20f, 0f, 0f);

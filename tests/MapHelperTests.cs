@@ -71,18 +71,25 @@ public class MapHelperTests : GameTest
 	}
 
 	[Fact]
-	public void APlaneFliesOverEveryHalfMinuteAndGrenadesComeBackFromThePool()
+	public void APlaneFliesOverThePrisonEveryHalfMinute()
 	{
+		// A skirmish on the Prison map: one enemy, a goal it will not reach; the player respawns where he falls.
 		Load(0);
 		Frames(2);
-		Program.Run("tap:Easy");
-		Program.Run("1");
+		Program.Run("tap:Skirmish");
+		Program.Run("set:Allies=0");
+		Program.Run("set:Enemies=1");
+		Program.Run("set:KillsToWin=100");
+		Program.Run("set:Map=2");
+		Program.Run("tap:PlayButton");
+		Program.Run("0.5");
+		Assert.Equal("Prison", Scene);
 
 		// The first flyby at once: from 350 m out, 35 to 65 m up, shown and heard, flying level toward the player.
 		VehicleFlyby flyby = Object.FindObjectOfType<VehicleFlyby>();
 		Vector3 from = GameManager.playerColliderGlobal.transform.position;
 		Vector3 offset = flyby.transform.position - from;
-		Assert.InRange(new Vector2(offset.x, offset.z).magnitude, 320f, 340f);
+		Assert.InRange(new Vector2(offset.x, offset.z).magnitude, 330f, 350f);
 		Assert.InRange(offset.y, 35f, 65f);
 		Assert.True(flyby.GetComponent<AudioSource>().isPlaying);
 		Assert.All(flyby.GetComponentsInChildren<Renderer>(), r => Assert.True(r.enabled));
@@ -90,25 +97,13 @@ public class MapHelperTests : GameTest
 		Assert.Equal(offset.y, flyby.transform.position.y - from.y, 3);
 		Assert.True(new Vector2(flyby.transform.position.x - from.x, flyby.transform.position.z - from.z).magnitude < new Vector2(offset.x, offset.z).magnitude - 15f);
 
-		// The grenade thrown comes from GameObjectPoolManager's list; once it has gone off, the next throw reuses it.
-		Program.Run("tap:GrenadeButton");
-		Program.Run("1");
-		GameObject grenade = Object.FindObjectOfType<GrenadeScript>().gameObject;
-		Program.Run("6");
-		Assert.False(grenade.activeSelf);
-		Program.Run("tap:GrenadeButton");
-		Program.Run("1");
-		Assert.True(grenade.activeSelf);
-		Assert.Single(GameObjectPoolManager.current.ObjectList, g => g.name == "Grenade(Clone)");
-
-		// Forty seconds on it is hidden and quiet; thirty more and the next one comes (the player waits in the tank).
-		VehicleTests.WalkTo(3f);
-		Program.Run("key:e");
-		Program.Run("31");
+		// Forty seconds on it is hidden and quiet; thirty more and the next one comes.
+		Program.Run("40");
 		Assert.False(flyby.GetComponent<AudioSource>().isPlaying);
 		Assert.All(flyby.GetComponentsInChildren<Renderer>(), r => Assert.False(r.enabled));
 		Program.Run("30");
 		Assert.True(flyby.GetComponent<AudioSource>().isPlaying);
+		Assert.Equal("Prison", Scene);
 	}
 
 	[Fact]

@@ -1,16 +1,22 @@
+using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using Object = UnityEngine.Object;
 
 /// <summary>The yard's breakable props shot by the player, the bullet holes' pool, and the record button.</summary>
 public class PropsTests : GameTest
 {
-	static void Shoot()
+	// Fires single rounds until the change looked for (a round may miss while the enemies' hits shake the aim).
+	static void ShootUntil(Func<bool> changed)
 	{
-		Program.Run("hold:ShootButton");
-		Program.Run("0.05");
-		Program.Run("0.5");
+		for (int i = 0; i < 10 && !changed(); i++)
+		{
+			Program.Run("hold:ShootButton");
+			Program.Run("0.05");
+			Program.Run("0.5");
+		}
 	}
 
 	// The pool's bullet holes and blood splatters, active or not.
@@ -28,48 +34,60 @@ public class PropsTests : GameTest
 	}
 
 	[Fact]
-	public void ShotsBreakThePropsAndTheWallBehindTakesTheOldestBulletHole()
+	public void PooledGrenadesAndShotsThatBreakThePropsAndLeaveTheOldestBulletHole()
 	{
 		Campaign();
 		int decals = Decals().Length;
 
-		// The crate takes 34 a shot and breaks on the third, its broken version in its place.
+		// A grenade comes from GameObjectPoolManager's list; once it has gone off, the next throw reuses it.
+		Program.Run("tap:GrenadeButton");
+		Program.Run("1");
+		GameObject grenade = Object.FindObjectOfType<GrenadeScript>().gameObject;
+		Program.Run("5");
+		Assert.False(grenade.activeSelf);
+		Program.Run("tap:GrenadeButton");
+		Program.Run("1");
+		Assert.True(grenade.activeSelf);
+		Assert.Single(GameObjectPoolManager.current.ObjectList, g => g.name == "Grenade(Clone)");
+
+		// The crate takes 34 a hit and breaks on the third, its broken version in its place.
 		VehicleTests.WalkTo(-4f);
 		destruction crate = Get<destruction>("Crate");
-		Shoot();
+		ShootUntil(() => crate.health < 100f);
 		Assert.Equal(66f, crate.health);
-		Shoot();
-		Shoot();
+		ShootUntil(() => crate.health < 66f);
+		Assert.Equal(32f, crate.health);
+		ShootUntil(() => crate == null);
 		Assert.True(crate == null);
-		Assert.Equal(new Vector3(-4f, 1.5f, 8f), Named("BrokenCrate(Clone)").transform.position);
+		Assert.Contains(Object.FindObjectsOfType<MeshRenderer>(), r => r.name == "BrokenCrate(Clone)" && r.transform.position == new Vector3(-4f, 1.5f, 8f));
 
 		// Past it the wall takes a bullet hole: the pool's oldest one moved there, none made.
-		Shoot();
+		Func<bool> holeInTheWall = () => Decals().Any(hole => hole.activeSelf && Mathf.Abs(hole.transform.position.z - 11.75f) < 0.01f);
+		ShootUntil(holeInTheWall);
+		Assert.True(holeInTheWall());
 		Assert.Equal(decals, Decals().Length);
-		Assert.Contains(Decals(), hole => hole.activeSelf && Mathf.Abs(hole.transform.position.z - 11.75f) < 0.01f);
 
-		// The barrel is crushed on the third shot, the crushed model for the whole one; shot again, it stays crushed.
+		// The barrel is crushed by the third hit, the crushed model for the whole one; hit again, it stays crushed.
 		VehicleTests.WalkTo(-6.5f);
 		MetalBarrel barrel = Get<MetalBarrel>("Barrel");
-		Shoot();
-		Shoot();
+		ShootUntil(() => barrel.health < 66f);
 		Assert.True(barrel.wholeModel.activeSelf);
-		Shoot();
+		ShootUntil(() => barrel.health < 32f);
 		Assert.False(barrel.wholeModel.activeSelf);
 		Assert.True(barrel.crushedModel.activeSelf);
-		Shoot();
+		ShootUntil(() => barrel.health < 0f);
 		Assert.True(barrel.crushedModel.activeSelf);
 
-		// A lamp's lights go out at the first shot.
+		// A lamp's lights go out at the first hit.
 		VehicleTests.WalkTo(-9f);
-		Shoot();
 		CorridorLamp corridor = Get<CorridorLamp>("CorridorLamp");
+		ShootUntil(() => corridor.bulb.sharedMaterial.name == "BulbBroken");
 		Assert.All(corridor.GetComponentsInChildren<Light>(), light => Assert.False(light.enabled));
-		Assert.Equal("BulbBroken", corridor.bulb.sharedMaterial.name);
 		VehicleTests.WalkTo(-11.5f);
-		Assert.True(Get<DeskLamp>("DeskLamp").lampLight.enabled);
-		Shoot();
-		Assert.False(Get<DeskLamp>("DeskLamp").lampLight.enabled);
+		DeskLamp desk = Get<DeskLamp>("DeskLamp");
+		Assert.True(desk.lampLight.enabled);
+		ShootUntil(() => !desk.lampLight.enabled);
+		Assert.False(desk.lampLight.enabled);
 	}
 
 	[Fact]

@@ -118,7 +118,6 @@ public class VehicleTests : GameTest
 		Program.Run("tap:Skirmish");
 		Program.Run("set:Enemies=1");
 		Program.Run("set:Map=1");
-		Program.Run("set:Map=0");
 		Program.Run("tap:PlayButton");
 		Program.Run("1");
 		Assert.Equal("Urban", Scene);

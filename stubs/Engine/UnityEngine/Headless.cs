@@ -313,7 +313,6 @@ namespace Headless
 			PluginStandIns.ResetAll();
 			KeptSettings.Reset();
 			PhotonNetwork.ResetServer();
-			UnityEngine.Random.InitState(12345); // each case draws the same numbers whatever ran before it
 		}
 
 		// ---- scenes and prefabs ----
