@@ -1,8 +1,8 @@
 // The map scenes' vehicles, breakable props, screen recording, and ambient and helper objects: MapProps adds them to each
 // map Map() builds. Every map has the yard of props left of the spawn (each prop in line with the street, so a player who
-// steps sideways shoots it), the street's flyby, the static colliders and far details; Urban has the tank, the MRAP (a
-// skirmish vehicle) and the helicopter on the square up the street with props around it; Prison has its opening
-// cutscene and the developer's test objects.
+// steps sideways shoots it), the static colliders and far details; Urban has the tank, the MRAP (a skirmish vehicle) and
+// the helicopter on the square up the street with props around it; Prison has its opening cutscene, a plane flying over
+// and the developer's test objects.
 using System.Collections.Generic;
 using Headless;
 using UnityEngine;
