@@ -187,8 +187,12 @@ public class SingleplayerTests : SingleplayerTest
 		Assert.False(Get<GraphicColorExtra>("PickUpWeapon").enabled);
 		// The warden behind is past the button's reach, not the knife's.
 		Assert.False(Get<GraphicColorExtra>("KnifeButton").enabled);
-		Program.Run("tap:KnifeButton");
-		Run(0.5f);
+		// The guards' shots shake the aim: the knife is tried again until it lands.
+		for (int i = 0; i < 4 && warden.canHurt(); i++)
+		{
+			Program.Run("tap:KnifeButton");
+			Run(0.5f);
+		}
 		Assert.False(warden.canHurt());
 
 		// His dropped rifle is offered; taking it drops the player's own primary in its place.
