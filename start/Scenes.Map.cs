@@ -159,6 +159,7 @@ public static partial class Scenes
 		controller.center = new Vector3(0f, -0.7f, 0f);
 		controller.radius = 0.4f;
 		body.AddComponent<PhotonView>();
+		body.AddComponent<PhotonTransformView>();
 		body.AddComponent<AudioSource>();
 
 		// 0: the camera rig

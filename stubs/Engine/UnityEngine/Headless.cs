@@ -377,6 +377,8 @@ namespace Headless
 			Build(() => { entry.build(); created.AddRange(collecting); return 0; });
 			AwakeAll(created);
 			SendToAll("OnLevelWasLoaded", entry.buildIndex);
+			// What the scene's scripts destroyed as it woke is gone before any of them starts, as in Unity.
+			while (toDestroy.Count > 0) { Object obj = toDestroy[0]; toDestroy.RemoveAt(0); DestroyNow(obj); }
 		}
 
 		// ---- scene data: what Unity's loader gives an unset serialized field ----
