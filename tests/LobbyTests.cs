@@ -20,7 +20,8 @@ public class LobbyTests : GameTest
 	static Room OthersMatch(string name, string map, string mode, string password, byte max, int players, bool hardcore = false)
 	{
 		return PhotonNetwork.AddRoom(name, new Hashtable { { "roomName", name }, { "mapName", map }, { "modeName", mode }, { "password", password },
-			{ "hardcore", hardcore }, { "roundStarted", false }, { "dedicated", false }, { "host", "Player1" } }, max, players);
+			{ "hardcore", hardcore }, { "roundStarted", false }, { "dedicated", false }, { "host", "Player1" },
+			{ "maxPing", (short)300 }, { "timeScale", 1f } }, max, players);
 	}
 
 	/// <summary>Taps the listed match of that name (its JoinMatchButton), then the join button (or calls its handler at once).</summary>

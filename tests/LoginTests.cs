@@ -19,6 +19,7 @@ public class LoginTests : GameTest
 	/// <summary>Logs in from the Login scene and waits in the lobby until it has connected.</summary>
 	internal static void EnterLobby(string username, string password = "pass")
 	{
+		Load("Intro"); // the loadout defaults a player has by the time a map loads
 		Load("Login");
 		TypeAndLogIn(username, password);
 		Frames(3);
