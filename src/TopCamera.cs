@@ -47,8 +47,10 @@ public class TopCamera : MonoBehaviour
 
 	void Update()
 	{
-		if (flagsShown)
+		if (flagsShown) {
+			AddFlagButtons();
 			RefreshButtons();
+		}
 	}
 
 	// Flags register with the match manager once the local player is there, so buttons are added as flags appear.
@@ -66,6 +68,7 @@ public class TopCamera : MonoBehaviour
 			ConquestButton button = g.GetComponent<ConquestButton>();
 			button.text.text = flag.Value.flagUIText.text;
 			button.highlight.gameObject.SetActive(false);
+			g.SetActive(flagsShown);
 			flagButtons.Add(flag.Key, button);
 		}
 	}

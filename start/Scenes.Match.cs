@@ -17,6 +17,7 @@ public static partial class Scenes
 		foreach (string map in multiplayerMaps)
 			if (!Engine.Scenes.Any(s => s.name == map)) Engine.RegisterScene(Engine.Scenes.Max(s => s.buildIndex) + 1, map, Map);
 
+		Engine.RegisterPrefab("PlayerBody", MatchPlayerBody);
 		Engine.RegisterPrefab("Match Manager", () =>
 		{
 			GameObject go = Obj("Match Manager");
@@ -25,6 +26,8 @@ public static partial class Scenes
 			return go;
 		});
 		Engine.RegisterPrefab("RoundOverStats", RoundOverScreen);
+		foreach (string skin in new[] { "TeammateSkin", "HeavyEnemySkin", "RUInfantrySkin" })
+			Engine.RegisterPrefab(skin, () => Skin(skin));
 		Engine.RegisterPrefab("TabListItem", () =>
 		{
 			GameObject go = Prefab("TabListItem", typeof(RectTransform));
@@ -60,6 +63,37 @@ public static partial class Scenes
 			loading.mapImage = Add<Image>("LoadingMapImage", screen.transform);
 			return go;
 		});
+	}
+
+	/// <summary>The player's body with what only other players' copies show: the name tag over the head (its plate,
+	/// health bar and name, and the triangle a spotted player flashes).</summary>
+	static GameObject MatchPlayerBody()
+	{
+		GameObject body = PlayerBody();
+		NameTagScript tag = body.GetComponentInChildren<NameTagScript>(true);
+		tag.transform.localPosition = new Vector3(0f, 2.2f, 0f);
+		MeshRenderer plate = Add<MeshRenderer>("Plate", tag.transform);
+		MeshRenderer health = Add<MeshRenderer>("Health", tag.transform);
+		tag.healthChangeTransform = health.transform;
+		tag.textMesh = Add<TextMesh>("Name", tag.transform);
+		tag.renderers = new Renderer[] { plate, health, tag.textMesh.gameObject.AddComponent<MeshRenderer>() };
+		tag.triangle = Add<MeshRenderer>("Triangle", tag.transform);
+		return body;
+	}
+
+	/// <summary>A skin another player's body takes by team: a body whose parts others' bullets hit, each pointing at the
+	/// player it is put on.</summary>
+	static GameObject Skin(string name)
+	{
+		HumanReferences human = Human(null, name, "EnemyPlayer", "Player");
+		human.gameObject.AddComponent<Animator>();
+		human.gameObject.AddComponent<AudioSource>();
+		human.gameObject.AddComponent<AnimatorCallbacks>();
+		foreach (Collider part in human.GetComponentsInChildren<Collider>())
+			part.gameObject.AddComponent<PlayerscriptReference>().damageType = part.transform == human.tHead ? PlayerscriptReference.BodyPartDamageType.Head
+				: part.name.Contains("Thigh") || part.name.Contains("Knee") ? PlayerscriptReference.BodyPartDamageType.Leg
+				: PlayerscriptReference.BodyPartDamageType.Normal;
+		return human.gameObject;
 	}
 
 	/// <summary>The round-over screen: the scoreboard (both sides' rows, who won), then the vote between two maps.</summary>
@@ -124,6 +158,9 @@ public static partial class Scenes
 		prefabs.tabListItem = Engine.Prefab("TabListItem");
 		prefabs.flagUI = Engine.Prefab("FlagUI");
 		prefabs.loadingMapPrefab = Engine.Prefab("LoadingMap");
+		prefabs.teammateSkin = Engine.Prefab("TeammateSkin");
+		prefabs.heavyEnemySkin = Engine.Prefab("HeavyEnemySkin");
+		prefabs.ruInfantrySkin = Engine.Prefab("RUInfantrySkin");
 
 		// The team spawns, the conquest HQs, and three flags (they remove themselves outside a Conquest room).
 		Transform spawns = Obj("TeamSpawns").transform;
@@ -147,6 +184,16 @@ public static partial class Scenes
 			flag.flagUITransform = Obj("MarkerPoint", pole.transform).transform;
 			flag.flagUITransform.localPosition = new Vector3(0f, 10f, 0f);
 			for (int s = 0; s < 2; s++) SpawnPoint("Spawn" + s, pole.transform, flagPositions[i] + new Vector3(-4f + 8f * s, 0f, -4f), "Untagged");
+		}
+
+		// The match chat's lines (joins, kicks and players' messages), the newest last.
+		Chatbox chat = Object.FindObjectOfType<Chatbox>();
+		for (int i = 0; i < 6; i++)
+		{
+			ChatboxItem item = Add<ChatboxItem>("ChatLine" + i, chat.transform);
+			item.gameObject.AddComponent<RectTransform>();
+			Extra<Text>("Message", item.transform, "");
+			item.topPosition = Add<RectTransform>("Top", item.transform);
 		}
 
 		// The scores, the flag being taken, the tab list and its button.

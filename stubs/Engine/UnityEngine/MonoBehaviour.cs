@@ -92,7 +92,11 @@ namespace UnityEngine
 			while (!done)
 			{
 				IEnumerator top = stack.Peek();
-				if (!top.MoveNext())
+				bool more;
+				// As in Unity, an exception in a coroutine is logged and ends that coroutine.
+				try { more = top.MoveNext(); }
+				catch (System.Exception e) { Headless.Engine.LogException(e); Stop(); return; }
+				if (!more)
 				{
 					stack.Pop();
 					if (stack.Count == 0) { Stop(); return; }
