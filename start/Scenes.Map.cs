@@ -586,6 +586,10 @@ public static partial class Scenes
 	{
 		Transform controls = Obj("Controls", hud).transform;
 		Transform play = Obj("Game", hud).transform;
+		// The bottom line starts (and hides itself) before the pause button's Start hides it from outside.
+		GameObject bottom = Obj("BottomText", play);
+		Add<Text>("Text", bottom.transform);
+		bottom.AddComponent<BottomText>();
 
 		// The pause button and its menu
 		GameObject pauseMenu = Obj("PauseMenu", controls, false);
@@ -680,9 +684,6 @@ public static partial class Scenes
 		killstreaks.killstreakButtons = killstreakButtons.ToArray();
 		killstreaks.killstreakAvailableText = Extra<Text>("KillstreakAvailable", play);
 		killstreaks.killstreakWarningText = Extra<Text>("KillstreakWarning", play);
-		GameObject bottom = Obj("BottomText", play);
-		Add<Text>("Text", bottom.transform);
-		bottom.AddComponent<BottomText>();
 		Chatbox chat = Add<Chatbox>("Chatbox", play);
 		chat.chatboxBackground = Extra<Image>("ChatBackground", chat.transform);
 		chat.content = Obj("Content", chat.transform).transform;

@@ -174,7 +174,7 @@ public static partial class Scenes
 		Vector3[] flagPositions = { new Vector3(-25f, 0f, 10f), new Vector3(0f, 0f, 15f), new Vector3(25f, 0f, 10f) };
 		for (int i = 0; i < flagPositions.Length; i++)
 		{
-			GameObject pole = Obj("Flag" + (char)('A' + i));
+			GameObject pole = Obj("FlagPole" + (char)('A' + i));
 			pole.transform.position = flagPositions[i];
 			Flag flag = pole.AddComponent<Flag>();
 			flag.flagID = i;

@@ -115,7 +115,7 @@ public class MatchTests : GameTest
 		Assert.Equal("Park", Scene);
 		Assert.False(PhotonNetwork.isMasterClient);
 		Assert.Equal("Jay", PhotonNetwork.playerName);
-		Assert.Null(MatchManager.singleton);
+		Assert.True(MatchManager.singleton == null);
 		Assert.True(Me.isMine);
 	}
 
