@@ -104,8 +104,8 @@ public static partial class Scenes
 		RoundOverStats stats = go.AddComponent<RoundOverStats>();
 		stats.scoreboardScreen = Obj("Scoreboard", container);
 		stats.winLostText = Label("RoundResult", stats.scoreboardScreen.transform, "");
-		stats.leftSideContent = Obj("TeamRows", stats.scoreboardScreen.transform).transform;
-		stats.rightSideContent = Obj("EnemyRows", stats.scoreboardScreen.transform).transform;
+		stats.leftSideContent = Obj("ScoreboardTeam", stats.scoreboardScreen.transform).transform;
+		stats.rightSideContent = Obj("ScoreboardEnemies", stats.scoreboardScreen.transform).transform;
 		stats.voteForMapScreen = Obj("VoteForMap", container, false);
 		Transform vote = stats.voteForMapScreen.transform;
 		stats.mapOneName = Label("MapOneName", vote, "");

@@ -716,6 +716,16 @@ public static class PhotonNetwork
 		return go;
 	}
 
+	/// <summary>The master client (another player) instantiates a scene object: it belongs to the room, not to that
+	/// player, so it stays when the player leaves.</summary>
+	public static GameObject RemoteInstantiateSceneObject(PhotonPlayer master, string prefabName, Vector3 position, Quaternion rotation, object[] data = null)
+	{
+		if (current == null || master == null || master.room != current) throw new InvalidOperationException("RemoteInstantiateSceneObject: the master must be another player in the local client's room.");
+		GameObject go = null;
+		Deliver(() => go = Spawn(prefabName, position, rotation, data, master, 0));
+		return go;
+	}
+
 	/// <summary>Stream values from the view's owner: OnPhotonSerializeView reads them on the local copy.</summary>
 	public static void Serialize(PhotonView view, params object[] values)
 	{
