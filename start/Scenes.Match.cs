@@ -78,6 +78,9 @@ public static partial class Scenes
 		tag.textMesh = Add<TextMesh>("Name", tag.transform);
 		tag.renderers = new Renderer[] { plate, health, tag.textMesh.gameObject.AddComponent<MeshRenderer>() };
 		tag.triangle = Add<MeshRenderer>("Triangle", tag.transform);
+		// The older networking component, still on the body: on others' copies it keeps the effect camera and its listener off.
+		Transform effect = body.transform.GetChild(3);
+		body.AddComponent<PlayerSetup>().componentsToDisable = new Behaviour[] { effect.GetComponent<Camera>(), effect.GetComponent<AudioListener>() };
 		return body;
 	}
 

@@ -214,4 +214,25 @@ public class MatchTests : GameTest
 		Assert.False(Get<Camera>("TopCamera").enabled);
 		Assert.InRange(Me.transform.position.z, -49f, -41f);
 	}
+
+	[Fact]
+	public void TheOlderNetworkingComponentSetsOthersCopiesApartAndSyncsWithTheirStreams()
+	{
+		CreateMatch("Uma", FreeForAll);
+		PlayerSetup mine = Me.GetComponent<PlayerSetup>();
+		Assert.True(mine.isLocalPlayer);
+		Assert.Equal(LayerMask.NameToLayer("Player"), Me.gameObject.layer);
+
+		PlayerScript bob = Join("Bob");
+		Program.Run("0.5");
+		Assert.False(bob.GetComponent<PlayerSetup>().isLocalPlayer);
+		Assert.Equal(LayerMask.NameToLayer("EnemyPlayer"), bob.gameObject.layer);
+		Assert.All(bob.GetComponent<PlayerSetup>().componentsToDisable, c => Assert.False(c.enabled));
+
+		// Both ways of the stream: the local copy writes, the other's copy reads.
+		Streams(bob, kills: 1);
+		Program.Run("0.5");
+		Assert.True(PhotonNetwork.SerializedViews.ContainsKey(Me.mPhotonView.viewID));
+		Assert.Equal(1, bob.multiplayerNumberOfKills);
+	}
 }

@@ -411,6 +411,8 @@ public static class PhotonNetwork
 			}
 		}
 		spawned.Add(new Spawned { root = go, ownerId = ownerId });
+		// The older networking's components get their first state: written by the owner's copy, read by the others.
+		UnityEngine.Networking.NetworkBehaviour.Sync(go, sender.isLocal, true);
 		Message(go, "OnPhotonInstantiate", new object[] { new PhotonMessageInfo(sender, go.GetComponentsInChildren<PhotonView>(true).FirstOrDefault()) });
 		return go;
 	}
@@ -581,6 +583,7 @@ public static class PhotonNetwork
 		var info = new PhotonMessageInfo(view.owner ?? masterClient, view);
 		foreach (UnityEngine.MonoBehaviour mb in view.gameObject.GetComponents<UnityEngine.MonoBehaviour>())
 			Headless.Engine.Call(mb, "OnPhotonSerializeView", stream, info);
+		UnityEngine.Networking.NetworkBehaviour.Sync(view.gameObject, stream.isWriting, false);
 	}
 
 	// ---- callbacks and the incoming queue ----
