@@ -8,6 +8,7 @@
 //   hold:NAME    holds a finger on the active object of that name through the next run of seconds (the fire button)
 //   axis:NAME=V  holds a virtual axis ("Horizontal", "Vertical", "Mouse X") through the next run of seconds
 //   screen       prints the scene's name and the text of each active Text by its object's name
+//   join:NAME    another player joins the local client's match (body, team request, deploy), played through Photon's stand-in
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -60,6 +61,7 @@ public static class Program
 				else Console.WriteLine("axis: '" + value + "' is not a number");
 				return 0f;
 			case "screen": Screen(); return 0f;
+			case "join": return Frame(() => Scenes.JoinMatch(name));
 		}
 		if (!float.TryParse(step, NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds))
 		{

@@ -65,6 +65,29 @@ public static partial class Scenes
 		});
 	}
 
+	/// <summary>Another player joins the local client's match (the start's join:NAME step): its game instantiates its body
+	/// with the properties it publishes, asks the master for a team and deploys.</summary>
+	public static void JoinMatch(string name)
+	{
+		PlayerScript master;
+		if (!PhotonNetwork.inRoom || GameManager.players == null || !GameManager.players.TryGetValue(PhotonNetwork.masterClient.ID, out master) || !master)
+		{
+			System.Console.WriteLine("join: there is no match with its master's player to join");
+			return;
+		}
+		PhotonPlayer other = PhotonNetwork.JoinRemotePlayer(name);
+		other.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "teamNumber", (byte)10 }, { "rank", (byte)1 }, { "killstreak", (byte)0 }, { "overpowered", false } });
+		GameObject body = PhotonNetwork.RemoteInstantiate(other, "PlayerBody", Vector3.zero, Quaternion.identity);
+		if (body == null)
+		{
+			System.Console.WriteLine("join: " + name + "'s body is still on its way (the match's messages are held)");
+			return;
+		}
+		PhotonNetwork.RemoteRPC(other, master.mPhotonView.viewID, "CmdGetTeamNumber", other.ID);
+		PhotonNetwork.RemoteRPC(other, body.GetComponent<PhotonView>().viewID, "GetBestSpawnPointForPlayer", -1);
+		PhotonNetwork.RemoteRPC(other, body.GetComponent<PhotonView>().viewID, "HealthUpdated", 100f);
+	}
+
 	/// <summary>The player's body with what only other players' copies show: the name tag over the head (its plate,
 	/// health bar and name, and the triangle a spotted player flashes).</summary>
 	static GameObject MatchPlayerBody()

@@ -18,12 +18,16 @@ public class MatchUpkeepTests : GameTest
 	[Fact]
 	public void TheTabListShowsEachSidesKillsDeathsAndPingsAndLeaversGoWithTheirKillstreaks()
 	{
+		// The start's join step needs a match to join.
+		Program.Run("join:Bob");
+		Assert.False(PhotonNetwork.inRoom);
 		CreateMatch("Rae", TeamDeathmatch);
 		Program.Run("tap:DeployButton");
-		PlayerScript bob = Join("Bob");
-		AsksForTeam(bob);
-		Deploys(bob);
+		Program.Run("join:Bob");
+		PlayerScript bob = GameManager.players.Values.Single(p => p.mPhotonPlayer.name == "Bob");
 		Program.Run("3");
+		Assert.Equal(1, bob.teamNumber);
+		Assert.True(bob.mpHealth > 0f);
 		Streams(bob, kills: 2, deaths: 1, ping: 80);
 		Assert.Same(Named("EnemyRows").transform, Row(bob).transform.parent);
 		Assert.Same(Named("TeamRows").transform, Row(Me).transform.parent);
