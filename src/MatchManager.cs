@@ -418,20 +418,26 @@ public class MatchManager : Photon.MonoBehaviour
 			text = player && player.teamNumber == winningTeam ? "YOU WIN" : "YOU LOSE";
 		GameManager.Instance.winLoseText.text = text;
 
-		// the scoreboard takes the tab list's rows, each side as it was
-		TabList.Instance.show(true);
+		// the scoreboard takes the tab list's rows, each side as it was, shown
 		Instantiate(PrefabManager.Instance.roundOverStats);
 		RoundOverStats.singleton.SetWinLoseText(text);
 		foreach (TabListItem item in TabList.Instance.leftSideContent.GetComponentsInChildren<TabListItem>(true))
-			item.transform.SetParent(RoundOverStats.singleton.leftSideContent);
+			ShowOnScoreboard(item, RoundOverStats.singleton.leftSideContent);
 		foreach (TabListItem item in TabList.Instance.rightSideContent.GetComponentsInChildren<TabListItem>(true))
-			item.transform.SetParent(RoundOverStats.singleton.rightSideContent);
+			ShowOnScoreboard(item, RoundOverStats.singleton.rightSideContent);
 		RoundOverStats.singleton.SetMaps(mapOne, mapTwo);
 
 		GameManager.Instance.overheadCanvas.gameObject.SetActive(false);
 
 		Invoke("ShowVoteMapScreen", VOTE_SCREEN_DELAY);
 		GameManager.Instance.InvokeLoadNextLevel();
+	}
+
+	void ShowOnScoreboard(TabListItem item, Transform side)
+	{
+		item.transform.SetParent(side);
+		foreach (Graphic graphic in item.GetComponentsInChildren<Graphic>(true))
+			graphic.enabled = true;
 	}
 
 	void ShowVoteMapScreen()

@@ -48,6 +48,7 @@ public class MatchRoundTests : GameTest
 		Assert.False(GameManager.Instance.overheadCanvas.gameObject.activeSelf);
 		Assert.Equal(new[] { "[HOST] Pam", "Carl" }, Named("ScoreboardTeam").GetComponentsInChildren<TabListItem>().Select(i => i.mUsernameText.text).OrderBy(n => n.Length).Reverse());
 		Assert.Equal("Bob", Named("ScoreboardEnemies").GetComponentInChildren<TabListItem>().mUsernameText.text);
+		Assert.True(Named("ScoreboardEnemies").GetComponentInChildren<TabListItem>().mKillsText.enabled);
 		string one = Text("MapOneName"), two = Text("MapTwoName");
 		Assert.NotEqual(one, two);
 		Assert.DoesNotContain("Urban", new[] { one, two });
