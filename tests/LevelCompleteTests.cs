@@ -64,8 +64,10 @@ public class LevelCompleteTests : GameTest
 		Assert.Equal(0, PlayerPrefs.GetInt("LoadMainMenu"));
 
 		PlayerPrefs.SetInt("LoadMultiplayer", 1);
+		ObscuredPrefs.SetString("username", "Vic"); // a logged-in player: the lobby sends anyone else to the login
 		Continue();
 		Assert.Equal("MultiplayerScene", Scene);
+		Load("MainMenu"); // back from the lobby: its network manager goes
 
 		// No level saved yet: the campaign's first.
 		PlayerPrefs.SetInt("level", 0);

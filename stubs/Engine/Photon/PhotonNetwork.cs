@@ -411,6 +411,8 @@ public static class PhotonNetwork
 			}
 		}
 		spawned.Add(new Spawned { root = go, ownerId = ownerId });
+		// The older networking's components get their first state: written by the owner's copy, read by the others.
+		UnityEngine.Networking.NetworkBehaviour.Sync(go, sender.isLocal, true);
 		Message(go, "OnPhotonInstantiate", new object[] { new PhotonMessageInfo(sender, go.GetComponentsInChildren<PhotonView>(true).FirstOrDefault()) });
 		return go;
 	}
@@ -581,6 +583,7 @@ public static class PhotonNetwork
 		var info = new PhotonMessageInfo(view.owner ?? masterClient, view);
 		foreach (UnityEngine.MonoBehaviour mb in view.gameObject.GetComponents<UnityEngine.MonoBehaviour>())
 			Headless.Engine.Call(mb, "OnPhotonSerializeView", stream, info);
+		UnityEngine.Networking.NetworkBehaviour.Sync(view.gameObject, stream.isWriting, false);
 	}
 
 	// ---- callbacks and the incoming queue ----
@@ -713,6 +716,16 @@ public static class PhotonNetwork
 		if (current == null || owner == null || owner.room != current) throw new InvalidOperationException("RemoteInstantiate: the owner must be another player in the local client's room.");
 		GameObject go = null;
 		Deliver(() => go = Spawn(prefabName, position, rotation, data, owner, owner.ID));
+		return go;
+	}
+
+	/// <summary>The master client (another player) instantiates a scene object: it belongs to the room, not to that
+	/// player, so it stays when the player leaves.</summary>
+	public static GameObject RemoteInstantiateSceneObject(PhotonPlayer master, string prefabName, Vector3 position, Quaternion rotation, object[] data = null)
+	{
+		if (current == null || master == null || master.room != current) throw new InvalidOperationException("RemoteInstantiateSceneObject: the master must be another player in the local client's room.");
+		GameObject go = null;
+		Deliver(() => go = Spawn(prefabName, position, rotation, data, master, 0));
 		return go;
 	}
 
