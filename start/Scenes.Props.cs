@@ -50,6 +50,8 @@ public static partial class Scenes
 		// The street's static colliders and details that drop out with distance.
 		Box("Fence", null, new Vector3(-14f, 1f, 0f), new Vector3(0.2f, 2f, 30f)).AddComponent<FixStaticCollider>().enableCollisions = true;
 		Box("Hedge", null, new Vector3(14f, 0.5f, -10f), new Vector3(1f, 1f, 10f)).AddComponent<FixStaticCollider>();
+		// What watches the scene's own player's camera is left out of a multiplayer room, where that player removes itself.
+		if (PhotonNetwork.inRoom) return;
 		foreach (var (name, z) in new[] { ("Litter", 10f), ("DistantLitter", 60f) })
 		{
 			MeshRenderer litter = Add<MeshRenderer>(name);
