@@ -550,6 +550,7 @@ public static partial class Scenes
 		Transform hud = Obj("HUD", canvas).transform;
 		Hud(hud, game);
 		MatchObjects(hud);
+		CombatObjects(hud);
 	}
 
 	/// <summary>The multiplayer-only objects of a map (Scenes.Match.cs).</summary>

@@ -23,6 +23,8 @@ namespace UnityEngine.EventSystems
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
 		public bool dragging { get; set; }
+		/// <summary>How far the pointer moved since the last drag event, in screen pixels.</summary>
+		public Vector2 delta { get; set; }
 	}
 
 	public interface IEventSystemHandler { }
@@ -30,4 +32,5 @@ namespace UnityEngine.EventSystems
 	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
 	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
 	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
+	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
 }

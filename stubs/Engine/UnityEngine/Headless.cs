@@ -377,6 +377,9 @@ namespace Headless
 			Build(() => { entry.build(); created.AddRange(collecting); return 0; });
 			AwakeAll(created);
 			SendToAll("OnLevelWasLoaded", entry.buildIndex);
+			// What the new scene's Awake destroyed is gone before any Start runs, as in Unity.
+			foreach (Object obj in toDestroy.ToArray()) DestroyNow(obj);
+			toDestroy.Clear();
 		}
 
 		// ---- scene data: what Unity's loader gives an unset serialized field ----
