@@ -23,7 +23,7 @@ public class LobbyTests : GameTest
 			{ "hardcore", hardcore }, { "roundStarted", false }, { "dedicated", false }, { "host", "Player1" } }, max, players);
 	}
 
-	/// <summary>Taps the listed match of that name (its JoinMatchButton), then the join button.</summary>
+	/// <summary>Taps the listed match of that name (its JoinMatchButton), then the join button (or calls its handler at once).</summary>
 	static void Join(string match, bool tap = true)
 	{
 		Named("Content").GetComponentsInChildren<JoinMatchButton>().First(b => b.GetComponent<JoinMatchReferences>().matchNameText.text.StartsWith(match + " "))
@@ -122,6 +122,7 @@ public class LobbyTests : GameTest
 		Assert.Equal(20, PlayerPrefs.GetInt("timelimit"));
 		Assert.Equal("Team Deathmatch", PlayerPrefs.GetString("MultiplayerMode"));
 		Assert.Equal("Prison", Get<Text>("MapName").text);
+		Assert.Same(Get<LoadingMap>("LoadingMap").prison, Get<Image>("MapImage").sprite);
 		Assert.True(Shown("LoadingScreen"));
 		Frames(13);
 		Assert.Equal("Prison", Scene);
