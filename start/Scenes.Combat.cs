@@ -1,6 +1,7 @@
 // What the combat and HUD jobs need in a map beyond Map(): the HUD canvas's scaler, the AudioManager's six sources, the
 // HUD controls the player can move and scale (UIPositionScript) and recolour (RecolorImage), the size slider's handler.
 using System.Linq;
+using Headless;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -19,8 +20,56 @@ public static partial class Scenes
 	/// <summary>Called at the end of Map(): the combat and HUD jobs' additions to every map.</summary>
 	static partial void CombatObjects(Transform hud);
 
+	/// <summary>Called at the end of PlayerBody(): the combat jobs' parts of the player's body.</summary>
+	static partial void CombatBody(GameObject body);
+
+	static partial void CombatBody(GameObject body)
+	{
+		// The name tag others see over the body: the name, its background and health bar, and the triangle
+		NameTagScript nameTag = body.GetComponentInChildren<NameTagScript>(true);
+		nameTag.transform.localPosition = new Vector3(0f, 2.1f, 0f);
+		nameTag.textMesh = Add<TextMesh>("Name", nameTag.transform);
+		MeshRenderer background = Add<MeshRenderer>("Background", nameTag.transform);
+		nameTag.healthChangeTransform = Add<MeshRenderer>("Health", nameTag.transform).transform;
+		nameTag.triangle = Add<MeshRenderer>("Triangle", nameTag.transform);
+		nameTag.renderers = new Renderer[] { nameTag.textMesh.gameObject.AddComponent<MeshRenderer>(), background,
+			nameTag.healthChangeTransform.GetComponent<MeshRenderer>(), nameTag.triangle };
+	}
+
+	/// <summary>The third-person body a remote player wears: a teammate's (its parts not hit by the local player's bullets)
+	/// or an enemy's, each part pointing at the player it belongs to (PlayerScript.UpdateSkin sets which).</summary>
+	static GameObject Skin(string name, bool teammate)
+	{
+		HumanReferences human = Human(null, name, teammate ? "Player" : "EnemyPlayer", "Player");
+		human.gameObject.AddComponent<Animator>();
+		human.gameObject.AddComponent<AudioSource>();
+		human.gameObject.AddComponent<AnimatorCallbacks>();
+		foreach (Collider part in human.GetComponentsInChildren<Collider>())
+		{
+			PlayerscriptReference reference = part.gameObject.AddComponent<PlayerscriptReference>();
+			reference.teammate = teammate;
+			reference.damageType = part.transform == human.tHead ? PlayerscriptReference.BodyPartDamageType.Head
+				: part.name.Contains("Thigh") || part.name.Contains("Knee") ? PlayerscriptReference.BodyPartDamageType.Leg
+				: PlayerscriptReference.BodyPartDamageType.Normal;
+		}
+		return human.gameObject;
+	}
+
+	static void RegisterCombatPrefabs()
+	{
+		Engine.RegisterPrefab("TeammateSkin", () => Skin("TeammateSkin", true));
+		Engine.RegisterPrefab("RUInfantrySkin", () => Skin("RUInfantrySkin", false));
+		Engine.RegisterPrefab("HeavyEnemySkin", () => Skin("HeavyEnemySkin", false));
+	}
+
 	static partial void CombatObjects(Transform hud)
 	{
+		if (Engine.Prefab("TeammateSkin") == null) RegisterCombatPrefabs();
+		PrefabManager prefabs = Object.FindObjectsOfType<PrefabManager>().Last();
+		prefabs.teammateSkin = Engine.Prefab("TeammateSkin");
+		prefabs.ruInfantrySkin = prefabs.enemySkin = Engine.Prefab("RUInfantrySkin");
+		prefabs.heavyEnemySkin = Engine.Prefab("HeavyEnemySkin");
+
 		// The game's canvas scales with the screen: the chat box sizes its background by it
 		Transform canvas = hud.root;
 		if (canvas.GetComponent<CanvasScaler>() == null) canvas.gameObject.AddComponent<CanvasScaler>().referenceResolution = new Vector2(1280f, 720f);
@@ -37,6 +86,17 @@ public static partial class Scenes
 			position.targetGraphic = control.GetComponent<Graphic>();
 			if (control.GetComponent<GraphicColorExtra>() != null) control.gameObject.AddComponent<RecolorImage>();
 		}
+
+		// The chat box's lines (the newest last) and its field, which sends what the player typed
+		Chatbox chat = Child(hud, "Chatbox").GetComponent<Chatbox>();
+		for (int i = 0; i < 6; i++)
+		{
+			ChatboxItem line = Add<ChatboxItem>("ChatLine" + i, chat.content);
+			line.gameObject.AddComponent<RectTransform>();
+			Extra<Text>("Message", line.transform, "");
+			line.topPosition = Add<RectTransform>("Top", line.transform);
+		}
+		chat.field.onEndEdit.AddListener(chat.SelfSubmitMessage);
 
 		CustomizeHUDScript customize = Child(hud, "CustomizeHUD").GetComponent<CustomizeHUDScript>();
 		customize.sizeSlider.gameObject.AddComponent<RectTransform>();

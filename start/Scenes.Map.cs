@@ -240,6 +240,7 @@ public static partial class Scenes
 		knifeArms.AddComponent<GunCustomizeScript>();
 		player.knifeArmsModel = knifeArms;
 		player.muzzlePoint = guns[0].transform.GetChild(2);
+		CombatBody(body);
 		return body;
 	}
 

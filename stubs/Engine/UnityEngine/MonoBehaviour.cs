@@ -92,7 +92,11 @@ namespace UnityEngine
 			while (!done)
 			{
 				IEnumerator top = stack.Peek();
-				if (!top.MoveNext())
+				bool moved;
+				// What a coroutine throws is logged, and the coroutine ends, as in Unity.
+				try { moved = top.MoveNext(); }
+				catch (System.Exception e) { Headless.Engine.LogException(e); Stop(); return; }
+				if (!moved)
 				{
 					stack.Pop();
 					if (stack.Count == 0) { Stop(); return; }
