@@ -23,8 +23,13 @@ public static partial class Scenes
 	/// <summary>Called at the end of PlayerBody(): the combat jobs' parts of the player's body.</summary>
 	static partial void CombatBody(GameObject body);
 
+	// Where the third-person body stands under the player's transform (which is at the eyes): its feet at the controller's bottom.
+	static readonly Vector3 skinPosition = new Vector3(0f, -1.55f, 0f);
+
 	static partial void CombatBody(GameObject body)
 	{
+		body.transform.GetChild(6).GetChild(0).localPosition = skinPosition;
+
 		// The name tag others see over the body: the name, its background and health bar, and the triangle
 		NameTagScript nameTag = body.GetComponentInChildren<NameTagScript>(true);
 		nameTag.transform.localPosition = new Vector3(0f, 2.1f, 0f);
@@ -36,11 +41,24 @@ public static partial class Scenes
 			nameTag.healthChangeTransform.GetComponent<MeshRenderer>(), nameTag.triangle };
 	}
 
+	/// <summary>Called at the end of ThirdPersonWeapon(): a dropped gun lies on the ground as a pickup, its collider on
+	/// only once dropped.</summary>
+	static partial void CombatWeapon(GameObject gun);
+
+	static partial void CombatWeapon(GameObject gun)
+	{
+		gun.tag = "Pickup";
+		BoxCollider box = gun.AddComponent<BoxCollider>();
+		box.size = new Vector3(0.1f, 0.25f, 0.9f);
+		box.enabled = false;
+	}
+
 	/// <summary>The third-person body a remote player wears: a teammate's (its parts not hit by the local player's bullets)
 	/// or an enemy's, each part pointing at the player it belongs to (PlayerScript.UpdateSkin sets which).</summary>
 	static GameObject Skin(string name, bool teammate)
 	{
 		HumanReferences human = Human(null, name, teammate ? "Player" : "EnemyPlayer", "Player");
+		human.skinPosition = skinPosition;
 		human.gameObject.AddComponent<Animator>();
 		human.gameObject.AddComponent<AudioSource>();
 		human.gameObject.AddComponent<AnimatorCallbacks>();
@@ -60,6 +78,24 @@ public static partial class Scenes
 		Engine.RegisterPrefab("TeammateSkin", () => Skin("TeammateSkin", true));
 		Engine.RegisterPrefab("RUInfantrySkin", () => Skin("RUInfantrySkin", false));
 		Engine.RegisterPrefab("HeavyEnemySkin", () => Skin("HeavyEnemySkin", false));
+		Engine.RegisterPrefab("MuzzleFlashParticles", () => Particles("MuzzleFlashParticles", 0.5f));
+		Engine.RegisterPrefab("SmokeShootParticles", () => Particles("SmokeShootParticles", 2f));
+		Engine.RegisterPrefab("AnimatedMuzzleFlash", () =>
+		{
+			GameObject go = Prefab("AnimatedMuzzleFlash");
+			Add<MeshRenderer>("Flash", go.transform);
+			return go;
+		});
+	}
+
+	// A short effect: its particles play when it is handed out and it puts itself away after its lifetime.
+	static GameObject Particles(string name, float lifetime)
+	{
+		GameObject go = Prefab(name, typeof(ParticleSystem));
+		ParticleSystemDecayScript decay = go.AddComponent<ParticleSystemDecayScript>();
+		decay.particleSystems = new[] { go.GetComponent<ParticleSystem>() };
+		decay.lifetime = lifetime;
+		return go;
 	}
 
 	static partial void CombatObjects(Transform hud)
@@ -69,6 +105,9 @@ public static partial class Scenes
 		prefabs.teammateSkin = Engine.Prefab("TeammateSkin");
 		prefabs.ruInfantrySkin = prefabs.enemySkin = Engine.Prefab("RUInfantrySkin");
 		prefabs.heavyEnemySkin = Engine.Prefab("HeavyEnemySkin");
+		prefabs.muzzleFlashParticles = Engine.Prefab("MuzzleFlashParticles");
+		prefabs.smokeShootParticles = Engine.Prefab("SmokeShootParticles");
+		prefabs.animatedMuzzleFlash = Engine.Prefab("AnimatedMuzzleFlash");
 
 		// The game's canvas scales with the screen: the chat box sizes its background by it
 		Transform canvas = hud.root;

@@ -18,10 +18,13 @@ namespace UnityEngine
 		}
 		public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return ignoredPairs.Contains((Math.Min(layer1, layer2), Math.Max(layer1, layer2))); }
 
-		/// <summary>The nearest hit of the ray on a non-trigger collider whose object's layer is in layerMask.</summary>
+		/// <summary>Whether rays hit trigger colliders too: on, as in a new Unity project's physics settings.</summary>
+		public static bool queriesHitTriggers { get; set; } = true;
+
+		/// <summary>The nearest hit of the ray on a collider (a trigger only while queriesHitTriggers) whose object's layer is in layerMask.</summary>
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
 		{
-			return Cast(origin, direction, maxDistance, c => !c.isTrigger && (layerMask & (1 << c.gameObject.layer)) != 0, out hitInfo);
+			return Cast(origin, direction, maxDistance, c => (queriesHitTriggers || !c.isTrigger) && (layerMask & (1 << c.gameObject.layer)) != 0, out hitInfo);
 		}
 
 		/// <summary>Every collider (triggers too) whose shape lies within radius of position.</summary>
@@ -60,6 +63,7 @@ namespace UnityEngine
 		{
 			ignoredPairs.Clear();
 			gravity = new Vector3(0f, -9.81f, 0f);
+			queriesHitTriggers = true;
 			Headless.Ground.level = 0f;
 		}
 	}

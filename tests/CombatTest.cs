@@ -1,0 +1,75 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Hashtable = ExitGames.Client.Photon.Hashtable;
+
+/// <summary>A multiplayer match reached by the start's steps (login, create a match, deploy), with other players joined
+/// through the Photon stand-in's own calls: the combat and HUD tests start here.</summary>
+public abstract class CombatTest : GameTest
+{
+	protected static PlayerScript Me { get { return GameManager.playerScript; } }
+	protected static Transform Eyes { get { return Me.mCamera.transform; } }
+
+	/// <summary>Logs in, creates a match of that mode (the lobby's Mode index: 0 Conquest, 1 Team Deathmatch, 2 Free For
+	/// All, 3 Elimination, 4 Gun Game) and deploys from the respawn screen.</summary>
+	protected static void Match(int mode = 1, string user = "Frank", string password = null)
+	{
+		LoginTests.EnterLobby(user);
+		Program.Run("tap:CreateMatchButton");
+		Program.Run("set:Mode=" + mode);
+		if (password != null) Program.Run("set:MatchPassword=" + password);
+		Program.Run("tap:CreateButton");
+		Frames(60);
+		Program.Run("tap:DeployButton");
+		Frames(90);
+	}
+
+	/// <summary>Another player joins: its body stands that far ahead of the local player's eyes, raised by up (0.25: its
+	/// chest at the eyes, -0.17: its head), and its client asks the master for a team as a spawned player does.</summary>
+	protected static PlayerScript Join(string name, float distance = 6f, float up = 0.25f)
+	{
+		PhotonPlayer player = PhotonNetwork.JoinRemotePlayer(name);
+		Frames(1);
+		GameObject body = PhotonNetwork.RemoteInstantiate(player, "PlayerBody", Ahead(distance, up), Quaternion.LookRotation(-Eyes.forward));
+		player.SetCustomProperties(new Hashtable { { "teamNumber", (byte)10 }, { "rank", (byte)3 }, { "killstreak", (byte)0 }, { "overpowered", false } });
+		PhotonNetwork.RemoteRPC(player, Me.photonView.viewID, "CmdGetTeamNumber", player.ID);
+		Frames(90);
+		return body.GetComponent<PlayerScript>();
+	}
+
+	protected static Vector3 Ahead(float distance, float up)
+	{
+		return Eyes.position + Vector3.ProjectOnPlane(Eyes.forward, Vector3.up).normalized * distance + Vector3.up * up;
+	}
+
+	/// <summary>Holds the fire button down for that many frames (a tap fires a semi-automatic gun once).</summary>
+	protected static void Fire(int frames)
+	{
+		ShootScript shoot = Get<ShootScript>("ShootButton");
+		shoot.OnPointerDown(new PointerEventData(null));
+		Frames(frames);
+		shoot.OnPointerUp(new PointerEventData(null));
+		Frames(30);
+	}
+
+	/// <summary>An RPC that another player's client sends to this one.</summary>
+	protected static void From(PlayerScript sender, PlayerScript on, string method, params object[] args)
+	{
+		PhotonNetwork.RemoteRPC(sender.photonView.owner, on.photonView.viewID, method, args);
+	}
+
+	/// <summary>The RPCs sent to other players from that count on, as "method(args)".</summary>
+	protected static string[] Sent(int from)
+	{
+		return PhotonNetwork.SentRPCs.Skip(from).Select(r => r.method + "(" + string.Join(", ", r.args) + ")").ToArray();
+	}
+
+	/// <summary>The texts shown under that object, "name: text".</summary>
+	protected static string[] Shown(string under)
+	{
+		return Named(under).GetComponentsInChildren<Text>().Where(t => t.text != "").Select(t => t.name + ": " + t.text).ToArray();
+	}
+
+	protected static int Credits { get { return CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt(CreditsManager.creditsPrefsKey); } }
+}
