@@ -1,5 +1,6 @@
-// What the combat and HUD jobs need in a map beyond Map(): the HUD canvas's scaler, the AudioManager's six sources, the
-// HUD controls the player can move and scale (UIPositionScript) and recolour (RecolorImage), the size slider's handler.
+// What the combat and HUD jobs need in a map beyond Map() and PlayerBody(): the remote players' skins and name tags, the
+// HUD controls the player can move and scale (UIPositionScript) and recolour (RecolorImage), the size slider's handler,
+// the chat box's lines.
 using System.Linq;
 using Headless;
 using UnityEngine;
@@ -41,18 +42,6 @@ public static partial class Scenes
 			nameTag.healthChangeTransform.GetComponent<MeshRenderer>(), nameTag.triangle };
 	}
 
-	/// <summary>Called at the end of ThirdPersonWeapon(): a dropped gun lies on the ground as a pickup, its collider on
-	/// only once dropped.</summary>
-	static partial void CombatWeapon(GameObject gun);
-
-	static partial void CombatWeapon(GameObject gun)
-	{
-		gun.tag = "Pickup";
-		BoxCollider box = gun.AddComponent<BoxCollider>();
-		box.size = new Vector3(0.1f, 0.25f, 0.9f);
-		box.enabled = false;
-	}
-
 	/// <summary>The third-person body a remote player wears: a teammate's (its parts not hit by the local player's bullets)
 	/// or an enemy's, each part pointing at the player it belongs to (PlayerScript.UpdateSkin sets which).</summary>
 	static GameObject Skin(string name, bool teammate)
@@ -78,24 +67,12 @@ public static partial class Scenes
 		Engine.RegisterPrefab("TeammateSkin", () => Skin("TeammateSkin", true));
 		Engine.RegisterPrefab("RUInfantrySkin", () => Skin("RUInfantrySkin", false));
 		Engine.RegisterPrefab("HeavyEnemySkin", () => Skin("HeavyEnemySkin", false));
-		Engine.RegisterPrefab("MuzzleFlashParticles", () => Particles("MuzzleFlashParticles", 0.5f));
-		Engine.RegisterPrefab("SmokeShootParticles", () => Particles("SmokeShootParticles", 2f));
 		Engine.RegisterPrefab("AnimatedMuzzleFlash", () =>
 		{
 			GameObject go = Prefab("AnimatedMuzzleFlash");
 			Add<MeshRenderer>("Flash", go.transform);
 			return go;
 		});
-	}
-
-	// A short effect: its particles play when it is handed out and it puts itself away after its lifetime.
-	static GameObject Particles(string name, float lifetime)
-	{
-		GameObject go = Prefab(name, typeof(ParticleSystem));
-		ParticleSystemDecayScript decay = go.AddComponent<ParticleSystemDecayScript>();
-		decay.particleSystems = new[] { go.GetComponent<ParticleSystem>() };
-		decay.lifetime = lifetime;
-		return go;
 	}
 
 	static partial void CombatObjects(Transform hud)
@@ -105,17 +82,7 @@ public static partial class Scenes
 		prefabs.teammateSkin = Engine.Prefab("TeammateSkin");
 		prefabs.ruInfantrySkin = prefabs.enemySkin = Engine.Prefab("RUInfantrySkin");
 		prefabs.heavyEnemySkin = Engine.Prefab("HeavyEnemySkin");
-		prefabs.muzzleFlashParticles = Engine.Prefab("MuzzleFlashParticles");
-		prefabs.smokeShootParticles = Engine.Prefab("SmokeShootParticles");
 		prefabs.animatedMuzzleFlash = Engine.Prefab("AnimatedMuzzleFlash");
-
-		// The game's canvas scales with the screen: the chat box sizes its background by it
-		Transform canvas = hud.root;
-		if (canvas.GetComponent<CanvasScaler>() == null) canvas.gameObject.AddComponent<CanvasScaler>().referenceResolution = new Vector2(1280f, 720f);
-
-		// The AudioManager plays its health-low sounds on source 4 and its killstreak sounds on source 5
-		AudioManager audio = Object.FindObjectsOfType<AudioManager>().Last();
-		while (audio.GetComponents<AudioSource>().Length < 6) audio.gameObject.AddComponent<AudioSource>();
 
 		foreach (string name in movableControls)
 		{

@@ -303,7 +303,6 @@ public static partial class Scenes
 				Add<Light>("Light", muzzle);
 				f.SetValue(gun, model.AddComponent<GunCustomizeScript>());
 			}
-		CombatWeapon(go);
 		return go;
 	}
 

@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 
@@ -43,13 +42,11 @@ public abstract class CombatTest : GameTest
 		return Eyes.position + Vector3.ProjectOnPlane(Eyes.forward, Vector3.up).normalized * distance + Vector3.up * up;
 	}
 
-	/// <summary>Holds the fire button down for that many frames (a tap fires a semi-automatic gun once).</summary>
-	protected static void Fire(int frames)
+	/// <summary>Holds a finger on the fire button for that many seconds (a tap fires a semi-automatic gun once).</summary>
+	protected static void Fire(float seconds)
 	{
-		ShootScript shoot = Get<ShootScript>("ShootButton");
-		shoot.OnPointerDown(new PointerEventData(null));
-		Frames(frames);
-		shoot.OnPointerUp(new PointerEventData(null));
+		Program.Run("hold:ShootButton");
+		Program.Run(seconds.ToString(System.Globalization.CultureInfo.InvariantCulture));
 		Frames(30);
 	}
 

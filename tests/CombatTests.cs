@@ -18,7 +18,7 @@ public class CombatTests : CombatTest
 		// and tells the victim its new health; it lives
 		enemy.photonView.owner.SetCustomProperties(new Hashtable { { "teamNumber", (byte)1 }, { "overpowered", true } });
 		int sent = PhotonNetwork.SentRPCs.Count;
-		Fire(2);
+		Fire(0.04f);
 		Assert.Contains("localHurt(1, 17.640001, ", string.Join(" ", Sent(sent)));
 		Assert.Equal(82.36f, (float)enemy.mpHealth, 3);
 		Assert.DoesNotContain(Sent(sent), r => r.StartsWith("RpcDie"));
@@ -46,7 +46,7 @@ public class CombatTests : CombatTest
 		enemy.transform.position = Ahead(5f, -0.17f);
 		sent = PhotonNetwork.SentRPCs.Count;
 		int credits = Credits;
-		Fire(20);
+		Fire(0.34f);
 		Assert.Contains("localHurt(1, 37.573204, ", string.Join(" ", Sent(sent)));
 		Assert.Contains("RpcDie(2, 1, 100, 14)", Sent(sent));
 		Assert.Contains("GotKillAssist(18, 2)", Sent(sent));
