@@ -1,6 +1,7 @@
 // What the combat and HUD jobs need in a map beyond Map() and PlayerBody(): the remote players' skins and name tags, the
 // HUD controls the player can move and scale (UIPositionScript) and recolour (RecolorImage), the size slider's handler,
 // the chat box's lines.
+using System.Collections.Generic;
 using System.Linq;
 using Headless;
 using UnityEngine;
@@ -30,6 +31,7 @@ public static partial class Scenes
 	static partial void CombatBody(GameObject body)
 	{
 		body.transform.GetChild(6).GetChild(0).localPosition = skinPosition;
+		CombatGuns(body.GetComponent<PlayerScript>().mCamera.transform);
 
 		// The name tag others see over the body: the name, its background and health bar, and the triangle
 		NameTagScript nameTag = body.GetComponentInChildren<NameTagScript>(true);
@@ -40,6 +42,42 @@ public static partial class Scenes
 		nameTag.triangle = Add<MeshRenderer>("Triangle", nameTag.transform);
 		nameTag.renderers = new Renderer[] { nameTag.textMesh.gameObject.AddComponent<MeshRenderer>(), background,
 			nameTag.healthChangeTransform.GetComponent<MeshRenderer>(), nameTag.triangle };
+	}
+
+	// The player's guns: the shotgun loads shell by shell (its reload clip puts a shell in every half second, its pump clip
+	// racks the chamber), the rifles and the shotgun take a laser sight under the barrel.
+	static void CombatGuns(Transform camera)
+	{
+		Animator shotgun = Child(camera, "MCS870").GetComponentInChildren<Animator>();
+		shotgun.gameObject.AddComponent<ReloadAddAmmo>();
+		shotgun.gameObject.AddComponent<GunSounds>();
+		for (int shell = 1; shell <= 8; shell++)
+		{
+			shotgun.AddClipEvent("Reload", 0.5f * shell - 0.1f, "PlayInsertShell");
+			shotgun.AddClipEvent("Reload", 0.5f * shell, "AddOneAmmo");
+		}
+		shotgun.AddClipEvent("ClearChamber", 0.3f, "PlayChamber");
+		foreach (string rifle in new[] { "AK12", "M4A1", "SCARH", "FAMAS", "MCS870" })
+		{
+			GunCustomizeScript gun = Child(camera, rifle).GetComponent<GunCustomizeScript>();
+			gun.possibleAccessories = new List<AttachmentManager.AccessoryType> { AttachmentManager.AccessoryType.RedLaserSight, AttachmentManager.AccessoryType.GreenLaserSight };
+			gun.laserSightTransformTarget = Obj("LaserMount", gun.transform).transform;
+			gun.laserSightTransformTarget.localPosition = new Vector3(0f, -0.05f, 0.4f);
+		}
+	}
+
+	/// <summary>A laser sight: its line from the start point to what the gun points at, where the hit marker sits.</summary>
+	static GameObject Laser(string name, Color color)
+	{
+		GameObject go = Prefab(name, typeof(LineRenderer));
+		Obj("Body", go.transform);
+		Add<LensFlare>("Flare", go.transform);
+		LaserSight laser = go.AddComponent<LaserSight>();
+		laser.laserStartPoint = Obj("Start", go.transform).transform;
+		laser.laserHit = Obj("Hit", go.transform).transform;
+		Add<MeshRenderer>("Dot", laser.laserHit);
+		laser.laserColor = laser.flareColor = color;
+		return go;
 	}
 
 	/// <summary>The third-person body a remote player wears: a teammate's (its parts not hit by the local player's bullets)
@@ -67,6 +105,8 @@ public static partial class Scenes
 		Engine.RegisterPrefab("TeammateSkin", () => Skin("TeammateSkin", true));
 		Engine.RegisterPrefab("RUInfantrySkin", () => Skin("RUInfantrySkin", false));
 		Engine.RegisterPrefab("HeavyEnemySkin", () => Skin("HeavyEnemySkin", false));
+		Engine.RegisterPrefab("LaserSight", () => Laser("LaserSight", Color.red));
+		Engine.RegisterPrefab("GreenLaserSight", () => Laser("GreenLaserSight", Color.green));
 		Engine.RegisterPrefab("AnimatedMuzzleFlash", () =>
 		{
 			GameObject go = Prefab("AnimatedMuzzleFlash");
@@ -83,6 +123,9 @@ public static partial class Scenes
 		prefabs.ruInfantrySkin = prefabs.enemySkin = Engine.Prefab("RUInfantrySkin");
 		prefabs.heavyEnemySkin = Engine.Prefab("HeavyEnemySkin");
 		prefabs.animatedMuzzleFlash = Engine.Prefab("AnimatedMuzzleFlash");
+		AttachmentManager attachments = Object.FindObjectsOfType<AttachmentManager>().Last();
+		attachments.laserSight = attachments.lowpolyLaserSight = Engine.Prefab("LaserSight");
+		attachments.greenLaserSight = attachments.lowpolyGreenLaserSight = Engine.Prefab("GreenLaserSight");
 
 		foreach (string name in movableControls)
 		{

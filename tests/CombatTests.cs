@@ -54,4 +54,129 @@ public class CombatTests : CombatTest
 		Assert.Equal(new[] { "Killer: Enemy", "Killed: [HOST] Frank", "Killer: [HOST] Frank", "Killed: Enemy" }, Shown("KillLog"));
 		Assert.Equal((165, 115, 1, "1"), (Credits - credits, PlayerPrefs.GetInt("XP"), (int)Me.multiplayerNumberOfKills, Get<Text>("USPoints").text));
 	}
+
+	[Fact]
+	public void GrenadesAndExplosiveRoundsHurtEveryoneInReachThroughTheMaster()
+	{
+		Match();
+		PlayerScript enemy = Join("Enemy", 22f);
+
+		// This player's frag flies up the street (the others are told) and goes off by the enemy, who lives
+		int sent = PhotonNetwork.SentRPCs.Count;
+		Program.Run("tap:GrenadeButton");
+		Assert.Equal("1", Get<Text>("GrenadesLeftText").text);
+		Program.Run("4.5");
+		Assert.Contains(Sent(sent), r => r.StartsWith("localCreateGrenade(") && r.EndsWith(", 9)"));
+		Assert.Contains(Sent(sent), r => r.StartsWith("localHurt(1, 50.2"));
+		Assert.Equal(49.75f, (float)enemy.mpHealth, 2);
+
+		// The enemy's frag lands a few steps away and hurts this player; then its rocket kills
+		From(enemy, enemy, "localCreateGrenade", Me.transform.position + new Vector3(5f, -1.4f, 0f), Vector3.zero, (byte)PlayerScript.WeaponType.M67FRAG);
+		Program.Run("4");
+		Assert.Equal(40.77f, (float)Me.health, 2);
+		From(enemy, enemy, "WeaponTypeChanged", (byte)PlayerScript.WeaponType.RPG7);
+		From(enemy, enemy, "RpcShoot", enemy.photonView.owner.ID, 120f, enemy.transform.position, (Me.transform.position - enemy.transform.position).normalized, (byte)1, (byte)0);
+		Program.Run("2");
+		Assert.Equal(0f, (float)Me.health);
+		Assert.Contains("Gun: RPG-7V2", Shown("KillerStats"));
+
+		// Back in, two frags thrown, the button throws no third
+		Frames(240);
+		Program.Run("tap:DeployButton");
+		Frames(60);
+		Program.Run("tap:GrenadeButton");
+		Program.Run("2");
+		Program.Run("tap:GrenadeButton");
+		Program.Run("2");
+		sent = PhotonNetwork.SentRPCs.Count;
+		Program.Run("tap:GrenadeButton");
+		Program.Run("2");
+		Assert.Equal("0", Get<Text>("GrenadesLeftText").text);
+		Assert.DoesNotContain(Sent(sent), r => r.StartsWith("localCreateGrenade"));
+	}
+
+	[Fact]
+	public void ThrownKnivesAndTheKnifeKillWithTheirBonusAndTheEnemysGunIsPickedUp()
+	{
+		Load("Intro");
+		PlayerPrefs.SetString("0Throwable", "THROWING KNIFE");
+		Match();
+		PlayerScript enemy = Join("Enemy", 8f);
+		Assert.False(Get<GraphicColorExtra>("KnifeButton").enabled);
+
+		// The throwing knife flies from the knife arms' throw (the others are told) into the enemy's chest
+		int sent = PhotonNetwork.SentRPCs.Count;
+		Program.Run("tap:GrenadeButton");
+		Program.Run("1");
+		Assert.Contains(Sent(sent), r => r.StartsWith("localSpawnThrowingKnife("));
+		Assert.Contains(Sent(sent), r => r.StartsWith("localHurt(1, 120, ") && r.Contains(", 12, "));
+		Assert.Contains("RpcDie(2, 1, 100, 12)", Sent(sent));
+		Assert.Contains("Text: KNIFE BONUS", Shown("Popups"));
+
+		// The enemy is back, within reach in front: the knife button shows, and the knife kills
+		From(enemy, enemy, "HealthUpdated", 100f);
+		enemy.transform.position = Ahead(1.5f, 0.25f);
+		Program.Run("2");
+		Assert.True(Get<GraphicColorExtra>("KnifeButton").enabled);
+		sent = PhotonNetwork.SentRPCs.Count;
+		Program.Run("tap:KnifeButton");
+		Program.Run("1");
+		Assert.Contains("mpMeleeAnimation()", Sent(sent));
+		Assert.Contains("RpcDie(2, 1, 100, 10)", Sent(sent));
+
+		// It dropped its rifle by this player, who has none: the pick-up button names it, a tap takes it
+		Program.Run("1");
+		Assert.Equal("AK-12", Get<Text>("PickUpText").text);
+		Assert.False(Me.isWeaponAvailable(PlayerScript.WeaponType.AK12));
+		Program.Run("tap:PickUpWeapon");
+		Program.Run("0.5");
+		Assert.True(Me.isWeaponAvailable(PlayerScript.WeaponType.AK12));
+	}
+
+	[Fact]
+	public void TheShotgunAimsWithItsLaserPumpsReloadsShellByShellAndSwitchesToTheGoldPistol()
+	{
+		Load("Intro");
+		PlayerPrefs.SetString("0PrimaryGun", "870 MCS");
+		PlayerPrefs.SetInt("0870 MCS_ACCESSORY", (int)AttachmentManager.AccessoryType.RedLaserSight);
+		PlayerPrefs.SetInt("0MP412 REX_CAMO", (int)CamoManager.CamoType.Gold);
+		Match();
+		PlayerScript enemy = Join("Enemy", 8f);
+
+		// The enemy takes out a gold rocket launcher: its copy here holds one
+		From(enemy, enemy, "WeaponTypeChanged", (byte)PlayerScript.WeaponType.RPG7);
+		From(enemy, enemy, "WeaponCamoChanged", (byte)CamoManager.CamoType.Gold);
+		Program.Run("0.5");
+		GunScript held = enemy.GetComponentInChildren<GunScript>();
+		Assert.Equal((PlayerScript.WeaponType.RPG7, CamoManager.CamoType.Gold), (held.currentWeaponType, held.camo));
+
+		// Aiming narrows the view and the laser's dot sits on the enemy's chest; one shot kills, then the gun is pumped
+		Program.Run("tap:ADSButton");
+		Program.Run("1");
+		Assert.True(Me.mCamera.fieldOfView < 59f);
+		LaserSight laser = UnityEngine.Object.FindObjectsOfType<LaserSight>().Single(l => l.isActiveAndEnabled);
+		Assert.Equal(enemy.transform.position.z - 0.125f, laser.laserHit.position.z, 1);
+		int sent = PhotonNetwork.SentRPCs.Count;
+		Program.Run("tap:ShootButton");
+		Program.Run("1");
+		Assert.Contains(Sent(sent), r => r.StartsWith("RpcDie(2, 1, 100, 24)"));
+		AudioSource shotgunSounds = Named("MCS870").GetComponentInChildren<GunSounds>().GetComponents<AudioSource>().Last();
+		Assert.Equal("chamber", shotgunSounds.clip.name);
+		Assert.Equal("7/32", GameManager.Instance.ammoText.text);
+
+		// A reload puts one shell in and ends with the magazine full; with it full, another does nothing
+		Program.Run("tap:ReloadButton");
+		Program.Run("1");
+		Assert.Equal(("8/31", "insertShell"), (GameManager.Instance.ammoText.text, shotgunSounds.clip.name));
+		Program.Run("tap:ReloadButton");
+		Program.Run("1");
+		Assert.Equal("8/31", GameManager.Instance.ammoText.text);
+
+		// A swipe on the weapon button takes out the pistol, in its gold camo, and tells the others
+		sent = PhotonNetwork.SentRPCs.Count;
+		Get<SwitchWeapon>("SwitchWeapon").OnBeginDrag(new UnityEngine.EventSystems.PointerEventData(null) { dragging = true });
+		Program.Run("1");
+		Assert.Equal(new[] { "WeaponTypeChanged(5)", "WeaponCamoChanged(12)" }, Sent(sent).Where(r => r.StartsWith("Weapon")));
+		Assert.Equal("6/24", GameManager.Instance.ammoText.text);
+	}
 }
