@@ -3,7 +3,7 @@ using UnityEngine;
 public class PlayerFootSensorScript : MonoBehaviour {
 
 
-    void onTriggerEnter(Collider col)
+    void OnTriggerEnter(Collider col)
     {
         GameManager.isPlayerTouchingGround = true;
 

@@ -32,6 +32,8 @@ public static partial class Scenes
 	{
 		body.transform.GetChild(6).GetChild(0).localPosition = skinPosition;
 		CombatGuns(body.GetComponent<PlayerScript>().mCamera.transform);
+		// What the player's feet step into (the capsule is the sensor)
+		body.AddComponent<PlayerFootSensorScript>();
 
 		// The name tag others see over the body: the name, its background and health bar, and the triangle
 		NameTagScript nameTag = body.GetComponentInChildren<NameTagScript>(true);
@@ -126,6 +128,10 @@ public static partial class Scenes
 		AttachmentManager attachments = Object.FindObjectsOfType<AttachmentManager>().Last();
 		attachments.laserSight = attachments.lowpolyLaserSight = Engine.Prefab("LaserSight");
 		attachments.greenLaserSight = attachments.lowpolyGreenLaserSight = Engine.Prefab("GreenLaserSight");
+
+		// The grass the players walk on
+		GameObject grass = Box("Grass", null, new Vector3(0f, 0.05f, 0f), new Vector3(200f, 0.1f, 200f), "Ignore Raycast", "Grass");
+		grass.GetComponent<BoxCollider>().isTrigger = true;
 
 		foreach (string name in movableControls)
 		{

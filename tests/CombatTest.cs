@@ -50,6 +50,39 @@ public abstract class CombatTest : GameTest
 		Frames(30);
 	}
 
+	/// <summary>A thumb put down on the left half of the screen (the joystick) and pushed that far, in the joystick's
+	/// reach, for that many seconds; then lifted.</summary>
+	protected static void Thumb(Vector2 push, float seconds)
+	{
+		Vector2 down = new Vector2(Screen.width * 0.2f, Screen.height * 0.3f), at = down + push * (200f * Screen.width / 1920f);
+		Input.SetTouches(new Touch { fingerId = 1, position = down, phase = TouchPhase.Began });
+		Frames(1);
+		for (int i = Mathf.RoundToInt(seconds / Time.step); i > 0; i--)
+		{
+			Input.SetTouches(new Touch { fingerId = 1, position = at, phase = TouchPhase.Moved });
+			Frames(1);
+		}
+		Input.SetTouches(new Touch { fingerId = 1, position = at, phase = TouchPhase.Ended });
+		Frames(1);
+		Input.SetTouches();
+	}
+
+	/// <summary>A finger on the right half of the screen dragged that many pixels a frame for that many frames (looking).</summary>
+	protected static void Swipe(Vector2 step, int frames)
+	{
+		Vector2 at = new Vector2(Screen.width * 0.7f, Screen.height * 0.5f);
+		Input.SetTouches(new Touch { fingerId = 2, position = at, phase = TouchPhase.Began });
+		Frames(1);
+		for (int i = 0; i < frames; i++)
+		{
+			at += step;
+			Input.SetTouches(new Touch { fingerId = 2, position = at, deltaPosition = step, phase = TouchPhase.Moved });
+			Frames(1);
+		}
+		Input.SetTouches();
+		Frames(1);
+	}
+
 	/// <summary>An RPC that another player's client sends to this one.</summary>
 	protected static void From(PlayerScript sender, PlayerScript on, string method, params object[] args)
 	{

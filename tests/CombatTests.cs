@@ -179,4 +179,67 @@ public class CombatTests : CombatTest
 		Assert.Equal(new[] { "WeaponTypeChanged(5)", "WeaponCamoChanged(12)" }, Sent(sent).Where(r => r.StartsWith("Weapon")));
 		Assert.Equal("6/24", GameManager.Instance.ammoText.text);
 	}
+
+	/// <summary>What the local player's client last wrote in its stream for the others, by the order it writes it.</summary>
+	static object Streamed(int index) { return PhotonNetwork.SerializedViews[Me.photonView.viewID][index]; }
+
+	[Fact]
+	public void TheJoystickButtonsAndFingersMoveThePlayerTheOthersSeeItAndTheirsShowsHere()
+	{
+		OpenSettings();
+		Program.Run("tap:SprintButton");
+		Load("Intro");
+		PlayerPrefs.SetString("0SecondaryGun", "BUTTERFLY KNIFE");
+		Match();
+		PlayerScript enemy = Join("Enemy", 10f);
+		Vector3 start = Me.transform.position;
+
+		// The thumb on the joystick walks forward, further with the sprint button held (the setting turned on)
+		Thumb(new Vector2(0f, 1f), 1f);
+		float walked = Me.transform.position.z - start.z;
+		Assert.InRange(walked, 2f, 6f);
+		Program.Run("hold:SprintButton");
+		Thumb(new Vector2(0f, 1f), 1f);
+		Program.Run("0.1");
+		Assert.True(Me.transform.position.z - start.z - walked > walked * 1.2f);
+		Thumb(new Vector2(1f, 0f), 0.5f);
+		Assert.True(Me.transform.position.x > start.x + 1f);
+
+		// Jump: up (off the grass) and down again (the feet sense it); a second tap in the air does nothing. Crouch: the
+		// stream says so
+		float ground = Me.transform.position.y;
+		Program.Run("tap:JumpButton");
+		Program.Run("0.2");
+		Assert.True(Me.transform.position.y > ground + 0.3f);
+		GameManager.isPlayerTouchingGround = false;
+		float up = Me.transform.position.y;
+		Program.Run("tap:JumpButton");
+		Program.Run("1");
+		Assert.Equal(ground, Me.transform.position.y, 1);
+		Assert.True(GameManager.isPlayerTouchingGround);
+		Program.Run("tap:CrouchButton");
+		Program.Run("0.5");
+		Assert.Equal(true, Streamed(5));
+
+		// A finger on the right half turns the view
+		float yaw = Eyes.eulerAngles.y;
+		Swipe(new Vector2(4f, 0f), 5);
+		float turned = Mathf.DeltaAngle(yaw, Eyes.eulerAngles.y);
+		Assert.True(turned > 5f);
+
+		// The enemy's stream: crouched, running, two kills; its copy here crouches and runs, its name tag lowers
+		PhotonNetwork.Serialize(enemy.photonView, (short)0, (short)0, 4f, (short)0, new Vector3(0f, 0f, 4f), true, false, false,
+			(short)2, (short)0, (byte)0, (byte)0, (byte)0, (short)80, false, 100f, 999, (byte)0, (short)0, (short)0, (short)0, (short)0);
+		Program.Run("1");
+		Assert.Equal(2, (int)enemy.multiplayerNumberOfKills);
+		Assert.Equal(-0.25f, enemy.GetComponentInChildren<NameTagScript>().transform.localPosition.y, 1);
+
+		// With the butterfly knife out, the view is drawn to an enemy close by
+		Get<SwitchWeapon>("SwitchWeapon").OnBeginDrag(new UnityEngine.EventSystems.PointerEventData(null) { dragging = true });
+		Program.Run("1");
+		enemy.transform.position = Ahead(3f, 0.25f) + Eyes.right * 1f;
+		yaw = Eyes.eulerAngles.y;
+		Program.Run("1");
+		Assert.InRange(Mathf.DeltaAngle(yaw, Eyes.eulerAngles.y), 10f, 19f);
+	}
 }
