@@ -1,6 +1,6 @@
-// What the combat and HUD jobs need in a map beyond Map() and PlayerBody(): the remote players' skins and name tags, the
-// HUD controls the player can move and scale (UIPositionScript) and recolour (RecolorImage), the size slider's handler,
-// the chat box's lines.
+// What the combat and HUD jobs need in a map beyond Map() and PlayerBody(): the guns' clips and laser sights, the skins'
+// footing, the HUD controls the player can move and scale (UIPositionScript) and recolour (RecolorImage), the size
+// slider's handler, the chat field's handler.
 using System.Collections.Generic;
 using System.Linq;
 using Headless;
@@ -34,16 +34,6 @@ public static partial class Scenes
 		CombatGuns(body.GetComponent<PlayerScript>().mCamera.transform);
 		// What the player's feet step into (the capsule is the sensor)
 		body.AddComponent<PlayerFootSensorScript>();
-
-		// The name tag others see over the body: the name, its background and health bar, and the triangle
-		NameTagScript nameTag = body.GetComponentInChildren<NameTagScript>(true);
-		nameTag.transform.localPosition = new Vector3(0f, 2.1f, 0f);
-		nameTag.textMesh = Add<TextMesh>("Name", nameTag.transform);
-		MeshRenderer background = Add<MeshRenderer>("Background", nameTag.transform);
-		nameTag.healthChangeTransform = Add<MeshRenderer>("Health", nameTag.transform).transform;
-		nameTag.triangle = Add<MeshRenderer>("Triangle", nameTag.transform);
-		nameTag.renderers = new Renderer[] { nameTag.textMesh.gameObject.AddComponent<MeshRenderer>(), background,
-			nameTag.healthChangeTransform.GetComponent<MeshRenderer>(), nameTag.triangle };
 	}
 
 	// The player's guns: the shotgun loads shell by shell (its reload clip puts a shell in every half second, its pump clip
@@ -82,31 +72,8 @@ public static partial class Scenes
 		return go;
 	}
 
-	/// <summary>The third-person body a remote player wears: a teammate's (its parts not hit by the local player's bullets)
-	/// or an enemy's, each part pointing at the player it belongs to (PlayerScript.UpdateSkin sets which).</summary>
-	static GameObject Skin(string name, bool teammate)
-	{
-		HumanReferences human = Human(null, name, teammate ? "Player" : "EnemyPlayer", "Player");
-		human.skinPosition = skinPosition;
-		human.gameObject.AddComponent<Animator>();
-		human.gameObject.AddComponent<AudioSource>();
-		human.gameObject.AddComponent<AnimatorCallbacks>();
-		foreach (Collider part in human.GetComponentsInChildren<Collider>())
-		{
-			PlayerscriptReference reference = part.gameObject.AddComponent<PlayerscriptReference>();
-			reference.teammate = teammate;
-			reference.damageType = part.transform == human.tHead ? PlayerscriptReference.BodyPartDamageType.Head
-				: part.name.Contains("Thigh") || part.name.Contains("Knee") ? PlayerscriptReference.BodyPartDamageType.Leg
-				: PlayerscriptReference.BodyPartDamageType.Normal;
-		}
-		return human.gameObject;
-	}
-
 	static void RegisterCombatPrefabs()
 	{
-		Engine.RegisterPrefab("TeammateSkin", () => Skin("TeammateSkin", true));
-		Engine.RegisterPrefab("RUInfantrySkin", () => Skin("RUInfantrySkin", false));
-		Engine.RegisterPrefab("HeavyEnemySkin", () => Skin("HeavyEnemySkin", false));
 		Engine.RegisterPrefab("LaserSight", () => Laser("LaserSight", Color.red));
 		Engine.RegisterPrefab("GreenLaserSight", () => Laser("GreenLaserSight", Color.green));
 		Engine.RegisterPrefab("AnimatedMuzzleFlash", () =>
@@ -119,11 +86,12 @@ public static partial class Scenes
 
 	static partial void CombatObjects(Transform hud)
 	{
-		if (Engine.Prefab("TeammateSkin") == null) RegisterCombatPrefabs();
+		if (Engine.Prefab("LaserSight") == null) RegisterCombatPrefabs();
 		PrefabManager prefabs = Object.FindObjectsOfType<PrefabManager>().Last();
-		prefabs.teammateSkin = Engine.Prefab("TeammateSkin");
-		prefabs.ruInfantrySkin = prefabs.enemySkin = Engine.Prefab("RUInfantrySkin");
-		prefabs.heavyEnemySkin = Engine.Prefab("HeavyEnemySkin");
+		// The skins others' bodies wear stand on their feet under the player's transform; a teammate's parts are a teammate's
+		foreach (GameObject skin in new[] { prefabs.teammateSkin, prefabs.ruInfantrySkin, prefabs.heavyEnemySkin })
+			skin.GetComponent<HumanReferences>().skinPosition = skinPosition;
+		foreach (PlayerscriptReference part in prefabs.teammateSkin.GetComponentsInChildren<PlayerscriptReference>(true)) part.teammate = true;
 		prefabs.animatedMuzzleFlash = Engine.Prefab("AnimatedMuzzleFlash");
 		AttachmentManager attachments = Object.FindObjectsOfType<AttachmentManager>().Last();
 		attachments.laserSight = attachments.lowpolyLaserSight = Engine.Prefab("LaserSight");
@@ -142,15 +110,8 @@ public static partial class Scenes
 			if (control.GetComponent<GraphicColorExtra>() != null) control.gameObject.AddComponent<RecolorImage>();
 		}
 
-		// The chat box's lines (the newest last) and its field, which sends what the player typed
+		// The chat box's field sends what the player typed
 		Chatbox chat = Child(hud, "Chatbox").GetComponent<Chatbox>();
-		for (int i = 0; i < 6; i++)
-		{
-			ChatboxItem line = Add<ChatboxItem>("ChatLine" + i, chat.content);
-			line.gameObject.AddComponent<RectTransform>();
-			Extra<Text>("Message", line.transform, "");
-			line.topPosition = Add<RectTransform>("Top", line.transform);
-		}
 		chat.field.onEndEdit.AddListener(chat.SelfSubmitMessage);
 
 		CustomizeHUDScript customize = Child(hud, "CustomizeHUD").GetComponent<CustomizeHUDScript>();

@@ -92,11 +92,11 @@ namespace UnityEngine
 			while (!done)
 			{
 				IEnumerator top = stack.Peek();
-				bool moved;
-				// What a coroutine throws is logged, and the coroutine ends, as in Unity.
-				try { moved = top.MoveNext(); }
+				bool more;
+				// As in Unity, an exception in a coroutine is logged and ends that coroutine.
+				try { more = top.MoveNext(); }
 				catch (System.Exception e) { Headless.Engine.LogException(e); Stop(); return; }
-				if (!moved)
+				if (!more)
 				{
 					stack.Pop();
 					if (stack.Count == 0) { Stop(); return; }
