@@ -12,9 +12,9 @@ public abstract class CombatTest : GameTest
 
 	/// <summary>Logs in, creates a match of that mode (the lobby's Mode index: 0 Conquest, 1 Team Deathmatch, 2 Free For
 	/// All, 3 Elimination, 4 Gun Game) and deploys from the respawn screen.</summary>
-	protected static void Match(int mode = 1, string user = "Frank", string password = null)
+	protected static void Match(int mode = 1, string user = "Frank", string password = null, string login = "pass")
 	{
-		LoginTests.EnterLobby(user);
+		LoginTests.EnterLobby(user, login);
 		Program.Run("tap:CreateMatchButton");
 		Program.Run("set:Mode=" + mode);
 		if (password != null) Program.Run("set:MatchPassword=" + password);

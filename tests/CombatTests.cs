@@ -242,4 +242,55 @@ public class CombatTests : CombatTest
 		Program.Run("1");
 		Assert.InRange(Mathf.DeltaAngle(yaw, Eyes.eulerAngles.y), 10f, 19f);
 	}
+
+	/// <summary>Types a chat line as the player does: the chat button, then the field.</summary>
+	static void Say(string line)
+	{
+		Program.Run("tap:ChatButton");
+		Program.Run("set:ChatField=" + line);
+		Program.Run("0.5");
+	}
+
+	static string LastChatLine { get { return Shown("Chatbox").Last(); } }
+
+	[Fact]
+	public void ChatReachesEveryoneAndAModeratorHostsCommandsSetTheTimeBanUnbanAndKick()
+	{
+		Match(1, "Moddy", "pw", "modpass");
+		PlayerScript banny = Join("Banny", 8f, 3f), rookie = Join("Rookie", 8f, 6f);
+		Assert.Equal("[MOD] Moddy", PhotonNetwork.playerName);
+
+		int sent = PhotonNetwork.SentRPCs.Count;
+		Say("hello all");
+		Assert.Contains("RpcSendChatMessage([MOD] Moddy, hello all, 255, 255, 255)", Sent(sent));
+		Assert.Equal("Message: [MOD] Moddy: hello all", LastChatLine);
+
+		// In this private match the host sets the time scale for all (and in the room); a scale that is no number is left
+		Say("/ts 0.5");
+		Assert.Contains("SetTimeScale(0.5)", Sent(sent));
+		Assert.Equal((0.5f, 0.5f), (Time.timeScale, (float)PhotonNetwork.room.customProperties["timeScale"]));
+		Assert.Equal("Message: HOST has set time scale to 0.5", LastChatLine);
+		Say("/ban");
+		Assert.Equal("Message: Format: /ban <username>", LastChatLine);
+
+		// The account server bans and unbans on the moderator's word; the banned player is put out of the match, and /kick
+		// puts out another
+		Say("/unban Banny");
+		Assert.Equal("Message: Successfully unbanned player banny", LastChatLine);
+		Say("/ban Banny");
+		Assert.Equal("Message: Successfully banned player banny", LastChatLine);
+		Say("/kick Rookie");
+		Assert.Equal(new[] { PhotonNetwork.player }, PhotonNetwork.playerList);
+		Assert.False(banny && rookie);
+	}
+
+	[Fact]
+	public void APlayerWithoutTheRightIsRefusedTheCommands()
+	{
+		Match();
+		Say("/ban Banny");
+		Assert.Equal("Message: You do not have permission.", LastChatLine);
+		Say("/ts 0.5");
+		Assert.Equal(1f, Time.timeScale);
+	}
 }
