@@ -1,6 +1,6 @@
 // What the combat and HUD jobs need in a map beyond Map() and PlayerBody(): the guns' clips and laser sights, the skins'
 // footing, the HUD controls the player can move and scale (UIPositionScript) and recolour (RecolorImage), the size
-// slider's handler, the chat field's handler.
+// slider's handler, the chat field's and the killstreak buttons' handlers.
 using System.Collections.Generic;
 using System.Linq;
 using Headless;
@@ -113,6 +113,14 @@ public static partial class Scenes
 		// The chat box's field sends what the player typed
 		Chatbox chat = Child(hud, "Chatbox").GetComponent<Chatbox>();
 		chat.field.onEndEdit.AddListener(chat.SelfSubmitMessage);
+
+		// A killstreak button, lit once the streak reaches its kills, uses it
+		KillstreakManager killstreaks = Child(hud, "Killstreak").GetComponent<KillstreakManager>();
+		for (int i = 0; i < killstreaks.killstreakButtons.Length; i++)
+		{
+			int index = i;
+			killstreaks.killstreakButtons[i].gameObject.AddComponent<Button>().onClick.AddListener(() => killstreaks.UseKillstreak(index));
+		}
 
 		CustomizeHUDScript customize = Child(hud, "CustomizeHUD").GetComponent<CustomizeHUDScript>();
 		customize.sizeSlider.gameObject.AddComponent<RectTransform>();

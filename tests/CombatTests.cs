@@ -293,4 +293,75 @@ public class CombatTests : CombatTest
 		Say("/ts 0.5");
 		Assert.Equal(1f, Time.timeScale);
 	}
+
+	static void Streak(PlayerScript player, KillstreakManager.Killstreak k)
+	{
+		player.photonView.owner.SetCustomProperties(new Hashtable { { "teamNumber", player.teamNumber }, { "killstreak", (byte)k } });
+		Program.Run("0.5");
+	}
+
+	[Fact]
+	public void KillstreaksAreUsedFromTheirButtonsTheOthersAreToldAndTheirsAreFeltHere()
+	{
+		Load("Intro");
+		PlayerPrefs.SetInt("0killstreak0", (int)KillstreakManager.Killstreak.Nuke);
+		PlayerPrefs.SetInt("0killstreak1", (int)KillstreakManager.Killstreak.UAV);
+		PlayerPrefs.SetInt("0killstreak2", (int)KillstreakManager.Killstreak.Haste);
+		Match();
+		PlayerScript enemy = Join("Enemy", 8f);
+
+		// A kill counts; so have the match's earlier ones: every button is lit, the streak shows
+		Fire(0.5f);
+		Assert.Equal(0f, (float)enemy.mpHealth);
+		KillstreakManager.singleton.SetCurrentKillStreak(KillstreakManager.singleton.GetKillstreakStats(KillstreakManager.Killstreak.Nuke).kills - 1);
+		KillstreakManager.singleton.AddKillToKillStreak();
+		Assert.Equal("25 KILLSTREAK", Get<Text>("Killstreak").text);
+		Assert.Equal("[ Nuke NOW AVAILABLE ]", Get<Text>("KillstreakAvailable").text);
+
+		// The UAV (the buttons go by kills needed): paid, told to the others by the player's property, the enemy flashes on
+		// the map until the UAV ends; it cannot be used twice in one life
+		From(enemy, enemy, "HealthUpdated", 100f);
+		int credits = Credits;
+		Program.Run("tap:KillstreakButton0");
+		Assert.Equal((byte)1, PhotonNetwork.player.customProperties["killstreak"]);
+		Assert.Equal(250, Credits - credits);
+		Assert.True(enemy.mapItem.activeImage.enabled);
+		Program.Run("30");
+		Assert.Equal((byte)0, PhotonNetwork.player.customProperties["killstreak"]);
+		Program.Run("tap:KillstreakButton0");
+		Assert.Equal((byte)0, PhotonNetwork.player.customProperties["killstreak"]);
+
+		// The enemy's: a warning, a counter UAV takes the map away, an EMP blanks the HUD until it ends
+		Streak(enemy, KillstreakManager.Killstreak.CounterUAV);
+		Assert.Equal("[ COUNTER UAV INBOUND ]", Get<Text>("KillstreakWarning").text);
+		Assert.False(Named("Minimap").activeSelf);
+		Streak(enemy, KillstreakManager.Killstreak.None);
+		Assert.True(Named("Minimap").activeSelf);
+		Streak(enemy, KillstreakManager.Killstreak.EMP);
+		Assert.False(GameManager.Instance.empHUDItemsParent.activeSelf);
+		Assert.Equal(Color.clear, Get<GraphicColorExtra>("GrenadeButton").color);
+		Streak(enemy, KillstreakManager.Killstreak.None);
+		Assert.True(GameManager.Instance.empHUDItemsParent.activeSelf);
+
+		// Haste tints the HUD while it lasts
+		Program.Run("tap:KillstreakButton1");
+		Assert.Equal(new Color(0.86f, 1f, 0f, 0.5f), Get<GraphicColorExtra>("GrenadeButton").color);
+		Program.Run("25");
+		Assert.Equal(Color.white, Get<GraphicColorExtra>("GrenadeButton").color);
+
+		// The enemy's nuke: the siren, the overlay after six seconds; the enemy ends it with the blast
+		Streak(enemy, KillstreakManager.Killstreak.Nuke);
+		AudioSource killstreakSound = Named("AudioManager").GetComponents<AudioSource>()[5];
+		Assert.Equal("nukeSiren", killstreakSound.clip.name);
+		Program.Run("6.5");
+		Assert.True(NukeOverlay.singleton.gameObject.activeSelf);
+		Streak(enemy, KillstreakManager.Killstreak.None);
+		Assert.False(NukeOverlay.singleton.gameObject.activeSelf);
+		Assert.Equal("nukeExplosion", killstreakSound.clip.name);
+
+		// This player's nuke: its blast kills this player too
+		Program.Run("tap:KillstreakButton2");
+		Program.Run("11");
+		Assert.Equal(0f, (float)Me.health);
+	}
 }
