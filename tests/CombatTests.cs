@@ -364,4 +364,55 @@ public class CombatTests : CombatTest
 		Program.Run("11");
 		Assert.Equal(0f, (float)Me.health);
 	}
+
+	[Fact]
+	public void PausingLeavesTheMatchRunningAndTheHudIsMovedScaledAndKeptForTheNextMap()
+	{
+		Match();
+		Join("Enemy", 8f);
+
+		// The pause menu: in a match time goes on
+		Program.Run("tap:PauseButton");
+		Assert.True(GameManager.paused);
+		Assert.True(Named("PauseMenu").activeInHierarchy);
+		Assert.Equal(1f, Time.timeScale);
+
+		// Editing the HUD: a control dragged and let go is the one the size slider scales (tinted); a tap on it does not jump
+		Program.Run("tap:CustomizeHUDButton");
+		Assert.True(CustomizeHUDScript.Instance.isEditing);
+		Assert.True(Named("CustomizeHUDMenu").activeInHierarchy);
+		GameObject jump = Named("JumpButton");
+		Vector3 at = jump.transform.localPosition;
+		float ground = Me.transform.position.y;
+		jump.GetComponent<UIPositionScript>().OnDrag(new UnityEngine.EventSystems.PointerEventData(null) { delta = new Vector2(40f, -25f), dragging = true });
+		Program.Run("tap:JumpButton");
+		Assert.Equal(new Color(0.3f, 1f, 0.3f, 0.6f), jump.GetComponent<Image>().color);
+		Program.Run("set:SizeSlider=1.5");
+		Assert.Equal((at + new Vector3(40f, -25f, 0f), new Vector3(1.5f, 1.5f, 1f)), (jump.transform.localPosition, jump.transform.localScale));
+		Assert.Equal(ground, Me.transform.position.y, 2);
+
+		// The weapon button resizes itself by its own scale
+		Program.Run("tap:SwitchWeapon");
+		Program.Run("set:SizeSlider=0.5");
+		Assert.Equal(new Vector2(136f, 40f), Named("SwitchWeapon").GetComponent<RectTransform>().sizeDelta);
+		Assert.Equal(Color.white, jump.GetComponent<Image>().color);
+
+		// Done and resume: back in the match
+		Program.Run("tap:DoneButton");
+		Assert.False(CustomizeHUDScript.Instance.isEditing);
+		Program.Run("tap:ResumeButton");
+		Assert.False(GameManager.paused);
+		Assert.True(Named("PauseButton").activeInHierarchy);
+
+		// Out to the lobby through the pause menu, and into a new match: the HUD is where it was left
+		Program.Run("tap:PauseButton");
+		Program.Run("tap:MainMenuButton");
+		Program.Run("3");
+		Assert.Equal("MultiplayerScene", Scene);
+		Program.Run("tap:CreateMatchButton");
+		Program.Run("tap:CreateButton");
+		Program.Run("1");
+		jump = Named("JumpButton");
+		Assert.Equal((at + new Vector3(40f, -25f, 0f), new Vector3(1.5f, 1.5f, 1f)), (jump.transform.localPosition, jump.transform.localScale));
+	}
 }
