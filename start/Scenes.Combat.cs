@@ -32,8 +32,9 @@ public static partial class Scenes
 	{
 		body.transform.GetChild(6).GetChild(0).localPosition = skinPosition;
 		CombatGuns(body.GetComponent<PlayerScript>().mCamera.transform);
-		// What the player's feet step into (the capsule is the sensor)
+		// What the player's feet step into (the capsule is the sensor); the name tag others see faces their camera
 		body.AddComponent<PlayerFootSensorScript>();
+		body.GetComponentInChildren<NameTagScript>(true).gameObject.AddComponent<CameraFacingBillboard>();
 	}
 
 	// The player's guns: the shotgun loads shell by shell (its reload clip puts a shell in every half second, its pump clip
@@ -92,6 +93,23 @@ public static partial class Scenes
 		foreach (GameObject skin in new[] { prefabs.teammateSkin, prefabs.ruInfantrySkin, prefabs.heavyEnemySkin })
 			skin.GetComponent<HumanReferences>().skinPosition = skinPosition;
 		foreach (PlayerscriptReference part in prefabs.teammateSkin.GetComponentsInChildren<PlayerscriptReference>(true)) part.teammate = true;
+		// Their walk clip steps every 0.4 s while they run
+		foreach (GameObject skin in new[] { prefabs.teammateSkin, prefabs.ruInfantrySkin, prefabs.heavyEnemySkin })
+			skin.GetComponent<Animator>().AddLoopEvent("Speed", 0.5f, 0.4f, "playFootStepSound");
+		// A ragdoll's stump bleeds onto the ground below and makes a gore sound when its limb comes off
+		foreach (GameObject ragdoll in new[] { prefabs.enemyRagdoll, prefabs.heavyEnemyRagdoll, prefabs.russianInfantryRagdoll, prefabs.allyRagdoll })
+			foreach (Transform stump in ragdoll.GetComponentsInChildren<Transform>(true))
+				if (stump.name.EndsWith("Dismember") && stump.GetComponent<BleedBodyPart>() == null)
+				{
+					stump.gameObject.AddComponent<BleedBodyPart>().bloodSplatterRaycastMask = GeometryMask;
+					stump.gameObject.AddComponent<AudioSource>();
+					stump.gameObject.AddComponent<PlayRandomGoreSound>();
+					stump.GetChild(0).gameObject.AddComponent<BloodSystemScript>();
+				}
+		// A metal sign across the far end of the street rings when shot
+		GameObject sign = Box("StreetSign", null, new Vector3(0f, 2f, 100f), new Vector3(40f, 2f, 0.2f), "Default", "PlaySoundWhenShot");
+		sign.AddComponent<AudioSource>();
+		sign.AddComponent<PlaySoundWhenShot>();
 		prefabs.animatedMuzzleFlash = Engine.Prefab("AnimatedMuzzleFlash");
 		AttachmentManager attachments = Object.FindObjectsOfType<AttachmentManager>().Last();
 		attachments.laserSight = attachments.lowpolyLaserSight = Engine.Prefab("LaserSight");

@@ -415,4 +415,51 @@ public class CombatTests : CombatTest
 		jump = Named("JumpButton");
 		Assert.Equal((at + new Vector3(40f, -25f, 0f), new Vector3(1.5f, 1.5f, 1f)), (jump.transform.localPosition, jump.transform.localScale));
 	}
+
+	[Fact]
+	public void BodiesStepBleedAndFallApartTheirEffectsDecayAndTheDeadLookThroughTheirRagdollsEyes()
+	{
+		Match();
+		PlayerScript enemy = Join("Enemy", 10f);
+		enemy.transform.position += Eyes.right * 6f;
+
+		// Running, its walk clip's steps sound; its name tag faces this player's view at a size for its distance
+		PhotonNetwork.Serialize(enemy.photonView, (short)0, (short)0, 4f, (short)0, new Vector3(0f, 0f, 4f), false, false, false,
+			(short)0, (short)0, (byte)0, (byte)0, (byte)0, (short)80, false, 100f, 999, (byte)0, (short)0, (short)0, (short)0, (short)0);
+		Program.Run("1");
+		AudioSource steps = enemy.GetComponentInChildren<AnimatorCallbacks>().transform.GetChild(0).GetComponent<AudioSource>();
+		Assert.Equal(("grassFootsteps", true), (steps.clip.name, steps.isPlaying));
+		Transform nameTag = enemy.GetComponentInChildren<NameTagScript>(true).transform;
+		Assert.Equal(Eyes.forward, nameTag.forward);
+		Assert.Equal(10f, nameTag.localScale.x, 0);
+
+		// The sign at the end of the street rings when shot
+		Fire(0.2f);
+		Assert.True(Get<AudioSource>("StreetSign").isPlaying);
+
+		// Its own frag at its feet: its ragdoll falls apart, limbs come off with a gore sound and gibs, a stump bleeds onto
+		// the ground, and the blood decays
+		From(enemy, enemy, "localCreateGrenade", enemy.transform.position + new Vector3(0f, -1.4f, 0f), Vector3.zero, (byte)PlayerScript.WeaponType.M67FRAG);
+		Program.Run("4");
+		Assert.Equal(0f, (float)enemy.mpHealth);
+		Assert.Contains(UnityEngine.Object.FindObjectsOfType<EnemyRagdollScript>(), r => r.gameObject.activeInHierarchy);
+		Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<Gibs>());
+		Assert.All(UnityEngine.Object.FindObjectsOfType<BleedBodyPart>(), stump => Assert.Equal("goreSounds", stump.GetComponent<AudioSource>().clip.name));
+		Program.Run("5");
+		DecayScript[] blood = UnityEngine.Object.FindObjectsOfType<DecayScript>().Where(d => d.name.StartsWith("BloodSplatter")).ToArray();
+		Assert.NotEmpty(blood);
+		Program.Run("16");
+		Assert.All(blood, b => Assert.False(b.gameObject.activeSelf));
+
+		// Back, it kills this player: the view is its ragdoll's head's, for a while
+		From(enemy, enemy, "HealthUpdated", 100f);
+		Program.Run("2");
+		From(enemy, Me, "PlayerHitPlayer", enemy.photonView.owner.ID, 150f, Vector3.zero, (byte)PlayerScript.WeaponType.AK12);
+		Program.Run("0.5");
+		HeadCamera head = UnityEngine.Object.FindObjectOfType<HeadCamera>();
+		Assert.Equal(head.gameObject, head.c.gameObject);
+		Assert.NotNull(head.transform.root.GetComponent<EnemyRagdollScript>());
+		Program.Run("3");
+		Assert.Null(UnityEngine.Object.FindObjectOfType<HeadCamera>());
+	}
 }

@@ -39,7 +39,35 @@ namespace UnityEngine
 		List<(string trigger, float time, string method)> clipEvents = new List<(string, float, string)>();
 		public void AddClipEvent(string trigger, float time, string method) { clipEvents.Add((trigger, time, method)); }
 		public void SetBool(string name, bool value) { parameters[name] = value; }
-		public void SetFloat(string name, float value) { parameters[name] = value; }
+		public void SetFloat(string name, float value) { parameters[name] = value; StartLoopEvents(name, value); }
+
+		// The events of a looping clip that a float parameter plays (a walk blended by speed): while the parameter is at
+		// least its minimum, the method is called every period on the animator's object. A scene's builder adds them.
+		List<(string parameter, float minimum, float period, string method)> loopEvents = new List<(string, float, float, string)>();
+		readonly HashSet<int> loopsRunning = new HashSet<int>();
+		public void AddLoopEvent(string parameter, float minimum, float period, string method)
+		{
+			if (!loopEvents.Contains((parameter, minimum, period, method))) loopEvents.Add((parameter, minimum, period, method));
+		}
+
+		void StartLoopEvents(string name, float value)
+		{
+			for (int i = 0; i < loopEvents.Count; i++)
+				if (loopEvents[i].parameter == name && value >= loopEvents[i].minimum && loopsRunning.Add(i)) LoopEvent(i);
+		}
+
+		void LoopEvent(int index)
+		{
+			var loop = loopEvents[index];
+			Headless.Engine.Schedule(loop.period / Mathf.Max(speed, 1e-3f), () =>
+			{
+				bool playing = !destroyed && enabled && gameObject.activeInHierarchy
+					&& parameters.TryGetValue(loop.parameter, out object v) && v is float f && f >= loop.minimum;
+				if (!playing) { loopsRunning.Remove(index); return; }
+				Headless.Engine.SendMessage(gameObject, loop.method, null);
+				LoopEvent(index);
+			});
+		}
 
 		// Layer 0 always weighs 1; the others start at 0.
 		public void SetLayerWeight(int layerIndex, float weight) { if (layerIndex != 0) layerWeights[layerIndex] = weight; }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Rigidbody (engine stand-in, headless): integrates gravity and velocity each fixed step; lands and slides to a stop on the headless ground, no other collision response.
+// Stand-in for UnityEngine.Rigidbody (engine stand-in, headless): integrates gravity and velocity each fixed step, each body in the world; lands and slides to a stop on the headless ground, no other collision response.
 namespace UnityEngine
 {
 	public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
@@ -61,10 +61,19 @@ namespace UnityEngine
 
 		static void Simulate()
 		{
+			// Each body moves on from where the step found it in the world, as Unity's do: a body under another (a ragdoll's
+			// bones) is not carried along by its parent body's move as well.
+			var bodies = new System.Collections.Generic.List<(Rigidbody body, Vector3 position, Quaternion rotation)>();
 			foreach (GameObject go in Headless.Engine.LiveObjects())
 				if (go.owner == null && go.activeInHierarchy)
 					foreach (Component c in go.components.ToArray())
-						if (c is Rigidbody rb && !rb.destroyed && !rb.isKinematic) rb.Integrate(Time.fixedDeltaTime);
+						if (c is Rigidbody rb && !rb.destroyed && !rb.isKinematic) bodies.Add((rb, rb.transform.position, rb.transform.rotation));
+			foreach (var (body, position, rotation) in bodies)
+			{
+				body.transform.position = position;
+				body.transform.rotation = rotation;
+				body.Integrate(Time.fixedDeltaTime);
+			}
 		}
 	}
 }
