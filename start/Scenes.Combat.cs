@@ -1,6 +1,7 @@
 // What the combat and HUD jobs need in a map beyond Map() and PlayerBody(): the guns' clips and laser sights, the skins'
 // footing, the HUD controls the player can move and scale (UIPositionScript) and recolour (RecolorImage), the size
-// slider's handler, the chat field's and the killstreak buttons' handlers.
+// slider's handler, the chat field's and the killstreak buttons' handlers, the HUD toggle in the pause menu, bodies' gore
+// and footsteps, a shell's clink, a sign that rings when shot.
 using System.Collections.Generic;
 using System.Linq;
 using Headless;
@@ -106,6 +107,12 @@ public static partial class Scenes
 					stump.gameObject.AddComponent<PlayRandomGoreSound>();
 					stump.GetChild(0).gameObject.AddComponent<BloodSystemScript>();
 				}
+		// A spent shell clinks when it lands
+		if (prefabs.shell.GetComponent<HitSoundScript>() == null)
+		{
+			prefabs.shell.AddComponent<AudioSource>();
+			Sounds(prefabs.shell.AddComponent<HitSoundScript>());
+		}
 		// A metal sign across the far end of the street rings when shot
 		GameObject sign = Box("StreetSign", null, new Vector3(0f, 2f, 100f), new Vector3(40f, 2f, 0.2f), "Default", "PlaySoundWhenShot");
 		sign.AddComponent<AudioSource>();
@@ -139,6 +146,12 @@ public static partial class Scenes
 			int index = i;
 			killstreaks.killstreakButtons[i].gameObject.AddComponent<Button>().onClick.AddListener(() => killstreaks.UseKillstreak(index));
 		}
+
+		// The pause menu's HUD button turns the HUD's graphics and the name tags off and on again
+		GameManager game = Object.FindObjectsOfType<GameManager>().Last();
+		Button toggleHud = Button("ToggleHUDButton", Child(hud, "PauseMenu"), () => game.ToggleHUDEnabled(true));
+		game.hudEnabledGO = Obj("HUDOn", toggleHud.transform);
+		game.hudDisabledGO = Obj("HUDOff", toggleHud.transform, false);
 
 		CustomizeHUDScript customize = Child(hud, "CustomizeHUD").GetComponent<CustomizeHUDScript>();
 		customize.sizeSlider.gameObject.AddComponent<RectTransform>();

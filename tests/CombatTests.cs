@@ -462,4 +462,64 @@ public class CombatTests : CombatTest
 		Program.Run("3");
 		Assert.Null(UnityEngine.Object.FindObjectOfType<HeadCamera>());
 	}
+
+	static bool TagShown(PlayerScript player) { return player.GetComponentInChildren<NameTagScript>(true).renderers[0].enabled; }
+
+	[Fact]
+	public void TheHudShowsTagsTheMapHitsSuppressionAndFlashesAndCanBeTurnedOff()
+	{
+		Match();
+		PlayerScript enemy = Join("Enemy", 8f), ally = Join("Ally", 12f, 3f);
+		ally.transform.position += Eyes.right * 3f;
+		Program.Run("1");
+
+		// A teammate ahead shows its name tag; an enemy not spotted on the map does not
+		Assert.True(TagShown(ally));
+		Assert.Equal("Ally", ally.GetComponentInChildren<TextMesh>().text);
+		Assert.False(TagShown(enemy));
+
+		// The enemy fires past this player: it shows on the map (and its tag), and this player is suppressed
+		From(enemy, enemy, "RpcShoot", enemy.photonView.owner.ID, 25f, enemy.transform.position, (Me.transform.position + Eyes.right - enemy.transform.position).normalized, (byte)1, (byte)0);
+		Program.Run("0.5");
+		Assert.True(enemy.mapItem.activeImage.enabled);
+		Assert.True(TagShown(enemy));
+		Image suppression = Get<Image>("Suppression");
+		Assert.Equal((true, 0.45f), (suppression.enabled, suppression.color.a));
+
+		// Moving spreads the crosshair; a hit shows the hit marker
+		float top = Get<RectTransform>("Top").anchoredPosition.y;
+		Thumb(new Vector2(0f, 1f), 0.3f);
+		Assert.True(Get<RectTransform>("Top").anchoredPosition.y > top * 1.5f);
+		Program.Run("hold:ShootButton");
+		Program.Run("0.3");
+		Assert.True(GameManager.Instance.hitMarker.color.a > 0.5f);
+
+		// The enemy's flashbang at this player's feet whites the screen out, for a while
+		From(enemy, enemy, "localCreateGrenade", Me.transform.position + new Vector3(1f, -1.4f, 0f), Vector3.zero, (byte)PlayerScript.WeaponType.M84FLASHBANG);
+		Program.Run("1.6");
+		Image flash = Get<Image>("Flash");
+		Assert.Equal((true, Color.white), (flash.enabled, flash.color));
+		Program.Run("6");
+		Assert.False(flash.enabled);
+
+		// A hit on this player shows the hurt marker and sounds; the spent shells clink on the ground
+		From(enemy, Me, "PlayerHitPlayer", enemy.photonView.owner.ID, 20f, Vector3.zero, (byte)PlayerScript.WeaponType.AK12);
+		Program.Run("0.1");
+		Assert.Equal(80f, (float)Me.health);
+		Assert.Equal(1f, GameManager.Instance.hurtMarker.color.a, 1);
+		Assert.Contains(Named("AudioManager").GetComponents<AudioSource>(), a => a.isPlaying && a.clip.name == "getHitSounds");
+		Assert.Contains(UnityEngine.Object.FindObjectsOfType<HitSoundScript>(), shell => shell.GetComponent<AudioSource>().isPlaying);
+
+		// The pause menu's HUD button hides the HUD's graphics and the name tags, and shows them again
+		Program.Run("tap:PauseButton");
+		Program.Run("tap:ToggleHUDButton");
+		Assert.False(GameManager.Instance.hudEnabled);
+		Assert.Equal(Color.clear, Get<Image>("GrenadeButton").color);
+		Assert.False(TagShown(ally));
+		Program.Run("tap:ToggleHUDButton");
+		Program.Run("tap:ResumeButton");
+		Program.Run("0.5");
+		Assert.True(GameManager.Instance.hudEnabled);
+		Assert.True(TagShown(ally));
+	}
 }
