@@ -1,7 +1,7 @@
 // What the combat and HUD jobs need in a map beyond Map() and PlayerBody(): the guns' clips and laser sights, the skins'
 // footing, the HUD controls the player can move and scale (UIPositionScript) and recolour (RecolorImage), the size
 // slider's handler, the chat field's and the killstreak buttons' handlers, the HUD toggle in the pause menu, bodies' gore
-// and footsteps, a shell's clink, a sign that rings when shot.
+// and footsteps, a shell's clink, a sign that rings when shot, a match's ammo boxes.
 using System.Collections.Generic;
 using System.Linq;
 using Headless;
@@ -113,6 +113,15 @@ public static partial class Scenes
 			prefabs.shell.AddComponent<AudioSource>();
 			Sounds(prefabs.shell.AddComponent<HitSoundScript>());
 		}
+		// In a match, a box of rifle rounds at each cover point (where a free-for-all player spawns)
+		if (PhotonNetwork.inRoom)
+			foreach (Transform point in Child(Object.FindObjectsOfType<GameManager>().Last().coverPointParent, "CoverPoints").GetComponentsInChildren<Transform>().Skip(1))
+			{
+				AmmoPickup ammo = Add<AmmoPickup>("AmmoBox");
+				ammo.transform.position = point.position + Vector3.up;
+				ammo.ammoType = PlayerScript.WeaponType.M4A1;
+				ammo.ammo = 60;
+			}
 		// A metal sign across the far end of the street rings when shot
 		GameObject sign = Box("StreetSign", null, new Vector3(0f, 2f, 100f), new Vector3(40f, 2f, 0.2f), "Default", "PlaySoundWhenShot");
 		sign.AddComponent<AudioSource>();

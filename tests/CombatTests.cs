@@ -35,7 +35,8 @@ public class CombatTests : CombatTest
 		Assert.Equal(new[] { "Killer: Enemy", "Killed: [HOST] Frank" }, Shown("KillLog"));
 		Assert.Equal(1, (int)Me.multiplayerNumberOfDeaths);
 
-		// Back in, the spawn protection holds off a hit; then, the teammate having hurt the enemy, a headshot kills it
+		// Back in, the spawn protection holds off a hit; then, the teammate having hurt the enemy and been hurt by it, a
+		// headshot kills it
 		Frames(240);
 		Program.Run("tap:DeployButton");
 		Frames(20);
@@ -43,6 +44,7 @@ public class CombatTests : CombatTest
 		Frames(100);
 		Assert.Equal(100f, (float)Me.health);
 		From(ally, enemy, "PlayerHitPlayer", ally.photonView.owner.ID, 30f, Vector3.zero, (byte)PlayerScript.WeaponType.M4A1);
+		From(enemy, ally, "PlayerHitPlayer", enemy.photonView.owner.ID, 10f, Vector3.zero, (byte)PlayerScript.WeaponType.AK12);
 		enemy.transform.position = Ahead(5f, -0.17f);
 		sent = PhotonNetwork.SentRPCs.Count;
 		int credits = Credits;
@@ -50,9 +52,9 @@ public class CombatTests : CombatTest
 		Assert.Contains("localHurt(1, 37.573204, ", string.Join(" ", Sent(sent)));
 		Assert.Contains("RpcDie(2, 1, 100, 14)", Sent(sent));
 		Assert.Contains("GotKillAssist(18, 2)", Sent(sent));
-		Assert.Equal(new[] { "Text: PAYBACK", "Points: 50", "Text: HEADSHOT BONUS", "Points: 15", "Text: ENEMY KILLED", "Points: 100" }, Shown("Popups"));
+		Assert.Equal(new[] { "Text: PAYBACK", "Points: 50", "Text: SAVIOR BONUS", "Points: 25", "Text: HEADSHOT BONUS", "Points: 15", "Text: ENEMY KILLED", "Points: 100" }, Shown("Popups"));
 		Assert.Equal(new[] { "Killer: Enemy", "Killed: [HOST] Frank", "Killer: [HOST] Frank", "Killed: Enemy" }, Shown("KillLog"));
-		Assert.Equal((165, 115, 1, "1"), (Credits - credits, PlayerPrefs.GetInt("XP"), (int)Me.multiplayerNumberOfKills, Get<Text>("USPoints").text));
+		Assert.Equal((190, 115, 1, "1"), (Credits - credits, PlayerPrefs.GetInt("XP"), (int)Me.multiplayerNumberOfKills, Get<Text>("USPoints").text));
 	}
 
 	[Fact]
@@ -521,5 +523,22 @@ public class CombatTests : CombatTest
 		Program.Run("0.5");
 		Assert.True(GameManager.Instance.hudEnabled);
 		Assert.True(TagShown(ally));
+	}
+
+	[Fact]
+	public void InAFreeForAllThePlayerSpawnsOnAnAmmoBoxAndEveryoneIsAnEnemyOnceNumbered()
+	{
+		Match(2);
+		Assert.Equal("31/184", GameManager.Instance.ammoText.text); // 124 reserve rounds and the box's 60
+		Assert.Equal(7, UnityEngine.Object.FindObjectsOfType<AmmoPickup>().Length);
+
+		// A hit counts once the player has a number (ten seconds in), though no one is on a team
+		PlayerScript other = Join("Other", 6f);
+		Fire(0.1f);
+		Assert.Equal(100f, (float)other.mpHealth);
+		Program.Run("9");
+		Assert.False(Me.IsPlayerOnTeam(Me, other));
+		Fire(0.1f);
+		Assert.True(other.mpHealth < 100f);
 	}
 }
