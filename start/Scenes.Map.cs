@@ -245,6 +245,7 @@ public static partial class Scenes
 		knifeAnimator.AddClipEvent("Throw", 0.35f, "SpawnKnife");
 		player.knifeArmsModel = knifeArms;
 		player.muzzlePoint = guns[0].transform.GetChild(2);
+		CombatBody(body);
 		return body;
 	}
 
@@ -575,6 +576,7 @@ public static partial class Scenes
 		Hud(hud, game);
 		MatchObjects(hud);
 		MapProps(hud, game);
+		CombatObjects(hud);
 	}
 
 	/// <summary>The multiplayer-only objects of a map (Scenes.Match.cs).</summary>
