@@ -70,14 +70,10 @@ public static class Program
 			return 0f;
 		}
 		foreach (string key in heldKeys) Input.SetKey(key, true);
-		// The thumb stays on the joystick: a held axis is given again each frame (the joystick recentres without a touch).
-		for (int frames = Mathf.RoundToInt(seconds / Time.step); frames > 0; frames--)
-		{
-			foreach (var held in heldAxes) SetAxis(held.Key, held.Value);
-			Engine.Step();
-		}
+		foreach (var held in heldAxes) SetAxis(held.Key, held.Value);
+		Engine.Run(seconds);
 		foreach (string key in heldKeys) Input.SetKey(key, false);
-		foreach (string axisName in heldAxes.Keys) SetAxis(axisName, 0f);
+		foreach (string axisName in heldAxes.Keys) SetAxis(axisName, null);
 		heldKeys.Clear();
 		heldAxes.Clear();
 		foreach (GameObject held in heldPointers) Release(held);
@@ -94,10 +90,11 @@ public static class Program
 		return Time.step;
 	}
 
-	static void SetAxis(string name, float value)
+	// The thumb stays on the joystick through the run, as on a phone (the joystick recentres only when let go).
+	static void SetAxis(string name, float? value)
 	{
-		if (CrossPlatformInputManager.AxisExists(name)) CrossPlatformInputManager.SetAxis(name, value);
-		else Input.SetAxis(name, value);
+		CrossPlatformInputManager.HoldAxis(name, value);
+		Input.SetAxis(name, value ?? 0f);
 	}
 
 	static GameObject Active(string name)

@@ -8,9 +8,12 @@ namespace UnityStandardAssets.CrossPlatformInput
 	{
 		static readonly Dictionary<string, VirtualAxis> axes = new Dictionary<string, VirtualAxis>();
 
-		/// <summary>The value of the virtual axis registered under that name, else Input.GetAxis(name).</summary>
+		static readonly Dictionary<string, float> held = new Dictionary<string, float>();
+
+		/// <summary>A thumb's held value, else the value of the virtual axis registered under that name, else Input.GetAxis(name).</summary>
 		public static float GetAxis(string name)
 		{
+			if (held.TryGetValue(name, out float thumb)) return thumb;
 			return axes.TryGetValue(name, out VirtualAxis axis) ? axis.value : Input.GetAxis(name);
 		}
 
@@ -21,12 +24,14 @@ namespace UnityStandardAssets.CrossPlatformInput
 			else axes.Add(axis.name, axis);
 		}
 
-		public static bool AxisExists(string name) { return axes.ContainsKey(name); }
+		/// <summary>A thumb holds the axis at that value, whatever the joystick under it recentres to (the start's axis step); null lets go.</summary>
+		public static void HoldAxis(string name, float? value)
+		{
+			if (value.HasValue) held[name] = value.Value;
+			else held.Remove(name);
+		}
 
-		/// <summary>Sets a registered virtual axis, as a joystick does (the start holds the player's axes this way).</summary>
-		public static void SetAxis(string name, float value) { axes[name].Update(value); }
-
-		internal static void ResetAll() { axes.Clear(); }
+		internal static void ResetAll() { axes.Clear(); held.Clear(); }
 
 		public class VirtualAxis
 		{
