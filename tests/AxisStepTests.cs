@@ -1,0 +1,18 @@
+using UnityEngine;
+using Xunit;
+
+public class AxisStepTests : CombatTest
+{
+	[Fact]
+	public void TheStartsHeldAxisWalksAMatchsPlayerAndLettingGoStopsIt()
+	{
+		Match();
+		Vector3 start = Me.transform.position;
+		Program.Run("axis:Vertical=1");
+		Program.Run("1");
+		Vector3 walked = Me.transform.position;
+		Assert.True(Vector3.Distance(start, walked) > 1f);
+		Program.Run("1");
+		Assert.True(Vector3.Distance(walked, Me.transform.position) < 0.5f);
+	}
+}
