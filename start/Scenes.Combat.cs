@@ -113,9 +113,6 @@ public static partial class Scenes
 			prefabs.shell.AddComponent<AudioSource>();
 			Sounds(prefabs.shell.AddComponent<HitSoundScript>());
 		}
-		// Rays hit triggers, as in Unity: the soldiers' reach and the levels' trigger zones stay off the shots' layers
-		foreach (EnemySpawnTrigger zone in Object.FindObjectsOfType<EnemySpawnTrigger>()) zone.gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
-		foreach (GameObject soldier in new[] { prefabs.enemy, prefabs.heavyEnemy, prefabs.ally }) soldier.layer = LayerMask.NameToLayer("Ignore Raycast");
 		// In a match, a box of rifle rounds at each cover point (where a free-for-all player spawns)
 		if (PhotonNetwork.inRoom)
 			foreach (Transform point in Child(Object.FindObjectsOfType<GameManager>().Last().coverPointParent, "CoverPoints").GetComponentsInChildren<Transform>().Skip(1))

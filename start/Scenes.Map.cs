@@ -312,7 +312,8 @@ public static partial class Scenes
 	{
 		GameObject go = Obj(name);
 		go.tag = ally ? "Ally" : "Enemy";
-		go.layer = LayerMask.NameToLayer(ally ? "Player" : "Enemy");
+		// Its reach is a trigger, and rays hit triggers: it stays off the shots' layers
+		go.layer = LayerMask.NameToLayer("Ignore Raycast");
 		CapsuleCollider reach = go.AddComponent<CapsuleCollider>();
 		reach.isTrigger = true;
 		reach.height = 1.8f;

@@ -49,7 +49,7 @@ public static partial class Scenes
 			Spawner("Spawner2", new Vector3(3f, 0f, 26f), EnemyScript.WeaponType.FAMAS, 50f);
 			// Crossing the checkpoint up the street brings out one more.
 			EnemyToBeSpawned ambush = Spawner("Spawner3", new Vector3(0f, 0f, 28f), EnemyScript.WeaponType.SCARH, 0f);
-			GameObject checkpoint = Box("Checkpoint", null, new Vector3(0f, 1f, 8f), new Vector3(40f, 2f, 2f));
+			GameObject checkpoint = Box("Checkpoint", null, new Vector3(0f, 1f, 8f), new Vector3(40f, 2f, 2f), "Ignore Raycast");
 			checkpoint.GetComponent<BoxCollider>().isTrigger = true;
 			checkpoint.AddComponent<EnemySpawnTrigger>().enemiesToBeSpawned = new[] { ambush };
 		}
