@@ -61,18 +61,8 @@ public class AllyScript : MonoBehaviour
 		bulletType = EnemyScript.BulletType(weaponEquipped);
 		gun = GunStats.singleton.GetGunStats(bulletType);
 		ammoInMagazine = gun.magSize;
-		muzzle = body.rightHand;
-		GameObject gunPrefab = PrefabManager.Instance.getGunPrefab(weaponEquipped);
-		if (gunPrefab)
-		{
-			GameObject gunObject = (GameObject)Instantiate(gunPrefab, body.rightHand);
-			muzzle = gunObject.transform.childCount > 0 ? gunObject.transform.GetChild(0) : gunObject.transform;
-		}
-		availableCoverIndexes = new bool[GameManager.coverPoints.Length];
-		for (int i = 0; i < availableCoverIndexes.Length; i++)
-		{
-			availableCoverIndexes[i] = availableCoverPoints.Length == 0 || System.Array.IndexOf(availableCoverPoints, GameManager.coverPoints[i].transform) != -1;
-		}
+		muzzle = EnemyScript.GunInHand(weaponEquipped, body.rightHand);
+		availableCoverIndexes = EnemyScript.CoverIndexes(availableCoverPoints);
 		MethodManager.singleton.AddMethod(UpdateFast);
 	}
 
@@ -140,24 +130,7 @@ public class AllyScript : MonoBehaviour
 		dead = true;
 		LeaveCover();
 		GameObject ragdoll = GameObjectPoolManager.current.CreateLimitedObject(GameObjectPoolManager.PoolObjectType.TeammateRagdoll, PrefabManager.Instance.allyRagdoll, transform.position, transform.rotation);
-		HumanReferences ragdollBody = ragdoll.GetComponent<HumanReferences>();
-		for (int i = 0; i < ragdollBody.transforms.Length; i++)
-		{
-			ragdollBody.transforms[i].position = body.transforms[i].position;
-			ragdollBody.transforms[i].rotation = body.transforms[i].rotation;
-		}
-		EnemyRagdollScript ragdollScript = ragdoll.GetComponent<EnemyRagdollScript>();
-		ragdollScript.timeToLive = ragdollLifetime;
-		ragdollScript.playDeathSound();
-		Rigidbody[] rigidbodies = ragdoll.GetComponentsInChildren<Rigidbody>();
-		for (int i = 0; i < rigidbodies.Length; i++)
-		{
-			rigidbodies[i].velocity = velocity;
-			if (blastForce > 0f)
-			{
-				rigidbodies[i].AddExplosionForce(blastForce, blastPosition, blastRadius);
-			}
-		}
+		EnemyScript.PoseRagdoll(ragdoll, body, ragdollLifetime, velocity, blastPosition, blastRadius, blastForce);
 		GameManager.Instance.allyDeath(this);
 		Destroy(gameObject);
 	}
@@ -307,17 +280,10 @@ public class AllyScript : MonoBehaviour
 		for (int i = 0; i < Mathf.Max(1, gun.projectilesPerShot); i++)
 		{
 			Vector3 direction = Quaternion.Euler(Random.Range(-1.5f, 1.5f), Random.Range(-1.5f, 1.5f), 0f) * aim;
-			int index = GameManager.Instance.GetAvailableBullet();
-			if (index == -1)
+			if (!EnemyScript.FireBullet(gameObject, RaycastBulletScript.BulletOwnerType.Ally, bulletType, muzzle.position, direction))
 			{
 				break;
 			}
-			GameManager.bulletObject bullet = GameManager.bullets[index];
-			GameManager.bullets[index].inUse = true;
-			GameManager.bullets[index].lifetime = 0f;
-			bullet.bulletScript.owner = gameObject;
-			bullet.gObject.SetActive(true);
-			bullet.bulletScript.Fire(muzzle.position, direction, (byte)RaycastBulletScript.BulletOwnerType.Ally, (byte)bulletType);
 		}
 		GameManager.Instance.addSound(transform.position, 1f, gameObject);
 		ammoInMagazine--;

@@ -92,20 +92,8 @@ public class EnemyScript : MonoBehaviour
 		bulletType = BulletType(weaponEquipped);
 		gun = GunStats.singleton.GetGunStats(bulletType);
 		ammoInMagazine = gun.magSize;
-		muzzle = body.rightHand;
-		GameObject gunPrefab = PrefabManager.Instance.getGunPrefab(weaponEquipped);
-		if (gunPrefab)
-		{
-			GameObject gunObject = (GameObject)Instantiate(gunPrefab, body.rightHand);
-			muzzle = gunObject.transform.childCount > 0 ? gunObject.transform.GetChild(0) : gunObject.transform;
-		}
-
-		// Only the cover points this enemy was given, or all of them when it was given none.
-		availableCoverIndexes = new bool[GameManager.coverPoints.Length];
-		for (int i = 0; i < availableCoverIndexes.Length; i++)
-		{
-			availableCoverIndexes[i] = availableCoverPoints.Length == 0 || System.Array.IndexOf(availableCoverPoints, GameManager.coverPoints[i].transform) != -1;
-		}
+		muzzle = GunInHand(weaponEquipped, body.rightHand);
+		availableCoverIndexes = CoverIndexes(availableCoverPoints);
 
 		MethodManager.singleton.AddMethod(UpdateFast);
 	}
@@ -229,23 +217,7 @@ public class EnemyScript : MonoBehaviour
 		GameObject prefab = ragdollType == GameObjectPoolManager.PoolObjectType.HeavyEnemyRagdoll ? PrefabManager.Instance.heavyEnemyRagdoll : PrefabManager.Instance.russianInfantryRagdoll;
 		GameObject ragdoll = GameObjectPoolManager.current.CreateLimitedObject(ragdollType, prefab, transform.position, transform.rotation);
 		HumanReferences ragdollBody = ragdoll.GetComponent<HumanReferences>();
-		for (int i = 0; i < ragdollBody.transforms.Length; i++)
-		{
-			ragdollBody.transforms[i].position = body.transforms[i].position;
-			ragdollBody.transforms[i].rotation = body.transforms[i].rotation;
-		}
-		EnemyRagdollScript ragdollScript = ragdoll.GetComponent<EnemyRagdollScript>();
-		ragdollScript.timeToLive = ragdollLifetime;
-		ragdollScript.playDeathSound();
-		Rigidbody[] rigidbodies = ragdoll.GetComponentsInChildren<Rigidbody>();
-		for (int i = 0; i < rigidbodies.Length; i++)
-		{
-			rigidbodies[i].velocity = velocity;
-			if (blastForce > 0f)
-			{
-				rigidbodies[i].AddExplosionForce(blastForce, blastPosition, blastRadius);
-			}
-		}
+		EnemyRagdollScript ragdollScript = PoseRagdoll(ragdoll, body, ragdollLifetime, velocity, blastPosition, blastRadius, blastForce);
 		if (blastForce > 0f)
 		{
 			ragdollScript.DismemberPart(ragdollBody.tLeftKnee, ragdollType, ragdollBody);
@@ -490,7 +462,7 @@ public class EnemyScript : MonoBehaviour
 		{
 			// A few degrees of inaccuracy on each bullet.
 			Vector3 direction = Quaternion.Euler(Random.Range(-1.5f, 1.5f), Random.Range(-1.5f, 1.5f), 0f) * aim;
-			FireBullet(muzzle.position, direction);
+			FireBullet(gameObject, RaycastBulletScript.BulletOwnerType.Enemy, bulletType, muzzle.position, direction);
 		}
 		GameManager.Instance.addSound(transform.position, 1f, gameObject);
 		ammoInMagazine--;
@@ -498,18 +470,75 @@ public class EnemyScript : MonoBehaviour
 		nextShotTime = Time.time + (shotsLeftInBurst > 0 ? 60f / gun.RPM : Random.Range(0.8f, 1.6f));
 	}
 
-	void FireBullet(Vector3 position, Vector3 direction)
+	/// <summary>
+	/// Fires one of GameManager's pooled bullets from a soldier; false when none is free.
+	/// </summary>
+	public static bool FireBullet(GameObject owner, RaycastBulletScript.BulletOwnerType ownerType, PlayerScript.WeaponType bulletType, Vector3 position, Vector3 direction)
 	{
 		int index = GameManager.Instance.GetAvailableBullet();
 		if (index == -1)
 		{
-			return;
+			return false;
 		}
 		GameManager.bulletObject bullet = GameManager.bullets[index];
 		GameManager.bullets[index].inUse = true;
 		GameManager.bullets[index].lifetime = 0f;
-		bullet.bulletScript.owner = gameObject;
+		bullet.bulletScript.owner = owner;
 		bullet.gObject.SetActive(true);
-		bullet.bulletScript.Fire(position, direction, (byte)RaycastBulletScript.BulletOwnerType.Enemy, (byte)bulletType);
+		bullet.bulletScript.Fire(position, direction, (byte)ownerType, (byte)bulletType);
+		return true;
+	}
+
+	/// <summary>
+	/// The soldier's gun in its right hand; its muzzle is the gun's first child (the hand itself without a gun).
+	/// </summary>
+	public static Transform GunInHand(WeaponType weapon, Transform hand)
+	{
+		GameObject gunPrefab = PrefabManager.Instance.getGunPrefab(weapon);
+		if (!gunPrefab)
+		{
+			return hand;
+		}
+		GameObject gunObject = (GameObject)Instantiate(gunPrefab, hand);
+		return gunObject.transform.childCount > 0 ? gunObject.transform.GetChild(0) : gunObject.transform;
+	}
+
+	/// <summary>
+	/// Which of GameManager's cover points a soldier may take: those it was given, or all of them when it was given none.
+	/// </summary>
+	public static bool[] CoverIndexes(Transform[] availableCoverPoints)
+	{
+		bool[] available = new bool[GameManager.coverPoints.Length];
+		for (int i = 0; i < available.Length; i++)
+		{
+			available[i] = availableCoverPoints.Length == 0 || System.Array.IndexOf(availableCoverPoints, GameManager.coverPoints[i].transform) != -1;
+		}
+		return available;
+	}
+
+	/// <summary>
+	/// The ragdoll takes the body's pose and lifetime, plays the death sound, then falls the way the killing blow went.
+	/// </summary>
+	public static EnemyRagdollScript PoseRagdoll(GameObject ragdoll, HumanReferences body, float lifetime, Vector3 velocity, Vector3 blastPosition, float blastRadius, float blastForce)
+	{
+		HumanReferences ragdollBody = ragdoll.GetComponent<HumanReferences>();
+		for (int i = 0; i < ragdollBody.transforms.Length; i++)
+		{
+			ragdollBody.transforms[i].position = body.transforms[i].position;
+			ragdollBody.transforms[i].rotation = body.transforms[i].rotation;
+		}
+		EnemyRagdollScript ragdollScript = ragdoll.GetComponent<EnemyRagdollScript>();
+		ragdollScript.timeToLive = lifetime;
+		ragdollScript.playDeathSound();
+		Rigidbody[] rigidbodies = ragdoll.GetComponentsInChildren<Rigidbody>();
+		for (int i = 0; i < rigidbodies.Length; i++)
+		{
+			rigidbodies[i].velocity = velocity;
+			if (blastForce > 0f)
+			{
+				rigidbodies[i].AddExplosionForce(blastForce, blastPosition, blastRadius);
+			}
+		}
+		return ragdollScript;
 	}
 }
