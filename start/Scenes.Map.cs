@@ -229,7 +229,7 @@ public static partial class Scenes
 		foreach (string gun in playerGuns) guns.Add(FirstPersonGun(gun, main.transform));
 		// The RPG's rocket: the renderer at child 1's child 3.
 		Transform launcher = guns[1].transform.GetChild(1);
-		for (int i = 0; i < 3; i++) Obj("Part" + i, launcher);
+		for (int i = 0; i < 2; i++) Obj("Part" + i, launcher);
 		Add<MeshRenderer>("Rocket", launcher);
 		player.gunObjects = guns.ToArray();
 		GameObject grenadeArms = Obj("GrenadeArms", arms);

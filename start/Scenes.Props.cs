@@ -115,14 +115,16 @@ public static partial class Scenes
 	// ---- Urban's square: the vehicles and the helicopter ----
 
 	/// <summary>A drivable vehicle as DrivableTank and DrivableMRAP read it: the turret at child 0 (its muzzle's effects
-	/// at the muzzle's child 0: the flash light, then the flash), the hull at 1, the damage smoke at 2.</summary>
-	static GameObject Vehicle(string name, string tag, Vector3 position, Vector3 size, out Transform muzzle)
+	/// at the muzzle's child 0: the flash light, then the flash), the hull at 1, the damage smoke at 2. Its place is the
+	/// ground under it, where its body of that mass rests.</summary>
+	static GameObject Vehicle(string name, string tag, Vector3 position, Vector3 size, float mass, out Transform muzzle)
 	{
 		GameObject vehicle = Box(name, null, position, size, "Tank", tag);
-		vehicle.AddComponent<Rigidbody>().useGravity = false; // resting on the ground, which the stand-in's bodies do not meet
+		vehicle.GetComponent<BoxCollider>().center = new Vector3(0f, size.y * 0.5f, 0f);
+		vehicle.AddComponent<Rigidbody>().mass = mass;
 		vehicle.AddComponent<AudioSource>();
 		GameObject turret = Obj("Turret", vehicle.transform);
-		turret.transform.localPosition = new Vector3(0f, size.y * 0.5f, 0f);
+		turret.transform.localPosition = new Vector3(0f, size.y, 0f);
 		turret.transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
 		turret.AddComponent<AudioSource>();
 		muzzle = Add<ParticleSystem>("MuzzlePoint", turret.transform).transform;
@@ -138,10 +140,10 @@ public static partial class Scenes
 	static void Square()
 	{
 		int ground = Mask("Default", "Terrain");
-		DrivableTank tank = Vehicle("Tank", "Tank", new Vector3(9f, 1f, 2f), new Vector3(3f, 2f, 6f), out Transform tankMuzzle).AddComponent<DrivableTank>();
+		DrivableTank tank = Vehicle("Tank", "Tank", new Vector3(9f, 0f, 2f), new Vector3(3f, 2f, 6f), 40000f, out Transform tankMuzzle).AddComponent<DrivableTank>();
 		tank.groundMask = ground;
 		tank.muzzlePoint = tankMuzzle;
-		DrivableMRAP mrap = Vehicle("MRAP", "MRAP", new Vector3(-12f, 1f, -4f), new Vector3(2.5f, 2.5f, 5.5f), out Transform mrapMuzzle).AddComponent<DrivableMRAP>();
+		DrivableMRAP mrap = Vehicle("MRAP", "MRAP", new Vector3(-12f, 0f, -4f), new Vector3(2.5f, 2.5f, 5.5f), 14000f, out Transform mrapMuzzle).AddComponent<DrivableMRAP>();
 		mrap.groundMask = ground;
 		mrap.muzzlePoint = mrapMuzzle;
 		mrap.onlyInSkirmish = true;

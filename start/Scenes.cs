@@ -9,8 +9,9 @@ using UnityEngine.UI;
 
 public static partial class Scenes
 {
-	/// <summary>The campaign levels from build index 7 on (their names are also the skirmish maps).</summary>
-	public static readonly string[] campaignLevels = { "Urban", "Prison" };
+	/// <summary>The campaign levels from build index 7 on, every map of the build (their names are also the skirmish and
+	/// multiplayer maps).</summary>
+	public static readonly string[] campaignLevels = { "Urban", "Prison", "Office", "Ruins", "Park", "Woods" };
 
 	/// <summary>Builds the demo edition of the main menu (its IntroScript.isDemo), whose gating the game enforces.</summary>
 	public static bool demoBuild;

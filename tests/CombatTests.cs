@@ -182,6 +182,20 @@ public class CombatTests : CombatTest
 		Assert.Equal("6/24", GameManager.Instance.ammoText.text);
 	}
 
+	[Fact]
+	public void TheOwnRocketLauncherFiresARocketThatTakesARoundAndTellsTheOthers()
+	{
+		Load("Intro");
+		PlayerPrefs.SetString("0PrimaryGun", "RPG-7V2");
+		Match();
+		Assert.Equal("1/3", GameManager.Instance.ammoText.text);
+		int sent = PhotonNetwork.SentRPCs.Count;
+		Program.Run("tap:ShootButton");
+		Program.Run("0.2");
+		Assert.Contains(Sent(sent), r => r.StartsWith("RpcShoot("));
+		Assert.Equal("0/3", GameManager.Instance.ammoText.text);
+	}
+
 	/// <summary>What the local player's client last wrote in its stream for the others, by the order it writes it.</summary>
 	static object Streamed(int index) { return PhotonNetwork.SerializedViews[Me.photonView.viewID][index]; }
 

@@ -2,6 +2,7 @@ using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
 public class LevelCompleteTests : GameTest
 {
@@ -74,6 +75,20 @@ public class LevelCompleteTests : GameTest
 		Continue();
 		Assert.Equal("Urban", Scene);
 		Assert.Equal(7, PlayerPrefs.GetInt("level"));
+	}
+
+	[Fact]
+	public void AfterPrisonTheCampaignGoesOnToTheNextMapWithItsEnemiesAndTheMenuNamesIt()
+	{
+		Load(0);
+		PlayerPrefs.SetInt("level", 9); // what finishing Prison saves
+		Load("MainMenu");
+		Assert.Equal("NEXT MAP: Office", Get<Text>("NextMap").text);
+		Continue();
+		Assert.Equal("Office", Scene);
+		Frames(60);
+		Assert.Equal(3, GameManager.numEnemiesInLevel);
+		Assert.NotEmpty(Object.FindObjectsOfType<EnemyScript>());
 	}
 
 	[Fact]

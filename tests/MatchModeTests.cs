@@ -112,6 +112,25 @@ public class MatchModeTests : GameTest
 	}
 
 	[Fact]
+	public void ASecondConquestMatchInOneRunHasItsOwnFlagsOnItsRespawnMap()
+	{
+		CreateMatch("Lou", Conquest, 3);
+		Program.Run("tap:HQZero");
+		Program.Run("tap:ConquestDeployButton");
+		Program.Run("1");
+		Program.Run("tap:PauseButton");
+		Program.Run("tap:MainMenuButton");
+		Program.Run("0.5");
+		Program.Run("tap:CreateMatchButton");
+		Program.Run("set:Map=3");
+		Program.Run("set:Mode=" + Conquest);
+		Program.Run("tap:CreateButton");
+		Program.Run("1.5");
+		Assert.Equal(new[] { 0, 1, 2 }, MatchManager.singleton.flags.Keys.OrderBy(k => k));
+		Assert.Equal(new[] { "A", "B", "C" }, TopCamera.singleton.flagButtons.OrderBy(b => b.Key).Select(b => b.Value.text.text));
+	}
+
+	[Fact]
 	public void EliminationPlaysRoundsTheDeadSpectateATeammateAndTheLastTeamStandingWins()
 	{
 		CreateMatch("Max", Elimination);

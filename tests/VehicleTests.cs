@@ -111,6 +111,21 @@ public class VehicleTests : GameTest
 	}
 
 	[Fact]
+	public void ABlastThatHurtsTheTankLeavesItStandingWhereItWas()
+	{
+		Load(0);
+		Frames(2);
+		Program.Run("tap:Easy");
+		Program.Run("1");
+		DrivableTank tank = Object.FindObjectOfType<DrivableTank>();
+		Vector3 before = tank.transform.position;
+		GameManager.Instance.createExplosion(before + new Vector3(0f, 0f, 3f), 5.7f, 999, PlayerScript.WeaponType.RPG7);
+		Program.Run("3");
+		Assert.True(tank.health > 0f);
+		Assert.InRange((tank.transform.position - before).magnitude, 0f, 0.5f);
+	}
+
+	[Fact]
 	public void TheMRAPComesInSkirmishOnlyAndItsTurretFollowsTheFinger()
 	{
 		Load(0);

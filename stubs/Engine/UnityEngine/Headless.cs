@@ -394,7 +394,18 @@ namespace Headless
 		static bool Serialized(FieldInfo f)
 		{
 			if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) return false;
-			return f.IsPublic || f.IsDefined(typeof(SerializeField), false);
+			return (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && Serializes(f.FieldType, false);
+		}
+
+		// The types Unity serializes: primitives, enums, strings, its own types, [Serializable] classes and structs, and a
+		// one-dimensional array or List of those. Anything else (a Dictionary, an interface, a delegate) is left as the
+		// object's own field initializer made it.
+		static bool Serializes(Type type, bool element)
+		{
+			if (type.IsPrimitive || type.IsEnum || type == typeof(string) || typeof(Object).IsAssignableFrom(type) || type.Assembly == engineAssembly) return true;
+			if (type.IsArray) return !element && type.GetArrayRank() == 1 && Serializes(type.GetElementType(), true);
+			if (type.IsGenericType) return !element && type.GetGenericTypeDefinition() == typeof(List<>) && Serializes(type.GetGenericArguments()[0], true);
+			return type.Assembly != typeof(object).Assembly && !type.IsAbstract && type.IsDefined(typeof(SerializableAttribute), false);
 		}
 
 		static IEnumerable<FieldInfo> SerializedFields(Type type, Type stopAt)
