@@ -7,6 +7,8 @@
 //   key:NAME     holds a key or mouse button ("e", "space", "mouse 0") through the next run of seconds
 //   hold:NAME    holds a finger on the active object of that name through the next run of seconds (the fire button)
 //   axis:NAME=V  holds a virtual axis ("Horizontal", "Vertical", "Mouse X") through the next run of seconds
+//   drag:X,Y=DX,DY  a finger put down at screen point (X, Y), moved by (DX, DY) pixels evenly over the next run of seconds
+//                and lifted after it (Input.touches); drag:NAME=DX,DY the same on the active UI object of that name
 //   screen       prints the scene's name and the text of each active Text by its object's name
 //   join:NAME    another player joins the local client's match (body, team request, deploy), played through Photon's stand-in
 using System;
@@ -25,6 +27,9 @@ public static class Program
 	static readonly List<string> heldKeys = new List<string>();
 	static readonly Dictionary<string, float> heldAxes = new Dictionary<string, float>();
 	static readonly List<GameObject> heldPointers = new List<GameObject>();
+	static Vector2? dragFrom;
+	static GameObject dragOn;
+	static Vector2 dragBy;
 
 	public static int Main(string[] args)
 	{
@@ -35,6 +40,8 @@ public static class Program
 		heldKeys.Clear();
 		heldAxes.Clear();
 		heldPointers.Clear();
+		dragFrom = null;
+		dragOn = null;
 		Engine.LoadScene(0);
 		float seconds = 0f;
 		foreach (string step in args.Length > 0 ? args : new[] { "10" }) seconds += Run(step);
@@ -63,6 +70,7 @@ public static class Program
 				return 0f;
 			case "screen": Screen(); return 0f;
 			case "join": return Frame(() => Scenes.JoinMatch(name));
+			case "drag": Drag(name, value); return 0f;
 		}
 		if (!float.TryParse(step, NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds))
 		{
@@ -71,7 +79,8 @@ public static class Program
 		}
 		foreach (string key in heldKeys) Input.SetKey(key, true);
 		foreach (var held in heldAxes) SetAxis(held.Key, held.Value);
-		Engine.Run(seconds);
+		if (dragFrom.HasValue || dragOn != null) RunDrag(seconds);
+		else Engine.Run(seconds);
 		foreach (string key in heldKeys) Input.SetKey(key, false);
 		foreach (string axisName in heldAxes.Keys) SetAxis(axisName, null);
 		heldKeys.Clear();
@@ -142,6 +151,58 @@ public static class Program
 		var data = new PointerEventData(Object.FindObjectOfType<EventSystem>());
 		Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
 		Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));
+	}
+
+	static void Drag(string where, string by)
+	{
+		dragFrom = null;
+		dragOn = null;
+		if (!TryPoint(by, out dragBy)) Console.WriteLine("drag: '" + by + "' is not DX,DY");
+		else if (!TryPoint(where, out Vector2 at)) dragOn = Active(where);
+		else if (at.x < 0f || at.y < 0f || at.x >= UnityEngine.Screen.width || at.y >= UnityEngine.Screen.height) Console.WriteLine("drag: " + where + " is off the screen");
+		else dragFrom = at;
+	}
+
+	static bool TryPoint(string text, out Vector2 point)
+	{
+		point = Vector2.zero;
+		string[] xy = (text ?? "").Split(',');
+		if (xy.Length != 2 || !float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float x)
+			|| !float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float y)) return false;
+		point = new Vector2(x, y);
+		return true;
+	}
+
+	// The finger goes down in a frame of its own, moves an even share of the drag in each frame of the run (standing
+	// still when there is none), and is lifted in a frame after it. On a UI object: its pointer and drag handlers.
+	static void RunDrag(float seconds)
+	{
+		int frames = Mathf.RoundToInt(seconds / Time.step);
+		Vector2 at = dragFrom ?? Vector2.zero, delta = frames > 0 ? dragBy / frames : Vector2.zero;
+		var data = new PointerEventData(Object.FindObjectOfType<EventSystem>());
+		for (int i = -1; i <= frames; i++)
+		{
+			TouchPhase phase = i < 0 ? TouchPhase.Began : i == frames ? TouchPhase.Ended : delta == Vector2.zero ? TouchPhase.Stationary : TouchPhase.Moved;
+			Vector2 moved = phase == TouchPhase.Began || phase == TouchPhase.Ended ? Vector2.zero : delta;
+			at += moved;
+			if (dragOn == null) Input.SetTouches(new Touch { fingerId = 9, position = at, deltaPosition = moved, phase = phase });
+			else if (dragOn.activeInHierarchy)
+			{
+				data.delta = moved;
+				if (phase == TouchPhase.Began) Send<IPointerDownHandler>(dragOn, h => h.OnPointerDown(data));
+				else if (phase == TouchPhase.Ended) Send<IPointerUpHandler>(dragOn, h => h.OnPointerUp(data));
+				else if (phase == TouchPhase.Moved)
+				{
+					if (!data.dragging) Send<IBeginDragHandler>(dragOn, h => h.OnBeginDrag(data));
+					data.dragging = true;
+					Send<IDragHandler>(dragOn, h => h.OnDrag(data));
+				}
+			}
+			Engine.Step();
+		}
+		Input.SetTouches();
+		dragFrom = null;
+		dragOn = null;
 	}
 
 	static void Set(string name, string value)

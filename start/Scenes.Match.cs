@@ -1,4 +1,4 @@
-// The multiplayer match: the map scenes the campaign does not register (every map is built by Map()), the "Match Manager"
+// The multiplayer match (its maps are the campaign's levels, every one built by Map()): the "Match Manager"
 // prefab the master client instantiates, the prefabs of the round-over screen, the tab list's rows, the flags' markers,
 // the spectator and the loading screen, and the multiplayer-only objects of every map: the respawn screen's controls, the
 // conquest map and its buttons, the flags and team spawns, the scores, the tab list.
@@ -9,14 +9,8 @@ using UnityEngine.UI;
 
 public static partial class Scenes
 {
-	/// <summary>The multiplayer maps; those the campaign has not registered get build indexes after its levels.</summary>
-	public static readonly string[] multiplayerMaps = { "Office", "Prison", "Ruins", "Park", "Urban", "Woods" };
-
 	static partial void RegisterMatch()
 	{
-		foreach (string map in multiplayerMaps)
-			if (!Engine.Scenes.Any(s => s.name == map)) Engine.RegisterScene(Engine.Scenes.Max(s => s.buildIndex) + 1, map, Map);
-
 		Engine.RegisterPrefab("PlayerBody", MatchPlayerBody);
 		Engine.RegisterPrefab("Match Manager", () =>
 		{
@@ -66,7 +60,8 @@ public static partial class Scenes
 	}
 
 	/// <summary>Another player joins the local client's match (the start's join:NAME step): its game instantiates its body
-	/// with the properties it publishes, asks the master for a team and deploys.</summary>
+	/// with the properties it publishes, asks the master for a team and deploys, and its body goes where the master's
+	/// SetSpawnPoint answer sends that client, standing on the ground there, as its transform's stream brings it here.</summary>
 	public static void JoinMatch(string name)
 	{
 		PlayerScript master;
@@ -86,6 +81,14 @@ public static partial class Scenes
 		PhotonNetwork.RemoteRPC(other, master.mPhotonView.viewID, "CmdGetTeamNumber", other.ID);
 		PhotonNetwork.RemoteRPC(other, body.GetComponent<PhotonView>().viewID, "GetBestSpawnPointForPlayer", -1);
 		PhotonNetwork.RemoteRPC(other, body.GetComponent<PhotonView>().viewID, "HealthUpdated", 100f);
+		PhotonNetwork.SentRPC answer = PhotonNetwork.SentRPCs.LastOrDefault(r => r.player == other && r.method == "SetSpawnPoint");
+		if (answer == null)
+		{
+			System.Console.WriteLine("join: the master sent " + name + " no spawn point");
+			return;
+		}
+		CharacterController feet = body.GetComponent<CharacterController>();
+		body.transform.position = (Vector3)answer.args[0] + Vector3.up * (feet.height * 0.5f - feet.center.y);
 	}
 
 	/// <summary>The player's body with what only other players' copies show: the name tag over the head (its plate,
