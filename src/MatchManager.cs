@@ -78,14 +78,14 @@ public class MatchManager : Photon.MonoBehaviour
 
 		switch (mpMode) {
 		case MultiplayerMode.FreeForAll:
-			PlayerScript leader = GetLeadingPlayer();
+			PlayerScript leader = GetLeadingPlayer(p => p.multiplayerNumberOfKills);
 			if (leader && leader.multiplayerNumberOfKills >= GameManager.killsToWin) {
 				EndMatch(-1, leader.mPhotonPlayer.ID);
 				return;
 			}
 			break;
 		case MultiplayerMode.GunGame:
-			PlayerScript gunGameWinner = GetLeadingGunGamePlayer();
+			PlayerScript gunGameWinner = GetLeadingPlayer(p => p.gunGameScore);
 			int lastLevel = GunStats.singleton.gunGameLevels.Count - 1;
 			// the ladder is finished with a kill on its last weapon, two kills past that level's start
 			if (gunGameWinner && gunGameWinner.gunGameScore >= GunStats.singleton.gunGameLevels[lastLevel].kills + 2) {
@@ -334,21 +334,12 @@ public class MatchManager : Photon.MonoBehaviour
 
 	#region Round end
 
-	PlayerScript GetLeadingPlayer()
+	// The player first in the list with the highest score (kills, or the gun game ladder's score).
+	PlayerScript GetLeadingPlayer(System.Func<PlayerScript, int> score)
 	{
 		PlayerScript leader = null;
 		foreach (KeyValuePair<int, PlayerScript> p in GameManager.players) {
-			if (p.Value && (!leader || p.Value.multiplayerNumberOfKills > leader.multiplayerNumberOfKills))
-				leader = p.Value;
-		}
-		return leader;
-	}
-
-	PlayerScript GetLeadingGunGamePlayer()
-	{
-		PlayerScript leader = null;
-		foreach (KeyValuePair<int, PlayerScript> p in GameManager.players) {
-			if (p.Value && (!leader || p.Value.gunGameScore > leader.gunGameScore))
+			if (p.Value && (!leader || score(p.Value) > score(leader)))
 				leader = p.Value;
 		}
 		return leader;
@@ -363,11 +354,11 @@ public class MatchManager : Photon.MonoBehaviour
 			if (TabList.Instance && TabList.Instance.leftSideContent.childCount > 0 && TabList.Instance.rightSideContent.childCount > 0)
 				top = TabList.Instance.GetTopPlayer();
 			else
-				top = GetLeadingPlayer();
+				top = GetLeadingPlayer(p => p.multiplayerNumberOfKills);
 			EndMatch(-1, top ? top.mPhotonPlayer.ID : 0);
 			break;
 		case MultiplayerMode.GunGame:
-			PlayerScript leader = GetLeadingGunGamePlayer();
+			PlayerScript leader = GetLeadingPlayer(p => p.gunGameScore);
 			EndMatch(-1, leader ? leader.mPhotonPlayer.ID : 0);
 			break;
 		default:
