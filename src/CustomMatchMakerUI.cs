@@ -53,7 +53,8 @@ public class CustomMatchMakerUI : Photon.MonoBehaviour
     bool createdList;
     bool mobile;
     bool headless;
-    string typedPassword;
+    string typedPassword = string.Empty;
+    string joinPassword = string.Empty;
     string lastTriedMatchName;
 
     Text selectMapText;
@@ -472,7 +473,7 @@ public class CustomMatchMakerUI : Photon.MonoBehaviour
         {
             mapName = "Prison";
 
-            switch (Random.Range(0, 2))
+            switch (Random.Range(0, 3))
             {
                 case 0:
                     modeName = "Team Deathmatch";
@@ -658,9 +659,9 @@ public class CustomMatchMakerUI : Photon.MonoBehaviour
 
         if (roomPassword != string.Empty)
         {
-            if (typedPassword != roomPassword)
+            if (AS_Methods.Hash(typedPassword) != roomPassword)
             {
-                password = roomPassword;
+                joinPassword = roomPassword;
 
                 PromptPassword();
                 return;
@@ -685,7 +686,7 @@ public class CustomMatchMakerUI : Photon.MonoBehaviour
 
     public void TryPassword()
     {
-        if (password == typedPassword)
+        if (joinPassword == AS_Methods.Hash(typedPassword))
         {
             incorrectPassword.SetActive(false);
             JoinMatch();
@@ -873,7 +874,7 @@ public class CustomMatchMakerUI : Photon.MonoBehaviour
 
     public void SetUsername(string name)
     {
-        PlayerPrefs.SetString("username", name);
+        ObscuredPrefs.SetString("username", name);
     }
 
     void Update()

@@ -49,7 +49,7 @@ public class FlagStatusUI : MonoBehaviour {
 		
 		if (Mathf.Abs((value-takenValue)) > 0.4f  ||  takenValue == 0  ||  !img.enabled) {
 			
-			percentRT.sizeDelta = new Vector2(Mathf.Abs(takenValue)*rt.sizeDelta.x, rt.sizeDelta.y);
+			percentRT.sizeDelta = new Vector2(Mathf.Abs(value)*rt.sizeDelta.x, rt.sizeDelta.y);
 
 		}
 		

@@ -205,7 +205,7 @@ public class KillstreakManager : MonoBehaviour
 		KillstreakManager.Killstreak killstreak = (KillstreakManager.Killstreak)(byte)this.currentKillstreaks[buttonIndex];
 		// Only one reward may run at a time, and each type only once per life until
 		// ResetCurrentKillStreak.
-		if (this.killstreakInUse == KillstreakManager.Killstreak.None && this.killstreakButtons[buttonIndex].gameObject.activeSelf && this.killstreakButtons[buttonIndex].raycastTarget && !this.killstreaksUsedInCurrentLife.Contains((byte)killstreak))
+		if (this.killstreakInUse == KillstreakManager.Killstreak.None && this.killstreakButtons[buttonIndex].gameObject.activeSelf && this.killstreakButtons[buttonIndex].raycastTarget && !this.killstreaksUsedInCurrentLife.Contains((byte)killstreak) && GameManager.playerScript)
 		{
 			this.killstreakInUse = killstreak;
 			this.killstreakIndexInUse = buttonIndex;

@@ -125,11 +125,14 @@ public class PNetworkManager : Photon.MonoBehaviour
 
 	//When we join a game
 	public void JoinRoom(string name, string mapName){
-		PhotonNetwork.LeaveRoom ();
+		bool leavingRoom = PhotonNetwork.LeaveRoom ();
 		loadMapName = mapName;
 		roomToJoin = name;
-		PhotonNetwork.JoinRoom (name);
-		roomToJoin = string.Empty;
+		//When leaving a room, OnJoinedLobby joins roomToJoin once we are back
+		if (!leavingRoom) {
+			PhotonNetwork.JoinRoom (name);
+			roomToJoin = string.Empty;
+		}
 		createRoom = false;
 	}
 
@@ -168,7 +171,7 @@ public class PNetworkManager : Photon.MonoBehaviour
 		bool isDedicated = Application.platform == RuntimePlatform.LinuxPlayer || Application.platform == RuntimePlatform.OSXEditor;
 
 		options.customRoomProperties = new ExitGames.Client.Photon.Hashtable () { 
-			{ "roomName", c_roomName }, { "mapName", c_mapName }, { "modeName", c_modeName }, { "password", c_password }, { "hardcore", c_hardcore }, { "roundStarted", false }, { "maxPing", c_maxPing }, { "timeScale", 1f }, { "dedicated", isDedicated }, { "host", ObscuredPrefs.GetString("username") }
+			{ "roomName", c_roomName }, { "mapName", c_mapName }, { "modeName", c_modeName }, { "password", c_password == string.Empty ? string.Empty : AS_Methods.Hash (c_password) }, { "hardcore", c_hardcore }, { "roundStarted", false }, { "maxPing", c_maxPing }, { "timeScale", 1f }, { "dedicated", isDedicated }, { "host", ObscuredPrefs.GetString("username") }
 		};
 
 		options.customRoomPropertiesForLobby = new string[] { "roomName", "mapName", "modeName", "password", "hardcore", "dedicated", "host" };

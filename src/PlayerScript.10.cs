@@ -514,7 +514,7 @@ public partial class PlayerScript : Photon.MonoBehaviour {
             // nuke at that point.
             Invoke("ShowNukeOverlay", 6f);
         }
-        else if (k == KillstreakManager.Killstreak.EMP)
+        else if (k == KillstreakManager.Killstreak.EMP && !isUserOnTeam)
         {
             GameManager.Instance.empHUDItemsParent.SetActive(false);
             CustomizeHUDScript.Instance.RecolorImages(Color.clear);

@@ -92,7 +92,7 @@ public partial class PlayerScript : Photon.MonoBehaviour {
 			SetCorrectGunGameGun (false);
 		}
 
-		if ((multiplayerMode == "Team Deathmatch" || multiplayerMode == "Gun Game") && PhotonNetwork.isMasterClient) {
+		if ((multiplayerMode == "Team Deathmatch" || multiplayerMode == "Gun Game") && PhotonNetwork.isMasterClient && differenceInKills > 0) {
 
 			if (Points.singleton && MatchManager.singleton) {
 				MatchManager.singleton.UpdatePointsForTeam (teamNumber, MatchManager.singleton.GetPointsForTeam (teamNumber) + 1);

@@ -13,8 +13,8 @@ using UnityStandardAssets.Characters.FirstPerson;
 public partial class PlayerScript : Photon.MonoBehaviour {
 	public void SendChatMessage(string message, Color color) {
 		if (isMine) {
-			if (mPhotonPlayer.isMasterClient || PhotonNetwork.player.name.ToLower() == "[mod] brirenex" || PhotonNetwork.player.name.ToLower() == "brirenex") {
-				if (PhotonNetwork.player.name.ToLower() == "[mod] brirenex" || PhotonNetwork.player.name.ToLower() == "brirenex") {
+			if (mPhotonPlayer.isMasterClient || ObscuredPrefs.GetBool("moderator")) {
+				if (ObscuredPrefs.GetBool("moderator")) {
 					if (message.StartsWith("/ms")) {
 						if (PhotonNetwork.SetMasterClient(PhotonNetwork.player)) {
 							Chatbox.Instance.RawShowMessage("You are now the host.", Color.green);
@@ -36,8 +36,8 @@ public partial class PlayerScript : Photon.MonoBehaviour {
 				if (message.StartsWith("/ts")) {
 					string[] split = message.Split(' ');
 
-					if (split.Length > 1) {
-						float ts = float.Parse(split[1]);
+					float ts;
+					if (split.Length > 1 && float.TryParse(split[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out ts)) {
 						ts = Mathf.Clamp(ts, 0.05f, 1.3f);
 						this.mPhotonView.RPC("SetTimeScale", PhotonTargets.All, ts);
 						string masterClientName = PhotonNetwork.masterClient.name;
@@ -695,6 +695,8 @@ public partial class PlayerScript : Photon.MonoBehaviour {
 		mpGunScript.SetCamo(camoType);
 	}
 
+	Coroutine gunSwitchRoutine;
+
 	public void localSwitchGun(WeaponType type, CamoManager.CamoType camoType,
 		WeaponType oldGun = WeaponType.AK12, bool instant = false) {
 		if (isMine || !MULTIPLAYER || type == WeaponType.None || !humanMeshAnimator) {
@@ -707,6 +709,7 @@ public partial class PlayerScript : Photon.MonoBehaviour {
 
 		mpCurrentGunStats = GunStats.singleton.GetGunStats(type);
 		CancelInvoke("SetCurrentGunObject");
+		if (gunSwitchRoutine != null) StopCoroutine(gunSwitchRoutine);
 
 		if (!instant) {
 			// Play the gun switching animation
@@ -721,9 +724,9 @@ public partial class PlayerScript : Photon.MonoBehaviour {
 				ShowUpperBodyAnimation("UnequipRifle", duration);
 			}
 
-			StartCoroutine(SetCurrentGunObject(duration - 0.1f, type, camoType));
+			gunSwitchRoutine = StartCoroutine(SetCurrentGunObject(duration - 0.1f, type, camoType));
 		} else {
-			StartCoroutine(SetCurrentGunObject(0, type, camoType));
+			gunSwitchRoutine = StartCoroutine(SetCurrentGunObject(0, type, camoType));
 		}
 	}
 

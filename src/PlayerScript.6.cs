@@ -199,7 +199,7 @@ public partial class PlayerScript : Photon.MonoBehaviour
     [PunRPC]
     public void PlayerHitPlayer(int damagerID, float damage, Vector3 localPosition, byte damagerWeapon)
     {
-        if (!PhotonNetwork.isMasterClient || mpHealth <= 0.0f)
+        if (!PhotonNetwork.isMasterClient || mpHealth <= 0.0f || damage < 0f)
         {
             return;
         }
@@ -753,8 +753,8 @@ public partial class PlayerScript : Photon.MonoBehaviour
                                     float flagPlayerBlockDistance = 9.5f;
                                     if (distanceToPV < flagPlayerBlockDistance)
                                     {
-                                        distanceToPV = 0f;
                                         closeMul = Mathf.Max(flagPlayerBlockDistance / (distanceToPV + 0.01f), 2f);
+                                        distanceToPV = 0f;
                                     }
                                     else
                                     {
@@ -856,13 +856,13 @@ public partial class PlayerScript : Photon.MonoBehaviour
                         {
                             Vector3 lookDir = Vector3.zero;
 
-                            if (isMine)
+                            if (kvp.Value.isMine)
                             {
-                                lookDir = cameraTransform.localEulerAngles;
+                                lookDir = kvp.Value.cameraTransform.localEulerAngles;
                             }
                             else
                             {
-                                lookDir = new Vector3(sLatestAimXY.x, sLatestAimXY.y, 0f);
+                                lookDir = new Vector3(kvp.Value.sLatestAimXY.x, kvp.Value.sLatestAimXY.y, 0f);
                             }
                             Vector3 playerLookingDirection = Quaternion.Euler(lookDir) * Vector3.forward;
                             for (int i = 0; i < spawnPoints.Length; i++)
@@ -890,7 +890,7 @@ public partial class PlayerScript : Photon.MonoBehaviour
 
                 int lowestNumberFound = numPlayersLookingAtSpawnPoints[0].numPlayersLookingAt;
                 List<teamSpawnPoint> spawnPointsWithSameNumberOfPlayersAsBestSpawnPoint = new List<teamSpawnPoint>();
-                for (int i = 1; i < numPlayersLookingAtSpawnPoints.Count; i++)
+                for (int i = 0; i < numPlayersLookingAtSpawnPoints.Count; i++)
                 {
                     if (numPlayersLookingAtSpawnPoints[i].numPlayersLookingAt == lowestNumberFound)
                     {

@@ -209,7 +209,7 @@ public partial class PlayerScript : Photon.MonoBehaviour
 		}
 		else if (grenadeWeaponType == 13)
 		{
-			grenTimer = 2f;
+			grenTimer = 1.5f;
 			if (UnityEngine.Random.Range(0, 6) == 1)
 			{
 				if (this.isTeammateSkin)

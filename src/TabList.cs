@@ -89,7 +89,7 @@ public class TabList : MonoBehaviour {
         List<TabListItem> myData = new List<TabListItem>();
         for (int i = 0; i < teams.Length; i++) {
             if (!teams[i].player) {
-                Destroy(teams[i]);
+                Destroy(teams[i].gameObject);
             }
         }
         for (int i = 0; i < teams.Length; i++) {

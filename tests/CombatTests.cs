@@ -308,6 +308,20 @@ public class CombatTests : CombatTest
 		Assert.Equal("Message: You do not have permission.", LastChatLine);
 		Say("/ts 0.5");
 		Assert.Equal(1f, Time.timeScale);
+
+		// Nor is a moderator's name a right: one who is not a moderator, so named, is not made the host of another's match
+		PhotonNetwork.LeaveRoom();
+		Frames(3);
+		PhotonNetwork.AddRoom("Theirs", new Hashtable { { "roomName", "Theirs" }, { "mapName", "Park" }, { "modeName", "Free For All" },
+			{ "password", "" }, { "hardcore", false }, { "roundStarted", true }, { "maxPing", (short)300 }, { "timeScale", 1f },
+			{ "dedicated", false }, { "host", "Player1" } }, 8, 1);
+		LoginTests.EnterLobby("Brirenex");
+		Program.Run("tap:MatchButton(Clone)");
+		Program.Run("tap:JoinButton");
+		Program.Run("1.5");
+		Assert.False(PhotonNetwork.isMasterClient);
+		Say("/ms");
+		Assert.False(PhotonNetwork.isMasterClient);
 	}
 
 	static void Streak(PlayerScript player, KillstreakManager.Killstreak k)
@@ -324,7 +338,7 @@ public class CombatTests : CombatTest
 		PlayerPrefs.SetInt("0killstreak1", (int)KillstreakManager.Killstreak.UAV);
 		PlayerPrefs.SetInt("0killstreak2", (int)KillstreakManager.Killstreak.Haste);
 		Match();
-		PlayerScript enemy = Join("Enemy", 8f);
+		PlayerScript enemy = Join("Enemy", 8f), ally = Join("Ally", 3f, 3f);
 
 		// A kill counts; so have the match's earlier ones: every button is lit, the streak shows
 		Fire(0.5f);
@@ -358,6 +372,9 @@ public class CombatTests : CombatTest
 		Assert.Equal(Color.clear, Get<GraphicColorExtra>("GrenadeButton").color);
 		Streak(enemy, KillstreakManager.Killstreak.None);
 		Assert.True(GameManager.Instance.empHUDItemsParent.activeSelf);
+		Streak(ally, KillstreakManager.Killstreak.EMP);
+		Assert.True(GameManager.Instance.empHUDItemsParent.activeSelf);
+		Streak(ally, KillstreakManager.Killstreak.None);
 
 		// Haste tints the HUD while it lasts
 		Program.Run("tap:KillstreakButton1");

@@ -16,10 +16,10 @@ public class LobbyTests : GameTest
 {
 	static bool Shown(string name) { return Named(name).activeInHierarchy; }
 
-	/// <summary>Another player's match on the server, with the properties a created match has.</summary>
+	/// <summary>Another player's match on the server, with the properties a created match has (its password hashed).</summary>
 	static Room OthersMatch(string name, string map, string mode, string password, byte max, int players, bool hardcore = false)
 	{
-		return PhotonNetwork.AddRoom(name, new Hashtable { { "roomName", name }, { "mapName", map }, { "modeName", mode }, { "password", password },
+		return PhotonNetwork.AddRoom(name, new Hashtable { { "roomName", name }, { "mapName", map }, { "modeName", mode }, { "password", password == "" ? "" : AS_Methods.Hash(password) },
 			{ "hardcore", hardcore }, { "roundStarted", false }, { "dedicated", false }, { "host", "Player1" },
 			{ "maxPing", (short)300 }, { "timeScale", 1f } }, max, players);
 	}
@@ -99,7 +99,12 @@ public class LobbyTests : GameTest
 	[Fact]
 	public void ACreatedMatchCarriesItsSettingsAndLoadsItsMapFromTheLobbyOrItsChatRoom()
 	{
+		// A locked match's password, its prompt cancelled, is not this player's own match's
+		OthersMatch("Locked", "Urban", "Free For All", "pw", 8, 1);
 		EnterLobby("Frank");
+		Frames(1);
+		Join("Locked");
+		Program.Run("tap:CancelPasswordButton");
 		Program.Run("tap:CreateMatchButton");
 		Program.Run("set:MatchName=Frank's match");
 		Program.Run("set:Map=1");
@@ -117,12 +122,12 @@ public class LobbyTests : GameTest
 		Program.Run("tap:CreateButton");
 		Frames(1);
 		Hashtable room = PhotonNetwork.room.customProperties;
-		Assert.Equal(("Frank's match", "Prison", "Team Deathmatch", "pw", true, (short)500, "Frankie"),
+		Assert.Equal(("Frank's match", "Prison", "Team Deathmatch", AS_Methods.Hash("pw"), true, (short)500, "Frankie"),
 			((string)room["roomName"], (string)room["mapName"], (string)room["modeName"], (string)room["password"], (bool)room["hardcore"], (short)room["maxPing"], (string)room["host"]));
 		Assert.Equal(10, PhotonNetwork.room.maxPlayers);
 		Assert.Equal(20, PlayerPrefs.GetInt("timelimit"));
 		Assert.Equal("Team Deathmatch", PlayerPrefs.GetString("MultiplayerMode"));
-		Assert.Equal("Prison", Get<Text>("MapName").text);
+		Assert.Equal("Prison", Get<LoadingMap>("LoadingMap").mapNameText.text);
 		Assert.Same(Get<LoadingMap>("LoadingMap").prison, Get<Image>("MapImage").sprite);
 		Assert.True(Shown("LoadingScreen"));
 		Frames(13);

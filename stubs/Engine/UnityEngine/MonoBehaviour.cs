@@ -36,6 +36,7 @@ namespace UnityEngine
 			co.Step();
 			return co;
 		}
+		public void StopCoroutine(Coroutine routine) { routine.Stop(); }
 
 	}
 
