@@ -222,7 +222,7 @@ public static partial class Scenes
 				continue;
 			}
 			var properties = new Hashtable {
-				{ "roomName", f[0] }, { "mapName", f[1] }, { "modeName", f[2] }, { "password", f.Length > 4 ? f[4] : "" }, { "hardcore", false },
+				{ "roomName", f[0] }, { "mapName", f[1] }, { "modeName", f[2] }, { "password", f.Length > 4 && f[4] != "" ? AS_Methods.Hash(f[4]) : "" }, { "hardcore", false },
 				{ "roundStarted", false }, { "maxPing", (short)300 }, { "timeScale", 1f }, { "dedicated", false }, { "host", "Player1" } };
 			PhotonNetwork.AddRoom(f[0], properties, max, players);
 		}
