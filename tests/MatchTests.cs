@@ -176,6 +176,20 @@ public class MatchTests : GameTest
 		Program.Run("0.5");
 		Assert.True(Me.health > 0f);
 		Assert.False(RespawnScreen.singleton.isVisible);
+
+		// The master sends a deploying enemy to a spawn out of its enemies' view, each looking its own way: a teammate
+		// who looks along the enemy's spawns to the one on the left has it sent to the one on the right
+		PlayerScript carl = Join("Carl");
+		AsksForTeam(carl);
+		Deploys(carl);
+		Program.Run("0.5");
+		PhotonNetwork.Serialize(carl.mPhotonView, (short)0, (short)2700, 0f, (short)0, Vector3.zero, false, false, false, (short)0, (short)0,
+			(byte)0, (byte)0, (byte)0, (short)60, false, 100f, 999, (byte)0, (short)0, (short)0, (short)0, (short)0);
+		carl.transform.position = new Vector3(0f, 1f, 70f);
+		Me.cameraTransform.localEulerAngles = new Vector3(0f, 180f, 0f);
+		int sent = PhotonNetwork.SentRPCs.Count;
+		Deploys(bob);
+		Assert.True(((Vector3)PhotonNetwork.SentRPCs.Skip(sent).First(r => r.method == "SetSpawnPoint").args[0]).x > 0f);
 	}
 
 	[Fact]
