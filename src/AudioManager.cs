@@ -253,7 +253,7 @@ public class AudioManager : MonoBehaviour
 
     public void playHealthLowSound ()
     {
-        if (audioSources[4].clip == healthLowHurt && audioSources[4].isPlaying)
+        if (Array.IndexOf(bleedingOutSounds, audioSources[4].clip) >= 0 && audioSources[4].isPlaying)
         {
             return;
         }

@@ -37,6 +37,28 @@ public class SharedScriptTests : GameTest
 	}
 
 	[Fact]
+	public void TheHealthLowSoundPlaysOnWhileHealthStaysLow()
+	{
+		AudioManager audio = null;
+		Bench(() =>
+		{
+			GameObject go = Scenes.Obj("AudioManager");
+			for (int i = 0; i < 6; i++) go.AddComponent<AudioSource>();
+			audio = go.AddComponent<AudioManager>();
+		});
+		audio.bleedingOutSounds = new[] { audio.step1Clip, audio.step2Clip, audio.explosion1, audio.explosion2 };
+		AudioSource source = audio.GetComponents<AudioSource>()[4];
+		audio.playHealthLowSound();
+		AudioClip clip = source.clip;
+		Assert.True(source.isPlaying);
+		for (int hit = 0; hit < 8; hit++)
+		{
+			audio.playHealthLowSound();
+			Assert.Same(clip, source.clip);
+		}
+	}
+
+	[Fact]
 	public void TextsFadeInToTheirColourAndKeepTheirFirstColour()
 	{
 		Text xp = null, money = null;
