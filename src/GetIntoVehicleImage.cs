@@ -12,7 +12,7 @@ public class GetIntoVehicleImage : MonoBehaviour {
 
 	void Awake () {
         Instance = this;
-        mobile = true;
+        mobile = Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer;
         m_Image = GetComponent<Image>();
         // Expects the text on the first child of this object; both start hidden.
         m_Text = transform.GetChild(0).GetComponent<Text>();

@@ -111,6 +111,21 @@ public class VehicleTests : GameTest
 	}
 
 	[Fact]
+	public void OnAComputerThePromptShowsWithinReachOfTheTank()
+	{
+		Application.platform = RuntimePlatform.WindowsPlayer;
+		Load(0);
+		Frames(2);
+		Program.Run("tap:Easy");
+		Program.Run("1");
+		Assert.Equal("Urban", Scene);
+		Assert.False(Get<Image>("GetIntoVehicleImage").enabled);
+		WalkTo(3f);
+		Program.Run("0.5");
+		Assert.True(Get<Image>("GetIntoVehicleImage").enabled);
+	}
+
+	[Fact]
 	public void ABlastThatHurtsTheTankLeavesItStandingWhereItWas()
 	{
 		Load(0);
