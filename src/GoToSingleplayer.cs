@@ -28,6 +28,8 @@ public class GoToSingleplayer : MonoBehaviour, IPointerUpHandler
     private bool mPirated = false;
     private bool loadingLevel = false;
     private bool mButtonEnabled = true;
+    // The button's own isSkirmish, before Start turns a single-player button into the skirmish entry.
+    private bool mSkirmishButton;
 
     void Start()
     {
@@ -36,6 +38,7 @@ public class GoToSingleplayer : MonoBehaviour, IPointerUpHandler
 
         mPirated = false;
         mButtonEnabled = true;
+        mSkirmishButton = isSkirmish;
 
         // In a demo build only Easy buttons stay usable. An Easy single-player button becomes
         // "Play Demo", and an Easy skirmish button turns into a link to the full version.
@@ -94,11 +97,12 @@ public class GoToSingleplayer : MonoBehaviour, IPointerUpHandler
     }
 
     /// <summary>
-    /// This repeats Start's rules and needs the image and text that Start assigns, so it must only
-    /// be called after Start.
+    /// This repeats Start's rules from the button's own isSkirmish and needs the image and text that
+    /// Start assigns, so it must only be called after Start.
     /// </summary>
     public void RefreshActiveState()
     {
+        isSkirmish = mSkirmishButton;
         if (IntroScript.Instance.isDemo)
         {
             if (mode != ModeType.Easy || (isSkirmish && mode != ModeType.Easy))

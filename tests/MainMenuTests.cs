@@ -1,4 +1,5 @@
 using CodeStage.AntiCheat.ObscuredTypes;
+using Headless;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -89,6 +90,21 @@ public class MainMenuTests : GameTest
 		Assert.Equal("Skirmish", Scene);
 		Assert.Equal(1, PlayerPrefs.GetInt("skirmish"));
 		Assert.Equal(8, PlayerPrefs.GetInt("level"));
+	}
+
+	[Fact]
+	public void ASkirmishOnlyMenuKeepsItsPlayButtonAfterTheSettings()
+	{
+		Engine.LoadScene("MainMenu");
+		IntroScript.Instance.onlySkirmish = true;
+		Frames(1);
+		Assert.False(Named("Skirmish").activeSelf);
+		IntroScript.Instance.ShowGraphicsSettings();
+		IntroScript.Instance.HideGraphicsSettings();
+		Assert.True(Named("Easy").activeSelf);
+		Assert.False(Named("Skirmish").activeSelf);
+		Press("Easy");
+		Assert.Equal("Skirmish", Scene);
 	}
 
 	[Fact]
