@@ -138,10 +138,15 @@ public class GunCustomizeScript : MonoBehaviour
 
 			float cameraRenderingMultiplier = 1f;
 
+			// Each angle the short way round, so a bone gone from 0 to 359 gives -1, not 359.
+			Vector3 delta = new Vector3(Mathf.DeltaAngle(originalCameraBoneEulerAngles.x, cameraBone.localEulerAngles.x),
+				Mathf.DeltaAngle(originalCameraBoneEulerAngles.y, cameraBone.localEulerAngles.y),
+				Mathf.DeltaAngle(originalCameraBoneEulerAngles.z, cameraBone.localEulerAngles.z));
+
 			if (!shouldSwap) {
-				return (cameraBone.localEulerAngles - originalCameraBoneEulerAngles) * cameraRenderingMultiplier;
+				return delta * cameraRenderingMultiplier;
 			} else {
-				return (-cameraBone.localEulerAngles + originalCameraBoneEulerAngles) * cameraRenderingMultiplier;
+				return -delta * cameraRenderingMultiplier;
 			}
 		} else {
 			return Vector3.zero;
@@ -407,6 +412,15 @@ public class GunCustomizeScript : MonoBehaviour
 	void Update()
 	{
 		if (currentCamoStats.useColorSwitching || currentCamoStats.useTextureMovement) {
+			if (currentCamoStats.useTextureMovement) {
+				currentTextureOffset += Time.deltaTime * currentCamoStats.textureMovementSpeed;
+
+				// Wraps so the offset stays bounded, e.g. 0.98 + 0.05 = 1.03 becomes 0.03.
+				if (currentTextureOffset > 1f) {
+					currentTextureOffset--;
+				}
+			}
+
 			for (int i = 0; i < gunRenderers.Length; i++) {
 				for (int j = 0; j < gunRenderers[i].materials.Length; j++) {
 					Material m = gunRenderers[i].materials[j];
@@ -424,13 +438,6 @@ public class GunCustomizeScript : MonoBehaviour
 					}
 
 					if (currentCamoStats.useTextureMovement) {
-						currentTextureOffset += Time.deltaTime * currentCamoStats.textureMovementSpeed;
-
-						// Wraps so the offset stays bounded, e.g. 0.98 + 0.05 = 1.03 becomes 0.03.
-						if (currentTextureOffset > 1f) {
-							currentTextureOffset--;
-						}
-
 						m.SetTextureOffset("_CamoPatternMap", new Vector2(currentTextureOffset, currentTextureOffset));
 					}
 				}

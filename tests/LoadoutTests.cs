@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using UnityEngine.UI;
@@ -199,6 +201,19 @@ public class LoadoutTests : LoadoutTest
 		Assert.Equal(tiger[1], Preview.gunRenderers[0].materials[0].GetColor("_CamoRedTint"));
 		Tap("NoCamo");
 		Assert.Equal(0, PlayerPrefs.GetInt("0M4A1_CAMO"));
+	}
+
+	[Fact]
+	public void AMovingCamoScrollsEveryMaterialOfTheGunAlike()
+	{
+		OpenLoadout();
+		Frames(1);
+		Preview.gunRenderers = new[] { Preview.gunRenderers[0], Preview.IronSights.GetComponent<Renderer>() };
+		Tap("Chameleon");
+		Frames(60); // one second
+		FieldInfo offsets = typeof(Material).GetField("offsets", BindingFlags.Instance | BindingFlags.NonPublic);
+		float speed = CamoManager.Instance.GetCamoStatsFromType(CamoManager.CamoType.Chameleon).textureMovementSpeed;
+		Assert.All(Preview.gunRenderers, r => Assert.Equal(speed, ((Dictionary<string, Vector2>)offsets.GetValue(r.materials[0]))["_CamoPatternMap"].x, 2));
 	}
 
 	[Fact]

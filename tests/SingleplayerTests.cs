@@ -79,6 +79,18 @@ public class SingleplayerTests : SingleplayerTest
 	}
 
 	[Fact]
+	public void TheGunsCameraBoneTurnsTheCameraByItsSmallTurnAcrossZero()
+	{
+		Play("Easy");
+		GunCustomizeScript gun = Player.GetComponentsInChildren<GunCustomizeScript>().First(g => g.gameObject.activeInHierarchy);
+		gun.cameraBone = new GameObject("CameraBone").transform;
+		gun.cameraBone.SetParent(gun.transform, false);
+		gun.originalCameraBoneEulerAngles = gun.cameraBone.localEulerAngles;
+		gun.cameraBone.localEulerAngles = new Vector3(-1f, 0f, 0f);
+		Assert.Equal(1f, Mathf.Abs(gun.GetCameraDelta().x), 3);
+	}
+
+	[Fact]
 	public void HardIsHardcoreAndDyingReloadsTheLevel()
 	{
 		Play("Hard");
