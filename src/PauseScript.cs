@@ -91,7 +91,7 @@ public class PauseScript : MonoBehaviour, IPointerUpHandler
 				foreach (KeyValuePair<int, PlayerScript> p in GameManager.players) {
 					if (p.Value && p.Value.currentKillstreak == KillstreakManager.Killstreak.CounterUAV && GameManager.playerScript && !GameManager.playerScript.IsPlayerOnTeam(GameManager.playerScript, p.Value)) {
 						Minimap.Instance.DisableMinimap ();
-						return;
+						break;
 					}
 				}
 			}

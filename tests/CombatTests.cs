@@ -351,6 +351,10 @@ public class CombatTests : CombatTest
 		Streak(enemy, KillstreakManager.Killstreak.CounterUAV);
 		Assert.Equal("[ COUNTER UAV INBOUND ]", Get<Text>("KillstreakWarning").text);
 		Assert.False(Named("Minimap").activeSelf);
+		Program.Run("tap:PauseButton"); // paused and resumed under it, the map stays away and the game can pause again
+		Program.Run("tap:ResumeButton");
+		Assert.False(Named("Minimap").activeSelf);
+		Assert.True(Named("PauseButton").activeInHierarchy);
 		Streak(enemy, KillstreakManager.Killstreak.None);
 		Assert.True(Named("Minimap").activeSelf);
 		Streak(enemy, KillstreakManager.Killstreak.EMP);
