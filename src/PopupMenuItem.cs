@@ -69,18 +69,15 @@ public class PopupMenuItem : MonoBehaviour
 
     public void SetPoints(int p)
     {
-        if (p == 0)
+        // A pooled item is reused, so the points and arrows are shown again for a nonzero value.
+        for (int i = 0; i < upArrows.Length; i++)
         {
-            for (int i = 0; i < upArrows.Length; i++)
-            {
-                upArrows[i].enabled = false;
-            }
+            upArrows[i].enabled = p != 0;
         }
         for (int i = 0; i < points.Length; i++)
         {
             points[i].text = p.ToString();
-            if (p == 0)
-                points[i].enabled = false;
+            points[i].enabled = p != 0;
         }
     }
     public void SetFirstPhaseText(string t)

@@ -53,6 +53,10 @@ public class CombatTests : CombatTest
 		Assert.Contains("RpcDie(2, 1, 100, 14)", Sent(sent));
 		Assert.Contains("GotKillAssist(18, 2)", Sent(sent));
 		Assert.Equal(new[] { "Text: PAYBACK", "Points: 50", "Text: SAVIOR BONUS", "Points: 25", "Text: HEADSHOT BONUS", "Points: 15", "Text: ENEMY KILLED", "Points: 100" }, Shown("Popups"));
+		PopupMenuItem popup = Named("Popups").GetComponentInChildren<PopupMenuItem>(); // a pooled pop-up shown once with no points
+		popup.SetPoints(0);
+		popup.SetPoints(50);
+		Assert.True(popup.points[0].enabled && popup.upArrows[0].enabled);
 		Assert.Equal(new[] { "Killer: Enemy", "Killed: [HOST] Frank", "Killer: [HOST] Frank", "Killed: Enemy" }, Shown("KillLog"));
 		Assert.Equal((190, 115, 1, "1"), (Credits - credits, PlayerPrefs.GetInt("XP"), (int)Me.multiplayerNumberOfKills, Get<Text>("USPoints").text));
 	}
