@@ -28,7 +28,7 @@ public class Intro : MonoBehaviour
 			isHeadless = true;
 		}
 
-		mobile = true;
+		mobile = Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer;
 
 		// Resets the time scale in case an earlier scene left the game paused.
 		Time.timeScale = 1f;
