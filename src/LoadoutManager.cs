@@ -216,10 +216,10 @@ public class LoadoutManager : MonoBehaviour
 
 	public void LoadMultiplayerScene () {
 
-		PlayerPrefs.Save ();
-
-        // This flag is set after the explicit Save call above.
+        // This flag is set before the explicit Save call below, so it is kept on disk.
         PlayerPrefs.SetInt("autologin", 1);
+
+		PlayerPrefs.Save ();
 
 		SceneManager.LoadScene ("Login");
 	}
