@@ -21,6 +21,7 @@ public class MinimapItem : MonoBehaviour {
   public GameObject container;
 
   float timeFlashed;
+  float flashTime;
 
   void Awake() {
     rectTransform = GetComponent<RectTransform>();
@@ -32,9 +33,10 @@ public class MinimapItem : MonoBehaviour {
 
   public void Flash(float time) {
     timeFlashed = Time.time;
+    flashTime = time;
     show(true);
-    // When Hide runs, it only takes effect if more than 1 second has passed since the latest
-    // Flash. A Hide left from an older Flash is ignored.
+    // When Hide runs, it only takes effect once the latest Flash's own time has passed. A Hide
+    // left from an older Flash is ignored.
     Invoke("Hide", time);
   }
 
@@ -49,7 +51,7 @@ public class MinimapItem : MonoBehaviour {
   }
 
   void Hide() {
-    if (Time.time - timeFlashed > 1) {
+    if (Time.time >= timeFlashed + flashTime) {
       show(false);
     }
   }
