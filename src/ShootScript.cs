@@ -67,7 +67,7 @@ public class ShootScript : MonoBehaviour, IPointerDownHandler, IEventSystemHandl
 
         // In Elimination, after more than two seconds dead with the vehicle camera in use, a press
         // cycles the spectated teammate. SemiAutoShoot below still runs either way.
-        if (GameManager.multiplayer && MatchManager.singleton && GameManager.playerScript.timeDead > 2f && GlobalVehicleCamera.Instance.inUse && MatchManager.singleton.mpMode == MatchManager.MultiplayerMode.Elimination && MatchManager.singleton.roundStarted)
+        if (GameManager.multiplayer && MatchManager.singleton && GameManager.playerScript && GameManager.playerScript.timeDead > 2f && GlobalVehicleCamera.Instance.inUse && MatchManager.singleton.mpMode == MatchManager.MultiplayerMode.Elimination && MatchManager.singleton.roundStarted)
         {
             GameManager.playerScript.SpectateNextPlayerOnTeam();
         }

@@ -62,7 +62,8 @@ public class SprintButton : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
     {
         heldDown = false;
         updatesSinceUp = 0;
-        GameManager.playerScript.isSprintButtonPressed = false;
+        if (GameManager.playerScript)
+            GameManager.playerScript.isSprintButtonPressed = false;
     }
 
     public void OnPointerUp(PointerEventData data)
