@@ -42,6 +42,8 @@ public class CamoButton : MonoBehaviour
         if(camoType == CamoManager.CamoType.None)
         {
             mText.color = Color.white;
+            // RefreshButton returns early for the default camo, so DeselectButton restores this.
+            originalImageColor = mText.color;
         }
     }
 
