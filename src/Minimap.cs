@@ -67,6 +67,10 @@ public class Minimap : MonoBehaviour {
     RenderTexture.active = renderTexture;
     texture.ReadPixels(new Rect(0f, 0f, mapSize, mapSize), 0, 0);
     texture.Apply();
+    // The capture now lives in the texture, so the render texture is let go.
+    RenderTexture.active = null;
+    minimapCamera.targetTexture = null;
+    Destroy(renderTexture);
     // Disabled after the single capture so it does not render every frame.
     minimapCamera.enabled = false;
 
