@@ -32,10 +32,11 @@ public class TextScaleDown : MonoBehaviour {
         if(!finished) {
             fontSize = Mathf.Lerp(fontSize, originalFontSize, Time.deltaTime * speed);
             mText.fontSize = (int)fontSize;
-            // Ends within 10% of the original size. For an original of 40 it stops below 44, and
-            // the text keeps that truncated size, such as 43.
+            // Ends within 10% of the original size, e.g. below 44 for an original of 40, and the
+            // text then takes its original size back.
             if(Mathf.Abs(fontSize - originalFontSize) / originalFontSize < 0.1f) {
                 finished = true;
+                mText.fontSize = (int)originalFontSize;
 
                 finishScalingCallback.Invoke();
             }
