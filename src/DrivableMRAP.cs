@@ -113,6 +113,7 @@ public class DrivableMRAP : MonoBehaviour
     {
         if (isPlayerUsing)
         {
+            Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Tank"), LayerMask.NameToLayer("Player"), false);
             isPlayerUsing = false;
             GlobalVehicleCamera.Instance.disableCam();
             GameManager.playerScript.health = 0f;
@@ -139,6 +140,7 @@ public class DrivableMRAP : MonoBehaviour
                 {
                     mul = Mathf.Abs(CrossPlatformInputManager.GetAxis("Vertical"));
                 }
+                velocity += new Vector3(Mathf.Sin(Ry) * 6f * mul, 0, Mathf.Cos(Ry) * 6f * mul);
                 mTorque = 400f;
                 sound_on = true;
             }
@@ -150,6 +152,7 @@ public class DrivableMRAP : MonoBehaviour
                 {
                     mul = Mathf.Abs(CrossPlatformInputManager.GetAxis("Vertical"));
                 }
+                velocity += new Vector3(Mathf.Sin(Ry) * 4.5f * mul, 0, Mathf.Cos(Ry) * 4.5f * mul);
                 mTorque = -400;
                 sound_on = true;
             }
@@ -157,6 +160,20 @@ public class DrivableMRAP : MonoBehaviour
             {
                 mTorque = 0;
             }
+
+            if (sound_on)
+            {
+                if (!mAudioSource.isPlaying)
+                {
+                    mAudioSource.Play();
+                }
+            }
+            else if (mAudioSource.isPlaying)
+            {
+                mAudioSource.Stop();
+            }
+
+            mRigidbody.MovePosition(mRigidbody.position + (velocity * Time.deltaTime));
         }
 
         Vector3 rotation = mRigidbody.rotation.eulerAngles;
@@ -187,7 +204,9 @@ public class DrivableMRAP : MonoBehaviour
             return;
         if (!isPlayerUsing)
         {
-            if (Vector3.Distance(GameManager.playerColliderGlobal.transform.position, mTransform.position) < 8f)
+            // Only a player in no other vehicle gets in: getting in turns the player's collisions off,
+            // and getting out turns them on again 0.1 s later, so one press toggles one vehicle.
+            if (GameManager.playerScript.controller.detectCollisions && Vector3.Distance(GameManager.playerColliderGlobal.transform.position, mTransform.position) < 8f)
             {
                 Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Tank"), LayerMask.NameToLayer("Player"), true);
                 isPlayerUsing = true;
@@ -204,6 +223,7 @@ public class DrivableMRAP : MonoBehaviour
             GlobalVehicleCamera.Instance.disableCam();
             GameManager.playerColliderGlobal.transform.position = mTransform.position + new Vector3(0, 4, 0);
             Invoke("playerGetOutOfVehicle", 0.1f);
+            mAudioSource.Stop();
         }
     }
 

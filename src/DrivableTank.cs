@@ -113,6 +113,7 @@ public class DrivableTank : MonoBehaviour
     {
         if (isPlayerUsing)
         {
+            Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Tank"), LayerMask.NameToLayer("Player"), false);
             isPlayerUsing = false;
             GlobalVehicleCamera.Instance.disableCam();
             GameManager.playerScript.health = 0;
@@ -213,7 +214,9 @@ public class DrivableTank : MonoBehaviour
             return;
         if (!isPlayerUsing)
         {
-            if (Vector3.Distance(GameManager.playerColliderGlobal.transform.position, mTransform.position) < 8f)
+            // Only a player in no other vehicle gets in: getting in turns the player's collisions off,
+            // and getting out turns them on again 0.1 s later, so one press toggles one vehicle.
+            if (GameManager.playerScript.controller.detectCollisions && Vector3.Distance(GameManager.playerColliderGlobal.transform.position, mTransform.position) < 8f)
             {
                 Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Tank"), LayerMask.NameToLayer("Player"), true);
                 isPlayerUsing = true;

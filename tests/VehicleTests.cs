@@ -108,6 +108,33 @@ public class VehicleTests : GameTest
 		Assert.Empty(GameManager.vehicles);
 		Assert.False(tank.isPlayerUsing);
 		Assert.Equal(0f, Player.health);
+		// The player that comes back collides with the tanks again.
+		Assert.False(Physics.GetIgnoreLayerCollision(LayerMask.NameToLayer("Tank"), LayerMask.NameToLayer("Player")));
+	}
+
+	[Fact]
+	public void OnePressGetsIntoOrOutOfOneOfTwoTanksInReach()
+	{
+		Load(0);
+		Frames(2);
+		Program.Run("tap:Easy");
+		Program.Run("1");
+		DrivableTank tank = Object.FindObjectOfType<DrivableTank>();
+		WalkTo(3f);
+		Object.Instantiate(tank.gameObject, tank.transform.position + new Vector3(-12f, 0f, 0f), tank.transform.rotation);
+		Frames(2);
+		DrivableTank[] tanks = Object.FindObjectsOfType<DrivableTank>();
+		Assert.Equal(2, tanks.Length);
+		Assert.All(tanks, t => Assert.InRange(Vector3.Distance(Player.transform.position, t.transform.position), 0f, 8f));
+
+		// E gets the player into one of them; E again gets the player out, into neither.
+		Program.Run("key:e");
+		Program.Run("0.5");
+		Assert.Single(tanks, t => t.isPlayerUsing);
+		Program.Run("key:e");
+		Program.Run("0.5");
+		Assert.DoesNotContain(tanks, t => t.isPlayerUsing);
+		Assert.True(Player.mCamera.enabled);
 	}
 
 	[Fact]
@@ -145,6 +172,14 @@ public class VehicleTests : GameTest
 		Program.Run("0.5");
 		Assert.True(mrap.isPlayerUsing);
 		Assert.False(Object.FindObjectOfType<DrivableTank>().isPlayerUsing);
+
+		// The joystick drives it forward, the player with it.
+		Vector3 start = mrap.transform.position;
+		Program.Run("axis:Vertical=1");
+		Program.Run("1");
+		Assert.InRange(mrap.transform.position.z - start.z, 5.5f, 6.5f);
+		Assert.True(mrap.GetComponent<AudioSource>().isPlaying);
+		Assert.Equal(mrap.transform.position, Player.transform.position);
 
 		// A finger put down on the right half and dragged right turns the turret; one on the left half does not.
 		Transform turret = mrap.transform.GetChild(0);
