@@ -74,10 +74,11 @@ public class EnemyRagdollScript : MonoBehaviour {
 	}
 
 	public void die(){
-		// Clearing living stops UpdateFast from resetting or deactivating again. Unlike the
-		// timeout path, the saved pose is not restored.
+		// Clearing living stops UpdateFast from resetting or deactivating again. As on the
+		// timeout path, the saved pose is restored for reuse.
 		timeSinceAwake = 1000.0f;
 		living = false;
+		ResetRagdoll();
 		gameObject.SetActive(false);
 	}
 

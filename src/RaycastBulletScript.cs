@@ -173,12 +173,9 @@ public class RaycastBulletScript : MonoBehaviour
 	
 		timeShot = Time.time;
 	
-    	// Ignore lists are reset only for player-owned bullets.
-    	if (ownerType == 1)
-    	{
-    		collidersToIgnore.Clear();
-    		playersToIgnore.Clear();
-    	}
+    	// Ignore lists are reset for every shot, whoever fires the pooled bullet.
+    	collidersToIgnore.Clear();
+    	playersToIgnore.Clear();
 
     	timeBetweenRaycasts = 0.1f;
     	// Backdated by more than one interval so the first UpdateFast casts immediately.

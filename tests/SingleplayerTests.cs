@@ -101,16 +101,53 @@ public class SingleplayerTests : SingleplayerTest
 		Assert.Equal(400f, Player.health);
 	}
 
-	// A player's bullet from GameManager's pool, fired at a point as the fire button's shot is.
-	static void Shoot(Vector3 at)
+	// A player's (or that owner's) bullet from GameManager's pool (the first free one, or that one), fired at a point as
+	// the fire button's shot is.
+	static int Shoot(Vector3 at, RaycastBulletScript.BulletOwnerType owner = RaycastBulletScript.BulletOwnerType.Player, int index = -1)
 	{
-		int index = GameManager.Instance.GetAvailableBullet();
+		if (index == -1) index = GameManager.Instance.GetAvailableBullet();
 		GameManager.bullets[index].inUse = true;
 		RaycastBulletScript bullet = GameManager.bullets[index].bulletScript;
 		bullet.owner = Player.gameObject;
 		bullet.gameObject.SetActive(true);
-		bullet.Fire(Player.cameraTransform.position, (at - Player.cameraTransform.position).normalized, (byte)RaycastBulletScript.BulletOwnerType.Player, (byte)PlayerScript.WeaponType.M4A1);
+		bullet.Fire(Player.cameraTransform.position, (at - Player.cameraTransform.position).normalized, (byte)owner, (byte)PlayerScript.WeaponType.M4A1);
 		Run(0.1f);
+		return index;
+	}
+
+	[Fact]
+	public void APooledBulletThatPassedThroughAnEnemyHurtsHimWhenFiredAgain()
+	{
+		Play("Easy", 8);
+		Run(0.7f);
+		EnemyScript guard = Enemies[0];
+		HumanReferences body = guard.GetComponentInChildren<HumanReferences>();
+		// An ally's bullet carries on through him; back in the pool, the same bullet fired by an ally again hurts him again.
+		int index = Shoot(body.tMiddleSpine.position, RaycastBulletScript.BulletOwnerType.Ally);
+		float health = guard.health;
+		Assert.True(health < 100f);
+		for (int i = 0; i < 50 && GameManager.bullets[index].inUse; i++) Run(0.1f);
+		Shoot(body.tMiddleSpine.position, RaycastBulletScript.BulletOwnerType.Ally, index);
+		Assert.True(guard.health < health);
+	}
+
+	[Fact]
+	public void ADismemberedRagdollPutBackByDieComesOutOfThePoolWhole()
+	{
+		Play("Easy");
+		Run(1f);
+		GameObjectPoolManager.PoolObjectType type = GameObjectPoolManager.PoolObjectType.RussianInfantryRagdoll;
+		GameObject ragdoll = GameObjectPoolManager.current.CreateLimitedObject(type, PrefabManager.Instance.enemyRagdoll, Vector3.zero, Quaternion.identity);
+		HumanReferences body = ragdoll.GetComponent<HumanReferences>();
+		ragdoll.GetComponent<EnemyRagdollScript>().DismemberPart(body.tLeftKnee, type, body);
+		Assert.False(body.tLeftKnee.gameObject.activeSelf);
+		ragdoll.GetComponent<EnemyRagdollScript>().die();
+		GameObject again = null;
+		for (int i = 0; i < 4; i++) again = GameObjectPoolManager.current.CreateLimitedObject(type, PrefabManager.Instance.enemyRagdoll, Vector3.zero, Quaternion.identity);
+		Assert.Same(ragdoll, again);
+		Assert.True(body.tLeftKnee.gameObject.activeSelf);
+		Assert.Equal(Vector3.one, body.tLeftKnee.localScale);
+		Assert.DoesNotContain(ragdoll.GetComponentsInChildren<DismemberedBloodEffects>(), blood => blood.gameObject.activeSelf);
 	}
 
 	[Fact]
