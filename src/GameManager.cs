@@ -287,7 +287,7 @@ public class GameManager : MonoBehaviour {
 		NavMesh.CalculatePath(originalPosition, targetPosition, NavMesh.AllAreas, path );
 	
 		Vector3[] allWayPoints = new Vector3[path.corners.Length + 2];
-		allWayPoints[0] = transform.position;
+		allWayPoints[0] = originalPosition;
 		allWayPoints[allWayPoints.Length-1] = targetPosition;
 
 		for (int i = 0; i < path.corners.Length; i++) {

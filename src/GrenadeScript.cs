@@ -194,12 +194,15 @@ public class GrenadeScript : MonoBehaviour {
         {
             float radius = 13;
             float flashDuration = 5;
-            float distFromExplosion = Vector3.Distance(transform.position, GameManager.playerColliderGlobal.transform.position);
-            if (distFromExplosion < radius * 1.5f)
+            if (GameManager.playerScript)
             {
-                // The shake range is 13 * 1.5 = 19.5 units. At 9.5 units the strength is (19.5 -
-                // 9.5) * 0.04 = 0.4.
-                GameManager.playerScript.shakeCamera(Mathf.Clamp(radius * 1.5f - distFromExplosion, 0, 100) * 0.04f);
+                float distFromExplosion = Vector3.Distance(transform.position, GameManager.playerColliderGlobal.transform.position);
+                if (distFromExplosion < radius * 1.5f)
+                {
+                    // The shake range is 13 * 1.5 = 19.5 units. At 9.5 units the strength is (19.5 -
+                    // 9.5) * 0.04 = 0.4.
+                    GameManager.playerScript.shakeCamera(Mathf.Clamp(radius * 1.5f - distFromExplosion, 0, 100) * 0.04f);
+                }
             }
 
             GameObjectPoolManager.current.CreateObject(PrefabManager.Instance.flashbangExplosion, transform.position, Quaternion.identity, false);
@@ -221,7 +224,7 @@ public class GrenadeScript : MonoBehaviour {
                 else if (hitCollider.gameObject.CompareTag("Player"))
                 {
                     // There is no flash while the vehicle camera is in use.
-                    if (playerInRange == false && !GlobalVehicleCamera.Instance.inUse)
+                    if (playerInRange == false && !GlobalVehicleCamera.Instance.inUse && GameManager.playerScript)
                     {
                         //decide whether the player would get affected by the flashbang
                         bool flashPlayer = true;

@@ -155,7 +155,8 @@ public class LaserSight : MonoBehaviour {
                 distance = lastDistance;
             }
             mLineRenderer.SetPosition(1, laserStartPoint.position + laserStartPoint.forward * distance);
-            if (laserHit.gameObject.activeSelf)
+            // A simple sight keeps the marker its last raycast placed.
+            if (!simple && laserHit.gameObject.activeSelf)
             {
                 laserHit.gameObject.SetActive(false);
             }

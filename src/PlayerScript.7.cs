@@ -479,7 +479,7 @@ public partial class PlayerScript : Photon.MonoBehaviour
                         if (GameManager.multiplayer && psr != null && psr)
                         {
                             PlayerScript tempPlayerScript = psr.playerScript;
-                            if (tempPlayerScript)
+                            if (tempPlayerScript && !IsPlayerOnTeam(tempPlayerScript, this))
                             {
                                 aimAssistTarget aat = new aimAssistTarget();
 

@@ -374,6 +374,8 @@ public partial class PlayerScript : Photon.MonoBehaviour
 			{
 				foreach (Touch touch in Input.touches)
 				{
+					// Each touch scales from the field of view's factor, not from the last touch's.
+					float touchFovScale = fovScale;
 					if (touch.phase == TouchPhase.Began)
 					{
 						bool applicable = false;
@@ -392,18 +394,18 @@ public partial class PlayerScript : Photon.MonoBehaviour
 						{
 							if (Application.platform == RuntimePlatform.Android)
 							{
-								fovScale *= 4f;
+								touchFovScale *= 4f;
 							}
-							this.mouseDelta += new Vector2(touch.deltaPosition.x / (float)Screen.width * 60f * this.sensitivityX * fovScale, touch.deltaPosition.y / (float)Screen.height * 60f * this.sensitivityY * fovScale);
+							this.mouseDelta += new Vector2(touch.deltaPosition.x / (float)Screen.width * 60f * this.sensitivityX * touchFovScale, touch.deltaPosition.y / (float)Screen.height * 60f * this.sensitivityY * touchFovScale);
 						}
 					}
 					else if (touch.phase == TouchPhase.Moved && !this.nonApplicableFingerIDs.Contains(touch.fingerId))
 					{
 						if (Application.platform == RuntimePlatform.Android)
 						{
-							fovScale *= 4f;
+							touchFovScale *= 4f;
 						}
-						this.mouseDelta += new Vector2(touch.deltaPosition.x / (float)Screen.width * 60f * this.sensitivityX * fovScale, touch.deltaPosition.y / (float)Screen.height * 60f * this.sensitivityY * fovScale);
+						this.mouseDelta += new Vector2(touch.deltaPosition.x / (float)Screen.width * 60f * this.sensitivityX * touchFovScale, touch.deltaPosition.y / (float)Screen.height * 60f * this.sensitivityY * touchFovScale);
 					}
 				}
 				return;

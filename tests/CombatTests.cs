@@ -158,6 +158,11 @@ public class CombatTests : CombatTest
 		Assert.True(Me.mCamera.fieldOfView < 59f);
 		LaserSight laser = UnityEngine.Object.FindObjectsOfType<LaserSight>().Single(l => l.isActiveAndEnabled);
 		Assert.Equal(enemy.transform.position.z - 0.125f, laser.laserHit.position.z, 1);
+		// A simple sight (its raycast twice a second) shows its dot too
+		laser.simple = true;
+		Program.Run("0.6");
+		Assert.True(laser.laserHit.gameObject.activeSelf);
+		laser.simple = false;
 		int sent = PhotonNetwork.SentRPCs.Count;
 		Program.Run("tap:ShootButton");
 		Program.Run("1");
@@ -257,6 +262,77 @@ public class CombatTests : CombatTest
 		yaw = Eyes.eulerAngles.y;
 		Program.Run("1");
 		Assert.InRange(Mathf.DeltaAngle(yaw, Eyes.eulerAngles.y), 10f, 19f);
+	}
+
+	[Fact]
+	public void AimAssistIsNotDrawnToATeammateStandingBeforeAnEnemy()
+	{
+		Load("Intro");
+		PlayerPrefs.SetString("0SecondaryGun", "BUTTERFLY KNIFE");
+		Match();
+		PlayerScript enemy = Join("Enemy", 10f), ally = Join("Ally", 12f, 3f);
+		Get<SwitchWeapon>("SwitchWeapon").OnBeginDrag(new UnityEngine.EventSystems.PointerEventData(null) { dragging = true });
+		Program.Run("1");
+		enemy.transform.position = Ahead(3f, 0.25f) + Eyes.right * 1f;
+		ally.transform.position = Ahead(1.5f, 0.25f) + Eyes.right * 0.5f;
+		Program.Run("1");
+		Assert.NotEqual(ally, Me.aimAssistMPTarget);
+	}
+
+	[Fact]
+	public void TwoLookingFingersInOneFrameTurnTheViewAsOneMovingAsFar()
+	{
+		Match();
+		float yaw = Eyes.eulerAngles.y;
+		Swipe(new Vector2(8f, 0f), 5);
+		Frames(30);
+		float one = Mathf.DeltaAngle(yaw, Eyes.eulerAngles.y);
+		Assert.True(one > 1f);
+
+		yaw = Eyes.eulerAngles.y;
+		Vector2 a = new Vector2(Screen.width * 0.6f, Screen.height * 0.5f), b = new Vector2(Screen.width * 0.8f, Screen.height * 0.5f), step = new Vector2(4f, 0f);
+		Input.SetTouches(new Touch { fingerId = 2, position = a, phase = TouchPhase.Began }, new Touch { fingerId = 4, position = b, phase = TouchPhase.Began });
+		Frames(1);
+		for (int i = 0; i < 5; i++)
+		{
+			a += step;
+			b += step;
+			Input.SetTouches(new Touch { fingerId = 2, position = a, deltaPosition = step, phase = TouchPhase.Moved }, new Touch { fingerId = 4, position = b, deltaPosition = step, phase = TouchPhase.Moved });
+			Frames(1);
+		}
+		Input.SetTouches();
+		Frames(31);
+		Assert.InRange(Mathf.DeltaAngle(yaw, Eyes.eulerAngles.y), one * 0.9f, one * 1.1f);
+	}
+
+	[Fact]
+	public void TheSpawnPointWeighedForAMatchIsOneOfTheThreeFarthestFromAnEnemy()
+	{
+		Match();
+		PlayerScript enemy = Join("Enemy");
+		// Off to the side of the street's far end: the farthest points by the way there are near its start
+		enemy.transform.position = new Vector3(-80f, 0f, 45f);
+		Assert.True(enemy.mpHealth > 0);
+		Vector3[] farthest = GameManager.coverPoints.Select(c => c.transform.position).OrderByDescending(p => Vector3.Distance(p, enemy.transform.position)).Take(3).ToArray();
+		Assert.Contains(GameManager.Instance.getBestSpawnPoint(), farthest);
+	}
+
+	[Fact]
+	public void AFlashbangGoesOffAndIsPutAwayAfterThisPlayersBodyIsGone()
+	{
+		Match();
+		PlayerScript enemy = Join("Enemy", 4f);
+		// The body taken away as the match's end does before the next map
+		Vector3 at = Me.transform.position;
+		PhotonNetwork.Destroy(Me.gameObject);
+		Frames(1);
+		Assert.True(Me == null);
+		From(enemy, enemy, "localCreateGrenade", at + new Vector3(1f, -1.4f, 0f), Vector3.zero, (byte)PlayerScript.WeaponType.M84FLASHBANG);
+		Program.Run("0.5");
+		GameObject grenade = GameManager.Instance.grenades.Single();
+		Program.Run("3");
+		Assert.False(grenade.activeSelf);
+		Assert.Empty(GameManager.Instance.grenades);
 	}
 
 	/// <summary>Types a chat line as the player does: the chat button, then the field.</summary>
