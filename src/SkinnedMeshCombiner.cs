@@ -44,15 +44,17 @@ public class SkinnedMeshCombiner : MonoBehaviour
                 bones.Add(bone);
             }
 
-            // combine texture
+            // combine texture (a part without one takes a white rect, so each part keeps its own rect)
             if (smr2.material.mainTexture != null)
                 textures.Add(smr2.GetComponent<Renderer>().material.mainTexture as Texture2D);
+            else
+                textures.Add(Texture2D.whiteTexture);
 
             // combine meshes
             CombineInstance ci = new CombineInstance();
             ci.mesh = smr2.sharedMesh;
             vertexCounts[s] = ci.mesh.vertexCount;
-            ci.transform = smr2.transform.localToWorldMatrix;
+            ci.transform = transform.worldToLocalMatrix * smr2.transform.localToWorldMatrix;
             combineInstances.Add(ci);
             // Destroy is deferred to the end of the frame, so smr2 and its mesh stay readable for
             // the rest of this pass.
@@ -62,12 +64,12 @@ public class SkinnedMeshCombiner : MonoBehaviour
         for (int b = 0; b < bones.Count; b++)
         {
             // Bind poses are taken from the bones' current pose, relative to this object.
-            bindposes.Add(bones[b].worldToLocalMatrix * transform.worldToLocalMatrix);
+            bindposes.Add(bones[b].worldToLocalMatrix * transform.localToWorldMatrix);
         }
         SkinnedMeshRenderer r = gameObject.AddComponent<SkinnedMeshRenderer>();
         r.sharedMesh = new Mesh();
-        // With both flags true, all parts merge into one submesh with each part's transform baked
-        // into the vertices.
+        // With both flags true, all parts merge into one submesh with each part's transform,
+        // relative to this object, baked into the vertices.
         r.sharedMesh.CombineMeshes(combineInstances.ToArray(), true, true);
         // Combine textures to texture atlas
         Texture2D newTex = new Texture2D(128, 128);
@@ -83,10 +85,10 @@ public class SkinnedMeshCombiner : MonoBehaviour
         for (int j = 0; j < gemeshUvs.Length; j++)
         {
             // Each vertex UV is remapped into its source texture's atlas rect, and tel moves to
-            // the next rect once j passes the current mesh's vertex range.
+            // the next rect after the current mesh's last vertex.
             gemeshUvs[j].x = Mathf.Lerp(uvs[tel].xMin, uvs[tel].xMax, meshUvs[j].x);
             gemeshUvs[j].y = Mathf.Lerp(uvs[tel].yMin, uvs[tel].yMax, meshUvs[j].y);
-            if (j >= (vertexCounts[tel] + offset))
+            if (j + 1 >= (vertexCounts[tel] + offset))
             {
                 offset += vertexCounts[tel];
                 tel++;

@@ -34,6 +34,14 @@ public class MapHelperTests : GameTest
 		Assert.Equal(new[] { "HeadBone", "BodyBone" }, combined.bones.Select(b => b.name));
 		Assert.Equal(new[] { "HeadBone", "BodyBone" }, Enumerable.Range(0, Named("Prisoner").transform.childCount).Select(i => Named("Prisoner").transform.GetChild(i).name));
 		Assert.Equal(128, combined.sharedMaterial.mainTexture.width);
+		// Its bones in their bind pose put each vertex where the prisoner (away from the origin) shows it unskinned.
+		Mesh mesh = combined.sharedMesh;
+		for (int v = 0; v < mesh.vertexCount; v++)
+		{
+			int bone = mesh.boneWeights[v].boneIndex0;
+			Vector3 skinned = (combined.bones[bone].localToWorldMatrix * mesh.bindposes[bone]).MultiplyPoint(mesh.vertices[v]);
+			Assert.True((skinned - combined.transform.TransformPoint(mesh.vertices[v])).magnitude < 0.001f, "vertex " + v + " at " + skinned);
+		}
 
 		// The cutscene camera pans about its yaw for five seconds, then gives the view back to the player.
 		Camera cutscene = Get<Camera>("CutsceneCamera");
@@ -68,6 +76,31 @@ public class MapHelperTests : GameTest
 		Program.Run("tap:LoadSceneButton");
 		Program.Run("0.5");
 		Assert.Equal("Prison", Scene);
+	}
+
+	[Fact]
+	public void ASkinnedPartWithoutATextureKeepsEachPartOnItsOwnPlaceInTheAtlas()
+	{
+		Load(0);
+		Load("Prison");
+		GameObject figure = new GameObject("Figure");
+		foreach (Texture2D texture in new[] { new Texture2D(64, 64), null })
+		{
+			GameObject part = new GameObject("Part");
+			part.transform.SetParent(figure.transform);
+			SkinnedMeshRenderer smr = part.AddComponent<SkinnedMeshRenderer>();
+			smr.sharedMesh = new Mesh { vertices = new[] { Vector3.zero, Vector3.right, Vector3.up, Vector3.one }, uv = new[] { new Vector2(0f, 0f), new Vector2(1f, 0f), new Vector2(0f, 1f), new Vector2(1f, 1f) }, triangles = new[] { 0, 2, 1, 2, 3, 1 }, boneWeights = new BoneWeight[4] };
+			smr.material = new Material(Shader.Find("Skin")) { mainTexture = texture };
+			smr.bones = new[] { new GameObject("Bone").transform };
+		}
+		figure.AddComponent<SkinnedMeshCombiner>();
+		Frames(1);
+		// The textured part's corners in its 64 pixels of the atlas, the other's in the 4 of its white rect.
+		Vector2[] uv = figure.GetComponent<SkinnedMeshRenderer>().sharedMesh.uv;
+		float split = 64f / 68f;
+		Assert.Equal(8, uv.Length);
+		Assert.All(uv.Take(4), p => Assert.InRange(p.x, 0f, split));
+		Assert.All(uv.Skip(4), p => Assert.InRange(p.x, split, 1f));
 	}
 
 	[Fact]

@@ -66,6 +66,8 @@ namespace UnityEngine
 		public Texture2D(int width, int height) { widthValue = width; heightValue = height; }
 		public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height) { }
 
+		public static Texture2D whiteTexture { get; } = new Texture2D(4, 4) { name = "UnityWhite" };
+
 		// No pixels are kept: reading and applying them does nothing.
 		public void ReadPixels(Rect source, int destX, int destY) { }
 		public void Apply() { }
