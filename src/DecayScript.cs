@@ -68,8 +68,8 @@ public class DecayScript : MonoBehaviour {
 
     public void UpdateLifetime(float l) {
         lifetime = l;
-        // CancelInvoke with no arguments also cancels a pending ResetLayer.
-        CancelInvoke();
+        // Only the pending remove is cancelled; a pending ResetLayer still runs.
+        CancelInvoke("remove");
         Invoke("remove", lifetime);
     }
 

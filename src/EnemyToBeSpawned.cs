@@ -52,6 +52,8 @@ public class EnemyToBeSpawned : MonoBehaviour {
 
 	public void spawnEnemy(){
 
+		if (spawned)
+			return;
 		spawned = true;
 		// This edits the prefab's own EnemyScript, so Instantiate copies these settings into the
 		// new enemy.

@@ -1030,6 +1030,7 @@ public class GameManager : MonoBehaviour {
 			for(int x=0;x<allies.Count;x++){
 				if(!allies[x]){
 					allies.Remove(allies[x]);
+					x--;
 					continue;
 				} else {
 					float dist = Vector3.SqrMagnitude(allies[x].transform.position - position);
@@ -1287,7 +1288,7 @@ public class GameManager : MonoBehaviour {
 			return GameObjectPoolManager.current.CreateLimitedObject(GameObjectPoolManager.PoolObjectType.BloodParticleSystem, PrefabManager.Instance.bloodEffect, position, Quaternion.identity);
 		}
 		public GameObject spawnBigBloodEffect(Vector3 position){
-			return GameObjectPoolManager.current.CreateLimitedObject(GameObjectPoolManager.PoolObjectType.BigBloodParticleSystem, PrefabManager.Instance.bloodEffect, position, Quaternion.identity);
+			return GameObjectPoolManager.current.CreateLimitedObject(GameObjectPoolManager.PoolObjectType.BigBloodParticleSystem, PrefabManager.Instance.bigBloodEffect, position, Quaternion.identity);
 		}
 		public GameObject spawnShell(Vector3 position, Quaternion rotation, Vector3 velocity, Vector3 rotationalVelocity){
 			GameObject o = GameObjectPoolManager.current.CreateLimitedObject(GameObjectPoolManager.PoolObjectType.Shell, PrefabManager.Instance.shell, position, rotation);

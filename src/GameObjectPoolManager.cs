@@ -343,6 +343,7 @@ public class GameObjectPoolManager : MonoBehaviour
                 // The bool conversion is false for destroyed Unity objects, which are pruned here.
                 if (!(bool)ObjectList[i]) {
                     ObjectList.RemoveAt(i);
+                    i--;
                 } else {
                     string SName = ObjectList[i].name;
                     string Name = GO.name;

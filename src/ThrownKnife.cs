@@ -82,7 +82,7 @@ public class ThrownKnife : MonoBehaviour {
                     else {
                         enemyScript = hit.collider.gameObject.GetComponent<EnemyScript>();
                     }
-                    if(enemyScript) { 
+                    if(enemyScript && !dead) { 
                         dead = true;
                         if(headshot) {
                             enemyScript.headshotted = true;
@@ -117,7 +117,7 @@ public class ThrownKnife : MonoBehaviour {
         // Pickup is blocked for 1.5 s after the throw and is checked at most every 0.4 s.
         if(timeSinceThrown >= 1.5f) {
             if(timeSincePickUpCheck >= 0.4f) {
-                if(!GameManager.multiplayer || (GameManager.multiplayer && throwerNetID == GameManager.playerScript.mPhotonPlayer.ID)) {
+                if(!GameManager.multiplayer || (GameManager.multiplayer && GameManager.playerScript && throwerNetID == GameManager.playerScript.mPhotonPlayer.ID)) {
                     timeSincePickUpCheck = 0f;
                     if(GameManager.playerScript) {
                         // Within 5 units (25 = 5²) of the local player.
