@@ -481,11 +481,11 @@ public partial class PlayerScript : Photon.MonoBehaviour {
 			}
 		}
 		
-		gunSwayRoll += Mathf.Sin(Time.time * bobbingSpeed) * bobbingAmount;
+		float gunBob = Mathf.Sin(Time.time * bobbingSpeed) * bobbingAmount;
 		
-		// Recoil kick is added after the lerped sway, so it is not smoothed a second time by the
-		// sway lerp.
-		Quaternion newRotation = Quaternion.Euler(def.x + gunSway.x + gunRecoilZ, def.y + gunSway.y, def.z + gunSway.z);
+		// Recoil kick and the bob are added after the lerped sway, so they are not smoothed a second
+		// time by the sway lerp.
+		Quaternion newRotation = Quaternion.Euler(def.x + gunSway.x + gunRecoilZ, def.y + gunSway.y + gunBob, def.z + gunSway.z);
 		
 		gunRotationBeforeCam = Quaternion.Euler(currentGunStats[mCurrentWeaponIndex].gunTransform.localRotation.eulerAngles);
 		
