@@ -392,9 +392,7 @@ public class CombatTests : CombatTest
 		// Nor is a moderator's name a right: one who is not a moderator, so named, is not made the host of another's match
 		PhotonNetwork.LeaveRoom();
 		Frames(3);
-		PhotonNetwork.AddRoom("Theirs", new Hashtable { { "roomName", "Theirs" }, { "mapName", "Park" }, { "modeName", "Free For All" },
-			{ "password", "" }, { "hardcore", false }, { "roundStarted", true }, { "maxPing", (short)300 }, { "timeScale", 1f },
-			{ "dedicated", false }, { "host", "Player1" } }, 8, 1);
+		LobbyTests.OthersMatch("Theirs", "Park", "Free For All", "", 8, 1);
 		LoginTests.EnterLobby("Brirenex");
 		Program.Run("tap:MatchButton(Clone)");
 		Program.Run("tap:JoinButton");

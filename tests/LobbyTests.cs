@@ -17,7 +17,7 @@ public class LobbyTests : GameTest
 	static bool Shown(string name) { return Named(name).activeInHierarchy; }
 
 	/// <summary>Another player's match on the server, with the properties a created match has (its password hashed).</summary>
-	static Room OthersMatch(string name, string map, string mode, string password, byte max, int players, bool hardcore = false)
+	internal static Room OthersMatch(string name, string map, string mode, string password, byte max, int players, bool hardcore = false)
 	{
 		return PhotonNetwork.AddRoom(name, new Hashtable { { "roomName", name }, { "mapName", map }, { "modeName", mode }, { "password", password == "" ? "" : AS_Methods.Hash(password) },
 			{ "hardcore", hardcore }, { "roundStarted", false }, { "dedicated", false }, { "host", "Player1" },

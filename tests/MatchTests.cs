@@ -50,10 +50,10 @@ public class MatchTests : GameTest
 		Sends(other, other, "HealthUpdated", 100f);
 	}
 
-	/// <summary>Another player's stream, as its OnPhotonSerializeView writes it.</summary>
-	internal static void Streams(PlayerScript other, short kills, short deaths = 0, short ping = 60, float health = 100f, short gunGameScore = 0)
+	/// <summary>Another player's stream, as its OnPhotonSerializeView writes it (its aim's yaw in tenths of a degree).</summary>
+	internal static void Streams(PlayerScript other, short kills, short deaths = 0, short ping = 60, float health = 100f, short gunGameScore = 0, short aimY = 0)
 	{
-		PhotonNetwork.Serialize(other.mPhotonView, (short)0, (short)0, 0f, (short)0, Vector3.zero, false, false, false, kills, deaths,
+		PhotonNetwork.Serialize(other.mPhotonView, (short)0, aimY, 0f, (short)0, Vector3.zero, false, false, false, kills, deaths,
 			(byte)0, (byte)0, (byte)0, ping, false, health, 999, (byte)0, (short)0, (short)0, (short)0, gunGameScore);
 	}
 
@@ -183,8 +183,7 @@ public class MatchTests : GameTest
 		AsksForTeam(carl);
 		Deploys(carl);
 		Program.Run("0.5");
-		PhotonNetwork.Serialize(carl.mPhotonView, (short)0, (short)2700, 0f, (short)0, Vector3.zero, false, false, false, (short)0, (short)0,
-			(byte)0, (byte)0, (byte)0, (short)60, false, 100f, 999, (byte)0, (short)0, (short)0, (short)0, (short)0);
+		Streams(carl, kills: 0, aimY: 2700);
 		carl.transform.position = new Vector3(0f, 1f, 70f);
 		Me.cameraTransform.localEulerAngles = new Vector3(0f, 180f, 0f);
 		int sent = PhotonNetwork.SentRPCs.Count;
