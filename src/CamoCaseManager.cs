@@ -180,10 +180,10 @@ public class CamoCaseManager : MonoBehaviour
 			Vector3 newPos = Camera.main.WorldToScreenPoint(camoButtons[index].position);
 			newPos = new Vector3(newPos.x, newPos.y, 8f);
 			Vector3 pos = Camera.main.ScreenToWorldPoint(newPos);
-			GameObject turningObject = (GameObject) Instantiate(turningObjectPrefab, new Vector3(pos.x, pos.y, pos.z), Quaternion.identity);
+			GameObject turningObject = Instantiate(turningObjectPrefab, new Vector3(pos.x, pos.y, pos.z), Quaternion.identity);
 			
 			// The -35 degree Z tilt is applied to the gun model under the spinning parent.
-			GameObject nGun = (GameObject)Instantiate(LoadoutGuns.singleton.GetGunPrefabWithName(randomGun), pos, Quaternion.Euler(0f, 0f, -35f));
+			GameObject nGun = Instantiate(LoadoutGuns.singleton.GetGunPrefabWithName(randomGun), pos, Quaternion.Euler(0f, 0f, -35f));
 			nGun.transform.SetParent(turningObject.transform);
 			
 			GunCustomizeScript e = nGun.GetComponent<GunCustomizeScript>();

@@ -76,7 +76,7 @@ public class CamoManager : MonoBehaviour
 	/// </summary>
 	Color STBRGB(int red, int green, int blue)
 	{
-		return new Color((float)red / 255f, (float)green / 255f, (float)blue / 255f);
+		return new Color(red / 255f, green / 255f, blue / 255f);
 	}
 
 	public CamoStats GetCamoStatsFromType(CamoType t)

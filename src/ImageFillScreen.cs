@@ -14,6 +14,6 @@ public class ImageFillScreen : MonoBehaviour
     {
 		// Width stays 1920 and height follows the screen aspect; for example a 1080x1920 screen
 		// gives 1920 x 3413.3.
-		mRectTrans.sizeDelta = new Vector2(1920f, 1920f * (float)Screen.height / (float)Screen.width);
+		mRectTrans.sizeDelta = new Vector2(1920f, 1920f * Screen.height / Screen.width);
     }
 }

@@ -75,7 +75,7 @@ public class IntroScript : MonoBehaviour
 		difficulty = PlayerPrefs.GetInt ("mode");
 
 
-		OneSignal.Init ("YOUR_ONESIGNAL_APP_ID", null, new OneSignal.NotificationReceived (HandleNotification));
+		OneSignal.Init ("YOUR_ONESIGNAL_APP_ID", null, HandleNotification);
 
 		if (Application.platform == RuntimePlatform.LinuxPlayer && !mobile) {
 			LoadMultiplayer ();

@@ -84,7 +84,7 @@ public class KillstreakMenuManager : MonoBehaviour {
     // Dictionary.Add throws on a repeated key.
     foreach (KillstreakManager.Killstreak killstreak in System.Enum.GetValues(typeof(KillstreakManager.Killstreak))) {
       if (killstreak == KillstreakManager.Killstreak.None)  continue;
-      GameObject killstreakUIItemGameObject = Instantiate(killstreakUIItemPrefab) as GameObject;
+      GameObject killstreakUIItemGameObject = Instantiate(killstreakUIItemPrefab);
       killstreakUIItemGameObject.transform.SetParent(killstreakUIItemsParent);
       killstreakUIItemGameObject.GetComponent<KillstreakUIItem>().SetKillstreakType(killstreak);
       // SetParent keeps the world transform by default, so scale and position are reset to sit

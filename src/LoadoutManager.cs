@@ -1220,7 +1220,7 @@ public class LoadoutManager : MonoBehaviour
 		screenPosition.z = 18f;
 		Vector3 worldPosition = cam.ScreenToWorldPoint (screenPosition);
 
-		primaryGunObject = (GameObject)Instantiate (LoadoutGuns.singleton.GetGunPrefabWithName(primaryGun), worldPosition, Quaternion.identity);
+		primaryGunObject = Instantiate (LoadoutGuns.singleton.GetGunPrefabWithName(primaryGun), worldPosition, Quaternion.identity);
 
 		GunCustomizeScript primaryGunCustomizeScript = primaryGunObject.GetComponent<GunCustomizeScript> ();
 
@@ -1261,7 +1261,7 @@ public class LoadoutManager : MonoBehaviour
 		screenPosition.z = 11f;
 		Vector3 worldPosition = cam.ScreenToWorldPoint (screenPosition);
 
-		throwableObject = (GameObject)Instantiate (LoadoutGuns.singleton.GetGunPrefabWithName(throwable), worldPosition, Quaternion.identity);
+		throwableObject = Instantiate (LoadoutGuns.singleton.GetGunPrefabWithName(throwable), worldPosition, Quaternion.identity);
 	}
 	
 	/// <summary>
@@ -1453,7 +1453,7 @@ public class LoadoutManager : MonoBehaviour
 		screenPosition.z = 13f;
 		Vector3 worldPosition = cam.ScreenToWorldPoint (screenPosition);
 		
-		secondaryGunObject = (GameObject)Instantiate (LoadoutGuns.singleton.GetGunPrefabWithName(secondaryGun), worldPosition, Quaternion.identity);
+		secondaryGunObject = Instantiate (LoadoutGuns.singleton.GetGunPrefabWithName(secondaryGun), worldPosition, Quaternion.identity);
 
 		GunCustomizeScript secondaryGunCustomizeScript = secondaryGunObject.GetComponent<GunCustomizeScript> ();
 

@@ -102,7 +102,7 @@ public class XPManager : MonoBehaviour {
 			float floor = rankFloorCeil[0];
 			float ceiling = rankFloorCeil[1];
 			
-			rankSlider.value = ((float)(GetPastXP() - floor)) / (ceiling - floor);
+			rankSlider.value = (GetPastXP() - floor) / (ceiling - floor);
 			rankText.text = "RANK " + GetRank(pastXP);
 			
 			// PastXP becomes the current XP, so the next visit animates only the XP earned since
@@ -126,7 +126,7 @@ public class XPManager : MonoBehaviour {
 	void Update() {
 		
 		if (showingIncrease) {
-			int lastRank = GetRank(shownMovingXP);;
+			int lastRank = GetRank(shownMovingXP);
 			// The bar advances one full rank length per second. Mathf.Min stops it exactly on the
 			// target so the equality check below can end the animation.
 			shownMovingXP = (int)Mathf.Min(shownMovingXP + (GetRankXPLength(lastRank) * Time.deltaTime), pastXP + increase);
@@ -151,7 +151,7 @@ public class XPManager : MonoBehaviour {
 			float floor = rankFloorCeil[0];
 			float ceiling = rankFloorCeil[1];
 			
-			rankSlider.value = ((float)(shownMovingXP - floor)) / (ceiling - floor);
+			rankSlider.value = (shownMovingXP - floor) / (ceiling - floor);
 			
 			if (shownMovingXP == (pastXP + increase)) {
 				FinishShowingMovingXP();
