@@ -52,31 +52,31 @@ public class SwitchWeapon : MonoBehaviour, IPointerUpHandler, IBeginDragHandler
 	/// while the map is empty.
 	/// </summary>
 	void PopulateWeaponSprites() {
-		weaponSprites.Add (1, ak12Sprite);
-		weaponSprites.Add (2, rpgSprite);
-		weaponSprites.Add (22, m320Sprite);
-		weaponSprites.Add (23, m320Sprite);
-		weaponSprites.Add (5, mp412rexSprite);
-		weaponSprites.Add (6, famasSprite);
-        weaponSprites.Add(3, saiga12KSprite);
-        weaponSprites.Add(24, mcs870Sprite);
-		weaponSprites.Add (4, m40a5Sprite);
-		weaponSprites.Add (7, scarhSprite);
-		weaponSprites.Add (8, mpxSprite);
-		weaponSprites.Add (14, m4a1Sprite);
-		weaponSprites.Add (15, mg4Sprite);
-		weaponSprites.Add (21, g18Sprite);
-		weaponSprites.Add (20, asvalSprite);
-        weaponSprites.Add(16, compact45Sprite);
-		weaponSprites.Add (10, knifeSprite);
-		weaponSprites.Add (12, throwingKnifeSprite);
-		weaponSprites.Add (9, m67FragGrenadeSprite);
-		weaponSprites.Add (17, nukeSprite);
-		weaponSprites.Add (18, butterflyKnifeSprite);
-		weaponSprites.Add (19, srr61Sprite);
+		weaponSprites.Add ((byte)PlayerScript.WeaponType.AK12, ak12Sprite);
+		weaponSprites.Add ((byte)PlayerScript.WeaponType.RPG7, rpgSprite);
+		weaponSprites.Add ((byte)PlayerScript.WeaponType.M320HE, m320Sprite);
+		weaponSprites.Add ((byte)PlayerScript.WeaponType.M320DART, m320Sprite);
+		weaponSprites.Add ((byte)PlayerScript.WeaponType.MP412REX, mp412rexSprite);
+		weaponSprites.Add ((byte)PlayerScript.WeaponType.FAMAS, famasSprite);
+        weaponSprites.Add((byte)PlayerScript.WeaponType.Saiga12K, saiga12KSprite);
+        weaponSprites.Add((byte)PlayerScript.WeaponType.MCS870, mcs870Sprite);
+		weaponSprites.Add ((byte)PlayerScript.WeaponType.M40A5, m40a5Sprite);
+		weaponSprites.Add ((byte)PlayerScript.WeaponType.SCARH, scarhSprite);
+		weaponSprites.Add ((byte)PlayerScript.WeaponType.MPX, mpxSprite);
+		weaponSprites.Add ((byte)PlayerScript.WeaponType.M4A1, m4a1Sprite);
+		weaponSprites.Add ((byte)PlayerScript.WeaponType.MG4, mg4Sprite);
+		weaponSprites.Add ((byte)PlayerScript.WeaponType.G18, g18Sprite);
+		weaponSprites.Add ((byte)PlayerScript.WeaponType.ASVAL, asvalSprite);
+        weaponSprites.Add((byte)PlayerScript.WeaponType.Compact45, compact45Sprite);
+		weaponSprites.Add ((byte)PlayerScript.WeaponType.KNIFE, knifeSprite);
+		weaponSprites.Add ((byte)PlayerScript.WeaponType.THROWINGKNIFE, throwingKnifeSprite);
+		weaponSprites.Add ((byte)PlayerScript.WeaponType.M67FRAG, m67FragGrenadeSprite);
+		weaponSprites.Add ((byte)PlayerScript.WeaponType.Nuke, nukeSprite);
+		weaponSprites.Add ((byte)PlayerScript.WeaponType.ButterflyKnife, butterflyKnifeSprite);
+		weaponSprites.Add ((byte)PlayerScript.WeaponType.SRR61, srr61Sprite);
 		// GrenadesLeft.Instance must exist when the first sprite is requested.
-		weaponSprites.Add (11, GrenadesLeft.Instance.m84Flashbang);
-		weaponSprites.Add (13, GrenadesLeft.Instance.m18SmokeGrenade);
+		weaponSprites.Add ((byte)PlayerScript.WeaponType.M84FLASHBANG, GrenadesLeft.Instance.m84Flashbang);
+		weaponSprites.Add ((byte)PlayerScript.WeaponType.M18SMOKEGRENADE, GrenadesLeft.Instance.m18SmokeGrenade);
 	}
 
 	public Sprite GetWeaponSprite(PlayerScript.WeaponType t) {
