@@ -87,13 +87,13 @@ public class Intro : MonoBehaviour
 
 			// While the rifle is locked, sight 2 is marked as owned (ownership keys have no loadout prefix) and selected in each slot.
 			if (PlayerPrefs.GetInt ("UNLOCKED_M40A5") == 0) {
-				PlayerPrefs.SetInt ("M40A5_SIGHT_" + 2, 1);
-				PlayerPrefs.SetInt (i + "M40A5_SIGHT", 2);
+				PlayerPrefs.SetInt ("M40A5_SIGHT_" + (int)AttachmentManager.SightType.RifleScope, 1);
+				PlayerPrefs.SetInt (i + "M40A5_SIGHT", (int)AttachmentManager.SightType.RifleScope);
 			}
 
 			if (PlayerPrefs.GetInt ("UNLOCKED_SRR-61") == 0) {
-				PlayerPrefs.SetInt ("SRR-61_SIGHT_" + 2, 1);
-				PlayerPrefs.SetInt (i + "SRR-61_SIGHT", 2);
+				PlayerPrefs.SetInt ("SRR-61_SIGHT_" + (int)AttachmentManager.SightType.RifleScope, 1);
+				PlayerPrefs.SetInt (i + "SRR-61_SIGHT", (int)AttachmentManager.SightType.RifleScope);
 			}
 
 			string throwable = PlayerPrefs.GetString (i + "Throwable");
