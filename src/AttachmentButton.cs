@@ -17,7 +17,7 @@ public class AttachmentButton : MonoBehaviour {
   Text priceText;
   string originalText;
   Image mImage;
-  Color originalImageColor;
+  Color originalTextColor;
   bool firstUpdate;
 
 
@@ -30,7 +30,7 @@ public class AttachmentButton : MonoBehaviour {
     mImage = GetComponent<Image>();
     originalText = mText.text;
     // Holds the text's colour, not the image's. Only its alpha is reused below.
-    originalImageColor = mText.color;
+    originalTextColor = mText.color;
   }
 
   void Start () {
@@ -39,7 +39,7 @@ public class AttachmentButton : MonoBehaviour {
     if ((sightType == AttachmentManager.SightType.None && attachmentType == AttachmentManager.AttachmentType.Sight) ||
         (accessoryType == AttachmentManager.AccessoryType.None && attachmentType == AttachmentManager.AttachmentType.Accessory) ||
         (barrelType == AttachmentManager.BarrelType.None && attachmentType == AttachmentManager.AttachmentType.Barrel)) {
-      mText.color = new Color(0.6f, 1f, 0.6f, originalImageColor.a);
+      mText.color = new Color(0.6f, 1f, 0.6f, originalTextColor.a);
     }
   }
 
@@ -90,7 +90,7 @@ public class AttachmentButton : MonoBehaviour {
       mText.color = LoadoutManager.limeColor;
     } else {
       // Not owned and not None: the text turns orange-red and keeps its original alpha.
-      mText.color = new Color(1f, 0.22745098f, 0f, originalImageColor.a);
+      mText.color = new Color(1f, 0.22745098f, 0f, originalTextColor.a);
     }
   }
 

@@ -238,9 +238,9 @@ public class AttachmentManager : MonoBehaviour
 	/// <summary>
 	/// Must stay the inverse of GetBarrelNameFromType; an unmatched name gives None.
 	/// </summary>
-	public BarrelType GetBarrelTypeFromName(string sightName)
+	public BarrelType GetBarrelTypeFromName(string barrelName)
 	{
-		switch (sightName)
+		switch (barrelName)
 		{
 		case "SUPPRESSOR":
 			return BarrelType.Suppressor;
@@ -317,9 +317,9 @@ public class AttachmentManager : MonoBehaviour
 	/// <summary>
 	/// Must stay the inverse of GetAccessoryNameFromType; an unmatched name gives None.
 	/// </summary>
-	public AccessoryType GetAccessoryTypeFromName(string sightName)
+	public AccessoryType GetAccessoryTypeFromName(string accessoryName)
 	{
-		switch (sightName)
+		switch (accessoryName)
 		{
 		case "LASER SIGHT":
 			return AccessoryType.RedLaserSight;

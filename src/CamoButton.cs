@@ -12,7 +12,7 @@ public class CamoButton : MonoBehaviour
     Text mText;
     string originalText;
     Image mImage;
-    Color originalImageColor;
+    Color originalTextColor;
 
     bool firstUpdate;
 
@@ -28,7 +28,7 @@ public class CamoButton : MonoBehaviour
 
         originalText = mText.text;
         // Stores the text colour; DeselectButton restores it.
-        originalImageColor = mText.color;
+        originalTextColor = mText.color;
 
         // Stays unlocked until RefreshButton reads the prefs. Default camos return early there, so
         // they are always unlocked.
@@ -43,7 +43,7 @@ public class CamoButton : MonoBehaviour
         {
             mText.color = Color.white;
             // RefreshButton returns early for the default camo, so DeselectButton restores this.
-            originalImageColor = mText.color;
+            originalTextColor = mText.color;
         }
     }
 
@@ -59,7 +59,7 @@ public class CamoButton : MonoBehaviour
 
     public void DeselectButton ()
     {
-        mText.color = originalImageColor;
+        mText.color = originalTextColor;
     }
 
     public void SelectButton ()
@@ -73,7 +73,7 @@ public class CamoButton : MonoBehaviour
         else
         {
             // Locked choices show orange-red when selected and keep the stored alpha.
-            mText.color = new Color(255f / 255f, 58f / 255f, 0f, originalImageColor.a);
+            mText.color = new Color(255f / 255f, 58f / 255f, 0f, originalTextColor.a);
         }
     }
 
@@ -98,6 +98,6 @@ public class CamoButton : MonoBehaviour
         }
 
         // The colour set here is the one DeselectButton restores.
-        originalImageColor = mText.color;
+        originalTextColor = mText.color;
     }
 }

@@ -15,7 +15,7 @@ public class ChangeTextForLanguage : MonoBehaviour
 
     void Start () 
     {
-		Text Text = GetComponent<Text>();
+		Text text = GetComponent<Text>();
         // An unset key returns an empty string, which matches no case and leaves the text alone.
         string language = PlayerPrefs.GetString("language");
 
@@ -29,23 +29,23 @@ public class ChangeTextForLanguage : MonoBehaviour
             case "english": break;
             //Chinese
             case "chinese":
-                Text.text = chinese;
+                text.text = chinese;
                 break;
             //Russian
             case "russian":
-                Text.text = russian;
+                text.text = russian;
                 break;
             //Japanese
             case "japanese":
-                Text.text = japanese;
+                text.text = japanese;
                 break;
             //Spanish
             case "spanish":
-                Text.text = spanish;
+                text.text = spanish;
                 break;
             //Hindi
             case "hindi":
-                Text.text = hindi;
+                text.text = hindi;
                 break;
 
         }

@@ -335,12 +335,12 @@ public class GunCustomizeScript : MonoBehaviour
 		currentBarrelType = t;
 
 		if (AttachmentManager.Instance.GetBarrelPrefab(t, lowPoly)) {
-			GameObjectPoolManager.PoolObjectType laserType = GameObjectPoolManager.PoolObjectType.LowPolySuppressor;
+			GameObjectPoolManager.PoolObjectType poolType = GameObjectPoolManager.PoolObjectType.LowPolySuppressor;
 
 			switch (t) {
 
 			case AttachmentManager.BarrelType.Suppressor:
-				laserType = GameObjectPoolManager.PoolObjectType.LowPolySuppressor;
+				poolType = GameObjectPoolManager.PoolObjectType.LowPolySuppressor;
 
 				break;
 
@@ -350,7 +350,7 @@ public class GunCustomizeScript : MonoBehaviour
 			GameObject go = null;
 
 			if (lowPoly) {
-				go = GameObjectPoolManager.current.CreateLimitedObject(laserType, AttachmentManager.Instance.GetBarrelPrefab(t, lowPoly), Vector3.zero, Quaternion.identity);
+				go = GameObjectPoolManager.current.CreateLimitedObject(poolType, AttachmentManager.Instance.GetBarrelPrefab(t, lowPoly), Vector3.zero, Quaternion.identity);
 			} else {
 				go = Instantiate(AttachmentManager.Instance.GetBarrelPrefab(t, lowPoly));
 			}

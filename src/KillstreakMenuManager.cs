@@ -53,12 +53,12 @@ public class KillstreakMenuManager : MonoBehaviour {
 
     PopulateKillstreakUIItems();
     LoadKillstreaks();
-    RefreshkillsUsed();
+    RefreshKillstreakSlots();
     RefreshKillstreakUIItemColors();
     // Opens on the first spawned item, so at least one non-None killstreak must exist for
     // GetChild(0).
     ShowKillstreakDescription(killstreakUIItemsParent.GetChild(0).GetComponent<KillstreakUIItem>().killstreakType);
-    RefreshkillsUsed();
+    RefreshKillstreakSlots();
     SetActiveLoadout(LoadoutManager.Instance.activeLoadout);
   }
 
@@ -73,10 +73,10 @@ public class KillstreakMenuManager : MonoBehaviour {
     setInSecondSlot.SetActive(false);
     setInThirdSlot.SetActive(false);
     LoadKillstreaks();
-    RefreshkillsUsed();
+    RefreshKillstreakSlots();
     RefreshKillstreakUIItemColors();
     ShowKillstreakDescription(killstreakUIItemsParent.GetChild(0).GetComponent<KillstreakUIItem>().killstreakType);
-    RefreshkillsUsed();
+    RefreshKillstreakSlots();
   }
 
   void PopulateKillstreakUIItems() {
@@ -126,7 +126,7 @@ public class KillstreakMenuManager : MonoBehaviour {
       else currentKillstreaks.Add(activeKillstreak);
       SaveAllKillstreaks();
     }
-    RefreshkillsUsed();
+    RefreshKillstreakSlots();
     RefreshKillstreakUIItemColors();
     ShowKillstreakDescription(activeKillstreak);
     LoadoutManager.Instance.RefreshKillstreaks();
@@ -137,12 +137,12 @@ public class KillstreakMenuManager : MonoBehaviour {
       currentKillstreaks.Remove(activeKillstreak);
       SaveAllKillstreaks();
     }
-    RefreshkillsUsed();
+    RefreshKillstreakSlots();
     RefreshKillstreakUIItemColors();
     ShowKillstreakDescription(activeKillstreak);
   }
 
-  void RefreshkillsUsed() {
+  void RefreshKillstreakSlots() {
     for (int x = 0; x < 3; ++x) {
       // One sprite per slot image; a slot left empty by StopUsingKillstreak shows none.
       killstreaks[x].sprite = x < currentKillstreaks.Count ? KillstreakManager.singleton.killstreakSpritesDictionary[currentKillstreaks[x]] : null;

@@ -55,10 +55,10 @@ public class KnifeButton : MonoBehaviour, IPointerDownHandler {
         foreach (var player in GameManager.players) {
           // Skips dead players, the local player and teammates.
           if (player.Value && player.Value.mpHealth > 0 && player.Value != GameManager.playerScript && MatchManager.singleton && !GameManager.playerScript.IsPlayerOnTeam(player.Value, GameManager.playerScript)) {
-            Vector3 enemy = player.Value.transform.position - GameManager.playerScript.transform.position;
+            Vector3 toEnemy = player.Value.transform.position - GameManager.playerScript.transform.position;
             // Uses squared distance: 2.2 × 2.2 = 4.84, so within 2.2 units and 55° of camera
             // forward.
-            if (enemy.sqrMagnitude < 2.2f * 2.2f && Vector3.Angle(GameManager.playerScript.mCamera.transform.forward, enemy.normalized) < 55f) {
+            if (toEnemy.sqrMagnitude < 2.2f * 2.2f && Vector3.Angle(GameManager.playerScript.mCamera.transform.forward, toEnemy.normalized) < 55f) {
               isKnifeButton = true;
             }
           }
@@ -67,9 +67,9 @@ public class KnifeButton : MonoBehaviour, IPointerDownHandler {
         //Check for singleplayer knife
         for (int i = 0; i < GameManager.enemies.Length; ++i) {
           if (GameManager.enemies[i].gObject && GameManager.enemies[i].script.health > 0) {
-            Vector3 enemy = GameManager.enemies[i].gObject.transform.position - GameManager.playerScript.transform.position;
+            Vector3 toEnemy = GameManager.enemies[i].gObject.transform.position - GameManager.playerScript.transform.position;
             // Single player uses a 2-unit reach (squared 4).
-            if (enemy.sqrMagnitude < 2f * 2f && Vector3.Angle(GameManager.playerScript.mCamera.transform.forward, enemy.normalized) < 55f) {
+            if (toEnemy.sqrMagnitude < 2f * 2f && Vector3.Angle(GameManager.playerScript.mCamera.transform.forward, toEnemy.normalized) < 55f) {
               isKnifeButton = true;
             }
           }

@@ -173,15 +173,15 @@ public class Minimap : MonoBehaviour {
       mapScale = mRT.sizeDelta.x / originalSize.x * originalMapScale; // get the map scale based on minimap size
       scale = mapScale;
 
-      Vector3 playerTransform = mPlayerTransform.position; // the player's position
+      Vector3 playerPosition = mPlayerTransform.position; // the player's position
       float rotationY = mPlayerTransform.eulerAngles.y  + 180; // the player's orientation
 
       if (Spectator.singleton) {
         rotationY = Spectator.singleton.mCamera.transform.eulerAngles.y + 180;
-        playerTransform = Spectator.singleton.mCamera.transform.position;
+        playerPosition = Spectator.singleton.mCamera.transform.position;
       }
 
-      Vector2 playerPosition2D = new Vector2(playerTransform.x, playerTransform.z);
+      Vector2 playerPosition2D = new Vector2(playerPosition.x, playerPosition.z);
       Vector2 bottomLeft2D = new Vector2(bottomLeft.position.x, bottomLeft.position.z);
       Vector2 topRight2D = new Vector2(topRight.position.x, topRight.position.z);
 
@@ -207,7 +207,7 @@ public class Minimap : MonoBehaviour {
         if (items[i].target && items[i].gameObject.activeSelf) {
           // Offset points from the target to the player. The extra 180 degrees in rotationY
           // negates it when rotated.
-          Vector2 v = new Vector2(playerTransform.x - items[i].target.position.x, playerTransform.z - items[i].target.position.z);
+          Vector2 v = new Vector2(playerPosition.x - items[i].target.position.x, playerPosition.z - items[i].target.position.z);
           Vector2 newPos = scale * rotatePoint(0, 0, rotationY * Mathf.Deg2Rad, v);
 
           // Markers outside the circle are hidden, not clamped to the edge.
