@@ -77,8 +77,8 @@ public class BlackFadeScript : MonoBehaviour
         if (mTimeSinceFadeStart < 1.5f)
         {
             // For example, 0.75 s after Fade gives alpha 0.5.
-            float far = Mathf.Lerp(0.0f, 1f, mTimeSinceFadeStart / 1.5f);
-            mImage.color = new Color(0f, 0f, 0f, far);
+            float alpha = Mathf.Lerp(0.0f, 1f, mTimeSinceFadeStart / 1.5f);
+            mImage.color = new Color(0f, 0f, 0f, alpha);
         }
         else if (GameManager.playerScript && GameManager.playerScript.health > 0 && GameManager.playerScript.hasSpawnedForFirstTime)
         {

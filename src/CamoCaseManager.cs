@@ -177,18 +177,18 @@ public class CamoCaseManager : MonoBehaviour
 			
 			// Keeps the button's screen position but pushes the preview 8 units in front of the
 			// camera.
-			Vector3 newPos = Camera.main.WorldToScreenPoint(camoButtons[index].position);
-			newPos = new Vector3(newPos.x, newPos.y, 8f);
-			Vector3 pos = Camera.main.ScreenToWorldPoint(newPos);
-			GameObject turningObject = Instantiate(turningObjectPrefab, new Vector3(pos.x, pos.y, pos.z), Quaternion.identity);
+			Vector3 screenPosition = Camera.main.WorldToScreenPoint(camoButtons[index].position);
+			screenPosition = new Vector3(screenPosition.x, screenPosition.y, 8f);
+			Vector3 worldPosition = Camera.main.ScreenToWorldPoint(screenPosition);
+			GameObject turningObject = Instantiate(turningObjectPrefab, worldPosition, Quaternion.identity);
 			
 			// The -35 degree Z tilt is applied to the gun model under the spinning parent.
-			GameObject nGun = Instantiate(LoadoutGuns.singleton.GetGunPrefabWithName(randomGun), pos, Quaternion.Euler(0f, 0f, -35f));
-			nGun.transform.SetParent(turningObject.transform);
+			GameObject gunObject = Instantiate(LoadoutGuns.singleton.GetGunPrefabWithName(randomGun), worldPosition, Quaternion.Euler(0f, 0f, -35f));
+			gunObject.transform.SetParent(turningObject.transform);
 			
-			GunCustomizeScript e = nGun.GetComponent<GunCustomizeScript>();
-			e.AddCamo(randomCamo);
-			e.SetGunCamo(CamoManager.Instance.GetCamoColors(randomCamo));
+			GunCustomizeScript gunCustomizeScript = gunObject.GetComponent<GunCustomizeScript>();
+			gunCustomizeScript.AddCamo(randomCamo);
+			gunCustomizeScript.SetGunCamo(CamoManager.Instance.GetCamoColors(randomCamo));
 
 			gunObjects.Add(turningObject);
 			

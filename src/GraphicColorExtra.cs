@@ -31,10 +31,10 @@ public class GraphicColorExtra : MonoBehaviour {
 
     void CheckText()
     {
-        Text cT = graphic as Text;
-        if(cT)
+        Text textGraphic = graphic as Text;
+        if(textGraphic)
         {
-            cText = cT;
+            cText = textGraphic;
             _fontSize = cText.fontSize;
         }
         // This is marked checked even when the graphic is not a Text. cText then stays null, and
@@ -44,10 +44,10 @@ public class GraphicColorExtra : MonoBehaviour {
 
     void CheckImage()
     {
-        Image cI = graphic as Image;
-        if (cI)
+        Image imageGraphic = graphic as Image;
+        if (imageGraphic)
         {
-            cImage = cI;
+            cImage = imageGraphic;
         }
         setImage = true;
     }

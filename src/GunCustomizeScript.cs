@@ -278,17 +278,17 @@ public class GunCustomizeScript : MonoBehaviour
 
 
 
-			Transform tt = laserSightTransformTarget;
+			Transform target = laserSightTransformTarget;
 
 			if (t == AttachmentManager.AccessoryType.RedLaserSight || t == AttachmentManager.AccessoryType.GreenLaserSight) {
-				tt = laserSightTransformTarget;
+				target = laserSightTransformTarget;
 			}
 
-			go.transform.SetParent(tt.parent);
-            go.transform.localPosition = tt.localPosition;
+			go.transform.SetParent(target.parent);
+            go.transform.localPosition = target.localPosition;
 
-			go.transform.localRotation = tt.localRotation;
-			go.transform.localScale = tt.localScale;
+			go.transform.localRotation = target.localRotation;
+			go.transform.localScale = target.localScale;
 
 			currentAccessoryObject = go;
 		}
@@ -357,13 +357,13 @@ public class GunCustomizeScript : MonoBehaviour
 
 
 
-			Transform tt = barrelTransformTarget;
+			Transform target = barrelTransformTarget;
 
-			go.transform.SetParent(tt.parent);
-			go.transform.localPosition = tt.localPosition;
+			go.transform.SetParent(target.parent);
+			go.transform.localPosition = target.localPosition;
 
-			go.transform.localRotation = tt.localRotation;
-			go.transform.localScale = tt.localScale;
+			go.transform.localRotation = target.localRotation;
+			go.transform.localScale = target.localScale;
 
 			currentBarrelObject = go;
 		}

@@ -108,12 +108,12 @@ public class Minimap : MonoBehaviour {
   }
 
   public void DisableMinimap() {
-    RectTransform mos = minimapOffline.rectTransform;
+    RectTransform offlineRT = minimapOffline.rectTransform;
     // The offline placeholder is 20% larger than the map and takes the same anchors and position.
-    mos.sizeDelta = mRT.sizeDelta * 1.2f;
-    mos.anchorMin = mRT.anchorMin;
-    mos.anchorMax = mRT.anchorMax;
-    mos.anchoredPosition = mRT.anchoredPosition;
+    offlineRT.sizeDelta = mRT.sizeDelta * 1.2f;
+    offlineRT.anchorMin = mRT.anchorMin;
+    offlineRT.anchorMax = mRT.anchorMax;
+    offlineRT.anchoredPosition = mRT.anchoredPosition;
     image.enabled = false;
     minimapOffline.gameObject.SetActive(true);
     minimapOffline.enabled = true;
@@ -207,8 +207,8 @@ public class Minimap : MonoBehaviour {
         if (items[i].target && items[i].gameObject.activeSelf) {
           // Offset points from the target to the player. The extra 180 degrees in rotationY
           // negates it when rotated.
-          Vector2 v = new Vector2(playerPosition.x - items[i].target.position.x, playerPosition.z - items[i].target.position.z);
-          Vector2 newPos = scale * rotatePoint(0, 0, rotationY * Mathf.Deg2Rad, v);
+          Vector2 offset = new Vector2(playerPosition.x - items[i].target.position.x, playerPosition.z - items[i].target.position.z);
+          Vector2 newPos = scale * rotatePoint(0, 0, rotationY * Mathf.Deg2Rad, offset);
 
           // Markers outside the circle are hidden, not clamped to the edge.
           if (newPos.sqrMagnitude > minimapRadiusSquared) {

@@ -22,9 +22,9 @@ public class OnlyVisibleOnMobile : MonoBehaviour {
       if (img) {
         img.enabled = false;
       } else {
-        UnityEngine.UI.Image img2 = GetComponent<UnityEngine.UI.Image>();
-        if (img2) {
-          img2.enabled = false;
+        UnityEngine.UI.Image image = GetComponent<UnityEngine.UI.Image>();
+        if (image) {
+          image.enabled = false;
         }
         UnityEngine.UI.Text text = GetComponent<UnityEngine.UI.Text>();
         if (text) {

@@ -141,9 +141,9 @@ public class PerkManager : MonoBehaviour
 		//Each perk other than None takes the next sprite in perkSpritesInOrder
 		int i = 0;
 		//Go through each enum in 'Perk' enum
-		foreach (Perk myEnum in System.Enum.GetValues(typeof(Perk))){
-			if (myEnum != Perk.None) {
-				perkSpritesDictionary.Add (myEnum, perkSpritesInOrder [i]);
+		foreach (Perk perk in System.Enum.GetValues(typeof(Perk))){
+			if (perk != Perk.None) {
+				perkSpritesDictionary.Add (perk, perkSpritesInOrder [i]);
 				i++;
 			}
 		}
@@ -153,13 +153,13 @@ public class PerkManager : MonoBehaviour
 	private void PopulatePerkUIItems(){
 		//Go through every perk type
 		//NOTE: No code was written for the None perk type currently
-		foreach (Perk myEnum in System.Enum.GetValues(typeof(Perk))){
-			if (myEnum != Perk.None) {
-				GameObject g = Instantiate (perkUIItemPrefab);
-				g.transform.SetParent (perkUIItemsParent);
-				g.GetComponent<PerkUIItem> ().SetPerkType (myEnum);
-				g.GetComponent<RectTransform> ().localScale = Vector3.one; //So for a weird fucking reason the scale of the gameobject would sometimes be changed, these two lines fix that issue
-				g.GetComponent<RectTransform> ().localPosition = Vector3.zero;
+		foreach (Perk perk in System.Enum.GetValues(typeof(Perk))){
+			if (perk != Perk.None) {
+				GameObject perkUIItem = Instantiate (perkUIItemPrefab);
+				perkUIItem.transform.SetParent (perkUIItemsParent);
+				perkUIItem.GetComponent<PerkUIItem> ().SetPerkType (perk);
+				perkUIItem.GetComponent<RectTransform> ().localScale = Vector3.one; //So for a weird fucking reason the scale of the gameobject would sometimes be changed, these two lines fix that issue
+				perkUIItem.GetComponent<RectTransform> ().localPosition = Vector3.zero;
 			}
 		}
 	}

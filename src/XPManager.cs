@@ -202,9 +202,9 @@ public class XPManager : MonoBehaviour {
 	}
 	
 	void AddMoney(int amount) {
-		int temp = ObscuredPrefs.GetInt(CreditsManager.creditsPrefsKey);
-		temp += amount;
-		ObscuredPrefs.SetInt(CreditsManager.creditsPrefsKey, temp);
+		int credits = ObscuredPrefs.GetInt(CreditsManager.creditsPrefsKey);
+		credits += amount;
+		ObscuredPrefs.SetInt(CreditsManager.creditsPrefsKey, credits);
 	}
 	
 	public void FinishScalingMoneyText() {
