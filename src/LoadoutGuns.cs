@@ -32,12 +32,12 @@ public class LoadoutGuns : MonoBehaviour {
     /// Names must match exactly, including case, spaces and punctuation. Unknown names, and null,
     /// fall through to the AK-12 model.
     /// </summary>
-    public GameObject GetGunPrefabWithName(string n)
+    public GameObject GetGunPrefabWithName(string gunName)
     {
         // Reads from singleton rather than this instance, so the result comes from whichever
         // LoadoutGuns ran Awake last. Calling this before any Awake throws a
         // NullReferenceException.
-        switch (n)
+        switch (gunName)
         {
             case "M4A1":
                 return singleton.loadoutM4A1;

@@ -420,12 +420,12 @@ public class LoadoutManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// s is 0-2 for a weapon slot, 3 for killstreaks and 4 for perks. Values 3 and 4 only recolour
+	/// slotType is 0-2 for a weapon slot, 3 for killstreaks and 4 for perks. Values 3 and 4 only recolour
 	/// the tabs: the switch below matches none of them, and RefreshLoadout then hides the preview.
 	/// </summary>
-	public void SetSlotType (int s)
+	public void SetSlotType (int slotType)
 	{
-		if (s == 3 || s == 4) {
+		if (slotType == 3 || slotType == 4) {
 			for (int i = 0; i < primaryButtonColorables.Length; i++) {
 				primaryButtonColorables [i].color = inactiveColor;
 			}
@@ -437,15 +437,15 @@ public class LoadoutManager : MonoBehaviour
 			}
 
 			for (int i = 0; i < killstreakButtonColorables.Length; i++) {
-				killstreakButtonColorables [i].color = (s == 3) ? activeColor : inactiveColor;
+				killstreakButtonColorables [i].color = (slotType == 3) ? activeColor : inactiveColor;
 			}
 
 			for (int i = 0; i < perksButtonColorables.Length; i++) {
-				perksButtonColorables [i].color = (s == 4) ? activeColor : inactiveColor;
+				perksButtonColorables [i].color = (slotType == 4) ? activeColor : inactiveColor;
 			}
 		} 
 
-		currentSlotType = (SlotType)s;
+		currentSlotType = (SlotType)slotType;
 
 		// Reset before SetCurrentGun, which looks the saved weapon up in the new list and sets the
 		// real index.
@@ -832,9 +832,9 @@ public class LoadoutManager : MonoBehaviour
     /// Called by each camo button as it enables. Every registration reapplies the saved camo and
     /// reselects it, so the last button to register sees a complete list.
     /// </summary>
-    public void RegisterButton (CamoButton b)
+    public void RegisterButton (CamoButton button)
     {
-		camoButtons.Add (b);
+		camoButtons.Add (button);
 
 		ResetButtonColors ();
 
@@ -865,13 +865,13 @@ public class LoadoutManager : MonoBehaviour
     /// Each attachment button registers itself. Only the panel kind of the new button is refreshed.
     /// Unlike LoadSight and the others, selection here does not require the button to be active.
     /// </summary>
-    public void RegisterAttachmentButton (AttachmentButton b)
+    public void RegisterAttachmentButton (AttachmentButton button)
     {
-		attachmentButtons.Add (b);
+		attachmentButtons.Add (button);
 
 		ResetAttachmentButtonColors ();
 
-		if (b.attachmentType == AttachmentManager.AttachmentType.Sight) {
+		if (button.attachmentType == AttachmentManager.AttachmentType.Sight) {
 			int sightType = PlayerPrefs.GetInt (activeLoadout + "" + currentGun + "_SIGHT");
 
 			string sightName = AttachmentManager.Instance.GetSightNameFromType ((AttachmentManager.SightType)sightType);
@@ -885,13 +885,13 @@ public class LoadoutManager : MonoBehaviour
 					attachmentButtons [i].gameObject.SetActive (gunCustomizeScript.possibleSights.Contains (attachmentButtons [i].sightType));
 				}
 
-				if (attachmentButtons [i].attachmentType == b.attachmentType) {
+				if (attachmentButtons [i].attachmentType == button.attachmentType) {
 					if ((int)attachmentButtons [i].sightType == sightType) {
 						attachmentButtons [i].SelectButton ();
 					}
 				}
 			}
-		} else if (b.attachmentType == AttachmentManager.AttachmentType.Accessory) {
+		} else if (button.attachmentType == AttachmentManager.AttachmentType.Accessory) {
 			int accessoryType = PlayerPrefs.GetInt (activeLoadout + "" + currentGun + "_ACCESSORY");
 
 			string accessoryName = AttachmentManager.Instance.GetAccessoryNameFromType ((AttachmentManager.AccessoryType)accessoryType);
@@ -905,13 +905,13 @@ public class LoadoutManager : MonoBehaviour
 					attachmentButtons [i].gameObject.SetActive (gunCustomizeScript.possibleAccessories.Contains (attachmentButtons [i].accessoryType));
 				}
 
-				if (attachmentButtons [i].attachmentType == b.attachmentType) {
+				if (attachmentButtons [i].attachmentType == button.attachmentType) {
 					if ((int)attachmentButtons [i].accessoryType == accessoryType) {
 						attachmentButtons [i].SelectButton ();
 					}
 				}
 			}
-		} else if (b.attachmentType == AttachmentManager.AttachmentType.Barrel) {
+		} else if (button.attachmentType == AttachmentManager.AttachmentType.Barrel) {
 			int barrelType = PlayerPrefs.GetInt (activeLoadout + "" + currentGun + "_BARREL");
 
 			string barrelName = AttachmentManager.Instance.GetBarrelNameFromType ((AttachmentManager.BarrelType)barrelType);
@@ -925,7 +925,7 @@ public class LoadoutManager : MonoBehaviour
 					attachmentButtons [i].gameObject.SetActive (gunCustomizeScript.possibleBarrels.Contains (attachmentButtons [i].barrelType));
 				}
 
-				if (attachmentButtons [i].attachmentType == b.attachmentType) {
+				if (attachmentButtons [i].attachmentType == button.attachmentType) {
 					if ((int)attachmentButtons [i].barrelType == barrelType) {
 						attachmentButtons [i].SelectButton ();
 					}
@@ -943,11 +943,11 @@ public class LoadoutManager : MonoBehaviour
 	/// Throwables and any other name GunStats cannot map fall back to fixed prices here. An unknown
 	/// name costs 1000. Everything else uses the GunStats price.
 	/// </summary>
-	int GetCostOfGun (string n) {
-		WeaponType weaponType = GunStats.singleton.WeaponNameToWeaponType (n);
+	int GetCostOfGun (string gunName) {
+		WeaponType weaponType = GunStats.singleton.WeaponNameToWeaponType (gunName);
 
 		if (weaponType == WeaponType.None || !GunStats.singleton.stats.ContainsKey ((byte)weaponType)) {
-			switch (n) {
+			switch (gunName) {
 
 			case "M67 FRAG":
 				return 0;
@@ -1534,19 +1534,19 @@ public class LoadoutManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Shows weapon n in the large preview. If it is owned, it is also equipped into the current
+	/// Shows weapon gunName in the large preview. If it is owned, it is also equipped into the current
 	/// slot. If not, the price is shown. Its saved camo and attachments are then applied. The model
 	/// is rebuilt only when the name changes.
 	/// </summary>
-	public void SetCurrentGun (string n)
+	public void SetCurrentGun (string gunName)
 	{
-		if (currentGun != n) {
+		if (currentGun != gunName) {
 
 			if (currentGunObject) {
 				Destroy (currentGunObject);
 			}
 				
-			currentGunObject = Instantiate (LoadoutGuns.singleton.GetGunPrefabWithName (n));
+			currentGunObject = Instantiate (LoadoutGuns.singleton.GetGunPrefabWithName (gunName));
 
 			currentGunObject.transform.SetParent (gunRotationPoint);
 
@@ -1559,27 +1559,27 @@ public class LoadoutManager : MonoBehaviour
 		// These names have no GunCustomizeScript, so gunCustomizeScript keeps pointing at the last
 		// customisable gun. Only the other weapons refresh it and clear its camo before the saved
 		// one is applied.
-		if (n == "M67 FRAG" || n == "RPG-7V2" || n == "M84 FLASHBANG" 
-			|| n == "THROWING KNIFE" || n == "M18 SMOKE GRENADE" || n == "M320 HE") ; else {
+		if (gunName == "M67 FRAG" || gunName == "RPG-7V2" || gunName == "M84 FLASHBANG" 
+			|| gunName == "THROWING KNIFE" || gunName == "M18 SMOKE GRENADE" || gunName == "M320 HE") ; else {
 			gunCustomizeScript = currentGunObject.GetComponent<GunCustomizeScript> ();
 			gunCustomizeScript.RemoveCamo ();
 		}
 
-		gunNameText.text = n;
+		gunNameText.text = gunName;
 
-		currentGun = n;
+		currentGun = gunName;
 
-		// Keeps the arrow position in step when n was picked by name rather than by the arrows. A
+		// Keeps the arrow position in step when gunName was picked by name rather than by the arrows. A
 		// name missing from the list leaves the index as it was.
 		for (int i = 0; i < guns.Count; i++) {
-			if (guns [i] == n) {
+			if (guns [i] == gunName) {
 				currentGunIndex = i;
 			}
 		}
 
 		// Equipping happens only for owned items, so a locked weapon can be previewed without
 		// replacing the saved slot.
-		if (PlayerPrefs.GetInt ("UNLOCKED_" + n) == 1) {
+		if (PlayerPrefs.GetInt ("UNLOCKED_" + gunName) == 1) {
 			switch (currentSlotType) {
 			case SlotType.Primary:
 				SetGunAsPrimary (false);
@@ -1596,8 +1596,8 @@ public class LoadoutManager : MonoBehaviour
 
 			purchaseButtonText.gameObject.SetActive (false);
 
-			if (n == "M67 FRAG" || n == "RPG-7V2" || n == "M84 FLASHBANG" 
-				|| n == "THROWING KNIFE" || n == "M18 SMOKE GRENADE" || n == "M320 HE") 
+			if (gunName == "M67 FRAG" || gunName == "RPG-7V2" || gunName == "M84 FLASHBANG" 
+				|| gunName == "THROWING KNIFE" || gunName == "M18 SMOKE GRENADE" || gunName == "M320 HE") 
 			{
 				camoList.SetActive (false);
 				attachmentsButton.SetActive (false);
@@ -1616,11 +1616,11 @@ public class LoadoutManager : MonoBehaviour
 
 			// For example, a cost of 9000 shows "PURCHASE\n(9,000 CREDITS)". The digit grouping
 			// follows the current culture.
-			purchaseButtonText.text = "PURCHASE\n(" + string.Format ("{0:n0}", GetCostOfGun (n)) + " CREDITS)";
+			purchaseButtonText.text = "PURCHASE\n(" + string.Format ("{0:n0}", GetCostOfGun (gunName)) + " CREDITS)";
 		}
 			
-		if (n == "M67 FRAG" || n == "RPG-7V2" || n == "M84 FLASHBANG" 
-			|| n == "THROWING KNIFE" || n == "M18 SMOKE GRENADE" || n == "M320 HE") ; else {
+		if (gunName == "M67 FRAG" || gunName == "RPG-7V2" || gunName == "M84 FLASHBANG" 
+			|| gunName == "THROWING KNIFE" || gunName == "M18 SMOKE GRENADE" || gunName == "M320 HE") ; else {
 
 			// The saved values are reapplied through the same ownership check as the SetGun...
 			// methods. Values that are no longer owned stay on the model but are not written back.
@@ -1656,9 +1656,9 @@ public class LoadoutManager : MonoBehaviour
 
 		// This list also includes BUTTERFLY KNIFE, so that weapon can be customised but shows no
 		// stats panel.
-		if (n == "M67 FRAG" ||  n == "M84 FLASHBANG" 
-			|| n == "THROWING KNIFE" || n == "M18 SMOKE GRENADE" 
-			|| n == "BUTTERFLY KNIFE" || n == "M320 HE" || n == "RPG-7V2")
+		if (gunName == "M67 FRAG" ||  gunName == "M84 FLASHBANG" 
+			|| gunName == "THROWING KNIFE" || gunName == "M18 SMOKE GRENADE" 
+			|| gunName == "BUTTERFLY KNIFE" || gunName == "M320 HE" || gunName == "RPG-7V2")
 		{
 			WeaponStatsUI.singleton.gameObject.SetActive (false);
 		}
@@ -1666,7 +1666,7 @@ public class LoadoutManager : MonoBehaviour
 		{
 			WeaponStatsUI.singleton.gameObject.SetActive (true);
 
-			gunStats stats = GunStats.singleton.GetGunStats (GunStats.singleton.WeaponNameToWeaponType (n));
+			gunStats stats = GunStats.singleton.GetGunStats (GunStats.singleton.WeaponNameToWeaponType (gunName));
 
 			// Damage per trigger pull, for example 20 max damage × 8 pellets shows as 160.
 			WeaponStatsUI.singleton.SetDamage (stats.maxDamage * stats.projectilesPerShot);
