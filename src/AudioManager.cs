@@ -135,10 +135,10 @@ public class AudioManager : MonoBehaviour
     /// Range with int arguments excludes the maximum, so every index is valid; an empty array makes
     /// the lookup throw.
     /// </summary>
-    public AudioClip getRandomSoundFromArray(AudioClip[] array)
+    public AudioClip getRandomSoundFromArray(AudioClip[] clips)
     {
-        int index = UnityEngine.Random.Range(0, array.Length);
-        return array[index];
+        int index = UnityEngine.Random.Range(0, clips.Length);
+        return clips[index];
     }
 
     public AudioClip getRandomStepClip()

@@ -47,9 +47,9 @@ public class ContinueButton : MonoBehaviour, IPointerUpHandler {
         }
         System.GC.Collect();
         Resources.UnloadUnusedAssets();
-        int l = PlayerPrefs.GetInt("level");
+        int levelToLoad = PlayerPrefs.GetInt("level");
         if (forceLevel) {
-            l = level;
+            levelToLoad = level;
         }
         // The menu redirects take priority over any level index.
         if (loadMultiplayerMenu) {
@@ -57,7 +57,7 @@ public class ContinueButton : MonoBehaviour, IPointerUpHandler {
         } else if (loadMainMenu) {
             Application.LoadLevel("MainMenu");
         } else {
-            Application.LoadLevel(l);
+            Application.LoadLevel(levelToLoad);
         }
         
     }

@@ -22,8 +22,8 @@ public class CustomizeHUDScript : MonoBehaviour {
         recolorObjects = new List<RecolorImage>();
     }
 
-    public void registerUIObject(UIPositionScript s) {
-        uiObjects.Add(s);
+    public void registerUIObject(UIPositionScript uiObject) {
+        uiObjects.Add(uiObject);
     }
 
     public void ScaleSliderValueChanged(float newValue) {
@@ -32,8 +32,8 @@ public class CustomizeHUDScript : MonoBehaviour {
         }
     }
 
-    public void RegisterRecolorObject(RecolorImage r) {
-        recolorObjects.Add(r);
+    public void RegisterRecolorObject(RecolorImage recolorObject) {
+        recolorObjects.Add(recolorObject);
     }
 
     public void RecolorImages(Color c) {
@@ -48,7 +48,7 @@ public class CustomizeHUDScript : MonoBehaviour {
         }
     }
 
-    public void SetLastEditedObject(UIPositionScript u) {
+    public void SetLastEditedObject(UIPositionScript uiObject) {
         for (int i = 0; i < uiObjects.Count; i++) {
             uiObjects[i].wasLastEdited = false;
             uiObjects[i].SetOriginalGraphicColor();
@@ -56,12 +56,12 @@ public class CustomizeHUDScript : MonoBehaviour {
         // The slider is hidden, set to the selection's scale, then reparented onto the selected
         // element and centred on it.
         sizeSlider.gameObject.SetActive(false);
-        u.wasLastEdited = true;
-        u.targetGraphic.color = new Color(0.3f, 1, 0.3f, 0.6f);
-        lastEditedObject = u;
-        sizeSlider.value = u.GetScale();
+        uiObject.wasLastEdited = true;
+        uiObject.targetGraphic.color = new Color(0.3f, 1, 0.3f, 0.6f);
+        lastEditedObject = uiObject;
+        sizeSlider.value = uiObject.GetScale();
         sizeSlider.gameObject.SetActive(true);
-        sizeSlider.transform.SetParent(u.gameObject.transform);
+        sizeSlider.transform.SetParent(uiObject.gameObject.transform);
         sizeSlider.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
     }
 

@@ -45,7 +45,7 @@ public class GraphicsOptions : MonoBehaviour {
 		PlayerPrefs.SetString("graphics", graphics);
 	}
 
-	static Dictionary<string, int> ql = new Dictionary<string, int> { 
+	static Dictionary<string, int> qualityLevels = new Dictionary<string, int> { 
 		{ "Very Low",  0 },
 		{ "Low",  	   1 },
 		{ "Medium",    2 },

@@ -168,17 +168,17 @@ public class KillstreakMenuManager : MonoBehaviour {
     }
   }
 
-  public void ShowKillstreakDescription(KillstreakManager.Killstreak p) {
+  public void ShowKillstreakDescription(KillstreakManager.Killstreak killstreak) {
     // SetInSlot and StopUsingKillstreak act on this value.
-    activeKillstreak = p;
-    KillstreakManager.KillstreakStats killstreakStats = KillstreakManager.singleton.GetKillstreakStats(p);
+    activeKillstreak = killstreak;
+    KillstreakManager.KillstreakStats killstreakStats = KillstreakManager.singleton.GetKillstreakStats(killstreak);
     killstreakName.text = killstreakStats.name.ToUpper();
     killstreakDescription.text = killstreakStats.description;
     // For example, kills 5 shows "REQUIRES 5 KILLS".
     killstreakPrice.text = "REQUIRES " + killstreakStats.kills + " KILLS";
 
     // The slot buttons are hidden while the shown killstreak is already in the loadout.
-    if (currentKillstreaks.Contains(p)) {
+    if (currentKillstreaks.Contains(killstreak)) {
       setInFirstSlot.SetActive(false);
       setInSecondSlot.SetActive(false);
       setInThirdSlot.SetActive(false);

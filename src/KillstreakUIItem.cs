@@ -19,12 +19,12 @@ public class KillstreakUIItem : MonoBehaviour {
     outline.enabled = false;
   }
 
-  public void SetKillstreakType(KillstreakManager.Killstreak p) {
-    killstreakType = p;
+  public void SetKillstreakType(KillstreakManager.Killstreak killstreak) {
+    killstreakType = killstreak;
     // Needs KillstreakMenuManager.Awake to have run. Each type may register only once.
     KillstreakMenuManager.singleton.killstreakUIItems.Add(killstreakType, this);
     KillstreakManager.KillstreakStats killstreakStats = KillstreakManager.singleton.GetKillstreakStats(killstreakType);
-    img.sprite = KillstreakManager.singleton.killstreakSpritesDictionary[p];
+    img.sprite = KillstreakManager.singleton.killstreakSpritesDictionary[killstreak];
   }
 
   public void ShowKillstreakDescription() {

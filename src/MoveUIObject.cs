@@ -10,8 +10,8 @@ public class MoveUIObject : MonoBehaviour {
     newAnchor = rt.anchorMin;
   }
 
-  public void MoveAnchor(Vector2 n) {
-    newAnchor = n;
+  public void MoveAnchor(Vector2 anchor) {
+    newAnchor = anchor;
   }
 
   /// <summary>

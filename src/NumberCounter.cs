@@ -22,9 +22,9 @@ public class NumberCounter : MonoBehaviour {
     return numberValue;
   }
 
-  public void IncreaseBy(int x) {
+  public void IncreaseBy(int amount) {
     // With min 1 and max 10, 9 plus 5 gives 10.
-    numberValue = Mathf.Clamp(numberValue + x, min, max);
+    numberValue = Mathf.Clamp(numberValue + amount, min, max);
     mText.text = string.Empty + numberValue;
   }
 

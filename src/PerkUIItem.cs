@@ -15,10 +15,10 @@ public class PerkUIItem : MonoBehaviour
 	}
 
 	//Set the perk tpe for this UI item
-	public void SetPerkType(PerkManager.Perk p){
-		perkType = p;
+	public void SetPerkType(PerkManager.Perk perk){
+		perkType = perk;
 		PerkManager.singleton.perkUIItems.Add (perkType, this);
-		img.sprite = PerkManager.singleton.perkSpritesDictionary [p];
+		img.sprite = PerkManager.singleton.perkSpritesDictionary [perk];
 	}
 
 	//Show information about this perk 

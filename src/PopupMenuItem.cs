@@ -67,48 +67,48 @@ public class PopupMenuItem : MonoBehaviour
         }
     }
 
-    public void SetPoints(int p)
+    public void SetPoints(int amount)
     {
         // A pooled item is reused, so the points and arrows are shown again for a nonzero value.
         for (int i = 0; i < upArrows.Length; i++)
         {
-            upArrows[i].enabled = p != 0;
+            upArrows[i].enabled = amount != 0;
         }
         for (int i = 0; i < points.Length; i++)
         {
-            points[i].text = p.ToString();
-            points[i].enabled = p != 0;
+            points[i].text = amount.ToString();
+            points[i].enabled = amount != 0;
         }
     }
-    public void SetFirstPhaseText(string t)
+    public void SetFirstPhaseText(string text)
     {
-        sFirstPhaseText = t;
+        sFirstPhaseText = text;
     }
-    public void SetSecondPhaseName(string t)
+    public void SetSecondPhaseName(string text)
     {
-        sSecondPhaseNameText = t;
+        sSecondPhaseNameText = text;
     }
-    public void SetSecondPhaseWeaponName(string t)
+    public void SetSecondPhaseWeaponName(string text)
     {
         // For example, "AK12" becomes "[AK12] ".
-        sSecondPhaseWeaponNameText = '[' + t + "] ";
+        sSecondPhaseWeaponNameText = '[' + text + "] ";
     }
 
     /// <summary>
     /// Scales from the cached originals, so repeated calls do not compound. Font sizes are
-    /// truncated: s = 1.5 with size 15 gives 22.
+    /// truncated: scale = 1.5 with size 15 gives 22.
     /// </summary>
-    public void SetSize(float s)
+    public void SetSize(float scale)
     {
-        GetComponent<LayoutElement>().minHeight = originalMinHeight * s;
-        firstPhaseText.fontSize = (int)(s * firstPhaseTextOriginalFontSize);
+        GetComponent<LayoutElement>().minHeight = originalMinHeight * scale;
+        firstPhaseText.fontSize = (int)(scale * firstPhaseTextOriginalFontSize);
         for (int i = 0; i < points.Length; i++)
         {
-            points[i].fontSize = (int)(s * pointsOriginalFontSize);
+            points[i].fontSize = (int)(scale * pointsOriginalFontSize);
         }
         for (int i = 0; i < upArrows.Length; i++)
         {
-            upArrows[i].rectTransform.sizeDelta = originalUpArrowsSizeDelta * s;
+            upArrows[i].rectTransform.sizeDelta = originalUpArrowsSizeDelta * scale;
         }
     }
     /// <summary>

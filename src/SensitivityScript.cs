@@ -36,22 +36,22 @@ public class SensitivityScript : MonoBehaviour {
 		aimingSensitivitySlider.value = aiming;
 	}
 
-	public void setSensitivity(float s){
-		PlayerPrefs.SetFloat("sensitivityMultiplier", s);
+	public void setSensitivity(float sensitivity){
+		PlayerPrefs.SetFloat("sensitivityMultiplier", sensitivity);
 		if (GameManager.playerScript) {
-			GameManager.playerScript.updateSensitivity (s);
+			GameManager.playerScript.updateSensitivity (sensitivity);
 		}
 		// The percentage is truncated. For example, 0.756 shows as "75%".
-		int percentTextValue = ((int)(s * 100));
+		int percentTextValue = ((int)(sensitivity * 100));
 		sensitivityPercentText.text = percentTextValue + "%";
 	}
 
-	public void setAimingSensitivity(float s){
-		PlayerPrefs.SetFloat("aimingSensitivityMultiplier", s);
+	public void setAimingSensitivity(float sensitivity){
+		PlayerPrefs.SetFloat("aimingSensitivityMultiplier", sensitivity);
 		if (GameManager.playerScript) {
-			GameManager.playerScript.updateAimingSensitivity (s);
+			GameManager.playerScript.updateAimingSensitivity (sensitivity);
 		}
-		int percentTextValue = ((int)(s * 100));
+		int percentTextValue = ((int)(sensitivity * 100));
 		aimingSensitivityPercentText.text = percentTextValue + "%";
 	}
 }

@@ -171,7 +171,7 @@ public class XPManager : MonoBehaviour {
 		continueButton.gameObject.SetActive(true);
 	}
 	
-	void ShowPerkUnlocked(PerkManager.Perk p) {
+	void ShowPerkUnlocked(PerkManager.Perk perk) {
 		
 		perkUnlockedScreen.SetActive(true);
 		// Clearing showingIncrease pauses the XP animation. HideMoneyAndPerkText resumes it.
@@ -182,7 +182,7 @@ public class XPManager : MonoBehaviour {
 		rankSlider.gameObject.SetActive(false);
 		
 		perkUnlockedText.GetComponent<TextScaleDown>().Play();
-		perkUnlockedImage.sprite = PerkManager.singleton.perkSpritesDictionary[p];
+		perkUnlockedImage.sprite = PerkManager.singleton.perkSpritesDictionary[perk];
 	}
 	
 	void ShowMoneyAdd(int rank) {
