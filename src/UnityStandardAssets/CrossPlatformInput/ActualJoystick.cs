@@ -146,9 +146,9 @@ namespace UnityStandardAssets.CrossPlatformInput
             }
             bool contains = false;
 
-            foreach (var item in Input.touches)
+            foreach (var touch in Input.touches)
             {
-                if (item.phase == TouchPhase.Began)
+                if (touch.phase == TouchPhase.Began)
                 {
                     // Same as staticJoystick || !justPressedButton: only a floating joystick skips
                     // touches that just pressed a button.
@@ -156,21 +156,21 @@ namespace UnityStandardAssets.CrossPlatformInput
                     {
                         // A new touch in the zone takes over even while another finger is already
                         // tracked.
-                        if ((staticJoystick && (item.position - new Vector2(parentRTransform.position.x, parentRTransform.position.y)).sqrMagnitude < MovementRange * MovementRange) || (!staticJoystick && item.position.x < Screen.width / 2f))
+                        if ((staticJoystick && (touch.position - new Vector2(parentRTransform.position.x, parentRTransform.position.y)).sqrMagnitude < MovementRange * MovementRange) || (!staticJoystick && touch.position.x < Screen.width / 2f))
                         {
                             joystickActive = true;
 
-                            rTransform.position = item.position;
+                            rTransform.position = touch.position;
                             m_StartPos = new Vector2(parentRTransform.position.x, parentRTransform.position.y);
 
                             if (!staticJoystick)
                             {
                                 // A floating joystick centres on the touch; a static one keeps the
                                 // parent's centre.
-                                m_StartPos = item.position;
+                                m_StartPos = touch.position;
                             }
 
-                            fingerID = item.fingerId;
+                            fingerID = touch.fingerId;
                             contains = true;
                             // Stops scanning, so the joystick does not move until the next update.
                             break;
@@ -178,10 +178,10 @@ namespace UnityStandardAssets.CrossPlatformInput
                     }
                 }
 
-                if (item.fingerId == fingerID)
+                if (touch.fingerId == fingerID)
                 {
                     contains = true;
-                    if (item.phase == TouchPhase.Ended || item.phase == TouchPhase.Canceled)
+                    if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
                     {
                         fingerID = -1;
                         // Passing the start position resets both axes to zero.
@@ -189,7 +189,7 @@ namespace UnityStandardAssets.CrossPlatformInput
                         break;
                     }
 
-                    moveJoystick(item);
+                    moveJoystick(touch);
                 }
             }
 
@@ -217,10 +217,10 @@ namespace UnityStandardAssets.CrossPlatformInput
             }
         }
 
-        private void moveJoystick(Touch data)
+        private void moveJoystick(Touch touch)
         {
             var position = Vector3.zero;
-            var delta = data.position - new Vector2(m_StartPos.x, m_StartPos.y);
+            var delta = touch.position - new Vector2(m_StartPos.x, m_StartPos.y);
             var angle = Mathf.Atan2(delta.y, delta.x);
             float dist = delta.magnitude;
             // Clamping keeps each axis value between -1 and 1.
