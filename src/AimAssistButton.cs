@@ -23,9 +23,9 @@ public class AimAssistButton: MonoBehaviour
         }
 
         //reversed to accomodate old settings
-        int enabled = PlayerPrefs.GetInt ("aimassist");
+        int setting = PlayerPrefs.GetInt ("aimassist");
         // A stored 1 means off; 2 or any other nonzero value means on.
-        if (enabled == 1)
+        if (setting == 1)
             isAimAssistEnabled = false;
         else
             isAimAssistEnabled = true;

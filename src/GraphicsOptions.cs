@@ -31,10 +31,10 @@ public class GraphicsOptions : MonoBehaviour {
 		dropdownList.value = idx;
 	}
 
-	public void SetValue(int v) {
+	public void SetValue(int index) {
 		string graphics = "Medium";
 		// Indices must match the dropdown's option order.
-		switch (v) {
+		switch (index) {
 		case 0: graphics = "Very Low";	break;
 		case 1: graphics = "Low";		break;
 		case 2: graphics = "Medium";	break;

@@ -24,64 +24,64 @@ public class LanguageOptions : MonoBehaviour {
             PlayerPrefs.SetString("language", language);
         }
 
-        int v = 0;
+        int index = 0;
         // Lowercasing lets a stored name like "English" match too.
         switch (language.ToLower())
         {
             case "english":
-                v = 0;
+                index = 0;
                 break;
             case "chinese":
-                v = 1;
+                index = 1;
                 break;
             case "spanish":
-                v = 2;
+                index = 2;
                 break;
             case "russian":
-                v = 3;
+                index = 3;
                 break;
             case "hindi":
-                v = 4;
+                index = 4;
                 break;
             case "japanese":
-                v = 5;
+                index = 5;
                 break;
             default:
-                v = 2;
+                index = 2;
                 break;
         }
-        dropdownList.value = v;
+        dropdownList.value = index;
     }
 
     // set for the selected dropdown
-    public void SetValue(int v)
+    public void SetValue(int index)
     {
-        string l = "";
+        string language = "";
         // Indices 0 to 5 map to the same names Awake reads. Any other index stores "english".
-        switch (v)
+        switch (index)
         {
             case 0:
-                l = "english";
+                language = "english";
                 break;
             case 1:
-                l = "chinese";
+                language = "chinese";
                 break;
             case 2:
-                l = "spanish";
+                language = "spanish";
                 break;
             case 3:
-                l = "russian";
+                language = "russian";
                 break;
             case 4:
-                l = "hindi";
+                language = "hindi";
                 break;
             case 5:
-                l = "japanese";
+                language = "japanese";
                 break;
             default:
-                l = "english";
+                language = "english";
                 break;
         }
-        PlayerPrefs.SetString("language", l);
+        PlayerPrefs.SetString("language", language);
     }
 }

@@ -395,12 +395,12 @@ public class LoadoutManager : MonoBehaviour
 	{
 		List<gunStats> gunStats = new List<gunStats>();
 
-		foreach (KeyValuePair<byte, PlayerScript.gunStats> s in GunStats.singleton.stats) {
+		foreach (KeyValuePair<byte, PlayerScript.gunStats> entry in GunStats.singleton.stats) {
 			
-			if (s.Key != (byte)PlayerScript.WeaponType.None) {
+			if (entry.Key != (byte)PlayerScript.WeaponType.None) {
 				
-				if (s.Value.isPrimary == isPrimary) {
-					gunStats.Add (s.Value);
+				if (entry.Value.isPrimary == isPrimary) {
+					gunStats.Add (entry.Value);
 				}
 
 			}

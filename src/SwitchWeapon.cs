@@ -7,7 +7,7 @@ using System.Collections.Generic;
 public class SwitchWeapon : MonoBehaviour, IPointerUpHandler, IBeginDragHandler 
 {
 	public static SwitchWeapon Instance;
-    private UIPositionScript uip;
+    private UIPositionScript uiPosition;
 
 	public Sprite ak12Sprite;
 	public Sprite rpgSprite;
@@ -44,7 +44,7 @@ public class SwitchWeapon : MonoBehaviour, IPointerUpHandler, IBeginDragHandler
 		Instance = this;
 		selfRectTransform = GetComponent<RectTransform>();
         mImage = this.transform.GetChild(0).GetComponent<Image>();
-        uip = GetComponent<UIPositionScript>();
+        uiPosition = GetComponent<UIPositionScript>();
 	}
 
 	/// <summary>
@@ -115,8 +115,8 @@ public class SwitchWeapon : MonoBehaviour, IPointerUpHandler, IBeginDragHandler
 	void SetCorrectSizes() {
         // A missing scale pref reads as 0 and collapses the button. At scale 1 the button is
         // 272x80, and a 300x100 sprite becomes 160x53.3.
-        selfRectTransform.sizeDelta = new Vector2(680, 200) * 0.4f * PlayerPrefs.GetFloat(uip.uiItemName + "_UI_Scale");
-        mImage.rectTransform.sizeDelta = mImage.sprite.rect.size * 0.4f * PlayerPrefs.GetFloat(uip.uiItemName + "_UI_Scale") * 4f / 3f;
+        selfRectTransform.sizeDelta = new Vector2(680, 200) * 0.4f * PlayerPrefs.GetFloat(uiPosition.uiItemName + "_UI_Scale");
+        mImage.rectTransform.sizeDelta = mImage.sprite.rect.size * 0.4f * PlayerPrefs.GetFloat(uiPosition.uiItemName + "_UI_Scale") * 4f / 3f;
 	}
 
     public void UIScaleChanged(float s)
