@@ -278,17 +278,17 @@ public class GunCustomizeScript : MonoBehaviour
 
 
 
-			Transform tt = laserSightTransformTarget;
+			Transform target = laserSightTransformTarget;
 
 			if (t == AttachmentManager.AccessoryType.RedLaserSight || t == AttachmentManager.AccessoryType.GreenLaserSight) {
-				tt = laserSightTransformTarget;
+				target = laserSightTransformTarget;
 			}
 
-			go.transform.SetParent(tt.parent);
-            go.transform.localPosition = tt.localPosition;
+			go.transform.SetParent(target.parent);
+            go.transform.localPosition = target.localPosition;
 
-			go.transform.localRotation = tt.localRotation;
-			go.transform.localScale = tt.localScale;
+			go.transform.localRotation = target.localRotation;
+			go.transform.localScale = target.localScale;
 
 			currentAccessoryObject = go;
 		}
@@ -335,12 +335,12 @@ public class GunCustomizeScript : MonoBehaviour
 		currentBarrelType = t;
 
 		if (AttachmentManager.Instance.GetBarrelPrefab(t, lowPoly)) {
-			GameObjectPoolManager.PoolObjectType laserType = GameObjectPoolManager.PoolObjectType.LowPolySuppressor;
+			GameObjectPoolManager.PoolObjectType poolType = GameObjectPoolManager.PoolObjectType.LowPolySuppressor;
 
 			switch (t) {
 
 			case AttachmentManager.BarrelType.Suppressor:
-				laserType = GameObjectPoolManager.PoolObjectType.LowPolySuppressor;
+				poolType = GameObjectPoolManager.PoolObjectType.LowPolySuppressor;
 
 				break;
 
@@ -350,20 +350,20 @@ public class GunCustomizeScript : MonoBehaviour
 			GameObject go = null;
 
 			if (lowPoly) {
-				go = GameObjectPoolManager.current.CreateLimitedObject(laserType, AttachmentManager.Instance.GetBarrelPrefab(t, lowPoly), Vector3.zero, Quaternion.identity);
+				go = GameObjectPoolManager.current.CreateLimitedObject(poolType, AttachmentManager.Instance.GetBarrelPrefab(t, lowPoly), Vector3.zero, Quaternion.identity);
 			} else {
 				go = Instantiate(AttachmentManager.Instance.GetBarrelPrefab(t, lowPoly));
 			}
 
 
 
-			Transform tt = barrelTransformTarget;
+			Transform target = barrelTransformTarget;
 
-			go.transform.SetParent(tt.parent);
-			go.transform.localPosition = tt.localPosition;
+			go.transform.SetParent(target.parent);
+			go.transform.localPosition = target.localPosition;
 
-			go.transform.localRotation = tt.localRotation;
-			go.transform.localScale = tt.localScale;
+			go.transform.localRotation = target.localRotation;
+			go.transform.localScale = target.localScale;
 
 			currentBarrelObject = go;
 		}

@@ -53,12 +53,12 @@ public class KillstreakMenuManager : MonoBehaviour {
 
     PopulateKillstreakUIItems();
     LoadKillstreaks();
-    RefreshkillsUsed();
+    RefreshKillstreakSlots();
     RefreshKillstreakUIItemColors();
     // Opens on the first spawned item, so at least one non-None killstreak must exist for
     // GetChild(0).
     ShowKillstreakDescription(killstreakUIItemsParent.GetChild(0).GetComponent<KillstreakUIItem>().killstreakType);
-    RefreshkillsUsed();
+    RefreshKillstreakSlots();
     SetActiveLoadout(LoadoutManager.Instance.activeLoadout);
   }
 
@@ -73,10 +73,10 @@ public class KillstreakMenuManager : MonoBehaviour {
     setInSecondSlot.SetActive(false);
     setInThirdSlot.SetActive(false);
     LoadKillstreaks();
-    RefreshkillsUsed();
+    RefreshKillstreakSlots();
     RefreshKillstreakUIItemColors();
     ShowKillstreakDescription(killstreakUIItemsParent.GetChild(0).GetComponent<KillstreakUIItem>().killstreakType);
-    RefreshkillsUsed();
+    RefreshKillstreakSlots();
   }
 
   void PopulateKillstreakUIItems() {
@@ -84,7 +84,7 @@ public class KillstreakMenuManager : MonoBehaviour {
     // Dictionary.Add throws on a repeated key.
     foreach (KillstreakManager.Killstreak killstreak in System.Enum.GetValues(typeof(KillstreakManager.Killstreak))) {
       if (killstreak == KillstreakManager.Killstreak.None)  continue;
-      GameObject killstreakUIItemGameObject = Instantiate(killstreakUIItemPrefab) as GameObject;
+      GameObject killstreakUIItemGameObject = Instantiate(killstreakUIItemPrefab);
       killstreakUIItemGameObject.transform.SetParent(killstreakUIItemsParent);
       killstreakUIItemGameObject.GetComponent<KillstreakUIItem>().SetKillstreakType(killstreak);
       // SetParent keeps the world transform by default, so scale and position are reset to sit
@@ -126,7 +126,7 @@ public class KillstreakMenuManager : MonoBehaviour {
       else currentKillstreaks.Add(activeKillstreak);
       SaveAllKillstreaks();
     }
-    RefreshkillsUsed();
+    RefreshKillstreakSlots();
     RefreshKillstreakUIItemColors();
     ShowKillstreakDescription(activeKillstreak);
     LoadoutManager.Instance.RefreshKillstreaks();
@@ -137,12 +137,12 @@ public class KillstreakMenuManager : MonoBehaviour {
       currentKillstreaks.Remove(activeKillstreak);
       SaveAllKillstreaks();
     }
-    RefreshkillsUsed();
+    RefreshKillstreakSlots();
     RefreshKillstreakUIItemColors();
     ShowKillstreakDescription(activeKillstreak);
   }
 
-  void RefreshkillsUsed() {
+  void RefreshKillstreakSlots() {
     for (int x = 0; x < 3; ++x) {
       // One sprite per slot image; a slot left empty by StopUsingKillstreak shows none.
       killstreaks[x].sprite = x < currentKillstreaks.Count ? KillstreakManager.singleton.killstreakSpritesDictionary[currentKillstreaks[x]] : null;
@@ -168,17 +168,17 @@ public class KillstreakMenuManager : MonoBehaviour {
     }
   }
 
-  public void ShowKillstreakDescription(KillstreakManager.Killstreak p) {
+  public void ShowKillstreakDescription(KillstreakManager.Killstreak killstreak) {
     // SetInSlot and StopUsingKillstreak act on this value.
-    activeKillstreak = p;
-    KillstreakManager.KillstreakStats killstreakStats = KillstreakManager.singleton.GetKillstreakStats(p);
+    activeKillstreak = killstreak;
+    KillstreakManager.KillstreakStats killstreakStats = KillstreakManager.singleton.GetKillstreakStats(killstreak);
     killstreakName.text = killstreakStats.name.ToUpper();
     killstreakDescription.text = killstreakStats.description;
     // For example, kills 5 shows "REQUIRES 5 KILLS".
     killstreakPrice.text = "REQUIRES " + killstreakStats.kills + " KILLS";
 
     // The slot buttons are hidden while the shown killstreak is already in the loadout.
-    if (currentKillstreaks.Contains(p)) {
+    if (currentKillstreaks.Contains(killstreak)) {
       setInFirstSlot.SetActive(false);
       setInSecondSlot.SetActive(false);
       setInThirdSlot.SetActive(false);

@@ -102,7 +102,7 @@ public class XPManager : MonoBehaviour {
 			float floor = rankFloorCeil[0];
 			float ceiling = rankFloorCeil[1];
 			
-			rankSlider.value = ((float)(GetPastXP() - floor)) / (ceiling - floor);
+			rankSlider.value = (GetPastXP() - floor) / (ceiling - floor);
 			rankText.text = "RANK " + GetRank(pastXP);
 			
 			// PastXP becomes the current XP, so the next visit animates only the XP earned since
@@ -126,7 +126,7 @@ public class XPManager : MonoBehaviour {
 	void Update() {
 		
 		if (showingIncrease) {
-			int lastRank = GetRank(shownMovingXP);;
+			int lastRank = GetRank(shownMovingXP);
 			// The bar advances one full rank length per second. Mathf.Min stops it exactly on the
 			// target so the equality check below can end the animation.
 			shownMovingXP = (int)Mathf.Min(shownMovingXP + (GetRankXPLength(lastRank) * Time.deltaTime), pastXP + increase);
@@ -151,7 +151,7 @@ public class XPManager : MonoBehaviour {
 			float floor = rankFloorCeil[0];
 			float ceiling = rankFloorCeil[1];
 			
-			rankSlider.value = ((float)(shownMovingXP - floor)) / (ceiling - floor);
+			rankSlider.value = (shownMovingXP - floor) / (ceiling - floor);
 			
 			if (shownMovingXP == (pastXP + increase)) {
 				FinishShowingMovingXP();
@@ -171,7 +171,7 @@ public class XPManager : MonoBehaviour {
 		continueButton.gameObject.SetActive(true);
 	}
 	
-	void ShowPerkUnlocked(PerkManager.Perk p) {
+	void ShowPerkUnlocked(PerkManager.Perk perk) {
 		
 		perkUnlockedScreen.SetActive(true);
 		// Clearing showingIncrease pauses the XP animation. HideMoneyAndPerkText resumes it.
@@ -182,7 +182,7 @@ public class XPManager : MonoBehaviour {
 		rankSlider.gameObject.SetActive(false);
 		
 		perkUnlockedText.GetComponent<TextScaleDown>().Play();
-		perkUnlockedImage.sprite = PerkManager.singleton.perkSpritesDictionary[p];
+		perkUnlockedImage.sprite = PerkManager.singleton.perkSpritesDictionary[perk];
 	}
 	
 	void ShowMoneyAdd(int rank) {
@@ -202,9 +202,9 @@ public class XPManager : MonoBehaviour {
 	}
 	
 	void AddMoney(int amount) {
-		int temp = ObscuredPrefs.GetInt(CreditsManager.creditsPrefsKey);
-		temp += amount;
-		ObscuredPrefs.SetInt(CreditsManager.creditsPrefsKey, temp);
+		int credits = ObscuredPrefs.GetInt(CreditsManager.creditsPrefsKey);
+		credits += amount;
+		ObscuredPrefs.SetInt(CreditsManager.creditsPrefsKey, credits);
 	}
 	
 	public void FinishScalingMoneyText() {
