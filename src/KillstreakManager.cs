@@ -38,9 +38,8 @@ public class KillstreakManager : MonoBehaviour
 	private void FillSpritesDictionary()
 	{
 		int num = 0;
-		foreach (object obj in Enum.GetValues(typeof(KillstreakManager.Killstreak)))
+		foreach (KillstreakManager.Killstreak killstreak in Enum.GetValues(typeof(KillstreakManager.Killstreak)))
 		{
-			KillstreakManager.Killstreak killstreak = (KillstreakManager.Killstreak)obj;
 			if (killstreak != KillstreakManager.Killstreak.None)
 			{
 				this.killstreakSpritesDictionary.Add(killstreak, this.killstreakSpritesInOrder[num]);
@@ -52,7 +51,7 @@ public class KillstreakManager : MonoBehaviour
 	private void Start()
 	{
 		// Registered per frame here and removed in OnDestroy.
-		MethodManager.singleton.AddMethod(new Action(this.UpdateFast));
+		MethodManager.singleton.AddMethod(this.UpdateFast);
 		if (!this.inMenu)
 		{
 			this.killStreakText.enabled = false;
@@ -463,9 +462,9 @@ public class KillstreakManager : MonoBehaviour
 
 	private void OnDestroy()
 	{
-		if (MethodManager.singleton && MethodManager.singleton.methods.Contains(new Action(this.UpdateFast)))
+		if (MethodManager.singleton && MethodManager.singleton.methods.Contains(this.UpdateFast))
 		{
-			MethodManager.singleton.RemoveMethod(new Action(this.UpdateFast));
+			MethodManager.singleton.RemoveMethod(this.UpdateFast);
 		}
 	}
 
