@@ -37,13 +37,13 @@ public class KillstreakManager : MonoBehaviour
 	/// </summary>
 	private void FillSpritesDictionary()
 	{
-		int num = 0;
+		int spriteIndex = 0;
 		foreach (KillstreakManager.Killstreak killstreak in Enum.GetValues(typeof(KillstreakManager.Killstreak)))
 		{
 			if (killstreak != KillstreakManager.Killstreak.None)
 			{
-				this.killstreakSpritesDictionary.Add(killstreak, this.killstreakSpritesInOrder[num]);
-				num++;
+				this.killstreakSpritesDictionary.Add(killstreak, this.killstreakSpritesInOrder[spriteIndex]);
+				spriteIndex++;
 			}
 		}
 	}
@@ -71,7 +71,7 @@ public class KillstreakManager : MonoBehaviour
 
 	public Sprite[] GetKillstreakSpritesFromLoadout(int loadout)
 	{
-		List<KillstreakManager.KillstreakStats> list = new List<KillstreakManager.KillstreakStats>();
+		List<KillstreakManager.KillstreakStats> equippedStats = new List<KillstreakManager.KillstreakStats>();
 		for (int i = 0; i < 4; i++)
 		{
 			// Keys look like "2killstreak0". A missing key reads 0, which is None, so empty slots
@@ -79,18 +79,18 @@ public class KillstreakManager : MonoBehaviour
 			KillstreakManager.Killstreak killstreak = (KillstreakManager.Killstreak)PlayerPrefs.GetInt(loadout + "killstreak" + i);
 			if (killstreak != KillstreakManager.Killstreak.None)
 			{
-				list.Add(this.GetKillstreakStats(killstreak));
+				equippedStats.Add(this.GetKillstreakStats(killstreak));
 			}
 		}
 		// Ascending by kills required, e.g. UAV(4), Haste(9), Nuke(25), matching the button order
 		// used by LoadKillstreaks.
-		list.Sort((KillstreakManager.KillstreakStats y, KillstreakManager.KillstreakStats x) => y.kills.CompareTo(x.kills));
-		Sprite[] array = new Sprite[list.Count];
-		for (int j = 0; j < list.Count; j++)
+		equippedStats.Sort((KillstreakManager.KillstreakStats a, KillstreakManager.KillstreakStats b) => a.kills.CompareTo(b.kills));
+		Sprite[] sprites = new Sprite[equippedStats.Count];
+		for (int j = 0; j < equippedStats.Count; j++)
 		{
-			array[j] = this.killstreakSpritesDictionary[list[j].killstreak];
+			sprites[j] = this.killstreakSpritesDictionary[equippedStats[j].killstreak];
 		}
-		return array;
+		return sprites;
 	}
 
 	/// <summary>
@@ -99,13 +99,13 @@ public class KillstreakManager : MonoBehaviour
 	/// </summary>
 	public void ReloadKillstreaks()
 	{
-		List<byte> list = new List<byte>();
+		List<byte> availableKillstreaks = new List<byte>();
 		for (int i = 0; i < this.killstreakButtons.Length; i++)
 		{
 			// raycastTarget doubles as the "available" flag for a button.
 			if (this.killstreakButtons[i].raycastTarget)
 			{
-				list.Add(this.currentKillstreaks[i]);
+				availableKillstreaks.Add(this.currentKillstreaks[i]);
 			}
 		}
 		// LoadKillstreaks appends without clearing, so the list must be emptied first.
@@ -114,7 +114,7 @@ public class KillstreakManager : MonoBehaviour
 		for (int j = 0; j < this.killstreakButtons.Length; j++)
 		{
 			this.SetButtonActive(j, false);
-			if (j < this.currentKillstreaks.Count && list.Contains(this.currentKillstreaks[j]))
+			if (j < this.currentKillstreaks.Count && availableKillstreaks.Contains(this.currentKillstreaks[j]))
 			{
 				this.SetButtonActive(j, true);
 			}
@@ -157,20 +157,20 @@ public class KillstreakManager : MonoBehaviour
 		{
 			loadout = GameManager.playerScript.activeLoadout;
 		}
-		List<KillstreakManager.KillstreakStats> list = new List<KillstreakManager.KillstreakStats>();
+		List<KillstreakManager.KillstreakStats> equippedStats = new List<KillstreakManager.KillstreakStats>();
 		for (int i = 0; i < 4; i++)
 		{
 			KillstreakManager.Killstreak killstreak = (KillstreakManager.Killstreak)PlayerPrefs.GetInt(loadout + "killstreak" + i);
 			if (killstreak != KillstreakManager.Killstreak.None)
 			{
-				list.Add(this.GetKillstreakStats(killstreak));
+				equippedStats.Add(this.GetKillstreakStats(killstreak));
 			}
 		}
-		list.Sort((KillstreakManager.KillstreakStats y, KillstreakManager.KillstreakStats x) => y.kills.CompareTo(x.kills));
-		for (int j = 0; j < list.Count; j++)
+		equippedStats.Sort((KillstreakManager.KillstreakStats a, KillstreakManager.KillstreakStats b) => a.kills.CompareTo(b.kills));
+		for (int j = 0; j < equippedStats.Count; j++)
 		{
-			this.currentKillstreaks.Add((byte)list[j].killstreak);
-			this.killstreakButtons[j].sprite = this.killstreakSpritesDictionary[list[j].killstreak];
+			this.currentKillstreaks.Add((byte)equippedStats[j].killstreak);
+			this.killstreakButtons[j].sprite = this.killstreakSpritesDictionary[equippedStats[j].killstreak];
 		}
 	}
 
@@ -223,13 +223,13 @@ public class KillstreakManager : MonoBehaviour
 					// Money and XP equal the amount shown in the popup.
 					GameManager.Instance.AddMoney(250);
 					GameManager.Instance.AddXP(250);
-					foreach (KeyValuePair<int, PlayerScript> keyValuePair in GameManager.players)
+					foreach (KeyValuePair<int, PlayerScript> entry in GameManager.players)
 					{
 						// UAV skips dead players, players with the hidden-on-minimap perk, the
 						// local player and teammates.
-						if (keyValuePair.Value && (float)keyValuePair.Value.mpHealth > 0f && !keyValuePair.Value.HasPerk(PerkManager.Perk.DontShowOnMiniMap) && !keyValuePair.Value.mPhotonView.isMine && keyValuePair.Value.mapItem && !GameManager.playerScript.IsPlayerOnTeam(keyValuePair.Value, GameManager.playerScript))
+						if (entry.Value && entry.Value.mpHealth > 0f && !entry.Value.HasPerk(PerkManager.Perk.DontShowOnMiniMap) && !entry.Value.mPhotonView.isMine && entry.Value.mapItem && !GameManager.playerScript.IsPlayerOnTeam(entry.Value, GameManager.playerScript))
 						{
-							keyValuePair.Value.mapItem.Flash(this.GetKillstreakStats(killstreak).duration);
+							entry.Value.mapItem.Flash(this.GetKillstreakStats(killstreak).duration);
 						}
 					}
 					base.Invoke("DisableKillstreak", this.GetKillstreakStats(killstreak).duration);
@@ -238,13 +238,13 @@ public class KillstreakManager : MonoBehaviour
 					PopupMenuScript.Instance.showPopup("ADVANCED UAV", string.Empty, 600, PlayerScript.WeaponType.M4A1, 0.7f);
 					GameManager.Instance.AddMoney(600);
 					GameManager.Instance.AddXP(600);
-					foreach (KeyValuePair<int, PlayerScript> keyValuePair2 in GameManager.players)
+					foreach (KeyValuePair<int, PlayerScript> entry in GameManager.players)
 					{
 						// Unlike UAV, this ignores health and the minimap perk.
-						if (keyValuePair2.Value && !keyValuePair2.Value.mPhotonView.isMine && keyValuePair2.Value.mapItem && !GameManager.playerScript.IsPlayerOnTeam(keyValuePair2.Value, GameManager.playerScript))
+						if (entry.Value && !entry.Value.mPhotonView.isMine && entry.Value.mapItem && !GameManager.playerScript.IsPlayerOnTeam(entry.Value, GameManager.playerScript))
 						{
-							keyValuePair2.Value.mapItem.Flash(this.GetKillstreakStats(killstreak).duration);
-							keyValuePair2.Value.mapItem.SetAsTriangle(true);
+							entry.Value.mapItem.Flash(this.GetKillstreakStats(killstreak).duration);
+							entry.Value.mapItem.SetAsTriangle(true);
 						}
 					}
 					base.Invoke("DisableKillstreak", this.GetKillstreakStats(killstreak).duration);
@@ -302,21 +302,21 @@ public class KillstreakManager : MonoBehaviour
 
 	private List<KillstreakManager.Killstreak> GetValidKillstreaks()
 	{
-		int num = (int)this.currentStreak;
+		int streak = (int)this.currentStreak;
 		// The perk counts one extra kill, so a 4-kill UAV unlocks at 3.
 		if (GameManager.playerScript && GameManager.playerScript.HasPerk(PerkManager.Perk.KillStreakRequiresOneLessKill))
 		{
-			num++;
+			streak++;
 		}
-		List<KillstreakManager.Killstreak> list = new List<KillstreakManager.Killstreak>();
+		List<KillstreakManager.Killstreak> validKillstreaks = new List<KillstreakManager.Killstreak>();
 		for (int i = 0; i < this.currentKillstreaks.Count; i++)
 		{
-			if (num >= this.GetKillstreakStats((KillstreakManager.Killstreak)(byte)this.currentKillstreaks[i]).kills)
+			if (streak >= this.GetKillstreakStats((KillstreakManager.Killstreak)(byte)this.currentKillstreaks[i]).kills)
 			{
-				list.Add((KillstreakManager.Killstreak)(byte)this.currentKillstreaks[i]);
+				validKillstreaks.Add((KillstreakManager.Killstreak)(byte)this.currentKillstreaks[i]);
 			}
 		}
-		return list;
+		return validKillstreaks;
 	}
 
 	public void ShowWarning(KillstreakManager.Killstreak k)
@@ -333,13 +333,13 @@ public class KillstreakManager : MonoBehaviour
 		this.killstreakWarningText.enabled = false;
 	}
 
-	public KillstreakManager.KillstreakStats GetKillstreakStats(KillstreakManager.Killstreak p)
+	public KillstreakManager.KillstreakStats GetKillstreakStats(KillstreakManager.Killstreak killstreak)
 	{
 		KillstreakManager.KillstreakStats result;
 		// None, or any unlisted value, returns defaults: 0 kills, 0 duration, null strings.
 		result = default(KillstreakManager.KillstreakStats);
-		result.killstreak = p;
-		switch (p)
+		result.killstreak = killstreak;
+		switch (killstreak)
 		{
 		case KillstreakManager.Killstreak.UAV:
 			result.name = "UAV";
@@ -504,8 +504,8 @@ public class KillstreakManager : MonoBehaviour
 			}
 			if (this.killstreakInUse != KillstreakManager.Killstreak.None)
 			{
-				float a = Mathf.Abs(Mathf.Sin(Time.time * 7f)) * 0.5f + 0.5f;
-				this.killstreakButtons[(int)this.killstreakIndexInUse].color = new Color(0.4f * a, 0.9f * a, 0.4f * a, 0.78431374f);
+				float pulse = Mathf.Abs(Mathf.Sin(Time.time * 7f)) * 0.5f + 0.5f;
+				this.killstreakButtons[(int)this.killstreakIndexInUse].color = new Color(0.4f * pulse, 0.9f * pulse, 0.4f * pulse, 0.78431374f);
 			}
 		}
 	}
