@@ -618,9 +618,9 @@ public class CustomMatchMakerUI : Photon.MonoBehaviour
 
     public void JoinMatch()
     {
-        string _matchNetworkID = selectedMatchName;
+        string roomID = selectedMatchName;
 
-        if (!internetWorking || _matchNetworkID == string.Empty)
+        if (!internetWorking || roomID == string.Empty)
         {
             return;
         }
@@ -633,14 +633,14 @@ public class CustomMatchMakerUI : Photon.MonoBehaviour
             return;
         }
 
-        lastTriedMatchName = _matchNetworkID;
+        lastTriedMatchName = roomID;
 
         string roomMap = "Prison", roomMode = "Conquest", roomPassword = string.Empty;
         bool roomFoundWithName = false;
 
         for (int i = 0; i < photonMatchList.Length; i++)
         {
-            if (photonMatchList[i].name == _matchNetworkID)
+            if (photonMatchList[i].name == roomID)
             {
                 if (!photonMatchList[i].visible)
                 {
@@ -674,7 +674,7 @@ public class CustomMatchMakerUI : Photon.MonoBehaviour
         }
 
         PlayerPrefs.SetString("MultiplayerMode", roomMode);
-        PNetworkManager.singleton.JoinRoom(_matchNetworkID, roomMap);
+        PNetworkManager.singleton.JoinRoom(roomID, roomMap);
         Invoke("CancelTrying", 10.0f);
         disableMatchMakerButtons();
     }
@@ -764,16 +764,16 @@ public class CustomMatchMakerUI : Photon.MonoBehaviour
             int max = photonMatchList[i].maxPlayers;
             int current = photonMatchList[i].playerCount;
 
-            string rn = (string)photonMatchList[i].customProperties["roomName"];
-            string mn = (string)photonMatchList[i].customProperties["mapName"];
-            string mn2 = (string)photonMatchList[i].customProperties["modeName"];
+            string roomName = (string)photonMatchList[i].customProperties["roomName"];
+            string roomMap = (string)photonMatchList[i].customProperties["mapName"];
+            string roomMode = (string)photonMatchList[i].customProperties["modeName"];
             bool dedicatedServer = (bool)photonMatchList[i].customProperties["dedicated"];
             string host = (string)photonMatchList[i].customProperties["host"];
 
             JoinMatchReferences joinMatchReferencesInButton = button.GetComponent<JoinMatchReferences>();
-            joinMatchReferencesInButton.matchNameText.text = rn + "  (" + current + "/" + max + ")";
-            joinMatchReferencesInButton.mapNameText.text = mn;
-            joinMatchReferencesInButton.modeText.text = mn2;
+            joinMatchReferencesInButton.matchNameText.text = roomName + "  (" + current + "/" + max + ")";
+            joinMatchReferencesInButton.mapNameText.text = roomMap;
+            joinMatchReferencesInButton.modeText.text = roomMode;
 
             if ((string)photonMatchList[i].customProperties["password"] != string.Empty)
             {
@@ -813,8 +813,8 @@ public class CustomMatchMakerUI : Photon.MonoBehaviour
                         }
                         else
                         {
-                            Debug.Log("JOIN THE ROOM!!!!!! NAME: " + rn);
-                            PNetworkManager.singleton.JoinRoom(photonMatchList[i].name, mn);
+                            Debug.Log("JOIN THE ROOM!!!!!! NAME: " + roomName);
+                            PNetworkManager.singleton.JoinRoom(photonMatchList[i].name, roomMap);
                         }
 
                         return;
