@@ -53,18 +53,18 @@ public class TabList : MonoBehaviour {
     }
 
     public int GetKillCountForTeam(byte teamNumber) {
-        TabListItem[] teams;
+        TabListItem[] sideItems;
         // The left side holds the local player's team, so that team is counted there.
         if (GameManager.playerScript && GameManager.playerScript.teamNumber == teamNumber) {
-            teams = leftSideContent.GetComponentsInChildren<TabListItem>();
+            sideItems = leftSideContent.GetComponentsInChildren<TabListItem>();
         } else {
-            teams = rightSideContent.GetComponentsInChildren<TabListItem>();
+            sideItems = rightSideContent.GetComponentsInChildren<TabListItem>();
         }
 
         int killCount = 0;
-        for (int i = 0; i < teams.Length; i++) {
-            if (teams[i].player.teamNumber == teamNumber) {
-                killCount += teams[i].kills;
+        for (int i = 0; i < sideItems.Length; i++) {
+            if (sideItems[i].player.teamNumber == teamNumber) {
+                killCount += sideItems[i].kills;
             }
         }
 
@@ -79,30 +79,30 @@ public class TabList : MonoBehaviour {
     }
 
     public void ResortDataForSide(bool teamSide) {
-        TabListItem[] teams;
+        TabListItem[] sideItems;
         if (teamSide) {
-            teams = leftSideContent.GetComponentsInChildren<TabListItem>();
+            sideItems = leftSideContent.GetComponentsInChildren<TabListItem>();
         } else {
-            teams = rightSideContent.GetComponentsInChildren<TabListItem>();
+            sideItems = rightSideContent.GetComponentsInChildren<TabListItem>();
         }
 
-        List<TabListItem> myData = new List<TabListItem>();
-        for (int i = 0; i < teams.Length; i++) {
-            if (!teams[i].player) {
-                Destroy(teams[i].gameObject);
+        List<TabListItem> sortedItems = new List<TabListItem>();
+        for (int i = 0; i < sideItems.Length; i++) {
+            if (!sideItems[i].player) {
+                Destroy(sideItems[i].gameObject);
             }
         }
-        for (int i = 0; i < teams.Length; i++) {
-            myData.Add(teams[i]);
+        for (int i = 0; i < sideItems.Length; i++) {
+            sortedItems.Add(sideItems[i]);
         }
         // Sorting ascending and then moving each item to the front leaves the most kills on top:
         // kills 1, 5, 3 sort to 1, 3, 5 and end up ordered 5, 3, 1.
-        myData.Sort((TabListItem x, TabListItem y) => x.kills.CompareTo(y.kills));
-        for (int i = 0; i < myData.Count; i++) {
-            myData[i].transform.SetAsFirstSibling();
+        sortedItems.Sort((TabListItem x, TabListItem y) => x.kills.CompareTo(y.kills));
+        for (int i = 0; i < sortedItems.Count; i++) {
+            sortedItems[i].transform.SetAsFirstSibling();
         }
-        for (int i = 0; i < myData.Count; i++) {
-            myData[i].SetRankOnScoreboard(myData[i].transform.GetSiblingIndex() + 1);
+        for (int i = 0; i < sortedItems.Count; i++) {
+            sortedItems[i].SetRankOnScoreboard(sortedItems[i].transform.GetSiblingIndex() + 1);
         }
     }
 
