@@ -39,12 +39,12 @@ public class Flag : MonoBehaviour {
 		spawns = new List<Transform>();
 
 		// add the spawn points for the flag to the flag's spawns list
-		Transform[] t = GetComponentsInChildren<Transform>();
+		Transform[] transforms = GetComponentsInChildren<Transform>();
 		// Any child whose name contains "Spawn" becomes a spawn point; this list is filled before
 		// the mode check below.
-		for (int i=0; i<t.Length; i++) {
-			if (t[i].gameObject.name.Contains("Spawn")) {
-				spawns.Add(t[i]);
+		for (int i=0; i<transforms.Length; i++) {
+			if (transforms[i].gameObject.name.Contains("Spawn")) {
+				spawns.Add(transforms[i]);
 			}
 		}
 
@@ -85,14 +85,14 @@ public class Flag : MonoBehaviour {
 		localTakenValue = value;
 	}
 
-	public void UpdateOwnerTeam(int t) {
-		ownerTeam = t;
+	public void UpdateOwnerTeam(int team) {
+		ownerTeam = team;
 
 		// 64 is 8 squared, so only players within 8 units get the capture reward.
 		if ((GameManager.playerScript.transform.position - transform.position).sqrMagnitude < 64f) {
 
 			// Team 0 owns a flag at -1, team 1 at +1.
-			if ((GameManager.playerScript.teamNumber == 0 && t == -1) || (GameManager.playerScript.teamNumber == 1 && t == 1)) {
+			if ((GameManager.playerScript.teamNumber == 0 && team == -1) || (GameManager.playerScript.teamNumber == 1 && team == 1)) {
 				PopupMenuScript.Instance.showPopup("CONQUEST CAPTURE", string.Empty, 300, PlayerScript.WeaponType.M4A1, 0.9f);
 				GameManager.Instance.AddMoney(300);
 				GameManager.Instance.AddXP(300);
@@ -175,16 +175,16 @@ public class Flag : MonoBehaviour {
 				
 				registeredWithMatchManager = true;
 				
-				GameObject g = (GameObject)Instantiate(PrefabManager.Instance.flagUI);
+				GameObject flagUIObject = (GameObject)Instantiate(PrefabManager.Instance.flagUI);
 				
-				g.transform.SetParent(GameManager.Instance.overheadCanvas.transform);
+				flagUIObject.transform.SetParent(GameManager.Instance.overheadCanvas.transform);
 				
 				// First sibling, so the marker draws behind the other overhead canvas elements.
-				g.transform.SetAsFirstSibling();
+				flagUIObject.transform.SetAsFirstSibling();
 				
-				flagUIImage = g.GetComponent<Image>();
-				flagUIText = g.transform.GetChild(0).GetComponent<Text>();
-				g.transform.localScale = Vector3.one;
+				flagUIImage = flagUIObject.GetComponent<Image>();
+				flagUIText = flagUIObject.transform.GetChild(0).GetComponent<Text>();
+				flagUIObject.transform.localScale = Vector3.one;
 				
 				// IDs 0 to 6 get letters A to G; any other ID keeps the prefab's text.
 				switch (flagID) {
