@@ -175,7 +175,7 @@ public class Flag : MonoBehaviour {
 				
 				registeredWithMatchManager = true;
 				
-				GameObject flagUIObject = (GameObject)Instantiate(PrefabManager.Instance.flagUI);
+				GameObject flagUIObject = Instantiate(PrefabManager.Instance.flagUI);
 				
 				flagUIObject.transform.SetParent(GameManager.Instance.overheadCanvas.transform);
 				

@@ -20,7 +20,7 @@ public class KillerStatsScript : MonoBehaviour {
         topUsernameText.text = username;
         // The cast truncates, so 37.8 health shows as "37".
         healthText.text = "" + (int)health;
-        rankText.text = "" + (int)rank;
+        rankText.text = "" + rank;
         gunText.text = GameManager.playerScript.getWeaponName(weaponType);
         // These three weapons use fixed sprites and sizes, and their labels overwrite the
         // getWeaponName text. Other sprites are scaled by 1.1, so 100x40 becomes 110x44.

@@ -97,8 +97,8 @@ public class Spectator : MonoBehaviour {
 						// The drag is scaled by screen size, so the same fraction of a swipe turns
 						// the same amount on any device. For example, 96 px on a 1920-wide screen
 						// with sensitivity 2 gives 96/1920*60*2 = 6 degrees, or 24 on iOS.
-						mouseDelta.x += ((((float)t.deltaPosition.x / Screen.width) * 60) * (GameManager.playerScript.originalSensitivityX) * multiplier); 
-						mouseDelta.y += ((((float)t.deltaPosition.y / Screen.height) * 60) * (GameManager.playerScript.originalSensitivityY) * multiplier);
+						mouseDelta.x += (((t.deltaPosition.x / Screen.width) * 60) * (GameManager.playerScript.originalSensitivityX) * multiplier); 
+						mouseDelta.y += (((t.deltaPosition.y / Screen.height) * 60) * (GameManager.playerScript.originalSensitivityY) * multiplier);
 					}
                 }
             }

@@ -29,7 +29,7 @@ public class TabList : MonoBehaviour {
     }
 
     public TabListItem addItem(string username, int kills, int deaths, PlayerScript player) {
-      GameObject item = (GameObject)Instantiate(PrefabManager.Instance.tabListItem);
+      GameObject item = Instantiate(PrefabManager.Instance.tabListItem);
         item.transform.SetParent(rightSideContent);
 
         if (RoundOverStats.singleton) {
