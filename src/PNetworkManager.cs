@@ -67,9 +67,9 @@ public class PNetworkManager : Photon.MonoBehaviour
 
 	//This connects us to the Photon network
 	public void Connect(){
-		string v = version;
+		string gameVersion = version;
 		if (Application.platform == RuntimePlatform.WebGLPlayer || Application.platform == RuntimePlatform.OSXEditor || Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.WindowsPlayer || Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.OSXPlayer || Application.platform == RuntimePlatform.LinuxPlayer){
-			v = version + "_WebGL";
+			gameVersion = version + "_WebGL";
 			PhotonNetwork.PhotonServerSettings.AppID = "YOUR_PHOTON_APP_ID";
 		} else {
 			PhotonNetwork.PhotonServerSettings.AppID = "YOUR_OTHER_PHOTON_APP_ID";
@@ -101,7 +101,7 @@ public class PNetworkManager : Photon.MonoBehaviour
 
 		Debug.Log ("REGION: " + region + " CODE: " + PhotonNetwork.PhotonServerSettings.PreferredRegion);
 
-		PhotonNetwork.ConnectUsingSettings (v);
+		PhotonNetwork.ConnectUsingSettings (gameVersion);
 		Debug.Log ("Connect!");
 		createRoom = false;
 		PhotonNetwork.autoJoinLobby = true;
