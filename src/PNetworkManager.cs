@@ -271,7 +271,7 @@ public class PNetworkManager : Photon.MonoBehaviour
 			return;
 		}
 
-		GameObject player = PhotonNetwork.Instantiate ("PlayerBody", Vector3.zero, Quaternion.identity, 0);
+		PhotonNetwork.Instantiate ("PlayerBody", Vector3.zero, Quaternion.identity, 0);
 		GameManager.Instance.multiplayerLocalPlayerSpawned = true;
 	}
 }
