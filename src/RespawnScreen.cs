@@ -76,7 +76,7 @@ public class RespawnScreen : MonoBehaviour
             throwableImages[i].rectTransform.sizeDelta = throwableImages[i].sprite.rect.size * 0.8f;
             throwableTexts[i].text = throwableGunName;
 
-            Sprite[] inventorySprites = KillstreakManager.singleton.GetKillstreakSpritesFromLoadout(i);
+            Sprite[] killstreakSprites = KillstreakManager.singleton.GetKillstreakSpritesFromLoadout(i);
 
             for (int j = 0; j < 3; j++)
             {
@@ -84,13 +84,13 @@ public class RespawnScreen : MonoBehaviour
                 switch (i)
                 {
                     case 0:
-                        alphaKillstreaks[j].sprite = inventorySprites[j];
+                        alphaKillstreaks[j].sprite = killstreakSprites[j];
                         break;
                     case 1:
-                        bravoKillstreaks[j].sprite = inventorySprites[j];
+                        bravoKillstreaks[j].sprite = killstreakSprites[j];
                         break;
                     case 2:
-                        charlieKillstreaks[j].sprite = inventorySprites[j];
+                        charlieKillstreaks[j].sprite = killstreakSprites[j];
                         break;
                     default:
                         break;
@@ -150,10 +150,10 @@ public class RespawnScreen : MonoBehaviour
             TopCamera.singleton.ShowFlags(true);
 
             //show chatbox
-            var chatboxable = Chatbox.Instance.transform.GetComponentsInChildren<GraphicColorExtra>(true);
-            for (int i = 0; i < chatboxable.Length; i++)
+            var chatboxGraphics = Chatbox.Instance.transform.GetComponentsInChildren<GraphicColorExtra>(true);
+            for (int i = 0; i < chatboxGraphics.Length; i++)
             {
-                chatboxable[i].visible = true;
+                chatboxGraphics[i].visible = true;
             }
         }
         else
@@ -250,11 +250,11 @@ public class RespawnScreen : MonoBehaviour
         TopCamera.singleton.Show(false);
         conquestContainer.SetActive(false);
 
-        var chatboxable = Chatbox.Instance.transform.GetComponentsInChildren<GraphicColorExtra>(true);
-        for (int i = 0; i < chatboxable.Length; i++)
+        var chatboxGraphics = Chatbox.Instance.transform.GetComponentsInChildren<GraphicColorExtra>(true);
+        for (int i = 0; i < chatboxGraphics.Length; i++)
         {
             // After hiding, chatbox visibility follows the HUD setting again.
-            chatboxable[i].visible = GameManager.Instance.hudEnabled;
+            chatboxGraphics[i].visible = GameManager.Instance.hudEnabled;
         }
 
         TopCamera.singleton.ShowFlags(false);
