@@ -63,12 +63,12 @@ public class TopCamera : MonoBehaviour
 			if (!flag.Value || flagButtons.ContainsKey(flag.Key))
 				continue;
 
-			GameObject g = Instantiate(teamZeroButton.gameObject, teamZeroButton.transform.parent);
-			g.name = "Flag" + flag.Value.flagUIText.text;
-			ConquestButton button = g.GetComponent<ConquestButton>();
+			GameObject buttonObject = Instantiate(teamZeroButton.gameObject, teamZeroButton.transform.parent);
+			buttonObject.name = "Flag" + flag.Value.flagUIText.text;
+			ConquestButton button = buttonObject.GetComponent<ConquestButton>();
 			button.text.text = flag.Value.flagUIText.text;
 			button.highlight.gameObject.SetActive(false);
-			g.SetActive(flagsShown);
+			buttonObject.SetActive(flagsShown);
 			flagButtons.Add(flag.Key, button);
 		}
 	}
