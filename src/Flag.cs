@@ -287,20 +287,20 @@ public class Flag : MonoBehaviour {
 				}
 				
 				if (score != 0) {
-					float val = 0;
+					float push = 0;
 					
 					if (score > 0) {
-						val = 1f;
+						push = 1f;
 					} else if (score < 0) {
-						val = -1f;
+						push = -1f;
 					}
 					
 					// Capped at three: e.g. 5 team 1 players against 1 team 0 player gives score
-					// 4, val 3, so 0.36 per second; a full swing from -1 to 1 takes about 5.6
+					// 4, push 3, so 0.36 per second; a full swing from -1 to 1 takes about 5.6
 					// seconds.
-					val = Mathf.Min(3f, Mathf.Abs(score)) * Mathf.Sign(val);
+					push = Mathf.Min(3f, Mathf.Abs(score)) * Mathf.Sign(push);
 					
-					localTakenValue = Mathf.Clamp(localTakenValue +  val*0.12f*Time.deltaTime, -1f, 1f);
+					localTakenValue = Mathf.Clamp(localTakenValue +  push*0.12f*Time.deltaTime, -1f, 1f);
 
 					// Ownership changes only at exactly -1 or 1, which the clamp makes reachable.
 					if ((localTakenValue == 1f  &&  ownerTeam != 1)  ||  (localTakenValue == -1f  &&  ownerTeam != -1)) {
