@@ -9,9 +9,9 @@ public class FlagStatusUI : MonoBehaviour {
 	public Text flagStatusText;
 
 	RectTransform percentRT;
-	RectTransform rt;
+	RectTransform frameRT;
 
-	Image img;
+	Image frameImage;
 
 	float takenValue;
 
@@ -21,13 +21,13 @@ public class FlagStatusUI : MonoBehaviour {
 		singleton = this;
 
 		percentRT = percentImage.GetComponent<RectTransform>();
-		rt = GetComponent<RectTransform>();
+		frameRT = GetComponent<RectTransform>();
 
-		img = GetComponent<Image>();
+		frameImage = GetComponent<Image>();
 
 		flagStatusText.enabled = false;
 		percentImage.enabled = false;
-		img.enabled = false;
+		frameImage.enabled = false;
 
 	}
 
@@ -47,9 +47,9 @@ public class FlagStatusUI : MonoBehaviour {
 
 	public void SetTakenValue(float value) {
 		
-		if (Mathf.Abs((value-takenValue)) > 0.4f  ||  takenValue == 0  ||  !img.enabled) {
+		if (Mathf.Abs((value-takenValue)) > 0.4f  ||  takenValue == 0  ||  !frameImage.enabled) {
 			
-			percentRT.sizeDelta = new Vector2(Mathf.Abs(value)*rt.sizeDelta.x, rt.sizeDelta.y);
+			percentRT.sizeDelta = new Vector2(Mathf.Abs(value)*frameRT.sizeDelta.x, frameRT.sizeDelta.y);
 
 		}
 		
@@ -61,12 +61,12 @@ public class FlagStatusUI : MonoBehaviour {
 			
 			flagStatusText.enabled = false;
 			percentImage.enabled = false;
-			img.enabled = false;
+			frameImage.enabled = false;
 			
 		} else {
 			flagStatusText.enabled = true;
 			percentImage.enabled = true;
-			img.enabled = true;
+			frameImage.enabled = true;
 			
 			// Negative progress is team 0's, so the bar is blue when the local player's team is
 			// gaining and orange otherwise.
@@ -111,7 +111,7 @@ public class FlagStatusUI : MonoBehaviour {
 
 			flagStatusText.enabled = false;
 			percentImage.enabled = false;
-			img.enabled = false;
+			frameImage.enabled = false;
 			
 			Destroy(gameObject);
 			return;
@@ -121,7 +121,7 @@ public class FlagStatusUI : MonoBehaviour {
 			
 			// Width eases toward |takenValue| times the frame width: e.g. 0.25 on a 200-wide frame
 			// targets 50.
-			percentRT.sizeDelta = Vector2.Lerp(percentRT.sizeDelta, new Vector2(Mathf.Abs(takenValue)*rt.sizeDelta.x, rt.sizeDelta.y), Time.deltaTime*3f);
+			percentRT.sizeDelta = Vector2.Lerp(percentRT.sizeDelta, new Vector2(Mathf.Abs(takenValue)*frameRT.sizeDelta.x, frameRT.sizeDelta.y), Time.deltaTime*3f);
 
 
 			// Text alpha pulses between 0.5 and 1 while the flag is contested.
