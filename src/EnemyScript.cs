@@ -499,7 +499,7 @@ public class EnemyScript : MonoBehaviour
 		{
 			return hand;
 		}
-		GameObject gunObject = (GameObject)Instantiate(gunPrefab, hand);
+		GameObject gunObject = Instantiate(gunPrefab, hand);
 		return gunObject.transform.childCount > 0 ? gunObject.transform.GetChild(0) : gunObject.transform;
 	}
 

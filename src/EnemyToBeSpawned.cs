@@ -70,7 +70,7 @@ public class EnemyToBeSpawned : MonoBehaviour {
 
 		spawnedEnemyScript.ragdollLifetime = ragdollLifetime;
 
-		spawnedEnemy = (GameObject)Instantiate(enemyPrefab, transform.position, transform.rotation);
+		spawnedEnemy = Instantiate(enemyPrefab, transform.position, transform.rotation);
 
 		// Reset afterwards so other spawners sharing this prefab don't inherit this spawner's
 		// cover points, waypoints or ragdoll lifetime.

@@ -952,7 +952,7 @@ public class GameManager : MonoBehaviour {
 			}
 
 			for(int x=0;x<bulletPoolSize;x++){
-				bullets[x].gObject = (GameObject)Instantiate(raycastBulletPrefab, Vector3.zero, Quaternion.identity);
+				bullets[x].gObject = Instantiate(raycastBulletPrefab, Vector3.zero, Quaternion.identity);
 				bullets[x].trail = bullets[x].gObject.GetComponent<TrailRenderer>();
 				bullets[x].particleSystem = bullets[x].gObject.GetComponent<ParticleSystem>();
 				bullets[x].bulletScript = bullets[x].gObject.GetComponent<RaycastBulletScript>();
@@ -965,7 +965,7 @@ public class GameManager : MonoBehaviour {
 
 			particleSystems = new particleSystemObject[particleSystemPoolSize];
 			for(int x=0;x<particleSystemPoolSize;x++){
-				particleSystems[x].gObject = (GameObject)Instantiate(particlePrefab, Vector3.zero, Quaternion.identity);
+				particleSystems[x].gObject = Instantiate(particlePrefab, Vector3.zero, Quaternion.identity);
 				particleSystems[x].pSystem = particleSystems[x].gObject.GetComponent<ParticleSystem>();
 				particleSystems[x].pSystem.Stop();
 				particleSystems[x].pSystem.Clear();
@@ -976,7 +976,7 @@ public class GameManager : MonoBehaviour {
 
 			explosions = new particleSystemObject[10];
 			for(int x=0;x<explosions.Length;x++){
-				explosions[x].gObject = (GameObject)Instantiate(explosionPrefab, Vector3.zero, Quaternion.identity);
+				explosions[x].gObject = Instantiate(explosionPrefab, Vector3.zero, Quaternion.identity);
 				explosions[x].pSystem = explosions[x].gObject.transform.GetChild(0).gameObject.GetComponent<ParticleSystem>();
 				explosions[x].pSystem.Stop();
 				explosions[x].pSystem.Clear();
@@ -988,7 +988,7 @@ public class GameManager : MonoBehaviour {
 
 			hitParticles = new particleSystemObject[50];
 			for(int x=0;x<hitParticles.Length;x++){
-				hitParticles[x].gObject = (GameObject)Instantiate(hitParticlePrefab, Vector3.zero, Quaternion.identity);
+				hitParticles[x].gObject = Instantiate(hitParticlePrefab, Vector3.zero, Quaternion.identity);
 				hitParticles[x].pSystem = hitParticles[x].gObject.GetComponent<ParticleSystem>();
 				hitParticles[x].pSystem.Stop();
 				hitParticles[x].pSystem.Clear();
@@ -1243,7 +1243,7 @@ public class GameManager : MonoBehaviour {
 			nextMPMapToLoad = RoundOverStats.singleton.GetHighestVotedMap();
 		}
 
-		GameObject loadingScreen = Instantiate(PrefabManager.Instance.loadingMapPrefab) as GameObject;
+		GameObject loadingScreen = Instantiate(PrefabManager.Instance.loadingMapPrefab);
 
 		if(overheadCanvas.gameObject.activeSelf) {
 			loadingScreen.transform.SetParent(overheadCanvas.transform);
@@ -1342,7 +1342,7 @@ public class GameManager : MonoBehaviour {
 			as2.availableCoverPoints = new Transform[0];
 			as2.waypointParent = null;
 			as2.ragdollLifetime = 5f;
-			GameObject allyObject = (GameObject)Instantiate(ally, coverPoints[UnityEngine.Random.Range(0, coverPoints.Length)].transform.position, Quaternion.identity);
+			GameObject allyObject = Instantiate(ally, coverPoints[UnityEngine.Random.Range(0, coverPoints.Length)].transform.position, Quaternion.identity);
 			as2.unnaturallySpawned = false;
 			as2.availableCoverPoints = new Transform[0];
 			as2.ragdollLifetime = 10f;
@@ -1465,7 +1465,7 @@ public class GameManager : MonoBehaviour {
 			es.availableCoverPoints = new Transform[0];
 			es.waypointParent = null;
 			es.ragdollLifetime = 5f;
-			GameObject allyObject = (GameObject)Instantiate(enemy, getBestEnemyPoint(), Quaternion.identity);
+			GameObject allyObject = Instantiate(enemy, getBestEnemyPoint(), Quaternion.identity);
 			es.unnaturallySpawned = false;
 			es.availableCoverPoints = new Transform[0];
 			es.ragdollLifetime = 50f;

@@ -221,7 +221,7 @@ public class GameObjectPoolManager : MonoBehaviour
         }
 
         if (list.Count < maxCount) {
-            GameObject newGO = (GameObject)Instantiate(GO, Position, Rotation);
+            GameObject newGO = Instantiate(GO, Position, Rotation);
             list.Add(newGO);
             return newGO;
         } else {
@@ -361,7 +361,7 @@ public class GameObjectPoolManager : MonoBehaviour
         }
 
         if (WillGrow == true) {
-            GameObject G = (GameObject)Instantiate(GO, Position, Rotation);
+            GameObject G = Instantiate(GO, Position, Rotation);
             ObjectList.Add(G);
             return G;
         }
