@@ -658,7 +658,7 @@ public class GameManager : MonoBehaviour {
 
 					// Any geometry between the blast centre and the collider's position cancels
 					// the damage to that player.
-					if(Physics.Raycast(point, (colliders[x].transform.position - point).normalized, out hit, (colliders[x].transform.position - point).magnitude, (int)GameManager.Instance.geometryLayerMask)){
+					if(Physics.Raycast(point, (colliders[x].transform.position - point).normalized, out hit, (colliders[x].transform.position - point).magnitude, GameManager.Instance.geometryLayerMask)){
 						inflictPlayerHurtDamage = false;
 					}
 

@@ -341,7 +341,7 @@ public class GameObjectPoolManager : MonoBehaviour
         if (!justCreate) {
             for (int i = 0; i < ObjectList.Count; i++) {
                 // The bool conversion is false for destroyed Unity objects, which are pruned here.
-                if (!(bool)ObjectList[i]) {
+                if (!ObjectList[i]) {
                     ObjectList.RemoveAt(i);
                     i--;
                 } else {

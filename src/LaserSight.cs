@@ -93,7 +93,7 @@ public class LaserSight : MonoBehaviour {
 
             // Rays reach at most 200 units against aimMask. A miss draws the end 500 units along
             // dir.
-            if (Physics.Raycast(origin, dir, out hit, 200, (int)GameManager.playerScript.aimMask))
+            if (Physics.Raycast(origin, dir, out hit, 200, GameManager.playerScript.aimMask))
             {
                 mLineRenderer.SetPosition(1, hit.point);
                 // Turns the marker's up axis onto the surface normal so it lies flat on the
@@ -131,7 +131,7 @@ public class LaserSight : MonoBehaviour {
                     RaycastHit hit;
                     Vector3 origin = laserStartPoint.position;
                     Vector3 dir = laserStartPoint.forward;
-                    if (GameManager.playerScript && Physics.Raycast(origin, dir, out hit, 200, (int)GameManager.playerScript.aimMask))
+                    if (GameManager.playerScript && Physics.Raycast(origin, dir, out hit, 200, GameManager.playerScript.aimMask))
                     {
                         mLineRenderer.SetPosition(1, hit.point);
                         laserHit.rotation = Quaternion.FromToRotation(Vector3.up, hit.normal);

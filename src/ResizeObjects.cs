@@ -34,11 +34,11 @@ public class ResizeObjects : MonoBehaviour {
 		{
 			// Sizes scale against a 1920-pixel-wide screen, times 2.5. For example, a width of 960
 			// gives 0.5 × 2.5 = 1.25.
-			imageToResize.rectTransform.sizeDelta = mOriginalImageSize * (float)Screen.width / 1920f * 2.5f;
+			imageToResize.rectTransform.sizeDelta = mOriginalImageSize * Screen.width / 1920f * 2.5f;
 		}
 		if (textToResize)
 		{
-			textToResize.rectTransform.sizeDelta = mOriginalTextSize * (float)Screen.width / 1920f * 2.5f;
+			textToResize.rectTransform.sizeDelta = mOriginalTextSize * Screen.width / 1920f * 2.5f;
 			// The font size is truncated to an int. For example, 14 × 1280 / 1920 × 2.5 = 23.3,
 			// which becomes 23.
 			textToResize.fontSize = (int)(mOriginalFontSize * Screen.width / 1920f * 2.5f);
