@@ -214,7 +214,7 @@ public class RaycastBulletScript : MonoBehaviour
 
     	bulletCollateralVelocityMultiplier = GunStats.singleton.stats[shotIndex].bulletCollateralVelocityMultiplier;
 
-    	if (ownerType == 1)
+    	if (ownerType == (byte)BulletOwnerType.Player)
     	{
     		if (GameManager.playerScript && GameManager.playerScript.HasPerk(PerkManager.Perk.FMJ))
     		{
@@ -257,14 +257,14 @@ public class RaycastBulletScript : MonoBehaviour
 
         fireTimer = -1;
 
-        if (ownerType == 1)
+        if (ownerType == (byte)BulletOwnerType.Player)
         {
             maskToUse = playerBulletMask;
 
             // Player bullets stay invisible for their first 0.1 s of flight.
             fireTimer = 0.1f;
         }
-        else if (ownerType == 2)
+        else if (ownerType == (byte)BulletOwnerType.Ally)
         {
             maskToUse = allyBulletMask;
         }
@@ -333,7 +333,7 @@ public class RaycastBulletScript : MonoBehaviour
         // About one player shot in twelve looks ahead along a straight 200 m ray. If that shot
         // would kill an enemy more than 10 m away, the camera follows the bullet. The predicted
         // damage applies only the leg halving, not the head bonus.
-        if (ownerType == 1 && weaponDamage > 19 && UnityEngine.Random.Range(0, 12) == 3 && !mExplosiveRound)
+        if (ownerType == (byte)BulletOwnerType.Player && weaponDamage > 19 && UnityEngine.Random.Range(0, 12) == 3 && !mExplosiveRound)
         {
             if (Physics.Raycast(mTrans.position, velocityToUseForRaycast, out mHit, raycastLength, maskToUse))
             {
@@ -434,16 +434,12 @@ public class RaycastBulletScript : MonoBehaviour
     /// </summary>
     float GetSquareDistanceFromPointToLine(Vector3 point,Vector3 lineStart,Vector3 lineEnd)
     {
-        Vector3 it = lineStart;
-        Vector3 it2 = lineEnd;
-        Vector3 it3 = point;
+        Vector3 lineDirection = lineEnd - lineStart;
+        Vector3 startToPoint = point - lineStart;
+        Vector3 perpendicular = startToPoint - (lineDirection * Vector3.Dot(startToPoint, lineDirection) * (1 / lineDirection.sqrMagnitude));
+        Vector3 closestPoint = point - perpendicular;
 
-        Vector3 v = it2 - it;
-        Vector3 lhs = it3 - it;
-        Vector3 a = lhs - (v * Vector3.Dot(lhs, v) * (1 / v.sqrMagnitude));
-        Vector3 b = it3 - a;
-
-        return (b - point).sqrMagnitude;
+        return (closestPoint - point).sqrMagnitude;
     }
 
     /// <summary>
@@ -707,7 +703,7 @@ public class RaycastBulletScript : MonoBehaviour
     /// </summary>
     void OnHit(RaycastHit hit, Vector3 direction)
     {
-		bool shouldComeToAHaltAndNeverReturn = false;
+		bool passThrough = false;
 
 		if (!collidersToIgnore.Contains(hit.collider))
 		{
@@ -723,7 +719,7 @@ public class RaycastBulletScript : MonoBehaviour
 				if (hit.collider.gameObject.CompareTag("Enemy"))
 				{
 					// Enemy hits let the bullet carry on, slowed, instead of stopping.
-					shouldComeToAHaltAndNeverReturn = true;
+					passThrough = true;
 
 					float damageToUse = weaponDamage;
 					bool headshot = false;
@@ -838,7 +834,7 @@ public class RaycastBulletScript : MonoBehaviour
 				// In multiplayer, only player-owned bullets damage other players.
 				if (GameManager.multiplayer && playerscriptReference && mOwnerType == (byte)BulletOwnerType.Player)
 				{
-					shouldComeToAHaltAndNeverReturn = true;
+					passThrough = true;
 					
 					  if (!playerscriptReference.teammate)
 					  {
@@ -930,7 +926,7 @@ public class RaycastBulletScript : MonoBehaviour
 						{
 							// Player bullets always show impact particles; others show them only
 							// within 15 m of the camera.
-							if (mOwnerType == 1 || (GameManager.Instance.activeCamera.transform.position - hit.point).sqrMagnitude < (15 * 15))
+							if (mOwnerType == (byte)BulletOwnerType.Player || (GameManager.Instance.activeCamera.transform.position - hit.point).sqrMagnitude < (15 * 15))
 							{
 								GameManager.Instance.playHitParticle(hit.point, hit.normal,hitColor);
 							}
@@ -1043,11 +1039,11 @@ public class RaycastBulletScript : MonoBehaviour
 			mResetInvoked = true;
 			mSmokeTrail.Pause();
 		}
-		else if (shouldComeToAHaltAndNeverReturn == false)
+		else if (passThrough == false)
 		{
 			KillBullet();
 		}
-		else if ( shouldComeToAHaltAndNeverReturn == true )
+		else if ( passThrough == true )
 		{
 			collidersToIgnore.Add(hit.collider);
 
@@ -1080,7 +1076,7 @@ public class RaycastBulletScript : MonoBehaviour
         {
             resetTimeToUse = 1;
         }
-        else if (mOwnerType == 1)
+        else if (mOwnerType == (byte)BulletOwnerType.Player)
         {
             resetTimeToUse = 0.2f;
         }
