@@ -96,8 +96,8 @@ public class DrivableMRAP : MonoBehaviour
                     mDamageSmoke.Play();
                 if (mHealth < 0)
                     mHealth = 0f;
-                float c = (mHealth * 0.7f / 100f);
-                mDamageSmoke.startColor = new Color(c, c, c);
+                float shade = (mHealth * 0.7f / 100f);
+                mDamageSmoke.startColor = new Color(shade, shade, shade);
                 mDamageSmoke.emissionRate = 10 - (mHealth * 0.1f);
                 mDamageSmoke.startSize = 6 - (mHealth * 0.06f);
             }
@@ -129,39 +129,39 @@ public class DrivableMRAP : MonoBehaviour
         {
             Vector3 velocity = Vector3.zero;
 
-            bool sound_on = false;
+            bool driving = false;
             float accel = 0;
 
             if (Input.GetKey("w") || (mMobile && CrossPlatformInputManager.GetAxis("Vertical") > 0.1f))
             {
-                float Ry = 0.017453292f * mTransform.eulerAngles.y;
-                float mul = 1;
+                float heading = Mathf.Deg2Rad * mTransform.eulerAngles.y;
+                float speedFactor = 1;
                 if (mMobile)
                 {
-                    mul = Mathf.Abs(CrossPlatformInputManager.GetAxis("Vertical"));
+                    speedFactor = Mathf.Abs(CrossPlatformInputManager.GetAxis("Vertical"));
                 }
-                velocity += new Vector3(Mathf.Sin(Ry) * 6f * mul, 0, Mathf.Cos(Ry) * 6f * mul);
+                velocity += new Vector3(Mathf.Sin(heading) * 6f * speedFactor, 0, Mathf.Cos(heading) * 6f * speedFactor);
                 mTorque = 400f;
-                sound_on = true;
+                driving = true;
             }
             else if (Input.GetKey("s") || (mMobile && CrossPlatformInputManager.GetAxis("Vertical") < -0.1f))
             {
-                float Ry = 0.017453292f * (mTransform.eulerAngles.y + 180f);
-                float mul = 1;
+                float heading = Mathf.Deg2Rad * (mTransform.eulerAngles.y + 180f);
+                float speedFactor = 1;
                 if (mMobile)
                 {
-                    mul = Mathf.Abs(CrossPlatformInputManager.GetAxis("Vertical"));
+                    speedFactor = Mathf.Abs(CrossPlatformInputManager.GetAxis("Vertical"));
                 }
-                velocity += new Vector3(Mathf.Sin(Ry) * 4.5f * mul, 0, Mathf.Cos(Ry) * 4.5f * mul);
+                velocity += new Vector3(Mathf.Sin(heading) * 4.5f * speedFactor, 0, Mathf.Cos(heading) * 4.5f * speedFactor);
                 mTorque = -400;
-                sound_on = true;
+                driving = true;
             }
             else
             {
                 mTorque = 0;
             }
 
-            if (sound_on)
+            if (driving)
             {
                 if (!mAudioSource.isPlaying)
                 {
@@ -178,14 +178,14 @@ public class DrivableMRAP : MonoBehaviour
 
         Vector3 rotation = mRigidbody.rotation.eulerAngles;
         
-        float valX = normalizeAngle(rotation.x);
-        float valY = normalizeAngle(rotation.z);
-        if (valX > 50 || valX < -50 || valY < -20 || valY > 20)
+        float pitch = normalizeAngle(rotation.x);
+        float roll = normalizeAngle(rotation.z);
+        if (pitch > 50 || pitch < -50 || roll < -20 || roll > 20)
         {
             mRigidbody.rotation = Quaternion.Lerp(mRigidbody.rotation, Quaternion.Euler(
-                    Mathf.Clamp(valX, -50, 50),
+                    Mathf.Clamp(pitch, -50, 50),
                     mRigidbody.rotation.eulerAngles.y,
-                    Mathf.Clamp(valY, -20, 20)), Time.deltaTime * 5);
+                    Mathf.Clamp(roll, -20, 20)), Time.deltaTime * 5);
         }
     }
 
@@ -346,25 +346,23 @@ public class DrivableMRAP : MonoBehaviour
                 bulletIndex = GameManager.Instance.GetAvailableBullet();
             }
 
-            int b = bulletIndex;
-
-            if (bulletIndex != -1 && !GameManager.bullets[b].inUse)
+            if (bulletIndex != -1 && !GameManager.bullets[bulletIndex].inUse)
             {
-                GameManager.bulletObject bullet = GameManager.bullets[b];
-                GameManager.bullets[b].inUse = true;
+                GameManager.bulletObject bullet = GameManager.bullets[bulletIndex];
+                GameManager.bullets[bulletIndex].inUse = true;
                 bullet.bulletScript.owner = gameObject;
 
                 bullet.gObject.transform.localScale = Vector3.one;
 
                 bullet.gObject.SetActive(true);
-                GameManager.bullets[b].lifetime = 0;
+                GameManager.bullets[bulletIndex].lifetime = 0;
                 bullet.trail.enabled = true;
                 bullet.trail.Clear();
 
                 float variance = 1f;
-                float val = (variance * Mathf.PI / 180);
+                float spreadRadians = (variance * Mathf.PI / 180);
 
-                Vector3 randomLocal = new Vector3(Random.Range(-Mathf.Sin(val), Mathf.Sin(val)), Random.Range(-Mathf.Sin(val), Mathf.Sin(val)), 1);
+                Vector3 randomLocal = new Vector3(Random.Range(-Mathf.Sin(spreadRadians), Mathf.Sin(spreadRadians)), Random.Range(-Mathf.Sin(spreadRadians), Mathf.Sin(spreadRadians)), 1);
 
                 bullet.bulletScript.Fire(muzzlePoint.position + (mTurretTransform.rotation * Vector3.forward) * 0.3f, mTurretTransform.rotation * randomLocal, 1, 1, false);
             }

@@ -96,8 +96,8 @@ public class DrivableTank : MonoBehaviour
                     mDamageSmoke.Play();
                 if (mHealth < 0)
                     mHealth = 0f;
-                float c = (mHealth * 0.7f / 100f);
-                mDamageSmoke.startColor = new Color(c, c, c);
+                float shade = (mHealth * 0.7f / 100f);
+                mDamageSmoke.startColor = new Color(shade, shade, shade);
                 mDamageSmoke.emissionRate = 10-(mHealth*0.1f);
                 mDamageSmoke.startSize = 6-(mHealth*0.06f);
             }
@@ -139,42 +139,42 @@ public class DrivableTank : MonoBehaviour
         {
             Vector3 velocity = Vector3.zero;
 
-            bool sound_on = false;
+            bool turning = false;
 
             if (Input.GetKey("w") || (mMobile && CrossPlatformInputManager.GetAxis("Vertical") > 0.1f))
             {
-                float Ry = 0.017453292f * mTransform.eulerAngles.y;
-                float mul = 1;
+                float heading = Mathf.Deg2Rad * mTransform.eulerAngles.y;
+                float speedFactor = 1;
                 if (mMobile)
                 {
-                    mul = Mathf.Abs(CrossPlatformInputManager.GetAxis("Vertical"));
+                    speedFactor = Mathf.Abs(CrossPlatformInputManager.GetAxis("Vertical"));
                 }
-                velocity += new Vector3(Mathf.Sin(Ry) * 6f * mul, 0, Mathf.Cos(Ry) * 6f * mul);
+                velocity += new Vector3(Mathf.Sin(heading) * 6f * speedFactor, 0, Mathf.Cos(heading) * 6f * speedFactor);
             }
             else if (Input.GetKey("s") || (mMobile && CrossPlatformInputManager.GetAxis("Vertical") < -0.1f))
             {
-                float Ry = 0.017453292f * (mTransform.eulerAngles.y + 180f);
-                float mul = 1;
+                float heading = Mathf.Deg2Rad * (mTransform.eulerAngles.y + 180f);
+                float speedFactor = 1;
                 if (mMobile)
                 {
-                    mul = Mathf.Abs(CrossPlatformInputManager.GetAxis("Vertical"));
+                    speedFactor = Mathf.Abs(CrossPlatformInputManager.GetAxis("Vertical"));
                 }
-                velocity += new Vector3(Mathf.Sin(Ry) * 4.5f * mul, 0, Mathf.Cos(Ry) * 4.5f * mul);
+                velocity += new Vector3(Mathf.Sin(heading) * 4.5f * speedFactor, 0, Mathf.Cos(heading) * 4.5f * speedFactor);
             }
 
             if (Input.GetKey("a") || (mMobile && CrossPlatformInputManager.GetAxis("Horizontal") < -0.1f))
             {
-                sound_on = true;
+                turning = true;
                 mRigidbody.MoveRotation(Quaternion.Euler(mTransform.eulerAngles + new Vector3(0, -40f * Time.deltaTime, 0f)));
             }
             else if (Input.GetKey("d") || (mMobile && CrossPlatformInputManager.GetAxis("Horizontal") > 0.1f))
             {
-                sound_on = true;
+                turning = true;
                 mRigidbody.MoveRotation(Quaternion.Euler(mTransform.eulerAngles + new Vector3(0, 40f * Time.deltaTime, 0f)));
             }
 
 
-            if ((velocity.sqrMagnitude > 0) || sound_on)
+            if ((velocity.sqrMagnitude > 0) || turning)
             {
                 if (!mAudioSource.isPlaying)
                 {
@@ -357,25 +357,23 @@ public class DrivableTank : MonoBehaviour
             }
 
 
-            int b = bulletIndex;
-
-            if (bulletIndex != -1 && !GameManager.bullets[b].inUse)
+            if (bulletIndex != -1 && !GameManager.bullets[bulletIndex].inUse)
             {
-                GameManager.bulletObject bullet = GameManager.bullets[b];
-                GameManager.bullets[b].inUse = true;
+                GameManager.bulletObject bullet = GameManager.bullets[bulletIndex];
+                GameManager.bullets[bulletIndex].inUse = true;
                 bullet.bulletScript.owner = gameObject;
 
                 bullet.gObject.transform.localScale = Vector3.one;
 
                 bullet.gObject.SetActive(true);
-                GameManager.bullets[b].lifetime = 0;
+                GameManager.bullets[bulletIndex].lifetime = 0;
                 bullet.trail.enabled = true;
                 bullet.trail.Clear();
 
                 float variance = 1f;
-                float val = (variance * Mathf.PI / 180);
+                float spreadRadians = (variance * Mathf.PI / 180);
 
-                Vector3 randomLocal = new Vector3(Random.Range(-Mathf.Sin(val), Mathf.Sin(val)), Random.Range(-Mathf.Sin(val), Mathf.Sin(val)), 1);
+                Vector3 randomLocal = new Vector3(Random.Range(-Mathf.Sin(spreadRadians), Mathf.Sin(spreadRadians)), Random.Range(-Mathf.Sin(spreadRadians), Mathf.Sin(spreadRadians)), 1);
 
                 if (bullet.trail.time < 0)
                 {
