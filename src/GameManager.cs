@@ -214,7 +214,6 @@ public class GameManager : MonoBehaviour {
 			useAngle = true;
 		}
 		float smallestDiff = angleDiff;
-		Vector3 dir = direction;
 
 		for(int x=0;x<enemies.Length;x++){
 			if(enemies[x].canUse && enemies[x].script.health >0){
@@ -224,7 +223,7 @@ public class GameManager : MonoBehaviour {
 						distToSqr = dist;
 						index = x;
 					} else {
-						float diff = Vector3.Angle((enemies[x].gObject.transform.position - location).normalized, dir);
+						float diff = Vector3.Angle((enemies[x].gObject.transform.position - location).normalized, direction);
 						if(diff < smallestDiff){
 							index = x;
 							smallestDiff = diff;
@@ -248,21 +247,21 @@ public class GameManager : MonoBehaviour {
 		float cost = 999999f;
 
 		for(int x=0;x<coverPoints.Length;x++){
-			float c = 0;
+			float pointCost = 0;
 			for(int y=0;y<allies.Count;y++){
 				if(allies[y] && allies[y].health >0){
-					c += Mathf.Clamp(50-Vector3.Distance(coverPoints[x].transform.position, allies[y].transform.position),0, 50);
+					pointCost += Mathf.Clamp(50-Vector3.Distance(coverPoints[x].transform.position, allies[y].transform.position),0, 50);
 				}
 			}
 			for(int y=0;y<enemies.Length;y++){
 				if(enemies[y].gObject && enemies[y].script.health > 0){
-					c += Mathf.Clamp(15-Vector3.Distance(coverPoints[x].transform.position, enemies[y].gObject.transform.position)*0.5f,0, 15);
+					pointCost += Mathf.Clamp(15-Vector3.Distance(coverPoints[x].transform.position, enemies[y].gObject.transform.position)*0.5f,0, 15);
 				}
 			}
-			c += Mathf.Clamp(50-Vector3.Distance(coverPoints[x].transform.position, playerScript.transform.position),0, 50);
-			if(c < cost){
+			pointCost += Mathf.Clamp(50-Vector3.Distance(coverPoints[x].transform.position, playerScript.transform.position),0, 50);
+			if(pointCost < cost){
 				index = x;
-				cost = c;
+				cost = pointCost;
 			}
 		}
 
@@ -275,12 +274,12 @@ public class GameManager : MonoBehaviour {
 	/// <summary>
 	/// In free-for-all nobody is a teammate, not even the local player.
 	/// </summary>
-	public bool IsPlayerOnTeam(PlayerScript p){
+	public bool IsPlayerOnTeam(PlayerScript player){
 		if(MatchManager.singleton.mpMode == MatchManager.MultiplayerMode.FreeForAll){
 			return false;
 		}
 
-		return p.teamNumber == playerScript.teamNumber;
+		return player.teamNumber == playerScript.teamNumber;
 	}
 	private float CalculatePathLength(Vector3 originalPosition, Vector3 targetPosition) {
 		NavMeshPath path = new NavMeshPath();
@@ -312,7 +311,7 @@ public class GameManager : MonoBehaviour {
 		Dictionary<int, float> weightings = new Dictionary<int, float>();
 		for(int x=0;x<coverPoints.Length;x++){
 
-			float c = 0;
+			float pointCost = 0;
 
 			if(multiplayer){
 
@@ -326,22 +325,22 @@ public class GameManager : MonoBehaviour {
 							multiplier = -1;
 							range = 30;
 						}
-						c += Mathf.Clamp(range - pathLength, 0, range) * multiplier;
+						pointCost += Mathf.Clamp(range - pathLength, 0, range) * multiplier;
 					}
 				}
 			} else {
 				for(int y=0;y<enemies.Length;y++){
 					if(enemies[y].gObject && enemies[y].script.health > 0){
-						c += Mathf.Clamp(50-Vector3.Distance(coverPoints[x].transform.position, enemies[y].gObject.transform.position),0, 50);
+						pointCost += Mathf.Clamp(50-Vector3.Distance(coverPoints[x].transform.position, enemies[y].gObject.transform.position),0, 50);
 					}
 				}
 			}
 
-			weightings.Add(x, c);
+			weightings.Add(x, pointCost);
 
-			if(c < cost){
+			if(pointCost < cost){
 				index = x;
-				cost = c;
+				cost = pointCost;
 			}
 		}
 		Vector3[] orderedCoverPoints = new Vector3[weightings.Count];
@@ -560,8 +559,7 @@ public class GameManager : MonoBehaviour {
 			bool playerDamaged = false;
 			int objectsSleepingChecked = 2;
 
-			List<EnemyScript> espx = new List<EnemyScript>();
-			List<PlayerScript> psx = new List<PlayerScript>();
+			List<PlayerScript> damagedPlayers = new List<PlayerScript>();
 
 			for(int x=0;x<colliders.Length;x++){
 				if(colliders[x].gameObject.CompareTag("Enemy")){
@@ -586,14 +584,14 @@ public class GameManager : MonoBehaviour {
 						}
 					}
 				} else if(colliders[x].gameObject.CompareTag("Ally")){
-					AllyScript enemy = colliders[x].gameObject.GetComponent<AllyScript>();
-					if(enemy){
+					AllyScript ally = colliders[x].gameObject.GetComponent<AllyScript>();
+					if(ally){
 						Vector3 distance = colliders[x].transform.position - point;
 						float dmg = Mathf.Clamp((radius - distance.magnitude) * 21f, 0,150);
-						if(enemy.health - dmg <= 0){
-							enemy.explodeEnemy(point, 9, 1600);
+						if(ally.health - dmg <= 0){
+							ally.explodeEnemy(point, 9, 1600);
 						} else {
-							enemy.damagePerson(dmg, colliders[x].transform.position, Vector3.zero, 0, true);
+							ally.damagePerson(dmg, colliders[x].transform.position, Vector3.zero, 0, true);
 						}
 					}
 				} else if(colliders[x].gameObject.CompareTag("Player") && PhotonNetwork.isMasterClient){
@@ -610,10 +608,10 @@ public class GameManager : MonoBehaviour {
 						playerScript = colliders[x].transform.parent.GetComponent<PlayerScript>();
 
 						if(!playerScript) {
-							PlayerscriptReference psr = colliders[x].GetComponent<PlayerscriptReference>();
+							PlayerscriptReference playerscriptReference = colliders[x].GetComponent<PlayerscriptReference>();
 
-							if(psr) {
-								playerScript = psr.playerScript;
+							if(playerscriptReference) {
+								playerScript = playerscriptReference.playerScript;
 							}
 
 							if(!playerScript) {
@@ -622,11 +620,11 @@ public class GameManager : MonoBehaviour {
 						}
 					}
 
-					// psx only gets a player once damage is actually applied, so a player with
+					// damagedPlayers only gets a player once damage is actually applied, so a player with
 					// several colliders takes blast damage once, but a collider blocked by
 					// geometry does not stop another of the same player's colliders from being
 					// hit.
-					if(psx.Contains(playerScript)){
+					if(damagedPlayers.Contains(playerScript)){
 						continue;
 					}
 
@@ -676,7 +674,7 @@ public class GameManager : MonoBehaviour {
 
 						maxDmg *= explosiveDamageModifier;
 						
-						psx.Add(playerScript);
+						damagedPlayers.Add(playerScript);
 
 						// Distance is taken to a point 0.7 below the player's transform, not to
 						// the collider that was found.
@@ -703,26 +701,26 @@ public class GameManager : MonoBehaviour {
 					float dmg = 100;
 					heli.Damage(dmg);
 				} else if(colliders[x].gameObject.CompareTag("MRAP")){
-					DrivableMRAP tank = colliders[x].gameObject.GetComponent<DrivableMRAP>();
+					DrivableMRAP mrap = colliders[x].gameObject.GetComponent<DrivableMRAP>();
 					Vector3 distance = colliders[x].transform.position - point;
 					float dmg = (radius - distance.magnitude) * 6;
-					tank.health -= dmg;
+					mrap.health -= dmg;
 				} else if(objectsSleepingChecked > 0 && colliders[x].gameObject.layer == LayerMask.NameToLayer("Destructible")){
-					FracturedChunk fc = colliders[x].GetComponent<FracturedChunk>();
-					if(fc == null && colliders[x].transform.parent != null){
-						fc = colliders[x].transform.parent.GetComponent<FracturedChunk>();
+					FracturedChunk chunk = colliders[x].GetComponent<FracturedChunk>();
+					if(chunk == null && colliders[x].transform.parent != null){
+						chunk = colliders[x].transform.parent.GetComponent<FracturedChunk>();
 					}
-					if(fc){
-						fc.Impact(point, Mathf.Clamp(radius - (colliders[x].transform.position - point).magnitude, 0, radius), 2.2f, true);
+					if(chunk){
+						chunk.Impact(point, Mathf.Clamp(radius - (colliders[x].transform.position - point).magnitude, 0, radius), 2.2f, true);
 					}
 				} else if(colliders[x].gameObject.CompareTag("Lamp")){
-					CorridorLamp cl = colliders[x].gameObject.GetComponent<CorridorLamp>();
-					if(cl){
-						cl.BreakLamp();
+					CorridorLamp corridorLamp = colliders[x].gameObject.GetComponent<CorridorLamp>();
+					if(corridorLamp){
+						corridorLamp.BreakLamp();
 					} else {
-						DeskLamp cl2 = colliders[x].gameObject.GetComponent<DeskLamp>();
-						if(cl2){
-							cl2.BreakLamp();
+						DeskLamp deskLamp = colliders[x].gameObject.GetComponent<DeskLamp>();
+						if(deskLamp){
+							deskLamp.BreakLamp();
 						}
 					}
 				} else if(colliders[x].gameObject.CompareTag("Pickup")){
@@ -730,9 +728,9 @@ public class GameManager : MonoBehaviour {
 					if(destruct){
 						destruct.damage(1000);
 					} else {
-						MetalBarrel mb = colliders[x].gameObject.GetComponent<MetalBarrel>();
-						if(mb){
-							mb.Crushing();
+						MetalBarrel barrel = colliders[x].gameObject.GetComponent<MetalBarrel>();
+						if(barrel){
+							barrel.Crushing();
 						}
 					}
 				}
@@ -1046,7 +1044,7 @@ public class GameManager : MonoBehaviour {
 			}
 			return target;
 		}
-		public void showHitMarker(Vector3 position, Color c = new Color(), float scale = 1f){
+		public void showHitMarker(Vector3 position, Color color = new Color(), float scale = 1f){
 			if(hardcoreMode){
 				return;
 			}
@@ -1055,7 +1053,7 @@ public class GameManager : MonoBehaviour {
 			// The color argument is used only when scale is not 1; its alpha is always forced to
 			// 1.
 			if(scale != 1){
-				hitMarker.color = new Color(c.r,c.g,c.b, 1);
+				hitMarker.color = new Color(color.r,color.g,color.b, 1);
 			}
 			hitMarkerOpacity = 1f;
 			hitMarker.transform.position = new Vector2(Screen.width / 2f, Screen.height/2f);
@@ -1131,12 +1129,12 @@ public class GameManager : MonoBehaviour {
 				// TELL EVERYONE WHAT MAP WE ARE GOING TO
 				PhotonNetwork.room.visible = false;
 
-				RoomOptions r = new RoomOptions();
+				RoomOptions roomOptions = new RoomOptions();
 
 
-				r.isOpen = true;
-				r.isVisible = false;
-				r.maxPlayers = (byte)PhotonNetwork.room.maxPlayers;
+				roomOptions.isOpen = true;
+				roomOptions.isVisible = false;
+				roomOptions.maxPlayers = (byte)PhotonNetwork.room.maxPlayers;
 
 				string hostPlayer = PhotonNetwork.masterClient.name;
 				if(hostPlayer.Contains("[HOST]")) {
@@ -1147,7 +1145,7 @@ public class GameManager : MonoBehaviour {
 
 				// roundStarted goes back to false for the new map; the other settings are carried
 				// over from the current room.
-				ExitGames.Client.Photon.Hashtable ht = new ExitGames.Client.Photon.Hashtable() {
+				ExitGames.Client.Photon.Hashtable roomProperties = new ExitGames.Client.Photon.Hashtable() {
 					{ "roomName", (string)PhotonNetwork.room.customProperties["roomName"] },
 					{ "mapName", nextMap },
 					{ "modeName",  (string)PhotonNetwork.room.customProperties["modeName"] },
@@ -1159,9 +1157,9 @@ public class GameManager : MonoBehaviour {
 					{ "host", hostPlayer }
 				};
 
-				r.customRoomProperties = ht;
+				roomOptions.customRoomProperties = roomProperties;
 
-				PhotonNetwork.room.SetCustomProperties(ht);
+				PhotonNetwork.room.SetCustomProperties(roomProperties);
 
 				MatchManager.singleton.SetNextMPMap(nextMap);
 
@@ -1252,9 +1250,7 @@ public class GameManager : MonoBehaviour {
 		}
 
 		if(PhotonNetwork.inRoom) {
-			string mapName = nextMPMapToLoad;
-
-			LoadingMap.singleton.ShowLoadingScreen(mapName);
+			LoadingMap.singleton.ShowLoadingScreen(nextMPMapToLoad);
 		}
 	}
 
@@ -1274,15 +1270,15 @@ public class GameManager : MonoBehaviour {
 			return GameObjectPoolManager.current.CreateLimitedObject(GameObjectPoolManager.PoolObjectType.BulletHole, bulletHole, position, Quaternion.FromToRotation(Vector3.up, normal));
 		}
 		public MinimapItem createMinimapItem(Transform target, Color color, Transform rotationTarget = null){
-			GameObject o = GameObjectPoolManager.current.CreateObject(PrefabManager.Instance.minimapItem, Vector3.zero, Quaternion.identity, false);
-			o.transform.SetParent(Minimap.Instance.transform);
-			MinimapItem m = o.GetComponent<MinimapItem>();
-			m.color = color;
-			m.target = target;
-			m.rotationTarget = rotationTarget;
-			m.updateColor();
-			m.rectTransform.localScale = Vector3.one;
-			return m;
+			GameObject itemObject = GameObjectPoolManager.current.CreateObject(PrefabManager.Instance.minimapItem, Vector3.zero, Quaternion.identity, false);
+			itemObject.transform.SetParent(Minimap.Instance.transform);
+			MinimapItem item = itemObject.GetComponent<MinimapItem>();
+			item.color = color;
+			item.target = target;
+			item.rotationTarget = rotationTarget;
+			item.updateColor();
+			item.rectTransform.localScale = Vector3.one;
+			return item;
 		}
 		public GameObject spawnBloodEffect(Vector3 position){
 			return GameObjectPoolManager.current.CreateLimitedObject(GameObjectPoolManager.PoolObjectType.BloodParticleSystem, PrefabManager.Instance.bloodEffect, position, Quaternion.identity);
@@ -1291,11 +1287,11 @@ public class GameManager : MonoBehaviour {
 			return GameObjectPoolManager.current.CreateLimitedObject(GameObjectPoolManager.PoolObjectType.BigBloodParticleSystem, PrefabManager.Instance.bigBloodEffect, position, Quaternion.identity);
 		}
 		public GameObject spawnShell(Vector3 position, Quaternion rotation, Vector3 velocity, Vector3 rotationalVelocity){
-			GameObject o = GameObjectPoolManager.current.CreateLimitedObject(GameObjectPoolManager.PoolObjectType.Shell, PrefabManager.Instance.shell, position, rotation);
-			Rigidbody r = o.GetComponent<Rigidbody>();
-			r.velocity = velocity;
-			r.angularVelocity = rotationalVelocity;
-			return o;
+			GameObject shell = GameObjectPoolManager.current.CreateLimitedObject(GameObjectPoolManager.PoolObjectType.Shell, PrefabManager.Instance.shell, position, rotation);
+			Rigidbody body = shell.GetComponent<Rigidbody>();
+			body.velocity = velocity;
+			body.angularVelocity = rotationalVelocity;
+			return shell;
 		}
 		public void allyDeath(AllyScript script){
 			allies.Remove(script);
@@ -1330,23 +1326,23 @@ public class GameManager : MonoBehaviour {
 		/// </summary>
 		void spawnAlly(){
 			GameObject ally = PrefabManager.Instance.ally;
-			AllyScript as2 = ally.GetComponent<AllyScript>();
-			as2.useAI = true;
+			AllyScript allyScript = ally.GetComponent<AllyScript>();
+			allyScript.useAI = true;
 
 			EnemyScript.WeaponType[] allyWeapons = {EnemyScript.WeaponType.AK47,EnemyScript.WeaponType.SPAS12, EnemyScript.WeaponType.SniperRifle , EnemyScript.WeaponType.UMP45, EnemyScript.WeaponType.M16, EnemyScript.WeaponType.SCARH};
 
-			as2.weaponEquipped = allyWeapons[UnityEngine.Random.Range(0, allyWeapons.Length)];
-			as2.followPlayer = true;
-			as2.currentMoveAction = AllyScript.AIMoveAction.FollowingPlayer;
-			as2.unnaturallySpawned = true;
-			as2.availableCoverPoints = new Transform[0];
-			as2.waypointParent = null;
-			as2.ragdollLifetime = 5f;
+			allyScript.weaponEquipped = allyWeapons[UnityEngine.Random.Range(0, allyWeapons.Length)];
+			allyScript.followPlayer = true;
+			allyScript.currentMoveAction = AllyScript.AIMoveAction.FollowingPlayer;
+			allyScript.unnaturallySpawned = true;
+			allyScript.availableCoverPoints = new Transform[0];
+			allyScript.waypointParent = null;
+			allyScript.ragdollLifetime = 5f;
 			GameObject allyObject = Instantiate(ally, coverPoints[UnityEngine.Random.Range(0, coverPoints.Length)].transform.position, Quaternion.identity);
-			as2.unnaturallySpawned = false;
-			as2.availableCoverPoints = new Transform[0];
-			as2.ragdollLifetime = 10f;
-			as2.waypointParent = null;
+			allyScript.unnaturallySpawned = false;
+			allyScript.availableCoverPoints = new Transform[0];
+			allyScript.ragdollLifetime = 10f;
+			allyScript.waypointParent = null;
 			allies.Add(allyObject.GetComponent<AllyScript>());
 		}
 		public void enemyDeath(bool actuallyKilled, bool killedByPlayer = false, bool headshotted = false, bool knifed = false){
@@ -1452,24 +1448,24 @@ public class GameManager : MonoBehaviour {
 				enemy = PrefabManager.Instance.heavyEnemy;
 			}
 
-			EnemyScript es = enemy.GetComponent<EnemyScript>();
-			es.useAI = true;
+			EnemyScript enemyScript = enemy.GetComponent<EnemyScript>();
+			enemyScript.useAI = true;
 
 
 			// FAMAS is listed twice, so it is picked 2 times in 8.
 			EnemyScript.WeaponType[] enemyWeapons = {EnemyScript.WeaponType.AK47,EnemyScript.WeaponType.SPAS12, EnemyScript.WeaponType.SniperRifle , EnemyScript.WeaponType.RPG7, EnemyScript.WeaponType.FAMAS, EnemyScript.WeaponType.MP412REX, EnemyScript.WeaponType.SCARH, EnemyScript.WeaponType.FAMAS};
-			es.weaponEquipped = enemyWeapons[UnityEngine.Random.Range(0, enemyWeapons.Length)];
-			es.followPlayer = true;
-			es.currentMoveAction = EnemyScript.AIMoveAction.Guarding;
-			es.unnaturallySpawned = true;
-			es.availableCoverPoints = new Transform[0];
-			es.waypointParent = null;
-			es.ragdollLifetime = 5f;
-			GameObject allyObject = Instantiate(enemy, getBestEnemyPoint(), Quaternion.identity);
-			es.unnaturallySpawned = false;
-			es.availableCoverPoints = new Transform[0];
-			es.ragdollLifetime = 50f;
-			es.waypointParent = null;
+			enemyScript.weaponEquipped = enemyWeapons[UnityEngine.Random.Range(0, enemyWeapons.Length)];
+			enemyScript.followPlayer = true;
+			enemyScript.currentMoveAction = EnemyScript.AIMoveAction.Guarding;
+			enemyScript.unnaturallySpawned = true;
+			enemyScript.availableCoverPoints = new Transform[0];
+			enemyScript.waypointParent = null;
+			enemyScript.ragdollLifetime = 5f;
+			Instantiate(enemy, getBestEnemyPoint(), Quaternion.identity);
+			enemyScript.unnaturallySpawned = false;
+			enemyScript.availableCoverPoints = new Transform[0];
+			enemyScript.ragdollLifetime = 50f;
+			enemyScript.waypointParent = null;
 		}
 		public void resetPlayerBody(Transform playerBody){
 			playerCollider = playerBody.GetComponent<Collider>();
@@ -1544,8 +1540,8 @@ public class GameManager : MonoBehaviour {
 				}
 				for(int x=0;x<(int)(numEnemiesInLevel*0.3f);x++){
 					// Ragdolls appear at this object's position, which Awake resets to the origin.
-					GameObject e = GameObjectPoolManager.current.CreateObject(PrefabManager.Instance.enemyRagdoll, transform.position, transform.rotation, true);
-					e.GetComponent<EnemyRagdollScript>().die();
+					GameObject ragdoll = GameObjectPoolManager.current.CreateObject(PrefabManager.Instance.enemyRagdoll, transform.position, transform.rotation, true);
+					ragdoll.GetComponent<EnemyRagdollScript>().die();
 				}
 
 				if(playerScript) {
