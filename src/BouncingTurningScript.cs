@@ -16,9 +16,9 @@ public class BouncingTurningScript : MonoBehaviour
         mTransform = transform;
     }
 
-    public void SetOriginalPosition(Vector3 o)
+    public void SetOriginalPosition(Vector3 position)
     {
-        mOriginalPosition = o;
+        mOriginalPosition = position;
     }
 
     // Update is called once per frame

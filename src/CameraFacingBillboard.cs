@@ -38,14 +38,14 @@ public class CameraFacingBillboard : MonoBehaviour
         if(GameManager.Instance.activeCamera)
         {
             m_Camera = GameManager.Instance.activeCamera.transform;
-            Plane p = new Plane(m_Camera.forward, m_Camera.position);
+            Plane cameraPlane = new Plane(m_Camera.forward, m_Camera.position);
 
             // Uses distance along the camera's forward axis, not straight-line distance, so the
             // on-screen size stays constant. A point behind the camera gives a negative distance
             // and flips the scale.
-            float d = p.GetDistanceToPoint(mTrans.position);
+            float distance = cameraPlane.GetDistanceToPoint(mTrans.position);
 
-            mTrans.localScale = initialScale * d * objectScale;
+            mTrans.localScale = initialScale * distance * objectScale;
 
             // Copies the camera's orientation instead of aiming at it, so all billboards stay
             // parallel to the view plane.

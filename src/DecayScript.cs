@@ -66,8 +66,8 @@ public class DecayScript : MonoBehaviour {
         }
     }
 
-    public void UpdateLifetime(float l) {
-        lifetime = l;
+    public void UpdateLifetime(float newLifetime) {
+        lifetime = newLifetime;
         // Only the pending remove is cancelled; a pending ResetLayer still runs.
         CancelInvoke("remove");
         Invoke("remove", lifetime);

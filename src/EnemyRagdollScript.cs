@@ -15,7 +15,7 @@ public class EnemyRagdollScript : MonoBehaviour {
 	Vector3[] originalScales;
 	bool rigidBodiesActive = true;
 	Rigidbody [] rigidBodies;
-	HumanReferences hr;
+	HumanReferences humanReferences;
 
 	void Awake(){
 		colliders = GetComponentsInChildren<Collider>();
@@ -36,7 +36,7 @@ public class EnemyRagdollScript : MonoBehaviour {
 			originalScales[i] = transforms[i].localScale;
 		}
 
-		hr = GetComponent<HumanReferences>();
+		humanReferences = GetComponent<HumanReferences>();
 	}
 
 	void Start(){
@@ -96,9 +96,9 @@ public class EnemyRagdollScript : MonoBehaviour {
 			if (transforms[i].gameObject != gameObject) transforms[i].gameObject.SetActive(true);
 		}
 
-		DismemberedBloodEffects [] des =  GetComponentsInChildren<DismemberedBloodEffects>();
-		for (int i = 0; i < des.Length; i++) {
-			des[i].gameObject.SetActive(false);
+		DismemberedBloodEffects [] bloodEffects =  GetComponentsInChildren<DismemberedBloodEffects>();
+		for (int i = 0; i < bloodEffects.Length; i++) {
+			bloodEffects[i].gameObject.SetActive(false);
 		}
 	}
 
@@ -145,9 +145,9 @@ public class EnemyRagdollScript : MonoBehaviour {
 							extraHr.transforms[pos].rotation = currentHR.transforms[pos].rotation;
 						}
 
-						EnemyRagdollScript ers = extraHr.GetComponent<EnemyRagdollScript>();
-						ers.DismemberPart(extraHr.tLeftThigh, ragdollPoolType, currentHR);
-						ers.DismemberPart(extraHr.tRightThigh, ragdollPoolType, currentHR);
+						EnemyRagdollScript extraRagdollScript = extraHr.GetComponent<EnemyRagdollScript>();
+						extraRagdollScript.DismemberPart(extraHr.tLeftThigh, ragdollPoolType, currentHR);
+						extraRagdollScript.DismemberPart(extraHr.tRightThigh, ragdollPoolType, currentHR);
 
 						Rigidbody [] rigids = extraPart.GetComponentsInChildren<Rigidbody>();
 						for (int j = 0; j < rigids.Length; j++) {

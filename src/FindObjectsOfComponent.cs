@@ -11,12 +11,10 @@ public class FindObjectsOfComponent : MonoBehaviour {
 		// Logs every MonoBehaviour, so an object with several scripts appears several times.
 		tempObjects = GameObject.FindSceneObjectsOfType(typeof(MonoBehaviour));
 		
-		foreach (object b in tempObjects) {
+		foreach (MonoBehaviour behaviour in tempObjects) {
 			
-			MonoBehaviour a = (MonoBehaviour)b;
-			
-			Debug.Log("NAME: " + a.gameObject.name);
-			Debug.Log("SCRIPT NAME: " + a.name);
+			Debug.Log("NAME: " + behaviour.gameObject.name);
+			Debug.Log("SCRIPT NAME: " + behaviour.name);
 		}
 	
 	

@@ -67,21 +67,21 @@ public class GlobalVehicleCamera : MonoBehaviour {
                 }
             }
             
-            float d = damping;
+            float followDamping = damping;
             float timeNow = Time.time;
             float diffTime = timeNow - timeTargetSet;
             // Follow damping ramps from 0 to full over 3.5 s after setTarget: at 1.75 s it is 1.5
             // of 3.
-            d = Mathf.Clamp(damping * diffTime / 3.5f, 0, damping);
-            transform.position = Vector3.Lerp(transform.position, wantedPosition, Time.deltaTime * d);
+            followDamping = Mathf.Clamp(damping * diffTime / 3.5f, 0, damping);
+            transform.position = Vector3.Lerp(transform.position, wantedPosition, Time.deltaTime * followDamping);
             
             Vector3 lookdownPoint = target.TransformPoint(targetLookAtOffset);
 
             if (smoothRotation) {
                 // Same 3.5 s ramp, up to 10.
-                float a = Mathf.Clamp(rotationDamping * diffTime / 3.5f, 0, rotationDamping);
+                float turnDamping = Mathf.Clamp(rotationDamping * diffTime / 3.5f, 0, rotationDamping);
                 Quaternion wantedRotation = Quaternion.LookRotation(lookdownPoint - transform.position, target.up);
-                transform.rotation = Quaternion.Slerp(transform.rotation, wantedRotation, Time.deltaTime * a);
+                transform.rotation = Quaternion.Slerp(transform.rotation, wantedRotation, Time.deltaTime * turnDamping);
             } else {
                 transform.rotation = Quaternion.LookRotation(lookdownPoint - transform.position, target.up);
             }

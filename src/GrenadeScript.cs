@@ -315,14 +315,14 @@ public class GrenadeScript : MonoBehaviour {
                 mWarningIconImage.enabled = true;
             }
 
-            Camera fov = GameManager.Instance.activeCamera;
-            Vector3 objectHeading = transform.position - fov.transform.position;
+            Camera activeCamera = GameManager.Instance.activeCamera;
+            Vector3 objectHeading = transform.position - activeCamera.transform.position;
 
             // A positive dot product means the grenade is in front of the camera. Points behind it
             // would project to mirrored screen positions, so the icon is hidden there.
-            if (Vector3.Dot(fov.transform.forward, objectHeading) > 0)
+            if (Vector3.Dot(activeCamera.transform.forward, objectHeading) > 0)
             {
-                mWarningIconRectTransform.position = fov.WorldToScreenPoint(transform.position);
+                mWarningIconRectTransform.position = activeCamera.WorldToScreenPoint(transform.position);
                 if (!mWarningIconImage.enabled)
                 {
                     mWarningIconImage.enabled = true;

@@ -45,9 +45,9 @@ public class ThrownKnife : MonoBehaviour {
         // Only checks above 5 units/s (25 = 5²). The ray spans the move since the last physics
         // step, so fast hits are caught between frames.
         if(mRigidBody.velocity.sqrMagnitude > 25f) {
-            var tempPos = (transform.position - lastPosition).normalized;
+            var moveDirection = (transform.position - lastPosition).normalized;
             RaycastHit hit;
-            if(Physics.Raycast(lastPosition, tempPos, out hit, Vector3.Magnitude(transform.position - lastPosition), raycastMask)) {
+            if(Physics.Raycast(lastPosition, moveDirection, out hit, Vector3.Magnitude(transform.position - lastPosition), raycastMask)) {
                 if(hit.collider.gameObject.CompareTag("Player") && GameManager.playerLiving) { 
                     PlayerscriptReference player = hit.collider.GetComponent<PlayerscriptReference>();
                     // In multiplayer, only the thrower's client applies damage, so each hit counts
@@ -73,7 +73,7 @@ public class ThrownKnife : MonoBehaviour {
                         Debug.Log("HEADSHOT!");
                         headshot = true;
                     }
-                    bool hardHit = true;
+                    bool playAudio = true;
                     var bodyPart = hit.collider.gameObject.GetComponent<EnemyBodyPartScript>();
                     EnemyScript enemyScript = null;
                     if(bodyPart) {
@@ -88,7 +88,7 @@ public class ThrownKnife : MonoBehaviour {
                             enemyScript.headshotted = true;
                         }
                         enemyScript.knifed = true;
-                        if(enemyScript.damagePerson(200, hit.point, hit.normal, 30, hardHit, GameManager.playerScript.gameObject)) {
+                        if(enemyScript.damagePerson(200, hit.point, hit.normal, 30, playAudio, GameManager.playerScript.gameObject)) {
                             GameManager.Instance.showHitMarker(hit.point, new Color(), 1);
                         }
                     }
