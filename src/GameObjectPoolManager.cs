@@ -188,11 +188,11 @@ public class GameObjectPoolManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns a new instance while the type's list is below its limit; after that GO is ignored
-    /// and the oldest object is moved to Position and Rotation and restarted. Example: the 41st
+    /// Returns a new instance while the type's list is below its limit; after that prefab is ignored
+    /// and the oldest object is moved to position and rotation and restarted. Example: the 41st
     /// bullet hole reuses the first one. An unmapped type returns null.
     /// </summary>
-    public GameObject CreateLimitedObject(PoolObjectType type, GameObject GO, Vector3 Position, Quaternion Rotation) {
+    public GameObject CreateLimitedObject(PoolObjectType type, GameObject prefab, Vector3 position, Quaternion rotation) {
         List<GameObject> list = null;
         int maxCount = GetMaxCountForType(type);
 
@@ -221,7 +221,7 @@ public class GameObjectPoolManager : MonoBehaviour
         }
 
         if (list.Count < maxCount) {
-            GameObject newGO = Instantiate(GO, Position, Rotation);
+            GameObject newGO = Instantiate(prefab, position, rotation);
             list.Add(newGO);
             return newGO;
         } else {
@@ -229,15 +229,15 @@ public class GameObjectPoolManager : MonoBehaviour
             // the retry instantiates a replacement.
             if (list[0] == null) {
                 list.RemoveAt(0);
-                return CreateLimitedObject(type, GO, Position, Rotation);
+                return CreateLimitedObject(type, prefab, position, rotation);
             } else {
                 // This local hides the component's transform; this.transform below is the
                 // manager's own.
                 Transform transform = null;
 
                 transform = list[0].transform;
-                transform.position = Position;
-                transform.rotation = Rotation;
+                transform.position = position;
+                transform.rotation = rotation;
 
                 // assign parent for game objects (excluding ui)
                 if (type != PoolObjectType.KillLogItem && type != PoolObjectType.PopupMenuItem) {
@@ -334,10 +334,10 @@ public class GameObjectPoolManager : MonoBehaviour
     #endregion
 
     /// <summary>
-    /// Reuses an inactive object whose name equals GO's name or that name plus "(Clone)", the
+    /// Reuses an inactive object whose name equals the prefab's name or that name plus "(Clone)", the
     /// suffix Instantiate adds. justCreate skips the search and only grows, if WillGrow allows it.
     /// </summary>
-    public GameObject CreateObject(GameObject GO, Vector3 Position, Quaternion Rotation, bool justCreate = false) {
+    public GameObject CreateObject(GameObject prefab, Vector3 position, Quaternion rotation, bool justCreate = false) {
         if (!justCreate) {
             for (int i = 0; i < ObjectList.Count; i++) {
                 // The bool conversion is false for destroyed Unity objects, which are pruned here.
@@ -345,13 +345,13 @@ public class GameObjectPoolManager : MonoBehaviour
                     ObjectList.RemoveAt(i);
                     i--;
                 } else {
-                    string SName = ObjectList[i].name;
-                    string Name = GO.name;
-                    if (string.CompareOrdinal(SName, Name) == 0 || string.CompareOrdinal(SName, Name + "(Clone)") == 0) {
+                    string objectName = ObjectList[i].name;
+                    string prefabName = prefab.name;
+                    if (string.CompareOrdinal(objectName, prefabName) == 0 || string.CompareOrdinal(objectName, prefabName + "(Clone)") == 0) {
                         if (ObjectList[i].activeSelf == false) {
                             ObjectList[i].SetActive(true);
-                            ObjectList[i].transform.position = Position;
-                            ObjectList[i].transform.rotation = Rotation;
+                            ObjectList[i].transform.position = position;
+                            ObjectList[i].transform.rotation = rotation;
                             ObjectList[i].transform.SetParent(this.transform.parent);
                             return ObjectList[i];
                         }
@@ -361,9 +361,9 @@ public class GameObjectPoolManager : MonoBehaviour
         }
 
         if (WillGrow == true) {
-            GameObject G = Instantiate(GO, Position, Rotation);
-            ObjectList.Add(G);
-            return G;
+            GameObject newObject = Instantiate(prefab, position, rotation);
+            ObjectList.Add(newObject);
+            return newObject;
         }
 
         return null;
@@ -373,7 +373,7 @@ public class GameObjectPoolManager : MonoBehaviour
     /// Only deactivates, so CreateObject can hand the object out again; typed-list objects are
     /// recycled whether active or not.
     /// </summary>
-    public void DestroyObject(GameObject GO) {
-        GO.SetActive(false);
+    public void DestroyObject(GameObject pooledObject) {
+        pooledObject.SetActive(false);
     }
 }
