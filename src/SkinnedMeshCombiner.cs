@@ -9,56 +9,56 @@ public class SkinnedMeshCombiner : MonoBehaviour
 {
     void Start()
     {
-        SkinnedMeshRenderer[] smr = GetComponentsInChildren<SkinnedMeshRenderer>();
+        SkinnedMeshRenderer[] partRenderers = GetComponentsInChildren<SkinnedMeshRenderer>();
         List<Transform> bones = new List<Transform>();
         List<BoneWeight> weights = new List<BoneWeight>();
         List<CombineInstance> combineInstances = new List<CombineInstance>();
         List<Texture2D> textures = new List<Texture2D>();
         int numSubMeshes = 0;
-        foreach (SkinnedMeshRenderer smr2 in smr) numSubMeshes += smr2.sharedMesh.subMeshCount;
+        foreach (SkinnedMeshRenderer partRenderer in partRenderers) numSubMeshes += partRenderer.sharedMesh.subMeshCount;
         int[] vertexCounts = new int[numSubMeshes];
-        int teller = 0;
-        for (int s = 0; s < smr.Length; s++)
+        int boneOffset = 0;
+        for (int s = 0; s < partRenderers.Length; s++)
         {
-            SkinnedMeshRenderer smr2 = smr[s];
-            BoneWeight[] meshBoneweight = smr2.sharedMesh.boneWeights;
+            SkinnedMeshRenderer partRenderer = partRenderers[s];
+            BoneWeight[] meshBoneweight = partRenderer.sharedMesh.boneWeights;
             // Bonenumber to DTO 
-            foreach (BoneWeight bw in meshBoneweight)
+            foreach (BoneWeight boneWeight in meshBoneweight)
             {
-                BoneWeight bWeight = bw;
+                BoneWeight shiftedWeight = boneWeight;
                 // Bone indices are shifted by the count of bones already collected, so they index
                 // the merged list. For example, after a 20-bone mesh, the next mesh's bone 3
                 // becomes 23.
-                bWeight.boneIndex0 += teller;
-                bWeight.boneIndex1 += teller;
-                bWeight.boneIndex2 += teller;
-                bWeight.boneIndex3 += teller;
-                weights.Add(bWeight);
+                shiftedWeight.boneIndex0 += boneOffset;
+                shiftedWeight.boneIndex1 += boneOffset;
+                shiftedWeight.boneIndex2 += boneOffset;
+                shiftedWeight.boneIndex3 += boneOffset;
+                weights.Add(shiftedWeight);
             }
-            teller += smr2.bones.Length;
+            boneOffset += partRenderer.bones.Length;
 
             // combine bones
-            Transform[] meshBones = smr2.bones;
+            Transform[] meshBones = partRenderer.bones;
             foreach (Transform bone in meshBones)
             {
                 bones.Add(bone);
             }
 
             // combine texture (a part without one takes a white rect, so each part keeps its own rect)
-            if (smr2.material.mainTexture != null)
-                textures.Add(smr2.GetComponent<Renderer>().material.mainTexture as Texture2D);
+            if (partRenderer.material.mainTexture != null)
+                textures.Add(partRenderer.GetComponent<Renderer>().material.mainTexture as Texture2D);
             else
                 textures.Add(Texture2D.whiteTexture);
 
             // combine meshes
-            CombineInstance ci = new CombineInstance();
-            ci.mesh = smr2.sharedMesh;
-            vertexCounts[s] = ci.mesh.vertexCount;
-            ci.transform = transform.worldToLocalMatrix * smr2.transform.localToWorldMatrix;
-            combineInstances.Add(ci);
-            // Destroy is deferred to the end of the frame, so smr2 and its mesh stay readable for
+            CombineInstance combineInstance = new CombineInstance();
+            combineInstance.mesh = partRenderer.sharedMesh;
+            vertexCounts[s] = combineInstance.mesh.vertexCount;
+            combineInstance.transform = transform.worldToLocalMatrix * partRenderer.transform.localToWorldMatrix;
+            combineInstances.Add(combineInstance);
+            // Destroy is deferred to the end of the frame, so partRenderer and its mesh stay readable for
             // the rest of this pass.
-            Destroy(smr2.gameObject);
+            Destroy(partRenderer.gameObject);
         }
         List<Matrix4x4> bindposes = new List<Matrix4x4>();
         for (int b = 0; b < bones.Count; b++)
@@ -66,32 +66,32 @@ public class SkinnedMeshCombiner : MonoBehaviour
             // Bind poses are taken from the bones' current pose, relative to this object.
             bindposes.Add(bones[b].worldToLocalMatrix * transform.localToWorldMatrix);
         }
-        SkinnedMeshRenderer r = gameObject.AddComponent<SkinnedMeshRenderer>();
-        r.sharedMesh = new Mesh();
+        SkinnedMeshRenderer combinedRenderer = gameObject.AddComponent<SkinnedMeshRenderer>();
+        combinedRenderer.sharedMesh = new Mesh();
         // With both flags true, all parts merge into one submesh with each part's transform,
         // relative to this object, baked into the vertices.
-        r.sharedMesh.CombineMeshes(combineInstances.ToArray(), true, true);
+        combinedRenderer.sharedMesh.CombineMeshes(combineInstances.ToArray(), true, true);
         // Combine textures to texture atlas
         Texture2D newTex = new Texture2D(128, 128);
         // PackTextures resizes the 128x128 texture to fit its inputs and returns one 0-1 UV rect
         // per texture, in input order.
-        Rect[] uvs = newTex.PackTextures(textures.ToArray(), 0);
+        Rect[] atlasRects = newTex.PackTextures(textures.ToArray(), 0);
 
         // Create new array of uv's
-        Vector2[] meshUvs = r.sharedMesh.uv;
-        Vector2[] gemeshUvs = new Vector2[meshUvs.Length];
+        Vector2[] meshUvs = combinedRenderer.sharedMesh.uv;
+        Vector2[] atlasUvs = new Vector2[meshUvs.Length];
         int offset = 0;
-        int tel = 0;
-        for (int j = 0; j < gemeshUvs.Length; j++)
+        int atlasIndex = 0;
+        for (int j = 0; j < atlasUvs.Length; j++)
         {
-            // Each vertex UV is remapped into its source texture's atlas rect, and tel moves to
+            // Each vertex UV is remapped into its source texture's atlas rect, and atlasIndex moves to
             // the next rect after the current mesh's last vertex.
-            gemeshUvs[j].x = Mathf.Lerp(uvs[tel].xMin, uvs[tel].xMax, meshUvs[j].x);
-            gemeshUvs[j].y = Mathf.Lerp(uvs[tel].yMin, uvs[tel].yMax, meshUvs[j].y);
-            if (j + 1 >= (vertexCounts[tel] + offset))
+            atlasUvs[j].x = Mathf.Lerp(atlasRects[atlasIndex].xMin, atlasRects[atlasIndex].xMax, meshUvs[j].x);
+            atlasUvs[j].y = Mathf.Lerp(atlasRects[atlasIndex].yMin, atlasRects[atlasIndex].yMax, meshUvs[j].y);
+            if (j + 1 >= (vertexCounts[atlasIndex] + offset))
             {
-                offset += vertexCounts[tel];
-                tel++;
+                offset += vertexCounts[atlasIndex];
+                atlasIndex++;
             }
         }
 
@@ -99,11 +99,11 @@ public class SkinnedMeshCombiner : MonoBehaviour
         Material newMaterial = new Material(Shader.Find("Diffuse"));
         newMaterial.mainTexture = newTex;
 
-        r.sharedMesh.uv = gemeshUvs; //Apply uv's to the mesh
-        r.sharedMaterial = newMaterial;
-        r.bones = bones.ToArray();
-        r.sharedMesh.boneWeights = weights.ToArray();
-        r.sharedMesh.bindposes = bindposes.ToArray();
-        r.sharedMesh.RecalculateBounds();
+        combinedRenderer.sharedMesh.uv = atlasUvs; //Apply uv's to the mesh
+        combinedRenderer.sharedMaterial = newMaterial;
+        combinedRenderer.bones = bones.ToArray();
+        combinedRenderer.sharedMesh.boneWeights = weights.ToArray();
+        combinedRenderer.sharedMesh.bindposes = bindposes.ToArray();
+        combinedRenderer.sharedMesh.RecalculateBounds();
     }
 }
