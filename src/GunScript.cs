@@ -70,12 +70,12 @@ public class GunScript : MonoBehaviour
 		gameObject.SetActive(false);
 	}
 
-	public void SetAccessory(AttachmentManager.AccessoryType t)
+	public void SetAccessory(AttachmentManager.AccessoryType accessoryType)
 	{
-		accessory = t;
+		accessory = accessoryType;
 
 		// Accessories on this gun always use the low-poly version.
-		weapons[currentWeaponTypeByte].SetAccessory(t, true);
+		weapons[currentWeaponTypeByte].SetAccessory(accessoryType, true);
 	}
 
 	private AudioSource[] gunSounds;
@@ -290,31 +290,31 @@ public class GunScript : MonoBehaviour
 
 	// Barrel
 
-	public void SetBarrel(AttachmentManager.BarrelType t)
+	public void SetBarrel(AttachmentManager.BarrelType barrelType)
 	{
-		barrel = t;
+		barrel = barrelType;
 
-		weapons[currentWeaponTypeByte].SetBarrel(t, true);
+		weapons[currentWeaponTypeByte].SetBarrel(barrelType, true);
 	}
 
 	// Sight
 
-	public void SetSight(AttachmentManager.SightType t)
+	public void SetSight(AttachmentManager.SightType sightType)
 	{
-		sight = t;
+		sight = sightType;
 	}
 
 	// Camo
 
-	public void SetCamo(CamoManager.CamoType t)
+	public void SetCamo(CamoManager.CamoType camoType)
 	{
-		camo = t;
+		camo = camoType;
 
 		// If the camo is none, remove camo
 
-		if (t != CamoManager.CamoType.None) {
-			weapons[currentWeaponTypeByte].AddCamo(t);
-			weapons[currentWeaponTypeByte].SetGunCamo(CamoManager.Instance.GetCamoColors(t));
+		if (camoType != CamoManager.CamoType.None) {
+			weapons[currentWeaponTypeByte].AddCamo(camoType);
+			weapons[currentWeaponTypeByte].SetGunCamo(CamoManager.Instance.GetCamoColors(camoType));
 		} else {
 			weapons[currentWeaponTypeByte].RemoveCamo();
 		}

@@ -36,14 +36,14 @@ public class PickUpWeapon : MonoBehaviour, IPointerUpHandler
         gunScripts = new System.Collections.Generic.List<GunScript>();
     }
 
-    public void AddGunScript(GunScript s)
+    public void AddGunScript(GunScript gunScript)
     {
-        gunScripts.Add(s);
+        gunScripts.Add(gunScript);
     }
 
-    public void RemoveGunScript(GunScript s)
+    public void RemoveGunScript(GunScript gunScript)
     {
-        gunScripts.Remove(s);
+        gunScripts.Remove(gunScript);
     }
 
 	// Use this for initialization
@@ -60,13 +60,13 @@ public class PickUpWeapon : MonoBehaviour, IPointerUpHandler
     /// Only acts when the type changes. If the player already owns the weapon, it fakes a press so
     /// the pickup branch in UpdateFast removes the gun.
     /// </summary>
-    public void setWeaponType(PlayerScript.WeaponType t)
+    public void setWeaponType(PlayerScript.WeaponType weaponType)
     {
-        if (currentWeaponType != t)
+        if (currentWeaponType != weaponType)
         {
-            currentWeaponType = t;
-            mText.text = GameManager.playerScript.getWeaponName(t);
-            if (GameManager.playerScript.isWeaponAvailable(t))
+            currentWeaponType = weaponType;
+            mText.text = GameManager.playerScript.getWeaponName(weaponType);
+            if (GameManager.playerScript.isWeaponAvailable(weaponType))
             { // no need to show the "Pick up" button
                 isPressed = true;
                 updatesSincePressed = 0;
@@ -119,8 +119,8 @@ public class PickUpWeapon : MonoBehaviour, IPointerUpHandler
             updatesSincePressed = 0;
             currentWeaponType = closestGunScript.currentWeaponType;
             bool previouslyUnavailable = !GameManager.playerScript.isWeaponAvailable(currentWeaponType);
-            GunCustomizeScript gcs = GameManager.playerScript.setWeaponAvailable(currentWeaponType);
-            if(gcs && closestGunScript.currentWeaponType != PlayerScript.WeaponType.None)
+            GunCustomizeScript gunCustomizeScript = GameManager.playerScript.setWeaponAvailable(currentWeaponType);
+            if(gunCustomizeScript && closestGunScript.currentWeaponType != PlayerScript.WeaponType.None)
             {
                 timeSinceLastWeaponPickUp = 0f;
                 // A gun with no camo leaves the player's current camo as it is. Accessory, barrel
