@@ -216,102 +216,102 @@ public class GunStats : MonoBehaviour
 	/// The name must map to a type whose byte value is a key in stats. A name that maps to None or
 	/// to a grenade type with no entry makes the indexer throw KeyNotFoundException.
 	/// </summary>
-	public bool IsWeaponAPrimaryWeapon(string n)
+	public bool IsWeaponAPrimaryWeapon(string weaponName)
 	{
-		return stats[(byte)WeaponNameToWeaponType(n)].isPrimary;
+		return stats[(byte)WeaponNameToWeaponType(weaponName)].isPrimary;
 	}
 
 	/// <summary>
 	/// Matching is exact and case sensitive. Each string must equal the weaponName set in
 	/// GetGunStats, for example "AK-12", or the result is None.
 	/// </summary>
-	public PlayerScript.WeaponType WeaponNameToWeaponType(string n)
+	public PlayerScript.WeaponType WeaponNameToWeaponType(string weaponName)
 	{
-		if(n == "AK-12")
+		if(weaponName == "AK-12")
         {
 			return PlayerScript.WeaponType.AK12;
         }
-		else if(n == "RPG-7V2")
+		else if(weaponName == "RPG-7V2")
         {
 			return PlayerScript.WeaponType.RPG7;
         }
-		else if(n == "SAIGA 12K")
+		else if(weaponName == "SAIGA 12K")
         {
 			return PlayerScript.WeaponType.Saiga12K;
         }
-		else if (n == "870 MCS")
+		else if (weaponName == "870 MCS")
 		{
 			return PlayerScript.WeaponType.MCS870;
 		}
-		else if (n == "M40A5")
+		else if (weaponName == "M40A5")
 		{
 			return PlayerScript.WeaponType.M40A5;
 		}
-		else if (n == "SRR-61")
+		else if (weaponName == "SRR-61")
 		{
 			return PlayerScript.WeaponType.SRR61;
 		}
-		else if (n == "MP412 REX")
+		else if (weaponName == "MP412 REX")
 		{
 			return PlayerScript.WeaponType.MP412REX;
 		}
-		else if (n == "FAMAS")
+		else if (weaponName == "FAMAS")
 		{
 			return PlayerScript.WeaponType.FAMAS;
 		}
-		else if (n == "SCAR-H")
+		else if (weaponName == "SCAR-H")
 		{
 			return PlayerScript.WeaponType.SCARH;
 		}
-		else if (n == "MPX")
+		else if (weaponName == "MPX")
 		{
 			return PlayerScript.WeaponType.MPX;
 		}
-		else if (n == "M4A1")
+		else if (weaponName == "M4A1")
 		{
 			return PlayerScript.WeaponType.M4A1;
 		}
-		else if (n == "MG4")
+		else if (weaponName == "MG4")
 		{
 			return PlayerScript.WeaponType.MG4;
 		}
-		else if (n == "G18")
+		else if (weaponName == "G18")
 		{
 			return PlayerScript.WeaponType.G18;
 		}
-		else if (n == "COMPACT .45")
+		else if (weaponName == "COMPACT .45")
 		{
 			return PlayerScript.WeaponType.Compact45;
 		}
-		else if (n == "BUTTERFLY KNIFE")
+		else if (weaponName == "BUTTERFLY KNIFE")
 		{
 			return PlayerScript.WeaponType.ButterflyKnife;
 		}
-		else if (n == "M67 FRAG")
+		else if (weaponName == "M67 FRAG")
 		{
 			return PlayerScript.WeaponType.M67FRAG;
 		}
-		else if (n == "M84 FLASHBANG")
+		else if (weaponName == "M84 FLASHBANG")
 		{
 			return PlayerScript.WeaponType.M84FLASHBANG;
 		}
-		else if (n == "M18 SMOKE GRENADE")
+		else if (weaponName == "M18 SMOKE GRENADE")
 		{
 			return PlayerScript.WeaponType.M18SMOKEGRENADE;
 		}
-		else if (n == "THROWING KNIFE")
+		else if (weaponName == "THROWING KNIFE")
 		{
 			return PlayerScript.WeaponType.THROWINGKNIFE;
 		}
-		else if (n == "AS VAL")
+		else if (weaponName == "AS VAL")
 		{
 			return PlayerScript.WeaponType.ASVAL;
 		}
-		else if (n == "M320 HE")
+		else if (weaponName == "M320 HE")
 		{
 			return PlayerScript.WeaponType.M320HE;
 		}
-		else if (n == "M320 DART")
+		else if (weaponName == "M320 DART")
 		{
 			return PlayerScript.WeaponType.M320DART;
 		}
