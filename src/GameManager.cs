@@ -806,8 +806,8 @@ public class GameManager : MonoBehaviour {
 			
 			return -1;
 		}
-		public void addPlayer(int ID, PlayerScript s){
-			players.Add(ID, s);
+		public void addPlayer(int ID, PlayerScript player){
+			players.Add(ID, player);
 		}
 		void Awake(){
 			Instance = this;

@@ -31,9 +31,9 @@ public class Gibs : MonoBehaviour {
         Invoke("HideGibs", 5f);
     }
 
-    public void SetVelocity(Vector3 vel) {
+    public void SetVelocity(Vector3 velocity) {
         for(int i = 0; i < rigidbodies.Length; i++) {
-            rigidbodies[i].velocity = vel;
+            rigidbodies[i].velocity = velocity;
             rigidbodies[i].angularVelocity = new Vector3(Random.Range(-50f, 50f), Random.Range(-50f, 50f), Random.Range(-50f, 50f));
         }
     }

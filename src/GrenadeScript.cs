@@ -228,11 +228,11 @@ public class GrenadeScript : MonoBehaviour {
                     {
                         //decide whether the player would get affected by the flashbang
                         bool flashPlayer = true;
-                        PlayerScript tempThrowerScript;
+                        PlayerScript thrower;
                         // In the listed team modes, flashbangs from a teammate other than the
                         // local player do not blind the player. The player's own flashbangs and
                         // all other modes still do.
-                        if (GameManager.multiplayer && GameManager.players.TryGetValue(throwerNetID, out tempThrowerScript) && !tempThrowerScript.isMine && GameManager.playerScript.teamNumber == tempThrowerScript.teamNumber && MatchManager.singleton)
+                        if (GameManager.multiplayer && GameManager.players.TryGetValue(throwerNetID, out thrower) && !thrower.isMine && GameManager.playerScript.teamNumber == thrower.teamNumber && MatchManager.singleton)
                         {
                             //if there is a thrower, the thrower is on your team and isn't you, the current gamemode involves teams and its friendly fire doesn't affect the player
                             if (MatchManager.singleton.mpMode == MatchManager.MultiplayerMode.TeamDeathmatch || MatchManager.singleton.mpMode == MatchManager.MultiplayerMode.Conquest || MatchManager.singleton.mpMode == MatchManager.MultiplayerMode.Elimination || MatchManager.singleton.mpMode == MatchManager.MultiplayerMode.GunGame)

@@ -7,22 +7,22 @@ public class HowManyTris : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        Mesh msh;
+        Mesh mesh;
         
 
         if (skinnedMesh)
         {
-            msh = GetComponent<SkinnedMeshRenderer>().sharedMesh;
+            mesh = GetComponent<SkinnedMeshRenderer>().sharedMesh;
         }
         else
         {
             // .mesh gives this object its own copy of the mesh, while the skinned branch reads the
             // shared asset.
-            msh = GetComponent<MeshFilter>().mesh;
+            mesh = GetComponent<MeshFilter>().mesh;
         }
 
         // triangles holds three indices per triangle, so this logs the index count, three times
         // the triangle count.
-        Debug.Log("TRI COUNT FOR " + gameObject.name + ": " + msh.triangles.Length);
+        Debug.Log("TRI COUNT FOR " + gameObject.name + ": " + mesh.triangles.Length);
     }
 }

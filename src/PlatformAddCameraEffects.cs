@@ -10,8 +10,8 @@ public class PlatformAddCameraEffects : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-        Camera c = GetComponent<Camera>();
-        if (c != null && GameManager.playerScript != null)
+        Camera cam = GetComponent<Camera>();
+        if (cam != null && GameManager.playerScript != null)
         {
             if (transform.IsChildOf(GameManager.playerScript.transform))
             {

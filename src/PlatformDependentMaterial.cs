@@ -7,10 +7,10 @@ public class PlatformDependentMaterial : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-        Renderer r = GetComponent<Renderer>();
+        Renderer meshRenderer = GetComponent<Renderer>();
         // Renderer.materials hands back copies, so the edited array has to be assigned back at the
         // end.
-        Material[] mats = r.materials;
+        Material[] mats = meshRenderer.materials;
         // Every material slot gets the same material.
         if (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.Android ||
             Application.platform == RuntimePlatform.WebGLPlayer)
@@ -22,7 +22,7 @@ public class PlatformDependentMaterial : MonoBehaviour {
         }
         else
         {
-            for (int i = 0; i < r.materials.Length; i++)
+            for (int i = 0; i < meshRenderer.materials.Length; i++)
             {
                 mats[i] = desktopMaterial;
             }
@@ -37,12 +37,12 @@ public class PlatformDependentMaterial : MonoBehaviour {
         {
             if (quality == "Low" || quality == "Very Low")
             {
-                for (int i = 0; i < r.materials.Length; i++)
+                for (int i = 0; i < meshRenderer.materials.Length; i++)
                 {
                     mats[i] = lowMaterial;
                 }
             }
         }
-        r.materials = mats;
+        meshRenderer.materials = mats;
     }
 }
