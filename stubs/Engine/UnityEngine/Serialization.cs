@@ -13,6 +13,6 @@ namespace UnityEngine.Serialization
 
 namespace UnityEngine.SocialPlatforms
 {
-	// Nothing of this namespace is used by src (PlayerScript.6.cs only `using`s it): this one small type keeps it declared.
+	// Nothing of this namespace is used by src (PlayerScript.DamageAndSpawnPoints.cs only `using`s it): this one small type keeps it declared.
 	public enum TimeScope { Today, Week, AllTime }
 }
