@@ -677,7 +677,7 @@ public partial class PlayerScript : Photon.MonoBehaviour
 		currentGunStats [mCurrentWeaponIndex].gunObject.SetActive (true);
 		weapon = currentGunStats [mCurrentWeaponIndex].weaponType;
 		targetGunPosition = currentGunStats [mCurrentWeaponIndex].originalGunPosition;
-		def = currentGunStats [mCurrentWeaponIndex].originalGunEulerAngles;
+		gunTargetEulerAngles = currentGunStats [mCurrentWeaponIndex].originalGunEulerAngles;
 		refreshAmmoText ();
 
 		SetScopeBlacknessTextureEnabled(false);

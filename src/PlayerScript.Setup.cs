@@ -539,7 +539,7 @@ public partial class PlayerScript : Photon.MonoBehaviour
                 currentGunStats[mCurrentWeaponIndex].ammoInMagazine + "/" +
                 currentGunStats[mCurrentWeaponIndex].totalAmmo;
             SwitchWeapon.Instance.refreshSprite();
-            def = currentGunStats[mCurrentWeaponIndex].gunTransform.localEulerAngles;
+            gunTargetEulerAngles = currentGunStats[mCurrentWeaponIndex].gunTransform.localEulerAngles;
         }
 
         if (MULTIPLAYER && !isMine)

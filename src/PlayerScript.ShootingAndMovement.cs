@@ -404,10 +404,10 @@ public partial class PlayerScript : Photon.MonoBehaviour {
 		
 		gunRecoilZ = Mathf.Lerp(gunRecoilZ, 0, Time.deltaTime * 13);
 
-		float gunSwayPitch = mouseDelta.y * amount * 1.5f;
+		float gunSwayPitch = mouseDelta.y * gunSwayAmount * 1.5f;
 		float gunSwayRoll = 0;
 
-		float gunSwayYaw = mouseDelta.x * amount * -3f;
+		float gunSwayYaw = mouseDelta.x * gunSwayAmount * -3f;
 		// This holds horizontal speed despite its name.
 		float verticalVelocityMagnitude = CalculateHorizontalVelocityMagnitude();
 		
@@ -425,9 +425,9 @@ public partial class PlayerScript : Photon.MonoBehaviour {
 			currentGunLeftRightMovementSway = Mathf.Lerp(currentGunLeftRightMovementSway, 0, Time.deltaTime * 20);
 		}
 		
-		gunSwayPitch = Mathf.Clamp(gunSwayPitch, -maxamount * 2f, maxamount * 2f);
-		gunSwayRoll = Mathf.Clamp(gunSwayRoll, -maxamount, maxamount);
-		gunSwayYaw = Mathf.Clamp(gunSwayYaw, -maxamount * 1.1f, maxamount * 1.1f);
+		gunSwayPitch = Mathf.Clamp(gunSwayPitch, -maxGunSwayAmount * 2f, maxGunSwayAmount * 2f);
+		gunSwayRoll = Mathf.Clamp(gunSwayRoll, -maxGunSwayAmount, maxGunSwayAmount);
+		gunSwayYaw = Mathf.Clamp(gunSwayYaw, -maxGunSwayAmount * 1.1f, maxGunSwayAmount * 1.1f);
 		
 		if (aimingDownSights) {
 			gunSwayPitch *= 0.25f;
@@ -485,7 +485,7 @@ public partial class PlayerScript : Photon.MonoBehaviour {
 		
 		// Recoil kick and the bob are added after the lerped sway, so they are not smoothed a second
 		// time by the sway lerp.
-		Quaternion newRotation = Quaternion.Euler(def.x + gunSway.x + gunRecoilZ, def.y + gunSway.y + gunBob, def.z + gunSway.z);
+		Quaternion newRotation = Quaternion.Euler(gunTargetEulerAngles.x + gunSway.x + gunRecoilZ, gunTargetEulerAngles.y + gunSway.y + gunBob, gunTargetEulerAngles.z + gunSway.z);
 		
 		gunRotationBeforeCam = Quaternion.Euler(currentGunStats[mCurrentWeaponIndex].gunTransform.localRotation.eulerAngles);
 		

@@ -421,7 +421,7 @@ public partial class PlayerScript : Photon.MonoBehaviour {
 			currentGunStats [mCurrentWeaponIndex].gunCustomizeScript.handRig.speed = 1f;
 
 		currentGunStats [mCurrentWeaponIndex].gunTransform.localPosition = targetGunPosition;
-		currentGunStats [mCurrentWeaponIndex].gunTransform.localEulerAngles = def;
+		currentGunStats [mCurrentWeaponIndex].gunTransform.localEulerAngles = gunTargetEulerAngles;
 
 		//Update gun sounds
 		if (currentGunStats [mCurrentWeaponIndex].barrelType == AttachmentManager.BarrelType.Suppressor) {

@@ -297,17 +297,17 @@ public partial class PlayerScript : Photon.MonoBehaviour
                 num13 = 10f;
                 y = this.currentGunStats[this.mCurrentWeaponIndex].sprintRotationChange.y;
               }
-              this.def = Quaternion.Lerp(Quaternion.Euler(this.def), Quaternion.Euler(this.currentGunStats[this.mCurrentWeaponIndex].sprintRotationChange.x, y, 0.0f), Time.deltaTime * num13).eulerAngles;
+              this.gunTargetEulerAngles = Quaternion.Lerp(Quaternion.Euler(this.gunTargetEulerAngles), Quaternion.Euler(this.currentGunStats[this.mCurrentWeaponIndex].sprintRotationChange.x, y, 0.0f), Time.deltaTime * num13).eulerAngles;
             }
             else
-              this.def = Quaternion.Lerp(Quaternion.Euler(this.def), Quaternion.Euler(this.currentGunStats[this.mCurrentWeaponIndex].originalGunEulerAngles), Time.deltaTime * 20f).eulerAngles;
+              this.gunTargetEulerAngles = Quaternion.Lerp(Quaternion.Euler(this.gunTargetEulerAngles), Quaternion.Euler(this.currentGunStats[this.mCurrentWeaponIndex].originalGunEulerAngles), Time.deltaTime * 20f).eulerAngles;
           }
           else
           {
             Quaternion b = Quaternion.Euler(this.currentGunStats[this.mCurrentWeaponIndex].originalGunEulerAngles);
             if (this.actuallyAimingDownSights)
               b = Quaternion.Euler(this.currentGunStats[this.mCurrentWeaponIndex].ironSightADSEulerAngles);
-            this.def = Quaternion.Lerp(Quaternion.Euler(this.def), b, Time.deltaTime * 20f).eulerAngles;
+            this.gunTargetEulerAngles = Quaternion.Lerp(Quaternion.Euler(this.gunTargetEulerAngles), b, Time.deltaTime * 20f).eulerAngles;
           }
           // Rounds more than 1.5 shot intervals apart count as a new burst. At 600 RPM that is
           // 0.15 s. Burst count, spread, gun rotation and recoil are then reset to their resting

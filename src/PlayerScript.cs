@@ -148,9 +148,9 @@ public partial class PlayerScript : Photon.MonoBehaviour
     
 	private float cameraLerpSpeed = 50f;
     
-	private float amount = 0.3f;
+	private float gunSwayAmount = 0.3f;
     
-	private float maxamount = 5f;
+	private float maxGunSwayAmount = 5f;
     
 	private float bobbingSpeed = 20f;
     
@@ -641,7 +641,7 @@ public partial class PlayerScript : Photon.MonoBehaviour
     
 	private float currentHumanMeshAimY;
 
-	Vector3 def;
+	Vector3 gunTargetEulerAngles;
 
 	private List<int> nonApplicableFingerIDs;
     
