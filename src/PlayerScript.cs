@@ -725,7 +725,7 @@ public partial class PlayerScript : Photon.MonoBehaviour
         // human mesh parent. Reordering the prefab breaks all of these lookups.
         cameraTransform = base.transform.GetChild(0);
         cameraParent = cameraTransform;
-        UnityEngine.AudioSource[] components = cameraTransform.GetChild(0).gameObject.GetComponents<UnityEngine.AudioSource>();
+        UnityEngine.AudioSource[] audioSources = cameraTransform.GetChild(0).gameObject.GetComponents<UnityEngine.AudioSource>();
         scopeTexture = cameraTransform.GetChild(1).gameObject.GetComponent<MeshRenderer>();
         scopeTexture.enabled = false;
         scopeTextureBlackness.SetActive(false);
@@ -735,8 +735,8 @@ public partial class PlayerScript : Photon.MonoBehaviour
         timeMasterClientSwitched = UnityEngine.Time.time;
         // The camera rig's first child must carry at least two AudioSources. Two are kept so gun
         // sounds can alternate (see playFirstAudioSource) without cutting off a playing clip.
-        gunSounds1 = components[0];
-        gunSounds2 = components[1];
+        gunSounds1 = audioSources[0];
+        gunSounds2 = audioSources[1];
         aimingFingerID = -1;
         mPhotonView = GetComponent<PhotonView>();
         photonTransformView = GetComponent<PhotonTransformView>();
@@ -776,8 +776,7 @@ public partial class PlayerScript : Photon.MonoBehaviour
                 matchTimeScale = (float)PhotonNetwork.room.customProperties["timeScale"];
                 UnityEngine.Time.timeScale = matchTimeScale;
             }
-            bool val = (bool)PhotonNetwork.room.customProperties["dedicated"];
-            dedicated = val;
+            dedicated = (bool)PhotonNetwork.room.customProperties["dedicated"];
         }
         // A scene-placed singleplayer player is removed when a multiplayer room is active, and the
         // static reference is cleared so nothing keeps using the destroyed instance. The early
