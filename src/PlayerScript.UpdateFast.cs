@@ -94,8 +94,8 @@ public partial class PlayerScript : Photon.MonoBehaviour
           // Movement heading in degrees (57.29578 = 180/π), measured from +Z toward +X. MoveAngle
           // is that heading relative to where the camera faces, so the animator can pick strafe or
           // backpedal.
-          float num = Mathf.Atan2(this.controller.velocity.x, this.controller.velocity.z) * 57.29578f;
-          float animAngle = this.normalizeAngle((float) this.cameraTransform.eulerAngles.y - num);
+          float moveHeading = Mathf.Atan2(this.controller.velocity.x, this.controller.velocity.z) * 57.29578f;
+          float animAngle = this.normalizeAngle((float) this.cameraTransform.eulerAngles.y - moveHeading);
           this.localHumanMeshParent.localEulerAngles = new Vector3(0.0f, this.cameraTransform.localEulerAngles.y, 0.0f);
           this.localHumanMesh.SetFloat("Speed", magnitude);
           this.localHumanMesh.SetFloat("MoveAngle", animAngle);
@@ -187,13 +187,13 @@ public partial class PlayerScript : Photon.MonoBehaviour
           }
           if (this.walking)
           {
-            float num4 = 9f;
+            float bobSpeed = 9f;
             if (this.aimingDownSights)
             {
-              num4 = 4f;
+              bobSpeed = 4f;
             }
             // Head bob along Z at twice the step rate, amplitude 0.5. Aiming slows it from 9 to 4.
-            this.cameraZ = Mathf.Sin(Time.time * num4 * 2f) * 0.5f;
+            this.cameraZ = Mathf.Sin(Time.time * bobSpeed * 2f) * 0.5f;
           }
           else
             this.cameraZ = 0.0f;
@@ -203,53 +203,53 @@ public partial class PlayerScript : Photon.MonoBehaviour
           this.cameraRecoilTime += Mathf.Max((float) (1.5 - (double) this.timeSinceLastShot * 15.0), 0.3f);
           // Clamping to [0, π] makes the sine below run one half-wave from 0 up to
           // maxCameraRecoilZ and back to 0.
-          float num5 = Mathf.Clamp(this.cameraRecoilTime, 0.0f, 3.1415927f);
-          this.cameraRecoilZ = this.maxCameraRecoilZ * Mathf.Sin(num5);
+          float recoilPhase = Mathf.Clamp(this.cameraRecoilTime, 0.0f, 3.1415927f);
+          this.cameraRecoilZ = this.maxCameraRecoilZ * Mathf.Sin(recoilPhase);
           // Reaching exactly π ends the half-wave, so the amplitude and phase are cleared until
           // the next shot sets them again.
-          if (num5 == 3.1415927f)
+          if (recoilPhase == 3.1415927f)
           {
             this.maxCameraRecoilZ = 0.0f;
             this.cameraRecoilTime = 0.0f;
           }
           this.actualCameraRecoilAdd.y = this.cameraRecoilZ * 0.45f;
           this.actualCameraRecoilAdd.z = this.cameraRecoilZ * 0.45f;
-          float num7 = 0.005f;
-          float num8 = 6f;
+          float swayAmount = 0.005f;
+          float swaySpeed = 6f;
           if (this.walking)
           {
-            num7 = 0.02f;
-            num8 = 15f;
+            swayAmount = 0.02f;
+            swaySpeed = 15f;
           }
           // Aiming sets the smallest sway. Suppression raises its size up to 11x and slows it by
           // up to 30%, assuming suppressedAmount lies in 0..1.
           if (this.aimingDownSights)
           {
-            num7 = 0.0005f;
-            num8 = 8f;
-            num7 *= 1f + Suppression.singleton.suppressedAmount * 10f;
-            num8 *= 1f - Suppression.singleton.suppressedAmount * 0.3f;
+            swayAmount = 0.0005f;
+            swaySpeed = 8f;
+            swayAmount *= 1f + Suppression.singleton.suppressedAmount * 10f;
+            swaySpeed *= 1f - Suppression.singleton.suppressedAmount * 0.3f;
           }
           else if (this.actuallySprinting)
           {
-            num7 = 0.04f;
-            num8 = 18f;
+            swayAmount = 0.04f;
+            swaySpeed = 18f;
           }
           else
-            num7 *= 1f + Suppression.singleton.suppressedAmount * 1.5f;
-          float num9 = Mathf.Sin(Time.time * num8) * num7;
-          float num10 = 10f;
-          float num11 = -0.035f;
+            swayAmount *= 1f + Suppression.singleton.suppressedAmount * 1.5f;
+          float swayOffset = Mathf.Sin(Time.time * swaySpeed) * swayAmount;
+          float gunLerpSpeed = 10f;
+          float movementSwayScale = -0.035f;
           if ((double) this.timeSinceLastShot > (double) this.currentGunStats[this.mCurrentWeaponIndex].recoilTime)
           {
             // The gun returns to rest faster (30) while recoilZ is still negative, then at 18.
             // During the recoil window it snaps at 50.
-            num10 = (double) this.recoilZ >= 0.0 ? 18f : 30f;
+            gunLerpSpeed = (double) this.recoilZ >= 0.0 ? 18f : 30f;
             this.recoilZ = Mathf.Min(this.recoilZ + Time.deltaTime * 2f, 0.0f);
             this.recoilXY = Vector2.Lerp(this.recoilXY, Vector2.zero, Time.deltaTime * 7f);
           }
           else
-            num10 = 50f;
+            gunLerpSpeed = 50f;
           // Base recoil only decays once a full shot interval plus 0.02 s has passed. At 600 RPM
           // that is 0.1 + 0.02 = 0.12 s. The decay rate also grows with time since the shot and
           // with RPM.
@@ -258,12 +258,12 @@ public partial class PlayerScript : Photon.MonoBehaviour
           // The aim-in and weapon-switch speeds override the recoil lerp speed. The switch check
           // runs last, so it wins over aiming.
           if (this.aimingDownSights && (double) this.timeSinceAimingDownSights < 0.100000001490116)
-            num10 = this.HasPerk(PerkManager.Perk.AimFaster) || this.currentKillstreak == KillstreakManager.Killstreak.Haste ? 38f : 25f;
+            gunLerpSpeed = this.HasPerk(PerkManager.Perk.AimFaster) || this.currentKillstreak == KillstreakManager.Killstreak.Haste ? 38f : 25f;
           if ((double) this.timeSinceLastActualWeaponSwitch < 0.25)
-            num10 = this.HasPerk(PerkManager.Perk.FastSwitching) || this.currentKillstreak == KillstreakManager.Killstreak.Haste ? 14f : 9f;
+            gunLerpSpeed = this.HasPerk(PerkManager.Perk.FastSwitching) || this.currentKillstreak == KillstreakManager.Killstreak.Haste ? 14f : 9f;
           // Movement sway is off while aiming or reloading.
           if (this.aimingDownSights || this.gunReloading)
-            num11 = 0.0f;
+            movementSwayScale = 0.0f;
           this.moveDirection *= 2f;
           this.currentMovementGunSway = Vector3.Lerp(this.currentMovementGunSway, this.moveDirection, Time.deltaTime * 10f);
           // Scaling by timeSinceLastShot * RPM / 600 makes recoil return slowly right after a shot
@@ -271,43 +271,43 @@ public partial class PlayerScript : Photon.MonoBehaviour
           this.targetGunRecoilRotation = Vector3.Lerp(this.targetGunRecoilRotation, Vector3.zero, Time.deltaTime * 20f * this.timeSinceLastShot * this.currentGunStats[this.mCurrentWeaponIndex].RPM / 600f);
           this.gunRecoilRotation = Vector3.Lerp(this.gunRecoilRotation, this.targetGunRecoilRotation, Time.deltaTime * 55f * this.timeSinceLastShot * this.currentGunStats[this.mCurrentWeaponIndex].RPM / 600f);
           // The lerp factor is clamped to 1 so a long frame cannot overshoot the target.
-          this.currentGunStats[this.mCurrentWeaponIndex].gunTransform.localPosition = Vector3.Lerp(this.currentGunStats[this.mCurrentWeaponIndex].gunTransform.localPosition, new Vector3(this.targetGunPosition.x + this.recoilXY.x, this.targetGunPosition.y + num9 + this.recoilXY.y, this.targetGunPosition.z + this.recoilZ) + this.currentMovementGunSway * num11, Mathf.Clamp(Time.smoothDeltaTime * num10, 0.0f, 1f));
+          this.currentGunStats[this.mCurrentWeaponIndex].gunTransform.localPosition = Vector3.Lerp(this.currentGunStats[this.mCurrentWeaponIndex].gunTransform.localPosition, new Vector3(this.targetGunPosition.x + this.recoilXY.x, this.targetGunPosition.y + swayOffset + this.recoilXY.y, this.targetGunPosition.z + this.recoilZ) + this.currentMovementGunSway * movementSwayScale, Mathf.Clamp(Time.smoothDeltaTime * gunLerpSpeed, 0.0f, 1f));
           Vector3 finalCameraTransformLocalPosition = this.finalCameraTransformLocalPosition;
-          float num12 = 25f;
+          float cameraPositionLerpSpeed = 25f;
           // After a crouch toggle the camera eases for 0.3 s at 5.5 instead of 25, so the height
           // change is smooth.
           if ((double) this.timeSinceCrouchSwitch < 0.300000011920929)
-            num12 = 5.5f;
-          this.finalCameraTransformLocalPosition = Vector3.Lerp(finalCameraTransformLocalPosition, this.originalCamPosition, Time.smoothDeltaTime * num12);
+            cameraPositionLerpSpeed = 5.5f;
+          this.finalCameraTransformLocalPosition = Vector3.Lerp(finalCameraTransformLocalPosition, this.originalCamPosition, Time.smoothDeltaTime * cameraPositionLerpSpeed);
           if (this.actuallySprinting && !this.switchingWeapon && (double) this.timeSinceLastActualWeaponSwitch > 0.400000005960464)
           {
             // Sprinting while crouched tries to stand; if standing is not possible, sprint stops.
             if (this.crouching && !this.toggleCrouch(true))
               this.StopSprinting();
-            Vector3 b = this.currentGunStats[this.mCurrentWeaponIndex].sprintPositionChange;
+            Vector3 sprintOffset = this.currentGunStats[this.mCurrentWeaponIndex].sprintPositionChange;
             if (this.gunReloading)
-              b = Vector3.zero;
-            this.targetGunPosition = Vector3.Lerp(this.targetGunPosition, this.currentGunStats[this.mCurrentWeaponIndex].originalGunPosition + new Vector3(Mathf.Sin(Time.time * 10f) * 0.1f, -0.0f, 0.0f) + b, Time.deltaTime * 25f);
+              sprintOffset = Vector3.zero;
+            this.targetGunPosition = Vector3.Lerp(this.targetGunPosition, this.currentGunStats[this.mCurrentWeaponIndex].originalGunPosition + new Vector3(Mathf.Sin(Time.time * 10f) * 0.1f, -0.0f, 0.0f) + sprintOffset, Time.deltaTime * 25f);
             if (!this.gunReloading)
             {
-              float y = this.currentGunStats[this.mCurrentWeaponIndex].originalGunEulerAngles.y;
-              float num13 = 6f;
+              float targetYaw = this.currentGunStats[this.mCurrentWeaponIndex].originalGunEulerAngles.y;
+              float rotationLerpSpeed = 6f;
               if (this.fullSprint)
               {
-                num13 = 10f;
-                y = this.currentGunStats[this.mCurrentWeaponIndex].sprintRotationChange.y;
+                rotationLerpSpeed = 10f;
+                targetYaw = this.currentGunStats[this.mCurrentWeaponIndex].sprintRotationChange.y;
               }
-              this.gunTargetEulerAngles = Quaternion.Lerp(Quaternion.Euler(this.gunTargetEulerAngles), Quaternion.Euler(this.currentGunStats[this.mCurrentWeaponIndex].sprintRotationChange.x, y, 0.0f), Time.deltaTime * num13).eulerAngles;
+              this.gunTargetEulerAngles = Quaternion.Lerp(Quaternion.Euler(this.gunTargetEulerAngles), Quaternion.Euler(this.currentGunStats[this.mCurrentWeaponIndex].sprintRotationChange.x, targetYaw, 0.0f), Time.deltaTime * rotationLerpSpeed).eulerAngles;
             }
             else
               this.gunTargetEulerAngles = Quaternion.Lerp(Quaternion.Euler(this.gunTargetEulerAngles), Quaternion.Euler(this.currentGunStats[this.mCurrentWeaponIndex].originalGunEulerAngles), Time.deltaTime * 20f).eulerAngles;
           }
           else
           {
-            Quaternion b = Quaternion.Euler(this.currentGunStats[this.mCurrentWeaponIndex].originalGunEulerAngles);
+            Quaternion targetRotation = Quaternion.Euler(this.currentGunStats[this.mCurrentWeaponIndex].originalGunEulerAngles);
             if (this.actuallyAimingDownSights)
-              b = Quaternion.Euler(this.currentGunStats[this.mCurrentWeaponIndex].ironSightADSEulerAngles);
-            this.gunTargetEulerAngles = Quaternion.Lerp(Quaternion.Euler(this.gunTargetEulerAngles), b, Time.deltaTime * 20f).eulerAngles;
+              targetRotation = Quaternion.Euler(this.currentGunStats[this.mCurrentWeaponIndex].ironSightADSEulerAngles);
+            this.gunTargetEulerAngles = Quaternion.Lerp(Quaternion.Euler(this.gunTargetEulerAngles), targetRotation, Time.deltaTime * 20f).eulerAngles;
           }
           // Rounds more than 1.5 shot intervals apart count as a new burst. At 600 RPM that is
           // 0.15 s. Burst count, spread, gun rotation and recoil are then reset to their resting
@@ -325,14 +325,14 @@ public partial class PlayerScript : Photon.MonoBehaviour
             }
             else
             {
-              float num13 = 1f;
+              float spreadMultiplier = 1f;
               if (this.crouching)
-                num13 = 0.75f;
+                spreadMultiplier = 0.75f;
               if (this.overpowered)
-                num13 *= 0.6f;
+                spreadMultiplier *= 0.6f;
               // Hip spread grows 20% per unit of horizontal speed. Crouching scales it by 0.75 and
               // overpowered by a further 0.6. A jump within the last 0.45 s doubles it.
-              this.spread = this.currentGunStats[this.mCurrentWeaponIndex].hipMinSpread * (1f + this.CalculateHorizontalVelocityMagnitude() * 0.2f) * num13;
+              this.spread = this.currentGunStats[this.mCurrentWeaponIndex].hipMinSpread * (1f + this.CalculateHorizontalVelocityMagnitude() * 0.2f) * spreadMultiplier;
               if ((double) this.timeSinceJumped < 0.449999988079071)
                 this.spread *= 2f;
             }
@@ -383,10 +383,10 @@ public partial class PlayerScript : Photon.MonoBehaviour
           // It is cancelled again at the start of the next frame.
           if ((double) this.timeSinceLastShot < 0.0399999991059303)
           {
-            float num13 = 1f;
+            float upShakeScale = 1f;
             if (this.aimingDownSights)
-              num13 = 0.4f;
-            this.currentCameraUpShake = -this.currentGunStats[this.mCurrentWeaponIndex].cameraUpShake * num13;
+              upShakeScale = 0.4f;
+            this.currentCameraUpShake = -this.currentGunStats[this.mCurrentWeaponIndex].cameraUpShake * upShakeScale;
           }
           else
             this.currentCameraUpShake = 0.0f;
@@ -409,10 +409,10 @@ public partial class PlayerScript : Photon.MonoBehaviour
         {
           // The respawn screen appears 3.5 s after death, or 7.5 s in Conquest. It is not shown
           // while spectating.
-          float num = 3.5f;
+          float respawnScreenDelay = 3.5f;
           if ((bool) (UnityEngine.Object) MatchManager.singleton && MatchManager.singleton.mpMode == MatchManager.MultiplayerMode.Conquest)
-            num = 7.5f;
-          if ((double) this.timeDead >= (double) num && this.shouldBeAlive && (!this.respawnScreenShown && !(UnityEngine.Object) Spectator.singleton))
+            respawnScreenDelay = 7.5f;
+          if ((double) this.timeDead >= (double) respawnScreenDelay && this.shouldBeAlive && (!this.respawnScreenShown && !(UnityEngine.Object) Spectator.singleton))
           {
             this.respawnScreenShown = true;
             this.canDeploy = true;
@@ -514,14 +514,14 @@ public partial class PlayerScript : Photon.MonoBehaviour
               }
               // Throwable names must match these strings exactly; any other value leaves the
               // grenade type unchanged.
-              string str = PlayerPrefs.GetString(this.activeLoadout + "Throwable");
-              if (str == "M67 FRAG")
+              string throwable = PlayerPrefs.GetString(this.activeLoadout + "Throwable");
+              if (throwable == "M67 FRAG")
                 GrenadesLeft.Instance.SetType(PlayerScript.WeaponType.M67FRAG);
-              else if (str == "M84 FLASHBANG")
+              else if (throwable == "M84 FLASHBANG")
                 GrenadesLeft.Instance.SetType(PlayerScript.WeaponType.M84FLASHBANG);
-              else if (str == "M18 SMOKE GRENADE")
+              else if (throwable == "M18 SMOKE GRENADE")
                 GrenadesLeft.Instance.SetType(PlayerScript.WeaponType.M18SMOKEGRENADE);
-              else if (str == "THROWING KNIFE")
+              else if (throwable == "THROWING KNIFE")
                 GrenadesLeft.Instance.SetType(PlayerScript.WeaponType.THROWINGKNIFE);
               this.LoadCorrectWeapons();
               GrenadesLeft.Instance.setGrenadesLeft(GrenadesLeft.Instance.GetMaxGrenades());
