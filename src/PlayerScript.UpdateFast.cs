@@ -19,7 +19,7 @@ public partial class PlayerScript : Photon.MonoBehaviour
     ++this.updatesSinceInit;
     // A negative timeSinceStart holds the timer stopped; it only counts up once it is zero or
     // more.
-    if ((double) this.timeSinceStart >= 0.0)
+    if (this.timeSinceStart >= 0f)
       this.timeSinceStart += Time.deltaTime;
     this.CalculateMovingVelocity();
     if (this.localPlayer())
@@ -48,13 +48,13 @@ public partial class PlayerScript : Photon.MonoBehaviour
       {
         // If the master client's player has not updated ping for over 5 s, a new master is looked
         // for.
-        if (this.mPhotonPlayer.isMasterClient && (double) this.timeSinceUpdatedPing > 5.0)
+        if (this.mPhotonPlayer.isMasterClient && this.timeSinceUpdatedPing > 5f)
           this.FindNewMasterClient();
         this.mpHandleHurt();
         this.HandleUpperBodyWeight();
         // Dead remote players hide their mesh only after the death animation has played. They can
         // be pinned to a forced position, and their name tag is hidden.
-        if ((double) this.mpHealth <= 0.0)
+        if (this.mpHealth <= 0f)
         {
           if (this.isHumanMeshVisible && this.mpDeathAnimationPlayed)
             this.ShowHideHumanMesh(false);
@@ -84,7 +84,7 @@ public partial class PlayerScript : Photon.MonoBehaviour
         this.IncrementNonLocalMPPlayerVariables();
       }
     }
-    if ((float) this._health > 0.0)
+    if (this._health > 0f)
     {
       if (!GameManager.paused || this.MULTIPLAYER)
       {
@@ -95,7 +95,7 @@ public partial class PlayerScript : Photon.MonoBehaviour
           // is that heading relative to where the camera faces, so the animator can pick strafe or
           // backpedal.
           float moveHeading = Mathf.Atan2(this.controller.velocity.x, this.controller.velocity.z) * 57.29578f;
-          float animAngle = this.normalizeAngle((float) this.cameraTransform.eulerAngles.y - moveHeading);
+          float animAngle = this.normalizeAngle(this.cameraTransform.eulerAngles.y - moveHeading);
           this.localHumanMeshParent.localEulerAngles = new Vector3(0.0f, this.cameraTransform.localEulerAngles.y, 0.0f);
           this.localHumanMesh.SetFloat("Speed", magnitude);
           this.localHumanMesh.SetFloat("MoveAngle", animAngle);
@@ -104,7 +104,7 @@ public partial class PlayerScript : Photon.MonoBehaviour
           this.fullLocalHumanMesh.SetFloat("MoveAngle", animAngle);
           // A local player who should not be alive but still has health is forced to die. It is
           // marked with damager id 999.
-          if (this.MULTIPLAYER && !this.shouldBeAlive && (float) this._health > 0.0)
+          if (this.MULTIPLAYER && !this.shouldBeAlive && this._health > 0f)
           {
             this.setLastDamagerID(999);
             this.health -= 1000f;
@@ -120,12 +120,12 @@ public partial class PlayerScript : Photon.MonoBehaviour
             this.finalActualCameraLocalEulerAngles = this.grenadeThrowScript.GetCameraDelta();
           else if (this.knifeArmsModel.activeSelf)
             this.finalActualCameraLocalEulerAngles = this.knifeScript.GetCameraDelta();
-          else if ((bool) (UnityEngine.Object) this.currentGunStats[this.mCurrentWeaponIndex].gunCustomizeScript)
+          else if (this.currentGunStats[this.mCurrentWeaponIndex].gunCustomizeScript)
             this.finalActualCameraLocalEulerAngles = this.currentGunStats[this.mCurrentWeaponIndex].gunCustomizeScript.GetCameraDelta();
           this.finalActualCameraLocalEulerAngles += this.actualCameraRecoilAdd;
           // This cancels the camera shake added at the end of the previous frame before the new
           // rotation is computed, so shake never accumulates.
-          if ((double) this.currentCameraUpShake != 0.0)
+          if (this.currentCameraUpShake != 0f)
             this.cameraTransform.localEulerAngles = this.cameraTransform.localEulerAngles + new Vector3(-this.currentCameraUpShake, 0.0f, 0.0f);
           if (!GlobalVehicleCamera.Instance.inUse && this.shouldBeAlive)
           {
@@ -133,9 +133,9 @@ public partial class PlayerScript : Photon.MonoBehaviour
             // health and reaches 0.5 at one-third health. The image is toggled only when alpha
             // crosses zero.
             GameManager.Instance.bloodScreenOverlay.color = new Color(1f, 1f, 1f, Mathf.Max(0.0f, (float) (1.0 - (double) (float) this._health / (double) (float) this.maxHealth * 1.5)));
-            if ((double) GameManager.Instance.bloodScreenOverlay.color.a == 0.0 && GameManager.Instance.bloodScreenOverlay.enabled)
+            if (GameManager.Instance.bloodScreenOverlay.color.a == 0f && GameManager.Instance.bloodScreenOverlay.enabled)
               GameManager.Instance.bloodScreenOverlay.enabled = false;
-            else if ((double) GameManager.Instance.bloodScreenOverlay.color.a != 0.0 && !GameManager.Instance.bloodScreenOverlay.enabled)
+            else if (GameManager.Instance.bloodScreenOverlay.color.a != 0f && !GameManager.Instance.bloodScreenOverlay.enabled)
               GameManager.Instance.bloodScreenOverlay.enabled = true;
           }
           this.handleMovement();
@@ -203,11 +203,11 @@ public partial class PlayerScript : Photon.MonoBehaviour
           this.cameraRecoilTime += Mathf.Max((float) (1.5 - (double) this.timeSinceLastShot * 15.0), 0.3f);
           // Clamping to [0, π] makes the sine below run one half-wave from 0 up to
           // maxCameraRecoilZ and back to 0.
-          float recoilPhase = Mathf.Clamp(this.cameraRecoilTime, 0.0f, 3.1415927f);
+          float recoilPhase = Mathf.Clamp(this.cameraRecoilTime, 0.0f, Mathf.PI);
           this.cameraRecoilZ = this.maxCameraRecoilZ * Mathf.Sin(recoilPhase);
           // Reaching exactly π ends the half-wave, so the amplitude and phase are cleared until
           // the next shot sets them again.
-          if (recoilPhase == 3.1415927f)
+          if (recoilPhase == Mathf.PI)
           {
             this.maxCameraRecoilZ = 0.0f;
             this.cameraRecoilTime = 0.0f;
@@ -240,11 +240,11 @@ public partial class PlayerScript : Photon.MonoBehaviour
           float swayOffset = Mathf.Sin(Time.time * swaySpeed) * swayAmount;
           float gunLerpSpeed = 10f;
           float movementSwayScale = -0.035f;
-          if ((double) this.timeSinceLastShot > (double) this.currentGunStats[this.mCurrentWeaponIndex].recoilTime)
+          if (this.timeSinceLastShot > this.currentGunStats[this.mCurrentWeaponIndex].recoilTime)
           {
             // The gun returns to rest faster (30) while recoilZ is still negative, then at 18.
             // During the recoil window it snaps at 50.
-            gunLerpSpeed = (double) this.recoilZ >= 0.0 ? 18f : 30f;
+            gunLerpSpeed = this.recoilZ >= 0f ? 18f : 30f;
             this.recoilZ = Mathf.Min(this.recoilZ + Time.deltaTime * 2f, 0.0f);
             this.recoilXY = Vector2.Lerp(this.recoilXY, Vector2.zero, Time.deltaTime * 7f);
           }
@@ -257,9 +257,9 @@ public partial class PlayerScript : Photon.MonoBehaviour
             this.baseRecoilZ = Mathf.Lerp(this.baseRecoilZ, 0.0f, Time.deltaTime * 35f * this.timeSinceLastShot * this.currentGunStats[this.mCurrentWeaponIndex].RPM / 600f);
           // The aim-in and weapon-switch speeds override the recoil lerp speed. The switch check
           // runs last, so it wins over aiming.
-          if (this.aimingDownSights && (double) this.timeSinceAimingDownSights < 0.100000001490116)
+          if (this.aimingDownSights && this.timeSinceAimingDownSights < 0.1f)
             gunLerpSpeed = this.HasPerk(PerkManager.Perk.AimFaster) || this.currentKillstreak == KillstreakManager.Killstreak.Haste ? 38f : 25f;
-          if ((double) this.timeSinceLastActualWeaponSwitch < 0.25)
+          if (this.timeSinceLastActualWeaponSwitch < 0.25f)
             gunLerpSpeed = this.HasPerk(PerkManager.Perk.FastSwitching) || this.currentKillstreak == KillstreakManager.Killstreak.Haste ? 14f : 9f;
           // Movement sway is off while aiming or reloading.
           if (this.aimingDownSights || this.gunReloading)
@@ -272,13 +272,12 @@ public partial class PlayerScript : Photon.MonoBehaviour
           this.gunRecoilRotation = Vector3.Lerp(this.gunRecoilRotation, this.targetGunRecoilRotation, Time.deltaTime * 55f * this.timeSinceLastShot * this.currentGunStats[this.mCurrentWeaponIndex].RPM / 600f);
           // The lerp factor is clamped to 1 so a long frame cannot overshoot the target.
           this.currentGunStats[this.mCurrentWeaponIndex].gunTransform.localPosition = Vector3.Lerp(this.currentGunStats[this.mCurrentWeaponIndex].gunTransform.localPosition, new Vector3(this.targetGunPosition.x + this.recoilXY.x, this.targetGunPosition.y + swayOffset + this.recoilXY.y, this.targetGunPosition.z + this.recoilZ) + this.currentMovementGunSway * movementSwayScale, Mathf.Clamp(Time.smoothDeltaTime * gunLerpSpeed, 0.0f, 1f));
-          Vector3 finalCameraTransformLocalPosition = this.finalCameraTransformLocalPosition;
           float cameraPositionLerpSpeed = 25f;
           // After a crouch toggle the camera eases for 0.3 s at 5.5 instead of 25, so the height
           // change is smooth.
           if ((double) this.timeSinceCrouchSwitch < 0.300000011920929)
             cameraPositionLerpSpeed = 5.5f;
-          this.finalCameraTransformLocalPosition = Vector3.Lerp(finalCameraTransformLocalPosition, this.originalCamPosition, Time.smoothDeltaTime * cameraPositionLerpSpeed);
+          this.finalCameraTransformLocalPosition = Vector3.Lerp(this.finalCameraTransformLocalPosition, this.originalCamPosition, Time.smoothDeltaTime * cameraPositionLerpSpeed);
           if (this.actuallySprinting && !this.switchingWeapon && (double) this.timeSinceLastActualWeaponSwitch > 0.400000005960464)
           {
             // Sprinting while crouched tries to stand; if standing is not possible, sprint stops.
@@ -319,7 +318,7 @@ public partial class PlayerScript : Photon.MonoBehaviour
             {
               // Aiming spread uses the moving value above 0.5 horizontal speed. Overpowered
               // players get 60% of either value.
-              this.spread = (double) this.CalculateHorizontalVelocityMagnitude() <= 0.5 ? this.currentGunStats[this.mCurrentWeaponIndex].adsMinSpread : this.currentGunStats[this.mCurrentWeaponIndex].adsMinSpreadMoving;
+              this.spread = this.CalculateHorizontalVelocityMagnitude() <= 0.5f ? this.currentGunStats[this.mCurrentWeaponIndex].adsMinSpread : this.currentGunStats[this.mCurrentWeaponIndex].adsMinSpreadMoving;
               if (this.overpowered)
                 this.spread *= 0.6f;
             }
@@ -333,7 +332,7 @@ public partial class PlayerScript : Photon.MonoBehaviour
               // Hip spread grows 20% per unit of horizontal speed. Crouching scales it by 0.75 and
               // overpowered by a further 0.6. A jump within the last 0.45 s doubles it.
               this.spread = this.currentGunStats[this.mCurrentWeaponIndex].hipMinSpread * (1f + this.CalculateHorizontalVelocityMagnitude() * 0.2f) * spreadMultiplier;
-              if ((double) this.timeSinceJumped < 0.449999988079071)
+              if (this.timeSinceJumped < 0.45f)
                 this.spread *= 2f;
             }
             this.gunRotationYToCamera = 0.0f;
@@ -354,7 +353,7 @@ public partial class PlayerScript : Photon.MonoBehaviour
             CrosshairScript.Instance.show(false);
           // Firing within 0.15 s slows the player to 0.6 regardless of other state. The Haste
           // killstreak stacks on top of the full-sprint value: 1.45 * 1.35 ≈ 1.96.
-          if ((double) this.timeSinceLastShot < 0.150000005960464)
+          if (this.timeSinceLastShot < 0.15f)
             this.movementSpeedMultiplier = 0.6f;
           else if (this.aimingDownSights)
           {
@@ -381,7 +380,7 @@ public partial class PlayerScript : Photon.MonoBehaviour
           this.cameraTransform.localRotation = Quaternion.Lerp(this.cameraTransform.localRotation, Quaternion.Euler(this.desiredCameraRotation), Time.smoothDeltaTime * 35f);
           // Upward shake only applies within 0.04 s of a shot and is reduced to 40% while aiming.
           // It is cancelled again at the start of the next frame.
-          if ((double) this.timeSinceLastShot < 0.0399999991059303)
+          if (this.timeSinceLastShot < 0.04f)
           {
             float upShakeScale = 1f;
             if (this.aimingDownSights)
@@ -410,18 +409,18 @@ public partial class PlayerScript : Photon.MonoBehaviour
           // The respawn screen appears 3.5 s after death, or 7.5 s in Conquest. It is not shown
           // while spectating.
           float respawnScreenDelay = 3.5f;
-          if ((bool) (UnityEngine.Object) MatchManager.singleton && MatchManager.singleton.mpMode == MatchManager.MultiplayerMode.Conquest)
+          if (MatchManager.singleton && MatchManager.singleton.mpMode == MatchManager.MultiplayerMode.Conquest)
             respawnScreenDelay = 7.5f;
-          if ((double) this.timeDead >= (double) respawnScreenDelay && this.shouldBeAlive && (!this.respawnScreenShown && !(UnityEngine.Object) Spectator.singleton))
+          if (this.timeDead >= respawnScreenDelay && this.shouldBeAlive && (!this.respawnScreenShown && !Spectator.singleton))
           {
             this.respawnScreenShown = true;
             this.canDeploy = true;
             KillerStatsScript.singleton.ShowRespawnScreen();
             this.DisableAllHighlights();
           }
-          if (!this.mobile && Input.GetKeyDown(KeyCode.Space) && (!Chatbox.Instance.isTyping && GameManager.multiplayer && ((UnityEngine.Object) MatchManager.singleton && (double) GameManager.playerScript.timeDead > 2.0) && GlobalVehicleCamera.Instance.inUse && (MatchManager.singleton.mpMode == MatchManager.MultiplayerMode.Elimination && MatchManager.singleton.roundStarted)))
+          if (!this.mobile && Input.GetKeyDown(KeyCode.Space) && (!Chatbox.Instance.isTyping && GameManager.multiplayer && (MatchManager.singleton && GameManager.playerScript.timeDead > 2f) && GlobalVehicleCamera.Instance.inUse && (MatchManager.singleton.mpMode == MatchManager.MultiplayerMode.Elimination && MatchManager.singleton.roundStarted)))
             this.SpectateNextPlayerOnTeam();
-          if (!this.shouldBeAlive && (double) this.timeDead > 2.0 && (!GlobalVehicleCamera.Instance.inUse && (UnityEngine.Object) MatchManager.singleton && (MatchManager.singleton.mpMode == MatchManager.MultiplayerMode.Elimination && MatchManager.singleton.roundStarted)))
+          if (!this.shouldBeAlive && this.timeDead > 2f && (!GlobalVehicleCamera.Instance.inUse && MatchManager.singleton && (MatchManager.singleton.mpMode == MatchManager.MultiplayerMode.Elimination && MatchManager.singleton.roundStarted)))
           {
             // Called twice in a row here.
             this.SpectateNextPlayerOnTeam();
@@ -433,12 +432,12 @@ public partial class PlayerScript : Photon.MonoBehaviour
           {
             this.spawnCheckRPCSent = true;
             this.spawnPointReceived = false;
-            this.mPhotonView.RPC("GetBestSpawnPointForPlayer", PhotonTargets.MasterClient, (object) (int) RespawnScreen.singleton.flagIDToSpawnOn);
+            this.mPhotonView.RPC("GetBestSpawnPointForPlayer", PhotonTargets.MasterClient, (int) RespawnScreen.singleton.flagIDToSpawnOn);
           }
         }
         // Multiplayer needs a press plus a received spawn point. Single player respawns by itself
         // after 2 s. Nothing happens while a level restart is pending.
-        if (this.localPlayer() && (this.respawnPressed && this.MULTIPLAYER && (this.spawnPointReceived && this.spawnCheckRPCSent) && !(UnityEngine.Object) Spectator.singleton || (double) this.timeDead >= 2.0 && !this.MULTIPLAYER) && !this.restartingLevel)
+        if (this.localPlayer() && (this.respawnPressed && this.MULTIPLAYER && (this.spawnPointReceived && this.spawnCheckRPCSent) && !Spectator.singleton || this.timeDead >= 2f && !this.MULTIPLAYER) && !this.restartingLevel)
         {
           if (GameManager.isSkirmish || this.MULTIPLAYER && this.isMine)
           {
@@ -467,7 +466,7 @@ public partial class PlayerScript : Photon.MonoBehaviour
               this.DisableAllHighlights();
               // Health is sent to everyone so remote copies leave their dead state.
               this.mpHealth = this._health;
-              this.mPhotonView.RPC("HealthUpdated", PhotonTargets.All, (object) (float) this.mpHealth);
+              this.mPhotonView.RPC("HealthUpdated", PhotonTargets.All, (float) this.mpHealth);
               // An enemy EMP blanks the HUD items for the respawned player.
               foreach (KeyValuePair<int, PlayerScript> keyValuePair in GameManager.players)
               {
@@ -584,7 +583,7 @@ public partial class PlayerScript : Photon.MonoBehaviour
     string securityHash = AS_Methods.Hash(ObscuredPrefs.GetString("password"));
     form.AddField("password", securityHash);
     WWW www = new WWW(url, form);
-    yield return (object) www;
+    yield return www;
     if (www.error != null)
     {
       UnityEngine.Debug.Log("WWW Error:\n" + www.error);
