@@ -166,8 +166,8 @@ public partial class PlayerScript : Photon.MonoBehaviour {
 					currentGunStats[mCurrentWeaponIndex].muzzleFlash.localRotation *= Quaternion.Euler(new Vector3(0, 0, Random.Range(0f, 360f)));
 				}
 				
-				float t = Random.Range(1f, 1.3f);
-				currentGunStats[mCurrentWeaponIndex].muzzleFlash.localScale = new Vector3(t * currentGunStats[mCurrentWeaponIndex].originalMuzzleFlashScale.x, t * currentGunStats[mCurrentWeaponIndex].originalMuzzleFlashScale.y, currentGunStats[mCurrentWeaponIndex].originalMuzzleFlashScale.z);
+				float flashScale = Random.Range(1f, 1.3f);
+				currentGunStats[mCurrentWeaponIndex].muzzleFlash.localScale = new Vector3(flashScale * currentGunStats[mCurrentWeaponIndex].originalMuzzleFlashScale.x, flashScale * currentGunStats[mCurrentWeaponIndex].originalMuzzleFlashScale.y, currentGunStats[mCurrentWeaponIndex].originalMuzzleFlashScale.z);
 			}
 			
 			// The flash light is turned off after 0.04 s, so it lasts about one or two frames for
@@ -292,19 +292,19 @@ public partial class PlayerScript : Photon.MonoBehaviour {
 
 		if (Physics.Raycast(origin, direction, out hit, 2.4f, (int) aimMask)) { 
 			if (hit.collider.gameObject.CompareTag("Enemy")) {
-				EnemyBodyPartScript enemyScript1 = hit.collider.gameObject.GetComponent<EnemyBodyPartScript>();
-				EnemyScript enemyScript2 = null;
-				if (enemyScript1) {
-					enemyScript2 = enemyScript1.enemyScript;
+				EnemyBodyPartScript bodyPart = hit.collider.gameObject.GetComponent<EnemyBodyPartScript>();
+				EnemyScript enemy = null;
+				if (bodyPart) {
+					enemy = bodyPart.enemyScript;
 				}
 				else {
-					enemyScript2 = hit.collider.gameObject.GetComponent<EnemyScript>();
+					enemy = hit.collider.gameObject.GetComponent<EnemyScript>();
 				}
 				
-				if (enemyScript2) {
-					enemyScript2.knifed = true;
+				if (enemy) {
+					enemy.knifed = true;
 					
-					if (enemyScript2.damagePerson(200, hit.point, direction, 0, true, gameObject)) {
+					if (enemy.damagePerson(200, hit.point, direction, 0, true, gameObject)) {
 						GameManager.Instance.showHitMarker(hit.point, new Color(), 1);
 					}
 				}
@@ -408,19 +408,19 @@ public partial class PlayerScript : Photon.MonoBehaviour {
 		float gunSwayRoll = 0;
 
 		float gunSwayYaw = mouseDelta.x * gunSwayAmount * -3f;
-		// This holds horizontal speed despite its name.
-		float verticalVelocityMagnitude = CalculateHorizontalVelocityMagnitude();
+		// Horizontal speed only; the vertical velocity is left out.
+		float horizontalSpeed = CalculateHorizontalVelocityMagnitude();
 		
 		float aimingMult = 1;
 		if (aimingDownSights) {
 			aimingMult = 0.3f;
 		}
 		
-		if (verticalVelocityMagnitude > 0.1f) {
+		if (horizontalSpeed > 0.1f) {
 			gunSwayYaw += currentGunLeftRightMovementSway;
 			// Sideways sway follows the sine of the yaw gap between camera and movement, so
 			// strafing tilts the gun and walking straight ahead adds almost none.
-			currentGunLeftRightMovementSway = Mathf.Lerp(currentGunLeftRightMovementSway, Mathf.Sin((cameraTransform.eulerAngles - Quaternion.LookRotation(controller.velocity).eulerAngles).y * Mathf.Deg2Rad) * verticalVelocityMagnitude * aimingMult, Time.deltaTime * 20);
+			currentGunLeftRightMovementSway = Mathf.Lerp(currentGunLeftRightMovementSway, Mathf.Sin((cameraTransform.eulerAngles - Quaternion.LookRotation(controller.velocity).eulerAngles).y * Mathf.Deg2Rad) * horizontalSpeed * aimingMult, Time.deltaTime * 20);
 		} else {
 			currentGunLeftRightMovementSway = Mathf.Lerp(currentGunLeftRightMovementSway, 0, Time.deltaTime * 20);
 		}
@@ -524,62 +524,62 @@ public partial class PlayerScript : Photon.MonoBehaviour {
 		
 		if (!GlobalVehicleCamera.Instance.inUse) {
 			if (!Chatbox.Instance.isTyping && !GameManager.Instance.matchOver) {				
-				float spd = 5f * localSpeedMult;
+				float maxSpeed = 5f * localSpeedMult;
 
 				if (Input.GetKey("w") || (mobile && CrossPlatformInputManager.GetAxis("Vertical") > 0.1f)) {
 					if (!SprintButtonToggle.singleton.isEnabled || (SprintButtonToggle.singleton.isEnabled && !isSprintButtonPressed)) {
-						float fixAngle = Mathf.Deg2Rad * desiredCameraRotation.y;
+						float headingRadians = Mathf.Deg2Rad * desiredCameraRotation.y;
 						float horizontalMovementMult = 1;
 						
 						if (mobile) {
 							horizontalMovementMult = Mathf.Abs(CrossPlatformInputManager.GetAxis("Vertical"));
 						}
 					
-						moveDirection += new Vector3(Mathf.Sin(fixAngle) * 5f * horizontalMovementMult * localSpeedMult, 0, Mathf.Cos(fixAngle) * 5f * horizontalMovementMult * localSpeedMult);
+						moveDirection += new Vector3(Mathf.Sin(headingRadians) * 5f * horizontalMovementMult * localSpeedMult, 0, Mathf.Cos(headingRadians) * 5f * horizontalMovementMult * localSpeedMult);
 						this.moveDirection += Vector3.forward;
 					}
 				} else if (Input.GetKey("s") || (mobile && CrossPlatformInputManager.GetAxis("Vertical") < -0.1f)) {
 					if (!SprintButtonToggle.singleton.isEnabled || (SprintButtonToggle.singleton.isEnabled && !isSprintButtonPressed)) {
-						float fixAngle = Mathf.Deg2Rad * (desiredCameraRotation.y + 180);
+						float headingRadians = Mathf.Deg2Rad * (desiredCameraRotation.y + 180);
 						float horizontalMovementMult = 1;
 						
 						if (mobile) {
 							horizontalMovementMult = Mathf.Abs(CrossPlatformInputManager.GetAxis("Vertical"));
 						}
 						
-						moveDirection += new Vector3(Mathf.Sin(fixAngle) * 4f * horizontalMovementMult * localSpeedMult, 0, Mathf.Cos(fixAngle) * 4f * horizontalMovementMult * localSpeedMult);
+						moveDirection += new Vector3(Mathf.Sin(headingRadians) * 4f * horizontalMovementMult * localSpeedMult, 0, Mathf.Cos(headingRadians) * 4f * horizontalMovementMult * localSpeedMult);
 						this.moveDirection += Vector3.back;
 					}
 				}
 				
 				if (Input.GetKey("a") || (mobile && CrossPlatformInputManager.GetAxis("Horizontal") < -0.1f)) {
-					float fixAngle = Mathf.Deg2Rad * (desiredCameraRotation.y - 90);
+					float headingRadians = Mathf.Deg2Rad * (desiredCameraRotation.y - 90);
 					float horizontalMovementMult = 1;
 					
 					if (mobile) {
 						horizontalMovementMult = Mathf.Clamp(Mathf.Abs(CrossPlatformInputManager.GetAxis("Horizontal")) * 1.4f, 0, 1);
 					}
 					
-					moveDirection += new Vector3(Mathf.Sin(fixAngle) * 4.5f * horizontalMovementMult * localSpeedMult, 0, Mathf.Cos(fixAngle) * 4.5f * horizontalMovementMult * localSpeedMult);
+					moveDirection += new Vector3(Mathf.Sin(headingRadians) * 4.5f * horizontalMovementMult * localSpeedMult, 0, Mathf.Cos(headingRadians) * 4.5f * horizontalMovementMult * localSpeedMult);
 					this.moveDirection += Vector3.left;
 				} else if (Input.GetKey("d") || (mobile && CrossPlatformInputManager.GetAxis("Horizontal") > 0.1f)) {
-					float fixAngle = Mathf.Deg2Rad * (desiredCameraRotation.y + 90);
+					float headingRadians = Mathf.Deg2Rad * (desiredCameraRotation.y + 90);
 					float horizontalMovementMult = 1;
 					
 					if (mobile) {
 						horizontalMovementMult = Mathf.Clamp(Mathf.Abs(CrossPlatformInputManager.GetAxis("Horizontal")) * 1.4f, 0, 1);
 					}
 					
-					moveDirection += new Vector3(Mathf.Sin(fixAngle) * 4.5f * horizontalMovementMult * localSpeedMult, 0, Mathf.Cos(fixAngle) * 4.5f * horizontalMovementMult * localSpeedMult);
+					moveDirection += new Vector3(Mathf.Sin(headingRadians) * 4.5f * horizontalMovementMult * localSpeedMult, 0, Mathf.Cos(headingRadians) * 4.5f * horizontalMovementMult * localSpeedMult);
 					this.moveDirection += Vector3.right;
 				}
 		        if (mobile) {
 		            if ((!SprintButtonToggle.singleton.isEnabled && CrossPlatformInputManager.GetAxis("Vertical") > 0.8f) || (SprintButtonToggle.singleton.isEnabled && isSprintButtonPressed)) {
 						if (SprintButtonToggle.singleton.isEnabled && isSprintButtonPressed) {
-							float fixAngle = Mathf.Deg2Rad * desiredCameraRotation.y;
+							float headingRadians = Mathf.Deg2Rad * desiredCameraRotation.y;
 							float horizontalMovementMult = 1;
 
-							moveDirection += new Vector3(Mathf.Sin(fixAngle) * 5f * horizontalMovementMult * localSpeedMult, 0, Mathf.Cos(fixAngle) * 5f * horizontalMovementMult * localSpeedMult);
+							moveDirection += new Vector3(Mathf.Sin(headingRadians) * 5f * horizontalMovementMult * localSpeedMult, 0, Mathf.Cos(headingRadians) * 5f * horizontalMovementMult * localSpeedMult);
 							this.moveDirection += Vector3.forward;
 						}
 	
@@ -626,11 +626,11 @@ public partial class PlayerScript : Photon.MonoBehaviour {
 				
 				// Combined keys can exceed the walk speed, e.g. forward 3.75 plus strafe 3.375
 				// gives about 5.04; rebuilding the vector from its angle with magnitude capped at
-				// spd (3.75 here) keeps diagonal movement no faster than straight movement.
+				// maxSpeed (3.75 here) keeps diagonal movement no faster than straight movement.
 				float angle = Mathf.Atan2(moveDirection.z, moveDirection.x);
-				float modifiedmag = Mathf.Min(moveDirection.magnitude, spd);
+				float cappedMagnitude = Mathf.Min(moveDirection.magnitude, maxSpeed);
 				
-				moveDirection = new Vector3(Mathf.Cos(angle) * modifiedmag, 0, Mathf.Sin(angle) * modifiedmag);
+				moveDirection = new Vector3(Mathf.Cos(angle) * cappedMagnitude, 0, Mathf.Sin(angle) * cappedMagnitude);
 			}
 			
 			verticalJoystickAxisBefore = CrossPlatformInputManager.GetAxis("Vertical");
@@ -801,19 +801,19 @@ public partial class PlayerScript : Photon.MonoBehaviour {
 
 		if (Physics.Raycast(origin, direction, out hit, 2.65f, (int) aimMask)) { 
 			if (hit.collider.gameObject.CompareTag("Enemy")) {
-				EnemyBodyPartScript enemyScript1 = hit.collider.gameObject.GetComponent<EnemyBodyPartScript>();
-				EnemyScript enemyScript2 = null;
-				if (enemyScript1) {
-					enemyScript2 = enemyScript1.enemyScript;
+				EnemyBodyPartScript bodyPart = hit.collider.gameObject.GetComponent<EnemyBodyPartScript>();
+				EnemyScript enemy = null;
+				if (bodyPart) {
+					enemy = bodyPart.enemyScript;
 				}
 				else {
-					enemyScript2 = hit.collider.gameObject.GetComponent<EnemyScript>();
+					enemy = hit.collider.gameObject.GetComponent<EnemyScript>();
 				}
 				
-				if (enemyScript2) {
-					enemyScript2.knifed = true;
+				if (enemy) {
+					enemy.knifed = true;
 					
-					if (enemyScript2.damagePerson(200, hit.point, direction, 0, true, gameObject)) {
+					if (enemy.damagePerson(200, hit.point, direction, 0, true, gameObject)) {
 						GameManager.Instance.showHitMarker(hit.point, new Color(), 1);
 					}
 				}
