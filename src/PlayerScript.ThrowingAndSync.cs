@@ -12,10 +12,10 @@ public partial class PlayerScript : Photon.MonoBehaviour
 {
     private void disableKnifeArms()
 	{
-		Renderer[] componentsInChildren = this.currentGunStats[this.mCurrentWeaponIndex].gunTransform.GetComponentsInChildren<Renderer>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		Renderer[] gunRenderers = this.currentGunStats[this.mCurrentWeaponIndex].gunTransform.GetComponentsInChildren<Renderer>();
+		for (int i = 0; i < gunRenderers.Length; i++)
 		{
-			componentsInChildren[i].enabled = true;
+			gunRenderers[i].enabled = true;
 		}
 		this.isGunVisible = true;
 		this.currentGunStats[this.mCurrentWeaponIndex].gunTransform.localPosition = this.currentGunStats[this.mCurrentWeaponIndex].originalGunPosition + new Vector3(0f, -0.4f, 0f);
@@ -32,15 +32,15 @@ public partial class PlayerScript : Photon.MonoBehaviour
 		{
 			return;
 		}
-		GameObject gameObject = GameObjectPoolManager.current.CreateObject(PrefabManager.Instance.thrownKnife, knifeAnimTransform.position, knifeAnimTransform.rotation, false);
-		ThrownKnife component = gameObject.transform.GetChild(0).GetComponent<ThrownKnife>();
+		GameObject knifeObject = GameObjectPoolManager.current.CreateObject(PrefabManager.Instance.thrownKnife, knifeAnimTransform.position, knifeAnimTransform.rotation, false);
+		ThrownKnife thrownKnife = knifeObject.transform.GetChild(0).GetComponent<ThrownKnife>();
 		int throwerID = 999;
 		if (MULTIPLAYER)
 		{
 			throwerID = this.mPhotonPlayer.ID;
 		}
 		Vector3 velocity = this.cameraTransform.forward * 80f;
-		component.Throw(knifeAnimTransform.position, velocity, throwerID);
+		thrownKnife.Throw(knifeAnimTransform.position, velocity, throwerID);
 		if (MULTIPLAYER)
 		{
 			this.mPhotonView.RPC("localSpawnThrowingKnife", PhotonTargets.Others, new object[]
@@ -58,9 +58,9 @@ public partial class PlayerScript : Photon.MonoBehaviour
 		{
 			return;
 		}
-		GameObject gameObject = GameObjectPoolManager.current.CreateObject(PrefabManager.Instance.thrownKnife, position, Quaternion.identity, false);
-		ThrownKnife component = gameObject.transform.GetChild(0).GetComponent<ThrownKnife>();
-		component.Throw(position, velocity, info.sender.ID);
+		GameObject knifeObject = GameObjectPoolManager.current.CreateObject(PrefabManager.Instance.thrownKnife, position, Quaternion.identity, false);
+		ThrownKnife thrownKnife = knifeObject.transform.GetChild(0).GetComponent<ThrownKnife>();
+		thrownKnife.Throw(position, velocity, info.sender.ID);
 	}
 
 	public void ThrowKnife()
@@ -291,10 +291,10 @@ public partial class PlayerScript : Photon.MonoBehaviour
 
 	private void disableGrenadeArms()
 	{
-		Renderer[] componentsInChildren = this.currentGunStats[this.mCurrentWeaponIndex].gunTransform.GetComponentsInChildren<Renderer>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		Renderer[] gunRenderers = this.currentGunStats[this.mCurrentWeaponIndex].gunTransform.GetComponentsInChildren<Renderer>();
+		for (int i = 0; i < gunRenderers.Length; i++)
 		{
-			componentsInChildren[i].enabled = true;
+			gunRenderers[i].enabled = true;
 		}
 		this.isGunVisible = true;
 		this.currentGunStats[this.mCurrentWeaponIndex].gunTransform.localPosition = this.currentGunStats[this.mCurrentWeaponIndex].originalGunPosition + new Vector3(0f, -0.4f, 0f);
@@ -337,10 +337,10 @@ public partial class PlayerScript : Photon.MonoBehaviour
 			return;
 		}
 		this.isGunVisible = shouldShowInstead;
-		Renderer[] componentsInChildren = this.currentGunStats[this.mCurrentWeaponIndex].gunTransform.GetComponentsInChildren<Renderer>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		Renderer[] gunRenderers = this.currentGunStats[this.mCurrentWeaponIndex].gunTransform.GetComponentsInChildren<Renderer>();
+		for (int i = 0; i < gunRenderers.Length; i++)
 		{
-			componentsInChildren[i].enabled = shouldShowInstead;
+			gunRenderers[i].enabled = shouldShowInstead;
 		}
 		if (this.currentGunStats[this.mCurrentWeaponIndex].ammoInMagazine == 0 && !this.gunReloading && this.currentGunStats[this.mCurrentWeaponIndex].detachableObject)
 		{
