@@ -177,7 +177,7 @@ public partial class PlayerScript : Photon.MonoBehaviour
 			return;
 		}
 		float grenTimer = 3.5f;
-		if (grenadeWeaponType == 9)
+		if (grenadeWeaponType == (byte)PlayerScript.WeaponType.M67FRAG)
 		{
 			grenTimer = 3.5f;
 			if (UnityEngine.Random.Range(0, 6) == 1)
@@ -192,7 +192,7 @@ public partial class PlayerScript : Photon.MonoBehaviour
 				}
 			}
 		}
-		else if (grenadeWeaponType == 11)
+		else if (grenadeWeaponType == (byte)PlayerScript.WeaponType.M84FLASHBANG)
 		{
 			grenTimer = 1.5f;
 			if (UnityEngine.Random.Range(0, 6) == 1)
@@ -207,7 +207,7 @@ public partial class PlayerScript : Photon.MonoBehaviour
 				}
 			}
 		}
-		else if (grenadeWeaponType == 13)
+		else if (grenadeWeaponType == (byte)PlayerScript.WeaponType.M18SMOKEGRENADE)
 		{
 			grenTimer = 1.5f;
 			if (UnityEngine.Random.Range(0, 6) == 1)
@@ -367,7 +367,7 @@ public partial class PlayerScript : Photon.MonoBehaviour
 			this.Shoot();
 		}
 		this.HandleShootingCheck();
-		float fovScale = Mathf.Min(Mathf.Tan(this.mCamera.fieldOfView * 0.0174532924f) / Mathf.Tan(0.9599311f) * 2.7f, 1f);
+		float fovScale = Mathf.Min(Mathf.Tan(this.mCamera.fieldOfView * Mathf.Deg2Rad) / Mathf.Tan(0.9599311f) * 2.7f, 1f);
 		if (this.mobile)
 		{
 			if (Input.touchCount > 0 && this.aimingFingerID == -1)
@@ -396,7 +396,7 @@ public partial class PlayerScript : Photon.MonoBehaviour
 							{
 								touchFovScale *= 4f;
 							}
-							this.mouseDelta += new Vector2(touch.deltaPosition.x / (float)Screen.width * 60f * this.sensitivityX * touchFovScale, touch.deltaPosition.y / (float)Screen.height * 60f * this.sensitivityY * touchFovScale);
+							this.mouseDelta += new Vector2(touch.deltaPosition.x / Screen.width * 60f * this.sensitivityX * touchFovScale, touch.deltaPosition.y / Screen.height * 60f * this.sensitivityY * touchFovScale);
 						}
 					}
 					else if (touch.phase == TouchPhase.Moved && !this.nonApplicableFingerIDs.Contains(touch.fingerId))
@@ -405,7 +405,7 @@ public partial class PlayerScript : Photon.MonoBehaviour
 						{
 							touchFovScale *= 4f;
 						}
-						this.mouseDelta += new Vector2(touch.deltaPosition.x / (float)Screen.width * 60f * this.sensitivityX * touchFovScale, touch.deltaPosition.y / (float)Screen.height * 60f * this.sensitivityY * touchFovScale);
+						this.mouseDelta += new Vector2(touch.deltaPosition.x / Screen.width * 60f * this.sensitivityX * touchFovScale, touch.deltaPosition.y / Screen.height * 60f * this.sensitivityY * touchFovScale);
 					}
 				}
 				return;
@@ -502,7 +502,7 @@ public partial class PlayerScript : Photon.MonoBehaviour
 		if (this.timeSinceDamaged < 2f)
 		{
 			Vector3 toDamager = this.lastDamagerPosition - this.cameraTransform.position;
-			float yawRadians = 0.0174532924f * this.desiredCameraRotation.y;
+			float yawRadians = Mathf.Deg2Rad * this.desiredCameraRotation.y;
 			Vector2 facing = new Vector2(Mathf.Cos(yawRadians), Mathf.Sin(yawRadians));
 			float markerAngle = -GetAngle(facing, new Vector2(toDamager.z, toDamager.x).normalized);
 			GameManager.Instance.hurtMarker.rectTransform.localRotation = Quaternion.Euler(0f, 0f, markerAngle);
@@ -565,8 +565,8 @@ public partial class PlayerScript : Photon.MonoBehaviour
 				this.sentVelocity = this.CalculateHorizontalVelocityMagnitude();
 				float movementAngle = Mathf.Atan2(this.controller.velocity.x, this.controller.velocity.z) * 57.29578f;
 				float relativeMoveAngle = (this.cameraTransform.eulerAngles.y - movementAngle) * 10f;
-				short aimX = (short)((float)this.sentAimingX * 10f);
-				short aimY = (short)((float)this.sentAimingY * 10f);
+				short aimX = (short)(this.sentAimingX * 10f);
+				short aimY = (short)(this.sentAimingY * 10f);
 				float horizontalSpeed = this.sentVelocity;
 				short moveAngle = (short)relativeMoveAngle;
 				Vector3 controllerVelocity = this.controller.velocity;
@@ -681,7 +681,7 @@ public partial class PlayerScript : Photon.MonoBehaviour
 			receivedHitZ = (short)stream.ReceiveNext();
 			receivedGunGameScore = (short)stream.ReceiveNext();
 			this.mpShooting = receivedShooting;
-			this.UpdateServerVars(new Vector2((float)receivedAimX / 10f, (float)receivedAimY / 10f), receivedVelocity, (float)receivedMoveAngle / 10f, receivedMovingVector);
+			this.UpdateServerVars(new Vector2(receivedAimX / 10f, receivedAimY / 10f), receivedVelocity, receivedMoveAngle / 10f, receivedMovingVector);
 			if (this.mpCrouching != receivedCrouching)
 			{
 				this.ChangeCrouchState(receivedCrouching);
@@ -719,14 +719,14 @@ public partial class PlayerScript : Photon.MonoBehaviour
 			{
 				this.mpThrowGrenadeAnimation();
 			}
-			this.gunGameScore = (int)receivedGunGameScore;
+			this.gunGameScore = receivedGunGameScore;
 			this.mpThrowingObject = receivedThrowing;
 			float currentHealth = (float)this.mpHealth;
 			if (receivedHealth != currentHealth && !PhotonNetwork.isMasterClient && currentHealth != 0f && receivedHealth != 0f)
 			{
 				if (receivedHealth < currentHealth)
 				{
-					this.localHurt(playerID, 0f, new Vector3((float)receivedHitX * 0.1f, (float)receivedHitY * 0.1f, (float)receivedHitZ * 0.1f), receivedWeapon, receivedHealth);
+					this.localHurt(playerID, 0f, new Vector3(receivedHitX * 0.1f, receivedHitY * 0.1f, receivedHitZ * 0.1f), receivedWeapon, receivedHealth);
 				}
 				else
 				{
@@ -768,7 +768,7 @@ public partial class PlayerScript : Photon.MonoBehaviour
 			this.humanMeshAnimator.SetBool("Aiming", false);
 		}
 		moveAngle = this.normalizeAngle(moveAngle);
-		float leftRight = -Mathf.Sin(moveAngle * 0.0174532924f);
+		float leftRight = -Mathf.Sin(moveAngle * Mathf.Deg2Rad);
 		if (moveVelocity > 0.1f)
 		{
 			this.lastMoveAngle = moveAngle;
@@ -781,7 +781,7 @@ public partial class PlayerScript : Photon.MonoBehaviour
 		{
 			speed = 0f;
 		}
-		float forward = Mathf.Cos(moveAngle * 0.0174532924f);
+		float forward = Mathf.Cos(moveAngle * Mathf.Deg2Rad);
 		if (forward < 0f)
 		{
 			speed = Mathf.Clamp(speed, 0f, 3f);
