@@ -83,19 +83,19 @@ public partial class PlayerScript : Photon.MonoBehaviour
         rayCastHitSnap = false;
         if (aimingTarget)
         {
-            float a = 1f;
-            Vector3 v = Vector3.zero;
+            float aimHeightOffset = 1f;
+            Vector3 targetLead = Vector3.zero;
 
             if (MULTIPLAYER)
             {
-                a = -0.5f;
+                aimHeightOffset = -0.5f;
             }
             else
             {
-                v = aimingTargetEnemyScript.navmeshAgent().velocity * Time.deltaTime * 6f;
+                targetLead = aimingTargetEnemyScript.navmeshAgent().velocity * Time.deltaTime * 6f;
             }
 
-            Quaternion lookRot = Quaternion.LookRotation(aimingTarget.position + new Vector3(0, a, 0) + v - cameraTransform.position);
+            Quaternion lookRot = Quaternion.LookRotation(aimingTarget.position + new Vector3(0, aimHeightOffset, 0) + targetLead - cameraTransform.position);
 
             RaycastHit rch;
             if (Physics.Raycast(cameraTransform.position, lookRot * Vector3.forward, out rch, 150f, aimMask))
@@ -152,9 +152,9 @@ public partial class PlayerScript : Photon.MonoBehaviour
 
         if (MULTIPLAYER && aimAssistMPTarget)
         {
-            Vector3 v = aimAssistMPTarget.humanMeshReferences.head.position + new Vector3(0, -0.5f, 0);
-            Quaternion lookRot = Quaternion.LookRotation((v - cameraTransform.position).normalized);
-            float distance = Vector3.Distance(v, cameraTransform.position);
+            Vector3 aimPoint = aimAssistMPTarget.humanMeshReferences.head.position + new Vector3(0, -0.5f, 0);
+            Quaternion lookRot = Quaternion.LookRotation((aimPoint - cameraTransform.position).normalized);
+            float distance = Vector3.Distance(aimPoint, cameraTransform.position);
 
 
 
@@ -470,8 +470,8 @@ public partial class PlayerScript : Photon.MonoBehaviour
             if (Vector3.Angle(cameraTransform.forward, delta.normalized) < aimAssistAngle)
             {
                 RaycastHit rch;
-                Vector3 v = cameraTransform.position;
-                if (Physics.Raycast(v, delta, out rch, delta.magnitude, aimMask))
+                Vector3 cameraPosition = cameraTransform.position;
+                if (Physics.Raycast(cameraPosition, delta, out rch, delta.magnitude, aimMask))
                 {
                     if (rch.collider.gameObject.CompareTag("Player"))
                     {
@@ -483,7 +483,7 @@ public partial class PlayerScript : Photon.MonoBehaviour
                             {
                                 aimAssistTarget aat = new aimAssistTarget();
 
-                                aat.angleTo = Vector3.Angle(cameraTransform.forward, (rch.point - v).normalized) * 1f;
+                                aat.angleTo = Vector3.Angle(cameraTransform.forward, (rch.point - cameraPosition).normalized) * 1f;
                                 aat.distanceTo = rch.distance * 1f;
 
                                 aat.weight = aat.angleTo * 0.5f + aat.distanceTo * 3f;
@@ -514,9 +514,9 @@ public partial class PlayerScript : Photon.MonoBehaviour
 
         if (targets.Count > 0)
         {
-            targets.Sort(delegate (aimAssistTarget y, aimAssistTarget x)
+            targets.Sort(delegate (aimAssistTarget a, aimAssistTarget b)
             {
-                return y.weight.CompareTo(x.weight);
+                return a.weight.CompareTo(b.weight);
             });
             aimAssistMPTarget = targets[0].player;
         }
@@ -612,19 +612,19 @@ public partial class PlayerScript : Photon.MonoBehaviour
                 }
                 if (aimingTarget && rayCastHitSnap)
                 {
-                    float a = 1f;
-                    Vector3 v = Vector3.zero;
+                    float aimHeightOffset = 1f;
+                    Vector3 targetLead = Vector3.zero;
 
                     if (MULTIPLAYER)
                     {
-                        a = -0.5f;
+                        aimHeightOffset = -0.5f;
                     }
                     else
                     {
-                        v = aimingTargetEnemyScript.navmeshAgent().velocity * Time.deltaTime * 6f;
+                        targetLead = aimingTargetEnemyScript.navmeshAgent().velocity * Time.deltaTime * 6f;
                     }
 
-                    Quaternion lookRot = Quaternion.LookRotation(aimingTarget.position + new Vector3(0, a, 0) + v - cameraTransform.position);
+                    Quaternion lookRot = Quaternion.LookRotation(aimingTarget.position + new Vector3(0, aimHeightOffset, 0) + targetLead - cameraTransform.position);
                     aimToEnemyWithLookRotation(lookRot);
                 }
                 else
@@ -683,16 +683,16 @@ public partial class PlayerScript : Photon.MonoBehaviour
             mCamera.fieldOfView = Mathf.Lerp(mCamera.fieldOfView, originalFOV, Time.deltaTime * 12f);
             highDepthCamera.fieldOfView = mCamera.fieldOfView;
 
-            float m = 1f;
+            float spreadMultiplier = 1f;
             if (crouching)
             {
-                m = 0.75f;
+                spreadMultiplier = 0.75f;
             }
             if (overpowered)
             {
-                m *= 0.6f;
+                spreadMultiplier *= 0.6f;
             }
-            spread = currentGunStats[mCurrentWeaponIndex].hipMinSpread * (1f + CalculateHorizontalVelocityMagnitude() * 0.2f) * m;
+            spread = currentGunStats[mCurrentWeaponIndex].hipMinSpread * (1f + CalculateHorizontalVelocityMagnitude() * 0.2f) * spreadMultiplier;
 
             if (timeSinceJumped < 0.45f)
             {
@@ -724,30 +724,30 @@ public partial class PlayerScript : Photon.MonoBehaviour
             byte weaponIndex = (byte)mpCurrentWeaponType;
 
             Quaternion rot = Quaternion.Euler(sLatestAimXY.x, sLatestAimXY.y, 0);
-            Vector3 v = Vector3.one;
+            Vector3 shotDirection = Vector3.one;
 
             float spread = GunStats.singleton.stats[weaponIndex].hipMinSpread;
 
             if (GunStats.singleton.stats[weaponIndex].projectilesPerShot > 1)
             {
-                v = rot * Vector3.forward;
+                shotDirection = rot * Vector3.forward;
             }
             else
             {
-                float a = spread * Mathf.Deg2Rad;
-                Vector3 v2 = new Vector3(UnityEngine.Random.Range(-Mathf.Sin(a), Mathf.Sin(a)), UnityEngine.Random.Range(-Mathf.Sin(a), Mathf.Sin(a)), 1);
-                v = rot * v2;
+                float spreadAngleRad = spread * Mathf.Deg2Rad;
+                Vector3 spreadVector = new Vector3(UnityEngine.Random.Range(-Mathf.Sin(spreadAngleRad), Mathf.Sin(spreadAngleRad)), UnityEngine.Random.Range(-Mathf.Sin(spreadAngleRad), Mathf.Sin(spreadAngleRad)), 1);
+                shotDirection = rot * spreadVector;
             }
 
-            RpcShoot(mPhotonPlayer.ID, GunStats.singleton.stats[weaponIndex].maxDamage, mpGunScript.GetMuzzlePosition(), v, (byte)GunStats.singleton.stats[weaponIndex].projectilesPerShot, (byte)(spread * 10f));
+            RpcShoot(mPhotonPlayer.ID, GunStats.singleton.stats[weaponIndex].maxDamage, mpGunScript.GetMuzzlePosition(), shotDirection, (byte)GunStats.singleton.stats[weaponIndex].projectilesPerShot, (byte)(spread * 10f));
         }
     }
 
     [PunRPC]
-    void RpcShoot(int vID, float damage, Vector3 position, Vector3 direction, byte numberOfBullets, byte spread)
+    void RpcShoot(int playerID, float damage, Vector3 position, Vector3 direction, byte numberOfBullets, byte spread)
     {
         PlayerScript player;
-        if (GameManager.players.TryGetValue(vID, out player))
+        if (GameManager.players.TryGetValue(playerID, out player))
         {
             if (player.isMine)
             {
@@ -762,11 +762,11 @@ public partial class PlayerScript : Photon.MonoBehaviour
             {
                 for (int i = 0; i < numberOfBullets - 1; i++)
                 {
-                    float a = spread / 10f * Mathf.Deg2Rad;
-                    Vector3 v2 = new Vector3(UnityEngine.Random.Range(-Mathf.Sin(a), Mathf.Sin(a)), UnityEngine.Random.Range(-Mathf.Sin(a), Mathf.Sin(a)), 1);
-                    Vector3 v = Quaternion.LookRotation(direction) * v2;
+                    float spreadAngleRad = spread / 10f * Mathf.Deg2Rad;
+                    Vector3 spreadVector = new Vector3(UnityEngine.Random.Range(-Mathf.Sin(spreadAngleRad), Mathf.Sin(spreadAngleRad)), UnityEngine.Random.Range(-Mathf.Sin(spreadAngleRad), Mathf.Sin(spreadAngleRad)), 1);
+                    Vector3 shotDirection = Quaternion.LookRotation(direction) * spreadVector;
 
-                    player.FireBullet(GameManager.Instance.GetAvailableBullet(), damage, position, v, false);
+                    player.FireBullet(GameManager.Instance.GetAvailableBullet(), damage, position, shotDirection, false);
                 }
             }
         }
@@ -808,11 +808,11 @@ public partial class PlayerScript : Photon.MonoBehaviour
             return false;
         }
 
-        if ((Time.time - timeShotLastBullet < (60f / (float)currentGunStats[mCurrentWeaponIndex].RPM) && checkRPM) || currentGunStats[mCurrentWeaponIndex].ammoInMagazine <= 0 || (clearingChamber && currentGunStats[mCurrentWeaponIndex].requiresClearChamber))
+        if ((Time.time - timeShotLastBullet < (60f / currentGunStats[mCurrentWeaponIndex].RPM) && checkRPM) || currentGunStats[mCurrentWeaponIndex].ammoInMagazine <= 0 || (clearingChamber && currentGunStats[mCurrentWeaponIndex].requiresClearChamber))
         {
-            if (Time.time - timeShotLastBullet > (60f / (float)currentGunStats[mCurrentWeaponIndex].RPM) * 0.5f)
+            if (Time.time - timeShotLastBullet > (60f / currentGunStats[mCurrentWeaponIndex].RPM) * 0.5f)
             {
-                if (Time.time - timeShotLastBullet < (60f / (float)currentGunStats[mCurrentWeaponIndex].RPM) || (clearingChamber && currentGunStats[mCurrentWeaponIndex].requiresClearChamber))
+                if (Time.time - timeShotLastBullet < (60f / currentGunStats[mCurrentWeaponIndex].RPM) || (clearingChamber && currentGunStats[mCurrentWeaponIndex].requiresClearChamber))
                 {
                     if (checkRPM)
                     {
