@@ -24,9 +24,9 @@ public partial class PlayerScript : Photon.MonoBehaviour {
 
 				if (message.StartsWith("/kick") && message.Length > 6) {
 					string username = message.Substring(6);
-					foreach (KeyValuePair<int, PlayerScript> value in GameManager.players) {
-						if (value.Value && value.Value.username.ToLower() == username.ToLower()) {
-							PhotonNetwork.CloseConnection(value.Value.mPhotonPlayer);
+					foreach (KeyValuePair<int, PlayerScript> pair in GameManager.players) {
+						if (pair.Value && pair.Value.username.ToLower() == username.ToLower()) {
+							PhotonNetwork.CloseConnection(pair.Value.mPhotonPlayer);
 						}
 					}
 				}
@@ -36,10 +36,10 @@ public partial class PlayerScript : Photon.MonoBehaviour {
 				if (message.StartsWith("/ts")) {
 					string[] split = message.Split(' ');
 
-					float ts;
-					if (split.Length > 1 && float.TryParse(split[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out ts)) {
-						ts = Mathf.Clamp(ts, 0.05f, 1.3f);
-						this.mPhotonView.RPC("SetTimeScale", PhotonTargets.All, ts);
+					float timeScale;
+					if (split.Length > 1 && float.TryParse(split[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out timeScale)) {
+						timeScale = Mathf.Clamp(timeScale, 0.05f, 1.3f);
+						this.mPhotonView.RPC("SetTimeScale", PhotonTargets.All, timeScale);
 						string masterClientName = PhotonNetwork.masterClient.name;
 						if (masterClientName.Contains("[HOST]")) {
 							masterClientName = masterClientName.Substring(7);
@@ -71,7 +71,7 @@ public partial class PlayerScript : Photon.MonoBehaviour {
 							},
 							{
 								"timeScale",
-								ts
+								timeScale
 							},
 							{
 								"dedicated",
@@ -114,10 +114,10 @@ public partial class PlayerScript : Photon.MonoBehaviour {
 	}
 
 	[PunRPC]
-	private void SetTimeScale(float s) {
-		matchTimeScale = s;
-		Time.timeScale = s;
-		Chatbox.Instance.RawShowMessage("HOST has set time scale to " + s, Color.white);
+	private void SetTimeScale(float timeScale) {
+		matchTimeScale = timeScale;
+		Time.timeScale = timeScale;
+		Chatbox.Instance.RawShowMessage("HOST has set time scale to " + timeScale, Color.white);
 	}
 
 	[PunRPC]
@@ -127,11 +127,11 @@ public partial class PlayerScript : Photon.MonoBehaviour {
 		col.g = g / 255f;
 		col.b = b / 255f;
 
-		foreach (KeyValuePair<int, PlayerScript> value in GameManager.players) {
-			if (value.Value && value.Value.username == msgUsername) {
+		foreach (KeyValuePair<int, PlayerScript> pair in GameManager.players) {
+			if (pair.Value && pair.Value.username == msgUsername) {
 				if (GameManager.playerScript) {
 					if (msgUsername == GameManager.playerScript.username ||
-					    IsPlayerOnTeam(GameManager.playerScript, value.Value)) {
+					    IsPlayerOnTeam(GameManager.playerScript, pair.Value)) {
 						col = GameManager.blueColor;
 					} else {
 						col = GameManager.orangeColor;
@@ -457,11 +457,11 @@ public partial class PlayerScript : Photon.MonoBehaviour {
 		GameObject ragdoll = PrefabManager.Instance.allyRagdoll;
 		GameObject ragdollObj = GameObjectPoolManager.current.CreateObject(ragdoll,
 			transform.position + new Vector3(0f, -1.4f, 0f), humanMeshParent.rotation, false);
-		HumanReferences h = fullLocalHumanMesh.GetComponent<HumanReferences>();
-		HumanReferences r = ragdollObj.GetComponent<HumanReferences>();
-		for (int i = 0; i < r.transforms.Length; i++) {
-			r.transforms[i].position = h.transforms[i].position;
-			r.transforms[i].rotation = h.transforms[i].rotation;
+		HumanReferences meshReferences = fullLocalHumanMesh.GetComponent<HumanReferences>();
+		HumanReferences ragdollReferences = ragdollObj.GetComponent<HumanReferences>();
+		for (int i = 0; i < ragdollReferences.transforms.Length; i++) {
+			ragdollReferences.transforms[i].position = meshReferences.transforms[i].position;
+			ragdollReferences.transforms[i].rotation = meshReferences.transforms[i].rotation;
 		}
 
 		if (currentHeadCam) {
@@ -478,10 +478,10 @@ public partial class PlayerScript : Photon.MonoBehaviour {
 		Rigidbody[] rigidbodies = ragdollObj.GetComponentsInChildren<Rigidbody>();
 		Vector3 velocity = controller.velocity;
 
-		foreach (Rigidbody r2 in rigidbodies) {
-			r2.velocity = velocity;
-			r2.interpolation = RigidbodyInterpolation.None;
-			r2.interpolation = RigidbodyInterpolation.Interpolate;
+		foreach (Rigidbody body in rigidbodies) {
+			body.velocity = velocity;
+			body.interpolation = RigidbodyInterpolation.None;
+			body.interpolation = RigidbodyInterpolation.Interpolate;
 		}
 
 		disableCamera();
@@ -554,16 +554,16 @@ public partial class PlayerScript : Photon.MonoBehaviour {
 		// Add forces to the ragdoll
 		Rigidbody[] rbs = ragdollObj.GetComponentsInChildren<Rigidbody>();
 		bool dismember = false;
-		int num = 0;
+		int dismemberOdds = 0;
 		if (mpWeaponKilledWith == WeaponType.RPG7 || mpWeaponKilledWith == WeaponType.M320HE ||
 		    mpWeaponKilledWith == WeaponType.M67FRAG || mpWeaponKilledWith == WeaponType.Nuke) {
 			force = 500f;
 			dismember = true;
 			updateRagdollForces = true;
-			num = 2;
+			dismemberOdds = 2;
 			if (mpWeaponKilledWith == WeaponType.Nuke) {
 				force = 1000f;
-				num = 2;
+				dismemberOdds = 2;
 			}
 
 			// Disable dismemberment for explosive weapons
@@ -586,7 +586,7 @@ public partial class PlayerScript : Photon.MonoBehaviour {
 		// Dismember some parts on explosive kills
 		if (dismember) {
 			for (int i = 0; i < hr.transforms.Length; i++) {
-				if (UnityEngine.Random.Range(0, num) == 1) {
+				if (UnityEngine.Random.Range(0, dismemberOdds) == 1) {
 					ers.DismemberPart(hr.transforms[i], poolType, humanMeshReferences, true, rbs[0].velocity * 1.5f);
 				}
 			}
