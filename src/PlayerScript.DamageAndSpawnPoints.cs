@@ -35,8 +35,8 @@ public partial class PlayerScript : Photon.MonoBehaviour
         }
         else
         {
-            WeaponType wt = (WeaponType)damagerWeapon;
-            bool damagerUsedExplosive = wt == WeaponType.M67FRAG || (GunStats.singleton.stats.ContainsKey(damagerWeapon) && (GunStats.singleton.stats[damagerWeapon].isExplosive));
+            WeaponType weaponType = (WeaponType)damagerWeapon;
+            bool damagerUsedExplosive = weaponType == WeaponType.M67FRAG || (GunStats.singleton.stats.ContainsKey(damagerWeapon) && (GunStats.singleton.stats[damagerWeapon].isExplosive));
             if ((GameManager.playerScript.mPhotonPlayer.ID != damagerID) || (damagerUsedExplosive))
             {
                 if (IsVisible())
@@ -51,23 +51,23 @@ public partial class PlayerScript : Photon.MonoBehaviour
                 }
             }
 
-            PlayerScript ps1;
-            if (GameManager.players.TryGetValue(damagerID, out ps1))
+            PlayerScript damagerScript;
+            if (GameManager.players.TryGetValue(damagerID, out damagerScript))
             {
                 if (MatchManager.singleton && GameManager.playerScript)
                 {
-                    if (IsPlayerOnTeam(ps1, GameManager.playerScript))
+                    if (IsPlayerOnTeam(damagerScript, GameManager.playerScript))
                     {
                         if (UnityEngine.Random.Range(0, 18) == 1)
                         {
-                            ps1.mpPlayVoiceFromArray(AudioManager.Instance.mpSuppressingThem);
+                            damagerScript.mpPlayVoiceFromArray(AudioManager.Instance.mpSuppressingThem);
                         }
                     }
                     else
                     {
                         if (UnityEngine.Random.Range(0, 18) == 1)
                         {
-                            ps1.mpPlayVoiceFromArray(AudioManager.Instance.russianMPSuppressingThem);
+                            damagerScript.mpPlayVoiceFromArray(AudioManager.Instance.russianMPSuppressingThem);
                         }
                     }
                 }
@@ -80,7 +80,7 @@ public partial class PlayerScript : Photon.MonoBehaviour
                     {
                         if (teamNumber == GameManager.playerScript.teamNumber)
                         {
-                            ps1.mpTimeSinceLastPlayerTeammateHurt = 0f;
+                            damagerScript.mpTimeSinceLastPlayerTeammateHurt = 0f;
                         }
                     }
                     
@@ -135,7 +135,7 @@ public partial class PlayerScript : Photon.MonoBehaviour
                 numPlayersToScatterFor = 1;
             }
         }
-        int numPointsToTry = Mathf.Min((int)(200.0f / (float)numPlayersToScatterFor), 40);
+        int numPointsToTry = Mathf.Min((int)(200.0f / numPlayersToScatterFor), 40);
         for (int i = 0; i < numPointsToTry; i++)
         {
             float maxRayDistance = 12f;
@@ -871,8 +871,8 @@ public partial class PlayerScript : Photon.MonoBehaviour
                                 Vector3 lookDirection = ((spawnPointToRay) - kvp.Value.transform.position);
                                 if (Vector3.Angle(playerLookingDirection, lookDirection.normalized) < 90f)
                                 {
-                                    RaycastHit ob;
-                                    if (Physics.Raycast(kvp.Value.transform.position, lookDirection.normalized, out ob, lookDirection.magnitude, (int)GameManager.Instance.geometryLayerMask))
+                                    RaycastHit obstacleHit;
+                                    if (Physics.Raycast(kvp.Value.transform.position, lookDirection.normalized, out obstacleHit, lookDirection.magnitude, (int)GameManager.Instance.geometryLayerMask))
                                     {
                                         continue;
                                     }
@@ -886,7 +886,7 @@ public partial class PlayerScript : Photon.MonoBehaviour
                     }
                 }
 
-                numPlayersLookingAtSpawnPoints.Sort((y, x) => y.numPlayersLookingAt.CompareTo(x.numPlayersLookingAt));
+                numPlayersLookingAtSpawnPoints.Sort((a, b) => a.numPlayersLookingAt.CompareTo(b.numPlayersLookingAt));
 
                 int lowestNumberFound = numPlayersLookingAtSpawnPoints[0].numPlayersLookingAt;
                 List<teamSpawnPoint> spawnPointsWithSameNumberOfPlayersAsBestSpawnPoint = new List<teamSpawnPoint>();
@@ -963,9 +963,9 @@ public partial class PlayerScript : Photon.MonoBehaviour
     }
 
     [PunRPC]
-    void SetSpawnPoint(Vector3 s)
+    void SetSpawnPoint(Vector3 position)
     {
-        spawnPoint = s;
+        spawnPoint = position;
         spawnPointReceived = true;
         if (!hasSpawnedForFirstTime)
         {
