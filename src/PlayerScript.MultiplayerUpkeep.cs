@@ -24,22 +24,22 @@ public partial class PlayerScript : Photon.MonoBehaviour {
             {
                 // Wraps the synced aim angle from 0..360 into -180..180 so that aiming slightly
                 // down gives a small negative value rather than one near 360.
-                float tempMoveAngle = sLatestAimXY.x;
-                if (tempMoveAngle > 180)
+                float aimPitch = sLatestAimXY.x;
+                if (aimPitch > 180)
                 {
-                    tempMoveAngle -= 360f;
+                    aimPitch -= 360f;
                 }
                 // Maps the aim angle onto the animator's AimDirY scale, e.g. 45 degrees gives
                 // (45/90)*-1000 = -500 and -90 gives +1000.
-                float tempHumanMeshAimY = (tempMoveAngle / 90f) * -1000f;
+                float targetHumanMeshAimY = (aimPitch / 90f) * -1000f;
                 // Above 3.4 units per second the aim offset is dropped, so a fast-moving remote
                 // player is animated with a level aim.
                 if (lastMoveVelocity > 1f * 3.4f)
                 {
-                    tempHumanMeshAimY = 0;
+                    targetHumanMeshAimY = 0;
                 }
 
-                currentHumanMeshAimY = Mathf.Lerp(currentHumanMeshAimY, tempHumanMeshAimY, Time.deltaTime * 10f);
+                currentHumanMeshAimY = Mathf.Lerp(currentHumanMeshAimY, targetHumanMeshAimY, Time.deltaTime * 10f);
 
                 // Blends through quaternions so the move angle takes the short way across the
                 // 0/360 seam instead of spinning the long way round.
@@ -168,9 +168,9 @@ public partial class PlayerScript : Photon.MonoBehaviour {
                 {
                     // Writes back the player's whole property table with the new team, so other
                     // clients see the change, then applies it locally straight away.
-                    ExitGames.Client.Photon.Hashtable playerTeamNumber = pair.Value.mPhotonPlayer.customProperties;
-                    playerTeamNumber["teamNumber"] = correctTeamNumber;
-                    pair.Value.mPhotonPlayer.SetCustomProperties(playerTeamNumber);
+                    ExitGames.Client.Photon.Hashtable properties = pair.Value.mPhotonPlayer.customProperties;
+                    properties["teamNumber"] = correctTeamNumber;
+                    pair.Value.mPhotonPlayer.SetCustomProperties(properties);
                     pair.Value.UpdateTeamNumber(correctTeamNumber);
                     difference--;
                 }
@@ -186,9 +186,9 @@ public partial class PlayerScript : Photon.MonoBehaviour {
             {
                 if (pair.Value && pair.Value.teamNumber == 1 && difference > 0)
                 {
-                    ExitGames.Client.Photon.Hashtable playerTeamNumber = pair.Value.mPhotonPlayer.customProperties;
-                    playerTeamNumber["teamNumber"] = correctTeamNumber;
-                    pair.Value.mPhotonPlayer.SetCustomProperties(playerTeamNumber);
+                    ExitGames.Client.Photon.Hashtable properties = pair.Value.mPhotonPlayer.customProperties;
+                    properties["teamNumber"] = correctTeamNumber;
+                    pair.Value.mPhotonPlayer.SetCustomProperties(properties);
                     pair.Value.UpdateTeamNumber(correctTeamNumber);
                     difference--;
                 }
@@ -809,14 +809,13 @@ public partial class PlayerScript : Photon.MonoBehaviour {
     /// </summary>
     private float GetWeightNearPosition(Vector3 position, Vector3 playerPosition, float maxDistance)
     {
-        Vector3 positionToUse = position;
-        float distance = (positionToUse - playerPosition).magnitude;
+        float distance = (position - playerPosition).magnitude;
 
-        float maximumDistance = 1;
+        float weightScale = 1;
         float minimumDistance = 9.5f;
 
         distance = Mathf.Max(distance, 0f);
-        return Mathf.Clamp(maxDistance - distance, 0f, maxDistance) * maximumDistance;
+        return Mathf.Clamp(maxDistance - distance, 0f, maxDistance) * weightScale;
     }
 
     /// <summary>
@@ -827,37 +826,37 @@ public partial class PlayerScript : Photon.MonoBehaviour {
     {
         if (MatchManager.singleton && MatchManager.singleton.mpMode == MatchManager.MultiplayerMode.Elimination) return;
 
-        GameObject[] spawnPointsTeam1 = GameObject.FindGameObjectsWithTag("TeamZeroSpawn");
-        Vector3 avgTeam1Pos = Vector3.zero;
+        GameObject[] spawnPointsTeamZero = GameObject.FindGameObjectsWithTag("TeamZeroSpawn");
+        Vector3 avgTeamZeroSpawn = Vector3.zero;
         //average team 0 spawn position
-        for (int i = 0; i < spawnPointsTeam1.Length; i++)
+        for (int i = 0; i < spawnPointsTeamZero.Length; i++)
         {
-            avgTeam1Pos += spawnPointsTeam1[i].transform.position;
+            avgTeamZeroSpawn += spawnPointsTeamZero[i].transform.position;
         }
         // With no spawn points of this tag, the division gives NaN components.
-        avgTeam1Pos = avgTeam1Pos / spawnPointsTeam1.Length;
+        avgTeamZeroSpawn = avgTeamZeroSpawn / spawnPointsTeamZero.Length;
 
-        GameObject[] spawnPointsTeam2 = GameObject.FindGameObjectsWithTag("TeamOneSpawn");
-        Vector3 avgTeam2Pos = Vector3.zero;
-        for (int i = 0; i < spawnPointsTeam2.Length; i++)
+        GameObject[] spawnPointsTeamOne = GameObject.FindGameObjectsWithTag("TeamOneSpawn");
+        Vector3 avgTeamOneSpawn = Vector3.zero;
+        for (int i = 0; i < spawnPointsTeamOne.Length; i++)
         {
-            avgTeam2Pos += spawnPointsTeam2[i].transform.position;
+            avgTeamOneSpawn += spawnPointsTeamOne[i].transform.position;
         }
-        avgTeam2Pos = avgTeam2Pos / spawnPointsTeam2.Length;
+        avgTeamOneSpawn = avgTeamOneSpawn / spawnPointsTeamOne.Length;
 
         if (spawnPointsFlipped)
         {
-            Vector3 temp = avgTeam1Pos;
+            Vector3 temp = avgTeamZeroSpawn;
 
-            avgTeam1Pos = avgTeam2Pos;
-            avgTeam2Pos = temp;
+            avgTeamZeroSpawn = avgTeamOneSpawn;
+            avgTeamOneSpawn = temp;
         }
 
-        float team0Weight1 = 0f;
-        float team0Weight2 = 0f;
+        float team0NearTeamZeroSpawn = 0f;
+        float team0NearTeamOneSpawn = 0f;
 
-        float team1Weight1 = 0f;
-        float team1Weight2 = 0f;
+        float team1NearTeamZeroSpawn = 0f;
+        float team1NearTeamOneSpawn = 0f;
         int players0 = 0;
         int players1 = 0;
 
@@ -879,14 +878,14 @@ public partial class PlayerScript : Photon.MonoBehaviour {
                     if (pair.Value.teamNumber == 1)
                     {
                         players1++;
-                        team1Weight1 += GetWeightNearPosition(avgTeam1Pos, forcedPos, 35f);
-                        team1Weight2 += GetWeightNearPosition(avgTeam2Pos, forcedPos, 35f);
+                        team1NearTeamZeroSpawn += GetWeightNearPosition(avgTeamZeroSpawn, forcedPos, 35f);
+                        team1NearTeamOneSpawn += GetWeightNearPosition(avgTeamOneSpawn, forcedPos, 35f);
                     }
                     else if (pair.Value.teamNumber == 0)
                     {
                         players0++;
-                        team0Weight1 += GetWeightNearPosition(avgTeam1Pos, forcedPos, 35f);
-                        team0Weight2 += GetWeightNearPosition(avgTeam2Pos, forcedPos, 35f);
+                        team0NearTeamZeroSpawn += GetWeightNearPosition(avgTeamZeroSpawn, forcedPos, 35f);
+                        team0NearTeamOneSpawn += GetWeightNearPosition(avgTeamOneSpawn, forcedPos, 35f);
                     }
                 }
             }
@@ -894,13 +893,13 @@ public partial class PlayerScript : Photon.MonoBehaviour {
 
         // A team with no counted players divides by zero, and the NaN result makes both
         // comparisons below false.
-        team0Weight1 = team0Weight1 / players0;
-        team0Weight2 = team0Weight2 / players0;
+        team0NearTeamZeroSpawn = team0NearTeamZeroSpawn / players0;
+        team0NearTeamOneSpawn = team0NearTeamOneSpawn / players0;
 
-        team1Weight1 = team1Weight1 / players1;
-        team1Weight2 = team1Weight2 / players1;
+        team1NearTeamZeroSpawn = team1NearTeamZeroSpawn / players1;
+        team1NearTeamOneSpawn = team1NearTeamOneSpawn / players1;
 
-        if (team0Weight2 > team0Weight1 || team1Weight1 > team1Weight2)
+        if (team0NearTeamOneSpawn > team0NearTeamZeroSpawn || team1NearTeamZeroSpawn > team1NearTeamOneSpawn)
         {
             spawnPointsFlipped = !spawnPointsFlipped;
         }
@@ -1090,9 +1089,7 @@ public partial class PlayerScript : Photon.MonoBehaviour {
 
     private PlayerScript GetPlayerAimingAt()
     {
-        PlayerScript aimingPlayerScript = RaycastHitPlayer(GameManager.playerScript.cameraTransform.position, GameManager.playerScript.cameraTransform.forward, 40f);
-
-        return aimingPlayerScript;
+        return RaycastHitPlayer(GameManager.playerScript.cameraTransform.position, GameManager.playerScript.cameraTransform.forward, 40f);
     }
 
     /// <summary>
