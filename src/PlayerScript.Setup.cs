@@ -12,7 +12,7 @@ public partial class PlayerScript : Photon.MonoBehaviour
 {
 
 
-    public void focusOnObject(Transform transform, float time, float ts = 0.2F, float movementSpeed = 6.5F, float yDistance = 0.9F)
+    public void focusOnObject(Transform target, float time, float timeScale = 0.2F, float movementSpeed = 6.5F, float yDistance = 0.9F)
     {
         if (!focusingOnObject && _health > maxHealth * 0.2F && !GlobalVehicleCamera.Instance.inUse)
         {
@@ -22,10 +22,10 @@ public partial class PlayerScript : Photon.MonoBehaviour
             effectCamera.enabled = true;
             mCamera.enabled = false;
             highDepthCamera.enabled = false;
-            focusTransform = transform;
+            focusTransform = target;
             defaultAudioListener.enabled = false;
             focusAudioListener.enabled = true;
-            mFocusTimeScale = ts;
+            mFocusTimeScale = timeScale;
             focusMovementSpeed = movementSpeed;
             focusYDistance = yDistance;
             Invoke("stopFocusing", time * mFocusTimeScale);
@@ -310,7 +310,7 @@ public partial class PlayerScript : Photon.MonoBehaviour
         mpGunScript.transform.SetParent(transform.parent);
         isHumanMeshVisible = true;
         Destroy(humanMesh.gameObject);
-        GameObject temp = null;
+        GameObject skinObject = null;
         if (teammateSkin)
         {
             if (tabItem)
@@ -319,7 +319,7 @@ public partial class PlayerScript : Photon.MonoBehaviour
             }
 
             gameObject.layer = LayerMask.NameToLayer("Player");
-            temp = Instantiate(PrefabManager.Instance.teammateSkin);
+            skinObject = Instantiate(PrefabManager.Instance.teammateSkin);
         }
         else
         {
@@ -336,30 +336,30 @@ public partial class PlayerScript : Photon.MonoBehaviour
             switch (currentSkin)
             {
                 case SkinType.HeavyEnemy:
-                    temp = Instantiate(PrefabManager.Instance.heavyEnemySkin);
+                    skinObject = Instantiate(PrefabManager.Instance.heavyEnemySkin);
                     break;
                 case SkinType.RUInfantryEnemy:
-                    temp = Instantiate(PrefabManager.Instance.ruInfantrySkin);
+                    skinObject = Instantiate(PrefabManager.Instance.ruInfantrySkin);
                     break;
                 default:
                     break;
             }
         }
 
-        smRenderers = temp.transform.GetComponentsInChildren<SkinnedMeshRenderer>(true);
-        humanMesh = temp.transform;
+        smRenderers = skinObject.transform.GetComponentsInChildren<SkinnedMeshRenderer>(true);
+        humanMesh = skinObject.transform;
         humanMeshAnimator = humanMesh.GetComponent<Animator>();
         humanMeshReferences = humanMesh.GetComponent<HumanReferences>();
         mpHumanAudioSource = humanMesh.GetComponent<AudioSource>();
         animatorCallbacks = humanMesh.GetComponent<AnimatorCallbacks>();
         animatorCallbacks.playerScript = this;
 
-        temp.transform.SetParent(humanMeshParent);
-        temp.transform.localPosition = humanMeshReferences.skinPosition;
-        temp.transform.localEulerAngles = humanMeshReferences.skinRotation;
+        skinObject.transform.SetParent(humanMeshParent);
+        skinObject.transform.localPosition = humanMeshReferences.skinPosition;
+        skinObject.transform.localEulerAngles = humanMeshReferences.skinRotation;
 
         //Readd PlayerScript references to the enemy skin
-        PlayerscriptReference[] playerReferences = temp.transform.GetComponentsInChildren<PlayerscriptReference>();
+        PlayerscriptReference[] playerReferences = skinObject.transform.GetComponentsInChildren<PlayerscriptReference>();
         for (int i = 0; i < playerReferences.Length; i++)
         {
             playerReferences[i].playerScript = this;
@@ -717,25 +717,25 @@ public partial class PlayerScript : Photon.MonoBehaviour
     /// RPC called when a new player joins the game (only called by master)
     /// </summary>
     [PunRPC]
-    void CmdGetTeamNumber(int vID)
+    void CmdGetTeamNumber(int playerID)
     {
-        int toldOneTeam = 0, toldZeroTeam = 0;
+        int teamOneCount = 0, teamZeroCount = 0;
         foreach (KeyValuePair<int, PlayerScript> pair in GameManager.players)
         {
-            if (pair.Value && pair.Value.mPhotonPlayer.ID != vID)
+            if (pair.Value && pair.Value.mPhotonPlayer.ID != playerID)
             {
                 if (pair.Value.teamNumber == 0)
                 {
-                    toldZeroTeam++;
+                    teamZeroCount++;
                 }
                 else if (pair.Value.teamNumber == 1)
                 {
-                    toldOneTeam++;
+                    teamOneCount++;
                 }
             }
         }
         byte team = 0;
-        if (toldZeroTeam > toldOneTeam)
+        if (teamZeroCount > teamOneCount)
         {
             team = 1;
         }
@@ -746,16 +746,16 @@ public partial class PlayerScript : Photon.MonoBehaviour
 
         for (int i = 0; i < PhotonNetwork.playerList.Length; i++)
         {
-            if (PhotonNetwork.playerList[i].ID == vID)
+            if (PhotonNetwork.playerList[i].ID == playerID)
             {
-                ExitGames.Client.Photon.Hashtable players = PhotonNetwork.playerList[i].customProperties;
-                players["teamNumber"] = team;
-                PhotonNetwork.playerList[i].SetCustomProperties(players);
+                ExitGames.Client.Photon.Hashtable properties = PhotonNetwork.playerList[i].customProperties;
+                properties["teamNumber"] = team;
+                PhotonNetwork.playerList[i].SetCustomProperties(properties);
             }
         }
 
         PlayerScript ps;
-        if (GameManager.players.TryGetValue(vID, out ps))
+        if (GameManager.players.TryGetValue(playerID, out ps))
         {
             ps.UpdateTeamNumber(team);
         }
