@@ -14,20 +14,20 @@ public partial class PlayerScript : Photon.MonoBehaviour {
 	#region Player Info
 
 	private void ActualUpdateTeamNumber () {
-		foreach (var item in GameManager.players) {
-			if (item.Value && item.Value != GameManager.playerScript) {
+		foreach (var pair in GameManager.players) {
+			if (pair.Value && pair.Value != GameManager.playerScript) {
 
-				if (item.Value.mapItem && IsPlayerOnTeam (GameManager.playerScript, item.Value)) {
-					item.Value.mapItem.show(true);
+				if (pair.Value.mapItem && IsPlayerOnTeam (GameManager.playerScript, pair.Value)) {
+					pair.Value.mapItem.show(true);
 				}
 
-				if (IsPlayerOnTeam (GameManager.playerScript, item.Value) && !item.Value.isTeammateSkin) {
-					item.Value.UpdateSkin (true);
-				} else if (item.Value.isTeammateSkin && !IsPlayerOnTeam (GameManager.playerScript, item.Value)) {
-					item.Value.UpdateSkin (false);
+				if (IsPlayerOnTeam (GameManager.playerScript, pair.Value) && !pair.Value.isTeammateSkin) {
+					pair.Value.UpdateSkin (true);
+				} else if (pair.Value.isTeammateSkin && !IsPlayerOnTeam (GameManager.playerScript, pair.Value)) {
+					pair.Value.UpdateSkin (false);
 				}
 
-				item.Value.UpdateTabItemColorForHealth (item.Value.mpHealth);
+				pair.Value.UpdateTabItemColorForHealth (pair.Value.mpHealth);
 
 			}
 		}
@@ -677,18 +677,18 @@ public partial class PlayerScript : Photon.MonoBehaviour {
 		}
 	}
 
-	[PunRPC] void RpcDie (int vID, int killerID, byte killerHealth, byte killerWeapon) {
+	[PunRPC] void RpcDie (int victimID, int killerID, byte killerHealth, byte killerWeapon) {
 		WeaponType weapon = (WeaponType) killerWeapon;
 		HealthUpdated (0);
 
 		PlayerScript player;
-		if (GameManager.players.TryGetValue (vID, out player)) {
+		if (GameManager.players.TryGetValue (victimID, out player)) {
 			float maxHealth = 100f;
 			if (GameManager.Instance.hardcoreMode)
 				maxHealth = 60f;
 
 			player.mpWeaponKilledWith = (WeaponType) killerWeapon;
-			player.UpdateKillerStats ((float) killerHealth / maxHealth * 100f, (WeaponType) killerWeapon);
+			player.UpdateKillerStats (killerHealth / maxHealth * 100f, (WeaponType) killerWeapon);
 
 			player.localDie ((WeaponType) killerWeapon);
 			player.playerKilledAnnounce (killerID, (WeaponType) killerWeapon);
@@ -700,7 +700,7 @@ public partial class PlayerScript : Photon.MonoBehaviour {
 
 		PlayerScript killer;
 		if (GameManager.players.TryGetValue (killerID, out killer)) {
-			killer.playerKilled (vID, (WeaponType) killerWeapon);
+			killer.playerKilled (victimID, (WeaponType) killerWeapon);
 
 			if (killer.isMine) {
 				if (weapon == WeaponType.M67FRAG || GunStats.singleton.stats.ContainsKey (killerWeapon) && GunStats.singleton.stats [killerWeapon].isExplosive) {
