@@ -20,15 +20,15 @@ public class PlayerscriptReference : MonoBehaviour
         rb.useGravity = false;
     }
 
-    private void OnTriggerEnter(Collider collision)
+    private void OnTriggerEnter(Collider other)
     {
-        if (collision.gameObject.name.Contains("Knife") && collision.attachedRigidbody)
+        if (other.gameObject.name.Contains("Knife") && other.attachedRigidbody)
         {  
             // Knives slower than 5 units per second, such as ones lying on the ground, are
             // ignored.
-            if (collision.attachedRigidbody.velocity.magnitude > 5)
+            if (other.attachedRigidbody.velocity.magnitude > 5)
             { 
-                ThrownKnife thrownKnife = collision.GetComponent<ThrownKnife>();
+                ThrownKnife thrownKnife = other.GetComponent<ThrownKnife>();
 
                 // Damage is applied only on the client whose local player threw the knife, and
                 // never to a teammate.
@@ -39,7 +39,7 @@ public class PlayerscriptReference : MonoBehaviour
                     { 
                         headshotted = true;
                     }
-                    playerScript.hurt(200, GameManager.playerScript.transform, collision.transform.position, headshotted, PlayerScript.WeaponType.THROWINGKNIFE);
+                    playerScript.hurt(200, GameManager.playerScript.transform, other.transform.position, headshotted, PlayerScript.WeaponType.THROWINGKNIFE);
                     if (headshotted)
                     { 
                         playerScript.Headshotted();
@@ -48,7 +48,7 @@ public class PlayerscriptReference : MonoBehaviour
 
                 // This runs on every client and on every fast contact, so a knife passing through
                 // several parts slows by half at each one.
-                collision.attachedRigidbody.velocity = collision.attachedRigidbody.velocity * 0.5f;
+                other.attachedRigidbody.velocity = other.attachedRigidbody.velocity * 0.5f;
             }
         }
     }
