@@ -52,9 +52,7 @@ public class PlayerSetup : NetworkBehaviour
 
     public override bool OnSerialize(NetworkWriter writer, bool forceAll)
     {
-        bool wroteSyncVar = false;
-
-        return wroteSyncVar;
+        return false;
     }
 
     public override void OnDeserialize(NetworkReader reader, bool initialState)
