@@ -112,12 +112,12 @@ public partial class PlayerScript : Photon.MonoBehaviour
     void aimToEnemyWithLookRotation(Quaternion lookRot)
     {
         assistingAim = true;
-        float a = lookRot.eulerAngles.x;
-        if (a > 180)
+        float pitch = lookRot.eulerAngles.x;
+        if (pitch > 180)
         {
-            a -= 360;
+            pitch -= 360;
         }
-        float b = lookRot.eulerAngles.y;
+        float yaw = lookRot.eulerAngles.y;
 
         assistingAimTarget = lookRot;
     }

@@ -139,8 +139,8 @@ public partial class PlayerScript : Photon.MonoBehaviour
         for (int i = 0; i < numPointsToTry; i++)
         {
             float maxRayDistance = 12f;
-            Vector3 pos = new Vector3(UnityEngine.Random.Range(0f, 360f), UnityEngine.Random.Range(0f, 360f), UnityEngine.Random.Range(0f, 360f));
-            Quaternion rot = Quaternion.Euler(pos);
+            Vector3 randomAngles = new Vector3(UnityEngine.Random.Range(0f, 360f), UnityEngine.Random.Range(0f, 360f), UnityEngine.Random.Range(0f, 360f));
+            Quaternion rot = Quaternion.Euler(randomAngles);
             Vector3 dir = rot * Vector3.forward;
             RaycastHit hit;
             if (Physics.Raycast(transform.position, dir, out hit, maxRayDistance, (int)(GameManager.Instance.geometryLayerMask)))
