@@ -1110,9 +1110,7 @@ public partial class PlayerScript : Photon.MonoBehaviour {
 
             if (pAngle < 10f)
             {
-                Vector3 pStart = GameManager.playerScript.cameraTransform.position;
-                Vector3 pDir = vectorToPlayer;
-                PlayerScript newAimPlayerScript = RaycastHitPlayer(pStart, pDir, 20f);
+                PlayerScript newAimPlayerScript = RaycastHitPlayer(GameManager.playerScript.cameraTransform.position, vectorToPlayer, 20f);
                 if (newAimPlayerScript && newAimPlayerScript == player)
                 {
                     return true;
